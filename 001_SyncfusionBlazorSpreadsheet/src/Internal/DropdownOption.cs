@@ -1,0 +1,17 @@
+using System.ComponentModel;
+
+namespace Syncfusion.Blazor.Spreadsheet.Internal
+{
+    /// <summary>
+    /// Represents a dropdown option entry containing display text and underlying value.
+    /// </summary>
+    [EditorBrowsable(EditorBrowsableState.Never)]
+    internal class DropdownOption
+    {
+        /// <summary>Gets or sets the display text shown in the dropdown.</summary>
+        public string Text { get; set; }
+
+        /// <summary>Gets or sets the underlying value of the dropdown option.</summary>
+        public string Value { get; set; }
+    }
+}

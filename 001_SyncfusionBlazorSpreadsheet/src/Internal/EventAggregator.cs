@@ -1,0 +1,77 @@
+/*
+ * Routes named notifications to registered callbacks. Components add callbacks under a string
+ * name. Notify then calls every callback under that name synchronously, in registration order,
+ * with the same argument.
+ */
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Syncfusion.Blazor.Spreadsheet.Internal
+{
+    internal class EventAggregator
+    {
+        internal IDictionary<string, List<Action<object>>> _eventList = new Dictionary<string, List<Action<object>>>();
+
+        public bool HasHandler(string name)
+        {
+            // A name whose handlers have all been removed stays in the dictionary with an empty
+            // list, so the count check treats it as having no handler.
+            return (name != null) && _eventList.TryGetValue(name, out var value) && value.Count > 0;
+        }
+
+        public void Notify(string name, object args)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                return;
+            }
+
+            if (this.HasHandler(name))
+            {
+                // Handlers run on the caller's thread. If a handler adds or removes handlers for
+                // the same name during this loop, List.ForEach throws InvalidOperationException.
+                // An exception from a handler also stops the handlers after it.
+                _eventList[name].ForEach((handler) => { handler.Invoke(args); });
+            }
+        }
+
+        public void Add(string name, Action<object> handler)
+        {
+            if (string.IsNullOrEmpty(name) || handler == null)
+            {
+                return;
+            }
+
+            if (!_eventList.TryGetValue(name, out var value))
+            {
+                _eventList.Add(name, new List<Action<object>>());
+            }
+
+            // Adding an equal delegate twice keeps only one entry, so it runs once per Notify.
+            if (!_eventList[name].Contains(handler))
+            {
+                _eventList[name].Add(handler);
+            }
+        }
+
+        public void Remove(string name, Action<object> handler)
+        {
+            if (string.IsNullOrEmpty(name) || handler == null)
+            {
+                return;
+            }
+
+            if (_eventList?.Any() ?? false)
+            {
+                List<Action<object>>? removableHandlers = null;
+                if (_eventList.TryGetValue(name, out removableHandlers) && removableHandlers != null)
+                {
+                    // This removes only the first equal delegate; an unknown name or handler is
+                    // ignored.
+                    removableHandlers.Remove(handler);
+                }
+            }
+        }
+    }
+}

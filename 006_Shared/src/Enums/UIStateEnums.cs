@@ -1,0 +1,10 @@
+/*
+ * Two interface states; the default value 0 is NotInitialized.
+ */
+namespace Shared.Enums;
+
+public enum UIStateEnums
+{
+    NotInitialized,
+    Initialized
+}
