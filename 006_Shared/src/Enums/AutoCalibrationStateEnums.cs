@@ -23,4 +23,10 @@ public enum AutoCalibrationStateEnums
     Results,
     End,
     Unknown,
+    /// <summary>
+    /// Whole-run requests that the emulated encoder answers with a short point set.
+    /// </summary>
+    RunManualCalibration,
+    RunAutoCalibration,
+    RunAutoCalibrationFinal,
 }

@@ -1,5 +1,5 @@
 /*
- * Angle units for positions: degrees, degrees-minutes-seconds or microradians.
+ * Angle units for positions: degrees, degrees-minutes-seconds, microradians, radians, mils or raw counts.
  */
 namespace Shared.Enums;
 
@@ -7,5 +7,11 @@ public enum PositionUnit
 {
     Degree,
     DegreesMinutesSeconds,
-    MicroRadian
+    MicroRadian,
+    Radian,
+    Mils,
+    /// <summary>
+    /// Raw encoder counts, no conversion.
+    /// </summary>
+    Counts
 }

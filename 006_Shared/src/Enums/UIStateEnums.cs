@@ -1,10 +1,12 @@
 /*
- * Two interface states; the default value 0 is NotInitialized.
+ * Interface states; the default value 0 is NotInitialized.
  */
 namespace Shared.Enums;
 
 public enum UIStateEnums
 {
     NotInitialized,
-    Initialized
+    Initialized,
+    EmulationMode,
+    DroppedInPositionPageState
 }
