@@ -1,7 +1,7 @@
 /*
  * Finds USB serial devices through a WMI query for Plug and Play entities whose name contains
- * "(COM", and turns each one into a DeviceInfo with port, VID, PID, USB location path and a role
- * label. GetComDevices drives this pass: it takes the port from the friendly name and the VID and
+ * "(COM", and turns each one into a DeviceInfoModel with port, VID, PID, USB location path and a role
+ * label (off Windows the same list comes from sysfs). GetComDevices drives this pass: it takes the port from the friendly name and the VID and
  * PID from the device ID, then picks the label from fixed VID/PID pairs. TryFindEncoderForNanoMic
  * works only on the list it is given, so it sees devices as they were when the query ran. Pairing
  * first looks for an FTDI entry at the same USB location path as the NanoMIC, and otherwise takes
@@ -10,6 +10,7 @@
 using System.Collections.Generic;
 using System.Management;
 using System.Linq;
+using Shared.Models;
 
 namespace Communication
 {
@@ -83,12 +84,16 @@ namespace Communication
         /// Enumerates all USB serial (COM) devices currently connected to the system.
         /// Each device is classified based on known VID/PID signatures.
         /// </summary>
-        /// <returns>List of detected DeviceInfo objects representing connected communication peripherals.</returns>
-        public static List<DeviceInfo> GetComDevices()
+        /// <returns>List of detected DeviceInfoModel objects representing connected communication peripherals.</returns>
+        public static List<DeviceInfoModel> GetComDevices()
         {
+            // WMI exists on Windows only; elsewhere the serial devices are read from sysfs.
+            if (!System.OperatingSystem.IsWindows())
+                return GetComDevicesFromSysfs(SysfsRoot);
+
             // There is one entry per matching entity, in the order WMI returns them. Entries are
             // never merged or deduplicated.
-            var list = new List<DeviceInfo>();
+            var list = new List<DeviceInfoModel>();
 
             // Query all USB serial devices known to Windows
             using var searcher = new System.Management.ManagementObjectSearcher(
@@ -108,7 +113,7 @@ namespace Communication
 
                 // Port is empty when the name holds no parsable COM port, and such entries still
                 // stay in the list.
-                var info = new DeviceInfo
+                var info = new DeviceInfoModel
                 {
                     Port = ExtractComPort(name),
                     VID = ExtractHex(pnp, "VID_", 4),
@@ -147,7 +152,7 @@ namespace Communication
         /// <param name="devices">Full list of detected COM devices.</param>
         /// <param name="ftdiPort">Output parameter containing the paired encoder COM port if found.</param>
         /// <returns>True if a valid paired encoder device is found; otherwise false.</returns>
-        public static bool TryFindEncoderForNanoMic(string nanoMicPort, List<DeviceInfo> devices, out string? ftdiPort)
+        public static bool TryFindEncoderForNanoMic(string nanoMicPort, List<DeviceInfoModel> devices, out string? ftdiPort)
         {
             // ftdiPort stays null on every false return.
             ftdiPort = null;

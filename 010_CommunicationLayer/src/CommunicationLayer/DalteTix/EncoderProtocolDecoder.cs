@@ -29,7 +29,7 @@ namespace CommunicationLayer.DalteTix
 
             switch (protocol)
             {
-                case ProtocolType.SSI:
+                case ProtocolType.SSi:
                     result = DecodeSsi(rawValue, timestampSeconds);
                     break;
 

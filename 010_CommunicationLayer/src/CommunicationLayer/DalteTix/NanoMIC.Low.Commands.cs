@@ -293,7 +293,7 @@ namespace CommunicationLayer.DalteTix
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .nano_mic_on_off,
+                                .uut_power_on_off,
                             on ? 1 : 0)
                     });
 
@@ -313,7 +313,7 @@ namespace CommunicationLayer.DalteTix
                     1,
                     (int)
                     NanoMic_Parameters
-                        .nano_mic_on_off,
+                        .uut_power_on_off,
                     out prm);
 
                 // A reply with 1 to 3 data bytes decodes to no values, and indexing it then throws
@@ -333,7 +333,7 @@ namespace CommunicationLayer.DalteTix
                     1,
                     (int)
                     NanoMic_Parameters
-                        .external_power,
+                        .uut_power_internal_external,
                     out prm);
 
                 // Non-zero means external power mode; zero means internal.
@@ -353,7 +353,7 @@ namespace CommunicationLayer.DalteTix
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .external_power,
+                                .uut_power_internal_external,
                             1)
                     });
 
@@ -371,7 +371,7 @@ namespace CommunicationLayer.DalteTix
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .external_power,
+                                .uut_power_internal_external,
                             0)
                     });
 
@@ -396,7 +396,7 @@ namespace CommunicationLayer.DalteTix
                             new NanoMicParameter(
                                 (int)
                                 NanoMic_Parameters
-                                    .external_power,
+                                    .uut_power_internal_external,
                                 1)
                         });
 
@@ -421,7 +421,7 @@ namespace CommunicationLayer.DalteTix
                             new NanoMicParameter(
                                 (int)
                                 NanoMic_Parameters
-                                    .external_power,
+                                    .uut_power_internal_external,
                                 0)
                         });
 
@@ -454,19 +454,19 @@ namespace CommunicationLayer.DalteTix
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .ssi_clk_freq_hz,
+                                .ssi_clock_frequency,
                             ssiClockFrequency),
 
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .ssi_time_intvl_ns,
+                                .SSITimeInterval,
                             ssiTimeInterval),
 
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .ssi_number_of_bits,
+                                .ssi_num_of_bits,
                             ssiNumBits)
                     };
 
@@ -478,7 +478,7 @@ namespace CommunicationLayer.DalteTix
                         new NanoMicParameter(
                             (int)
                             NanoMic_Parameters
-                                .nano_mic_on_off,
+                                .uut_power_on_off,
                             1)
                     );
                 }
@@ -944,18 +944,18 @@ namespace CommunicationLayer.DalteTix
                             .nano_mic_mode,
                         (int)
                         NanoMic_nano_mic_modes
-                            .nano_mic_mode_ssi_sampling),
+                            .time_trigger_Ssi),
 
                     new NanoMicParameter(
                         (int)
                         NanoMic_Parameters
-                            .ssi_number_of_bits,
+                            .ssi_num_of_bits,
                         resolutionBits),
 
                     new NanoMicParameter(
                         (int)
                         NanoMic_Parameters
-                            .ssi_clk_freq_hz,
+                            .ssi_clock_frequency,
                         clockHz)
                 });
 
