@@ -1,0 +1,30 @@
+// Stand-in: namespaces that the parts import but take no type from (Syncfusion.Blazor.Core,
+// .Internal.Export, .HtmlRenderer, .Infrastructure). A namespace exists only with a type in it, so
+// each holds one empty marker class.
+namespace Syncfusion.Blazor.Core
+{
+    public static class CoreNamespaceMarker
+    {
+    }
+}
+
+namespace Syncfusion.Blazor.Internal.Export
+{
+    public static class ExportNamespaceMarker
+    {
+    }
+}
+
+namespace Syncfusion.Blazor.HtmlRenderer
+{
+    public static class HtmlRendererNamespaceMarker
+    {
+    }
+}
+
+namespace Syncfusion.Blazor.Infrastructure
+{
+    public static class InfrastructureNamespaceMarker
+    {
+    }
+}
