@@ -219,8 +219,8 @@ namespace BusinessLogicLayer.Devices
             // limit check.
             int totalBits = protocol switch
             {
-                ProtocolType.Biss => BissCrcBits + 2 + resolutionBits + multiTurnBits + BissHeaderBits,
-                ProtocolType.Ufb => 0,
+                ProtocolType.BiSS => BissCrcBits + 2 + resolutionBits + multiTurnBits + BissHeaderBits,
+                ProtocolType.AqB => 0,
                 _ => resolutionBits + (bitEnabled ? 1 : 0) + multiTurnBits
             };
 
@@ -241,7 +241,7 @@ namespace BusinessLogicLayer.Devices
             {
                 // In counter mode the counter wraps at 2^resolutionBits. For example, 12 bits
                 // writes 4096.
-                if (protocol == ProtocolType.Ufb)
+                if (protocol == ProtocolType.AqB)
                 {
                     // Counter mode with counts per revolution, external power on.
                     nanoMIC.WriteParameters(new NanoMicParameters
@@ -422,15 +422,15 @@ namespace BusinessLogicLayer.Devices
 
             switch (protocol)
             {
-                case ProtocolType.Biss:
+                case ProtocolType.BiSS:
                     return DecodeBiss(rawData, resolution);
-                case ProtocolType.Ufb:
+                case ProtocolType.AqB:
                     return new OperationalModeDataDto(
-                        rawData : rawData,
-                        isValid: true,
-                        singleTurn: rawData % resolution,
-                        multiTurn: 0,
-                        extraBit: null, warning: null, error: null, crcValid: null);
+                        RawData: rawData,
+                        Valid: true,
+                        Counts: rawData % resolution,
+                        Turns: 0,
+                        BitRaised: null, WarningRaised: null, ErrorRaised: null, CrcValid: null);
                 default:
                     return DecodeSsi(rawData, resolution);
             }
@@ -456,14 +456,14 @@ namespace BusinessLogicLayer.Devices
             uint multiTurn = value / resolution;
 
             return new OperationalModeDataDto(
-                rawData: rawData,
-                isValid: true,
-                singleTurn: singleTurn,
-                multiTurn: multiTurn,
-                extraBit: extraBit,
-                warning: null,
-                error: null,
-                crcValid: null);
+                RawData: rawData,
+                Valid: true,
+                Counts: singleTurn,
+                Turns: multiTurn,
+                BitRaised: extraBit,
+                WarningRaised: null,
+                ErrorRaised: null,
+                CrcValid: null);
         }
 
         // BiSS-C word from MSB: [1010 header][MultiTurn][SingleTurn][2 status bits][6-bit CRC]; valid iff CRC and header match.
@@ -478,8 +478,8 @@ namespace BusinessLogicLayer.Devices
             // The mask is computed in long, so a 32-bit position width still yields a full mask
             // without overflow.
             uint position = (rawData >> (BissCrcBits + 2)) & (uint)((1L << positionBits) - 1);
-            uint warningFlag = (rawData >> BissErrorBit) & 0x1;
-            uint errorFlag = (rawData >> BissWarningBit) & 0x1;
+            uint warningFlag = (rawData >> BissWarningBit) & 0x1;
+            uint errorFlag = (rawData >> BissErrorBit) & 0x1;
             uint crc = rawData & 0x3F;
             uint calculatedCrc = CalculateBissCrc(rawData, positionBits);
 
@@ -491,28 +491,28 @@ namespace BusinessLogicLayer.Devices
             if (!valid)
             {
                 return new OperationalModeDataDto(
-                    rawData: rawData,
-                    isValid: false,
-                    singleTurn: 0,
-                    multiTurn: 0,
-                    extraBit: null,
-                    warning: null,
-                    error: null,
-                    crcValid: false);
+                    RawData: rawData,
+                    Valid: false,
+                    Counts: 0,
+                    Turns: 0,
+                    BitRaised: null,
+                    WarningRaised: null,
+                    ErrorRaised: null,
+                    CrcValid: false);
             }
 
             uint singleTurn = position & (resolution - 1);
             uint multiTurn = position / resolution;
 
             return new OperationalModeDataDto(
-                rawData: rawData,
-                isValid: true,
-                singleTurn: singleTurn,
-                multiTurn: multiTurn,
-                extraBit: null,
-                warning: warningFlag == 0,
-                error: errorFlag == 0,
-                crcValid: true);
+                RawData: rawData,
+                Valid: true,
+                Counts: singleTurn,
+                Turns: multiTurn,
+                BitRaised: null,
+                WarningRaised: warningFlag == 0,
+                ErrorRaised: errorFlag == 0,
+                CrcValid: true);
         }
 
         // BiSS CRC-6 LFSR over position and status bits.

@@ -18,7 +18,7 @@ public sealed class DesktopNCPFactory : IDesktopNCPFactory
     /// </summary>
     private static readonly object padlock = new object();
     private string ncpInstanceId;
-    private NCPTYPE ncpType = NCPTYPE.EMULATION_QUADRO;
+    private NCPTYPE ncpType = NCPTYPE.Emulation_Quadro_NCP;
 
     public Guid InstanceID { get; private set; } = Guid.NewGuid();
 
@@ -60,15 +60,15 @@ public sealed class DesktopNCPFactory : IDesktopNCPFactory
     {
         switch (newNCPType)
         {
-            case NCPTYPE.TELTANOR:
+            case NCPTYPE.TELTANOR_NCP:
                 ncp = new TELTANOR_NCP();
                 Console.WriteLine("Set NCP to: TELTANOR Mode.");
                 break;
-            case NCPTYPE.QUADRO:
+            case NCPTYPE.Quadro_NCP:
                 ncp = new Quadro_NCP();
                 Console.WriteLine("Set NCP to: Quadro Mode.");
                 break;
-            case NCPTYPE.EMULATION_QUADRO:
+            case NCPTYPE.Emulation_Quadro_NCP:
                 ncp = new Emulation_Quadro_NCP();
                 Console.WriteLine("Set NCP to: Quadro Emulation Mode.");
                 break;

@@ -17,7 +17,7 @@ using Shared.Dtos;
 
 namespace BusinessLogicLayer.Encoders;
 
-public class Emulation_Quadro_NCP : INCP
+public partial class Emulation_Quadro_NCP : INCP
 {    
 
     /// <summary>
@@ -55,7 +55,7 @@ public class Emulation_Quadro_NCP : INCP
     /// </summary>
     private static int lastCount = 0;
 
-    public bool GetPositionAndCounts(out double position, out int counts, int resolution, PositionUnit positionUnit = PositionUnit.Degrees)
+    public bool GetPositionAndCounts(out double position, out int counts, int resolution, PositionUnit positionUnit = PositionUnit.Degree)
     {
         // Converts the count before it is advanced, so each call reports the previous step: the
         // first call 0, the next 1172, then 2344.
@@ -80,9 +80,7 @@ public class Emulation_Quadro_NCP : INCP
     }
     public bool IsCommunicationAlive()
     {
-        // Reports false even though IsCommunicationEstablished above reports true, so callers
-        // checking both get these two answers.
-        return false;
+        return true;
     }
     public string GetFwVersionAsStr()
     {
@@ -106,7 +104,7 @@ public class Emulation_Quadro_NCP : INCP
     }
     public ProtocolType GetProtocol()
     {
-        return ProtocolType.SSI;
+        return ProtocolType.SSi;
     }
     public bool SetProtocol(int protocolType)
     {
@@ -225,7 +223,7 @@ public class Emulation_Quadro_NCP : INCP
     {
         // The empty array pairs with SUCCESS, so a buffer read yields no bytes.
         bufferData = Array.Empty<byte>();
-        return ExecutionResult.SUCCESS;
+        return ExecutionResult.Success;
     }
 
     public bool GetAbsolutePosition(out int absolutePosition)
@@ -268,11 +266,11 @@ public class Emulation_Quadro_NCP : INCP
     }
     public ExecutionResult StartFpgaBurning()
     {
-        return ExecutionResult.SUCCESS;
+        return ExecutionResult.Success;
     }
     public ExecutionResult StopFpgaBurning()
     {
-        return ExecutionResult.SUCCESS;
+        return ExecutionResult.Success;
     }
     public int GetReverseRotation()
     {
@@ -343,22 +341,22 @@ public class Emulation_Quadro_NCP : INCP
         return true;
     }
     /// <summary>
-    /// Index 0 holds coarse, 1 medium and 2 fine, the order GetPotentiometerInfo reads them in; all
-    /// start at 32.
+    /// Index 0 holds fine, 1 medium and 2 coarse (the channel value minus one, as SavePotentiometer
+    /// stores them); all start at 32.
     /// </summary>
     private readonly int[] emulatedPotentiometerValues = new int[] { 32, 32, 32 };
 
     public PotentiometerInfoDto GetPotentiometerInfo()
     {
         return new PotentiometerInfoDto(
-            CoarseExists: true,
-            MediumExists: false,
-            FineExists: false,
-            CoarseValue: emulatedPotentiometerValues[0],
-            MediumValue: emulatedPotentiometerValues[1],
-            FineValue: emulatedPotentiometerValues[2],
-            AverageEcr: 64,
-            GearType: 1
+            Supported: true,
+            Hidden: false,
+            Inverted: false,
+            Fine: emulatedPotentiometerValues[0],
+            Medium: emulatedPotentiometerValues[1],
+            Coarse: emulatedPotentiometerValues[2],
+            Maximum: 64,
+            Step: 1
         );
     }
 
@@ -366,12 +364,12 @@ public class Emulation_Quadro_NCP : INCP
     {
         // Accepts any channel except NONE but never changes the stored values; only
         // SavePotentiometer does.
-        return channel != ChannelType.NONE;
+        return channel != ChannelType.None;
     }
 
     public bool SavePotentiometer(ChannelType channel, int value)
     {
-        if (channel == ChannelType.NONE) return false;
+        if (channel == ChannelType.None) return false;
         // The channel's numeric value minus one is the index, so only channel values 1 to 3 land
         // inside the three-element array.
         emulatedPotentiometerValues[(int)channel - 1] = value;
@@ -384,11 +382,11 @@ public class Emulation_Quadro_NCP : INCP
     }
     public ExecutionResult SaveErrorMap()
     {
-        return ExecutionResult.SUCCESS;
+        return ExecutionResult.Success;
     }
     public ExecutionResult StartAdcDump()
     {
-        return ExecutionResult.SUCCESS;
+        return ExecutionResult.Success;
     }
     public int BytesToRead()
     {
@@ -408,9 +406,9 @@ public class Emulation_Quadro_NCP : INCP
         int pointsPerCycle = 3000;
         switch (step)
         {
-            case AutoCalibrationStateEnums.RUN_MANUAL_CALIBRATION:
-            case AutoCalibrationStateEnums.RUN_AUTO_CALIBRATION:
-            case AutoCalibrationStateEnums.RUN_AUTO_CALIBRATION_FINAL:
+            case AutoCalibrationStateEnums.RunManualCalibration:
+            case AutoCalibrationStateEnums.RunAutoCalibration:
+            case AutoCalibrationStateEnums.RunAutoCalibrationFinal:
                 pointsPerCycle = 5;
                 break;
         }
@@ -443,9 +441,9 @@ public class Emulation_Quadro_NCP : INCP
         // LimitedSection echoes the last value given to SetCalibrationMeasurementRange, false
         // until one is set.
         return new CalibrationMeasurementRangeDto(
-            Exists: true,
+            Supported: true,
             LimitedSection: emulatedLimitedSection,
-            CoarseOnly: false);
+            LimitedSectionByDefault: false);
     }
 
     public bool SetCalibrationMeasurementRange(bool limitedSection)
@@ -459,10 +457,10 @@ public class Emulation_Quadro_NCP : INCP
     public CalibrationAmplitudeCheckDto CheckCalibrationAmplitude()
     {
         return new CalibrationAmplitudeCheckDto(
-            Ready: true,
-            MaxAbsError: null,
-            Threshold: 0,
-            Tolerance: 0);
+            Allowed: true,
+            AmplitudeMv: null,
+            MinMv: 0,
+            MaxMv: 0);
     }
     public List<ParameterModel> GetCaaMaaList()
     {

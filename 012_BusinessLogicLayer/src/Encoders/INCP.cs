@@ -45,10 +45,10 @@ public interface INCP
     bool SetReverseRotation(int reverseRotation);
     bool SaveToFlash();
     /// <summary>
-    /// The caller passes the resolution, and positionUnit defaults to PositionUnit.Degrees when
+    /// The caller passes the resolution, and positionUnit defaults to PositionUnit.Degree when
     /// omitted.
     /// </summary>
-    bool GetPositionAndCounts(out double position, out int counts, int resolution, PositionUnit positionUnit = PositionUnit.Degrees);
+    bool GetPositionAndCounts(out double position, out int counts, int resolution, PositionUnit positionUnit = PositionUnit.Degree);
     bool GetSinCos(out int sin, out int cos);
     double GetTemperature();
     int GetFineSineOffset();

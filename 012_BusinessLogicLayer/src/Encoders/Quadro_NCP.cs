@@ -20,7 +20,7 @@ namespace BusinessLogicLayer.Encoders
     /// One instance owns at most one connection at a time. Disconnect or Dispose releases it, and
     /// Connect disposes any previous connection before it opens a new one.
     /// </summary>
-    public class Quadro_NCP : INCP, IDisposable
+    public partial class Quadro_NCP : INCP, IDisposable
     {
         #region Variables
         /// <summary>
@@ -182,7 +182,7 @@ namespace BusinessLogicLayer.Encoders
         /// encoderResolution. The multi-turn path is used only when parameter 0x26 has its enable
         /// bit set and the 0xB0 0x16 readout succeeds; otherwise the single-turn readout is used.
         /// </summary>
-        public bool GetPositionAndCounts(out double position, out int counts, int resolution, PositionUnit positionUnit = PositionUnit.Digits)
+        public bool GetPositionAndCounts(out double position, out int counts, int resolution, PositionUnit positionUnit = PositionUnit.Counts)
         {
             // For a multi-turn encoder the multi-turn-aware value is used as the position,
             // the reset MT counter must be visible.
@@ -295,7 +295,7 @@ namespace BusinessLogicLayer.Encoders
         public ProtocolType GetProtocol()
         {
             int protocol = ReadParameter(0x40) ?? 0;
-            return protocol == 1 ? ProtocolType.SSI : ProtocolType.BiSS;
+            return protocol == 1 ? ProtocolType.SSi : ProtocolType.BiSS;
         }
 
         /// <summary>
@@ -304,12 +304,12 @@ namespace BusinessLogicLayer.Encoders
         /// </summary>
         public bool SetProtocol(int protocolType)
         {
-            if (protocolType != (int)ProtocolType.BiSS && protocolType != (int)ProtocolType.SSI)
+            if (protocolType != (int)ProtocolType.BiSS && protocolType != (int)ProtocolType.SSi)
             {
                 return false;
             }
 
-            return WriteParameter(0x40, protocolType == (int)ProtocolType.SSI ? 1 : 0);
+            return WriteParameter(0x40, protocolType == (int)ProtocolType.SSi ? 1 : 0);
         }
 
         /// <summary>
@@ -2060,24 +2060,24 @@ namespace BusinessLogicLayer.Encoders
         public AutoCalibrationDto RunCalibrationStep(AutoCalibrationStateEnums step)
         {
             // Runs one step until the encoder reports a final status or the user cancels. Only
-            // Execution_Done counts as success.
+            // Finished counts as success.
             string errorStr = "";
             var result = SendSubCommand_0x01(step, out errorStr);
-            if (result == AutoCalibrationStatusEnums.Execution_Done)
+            if (result == AutoCalibrationStatusEnums.Finished)
             {
                 return new AutoCalibrationDto(true, "");
             }
-            // The failure text is the status name, so a canceled step reports "None" here; the
-            // "Canceled" text set by the loop is not passed on.
-            return new AutoCalibrationDto(false, result.ToString());
+            // The failure text is the status name, or the loop's "Canceled" for a canceled step.
+            return new AutoCalibrationDto(false, errorStr != "" ? errorStr : result.ToString());
         }
 
         // Requirement 4.2.14.2 specifies no condition for stopping the calibration when the
-        // encoder does not move - Execution_Still_In_Progress keeps the command running
+        // encoder does not move - Working (still in progress) keeps the command running
         // until the calibration is finished or canceled by the user.
+        // The rotating steps are amplitude, offsets and CAA/MAA; the jitter tests run at standstill.
         private static bool IsRotationCalibrationStep(AutoCalibrationStateEnums step) =>
-            step is >= AutoCalibrationStateEnums.NMProcess
-                and <= AutoCalibrationStateEnums.Harmonics_Map_Execution;
+            step is >= AutoCalibrationStateEnums.FineAmplitudeCalibration
+                and <= AutoCalibrationStateEnums.CaaMaa;
 
         /// <summary>
         /// Requirement 4.2.14.2 - the calibration steps are expected to stop after some time,
@@ -2264,7 +2264,7 @@ namespace BusinessLogicLayer.Encoders
                 throw new InvalidOperationException("No connection established.");
             Console.WriteLine("SendSubCommand_0x01: " + step.ToString());
 
-            AutoCalibrationStatusEnums status = AutoCalibrationStatusEnums.None;
+            AutoCalibrationStatusEnums status = AutoCalibrationStatusEnums.Unknown;
             errorStr = "";
             bool done = false;
 
@@ -2278,9 +2278,9 @@ namespace BusinessLogicLayer.Encoders
             bool trackRotation = IsRotationCalibrationStep(step);
             lock (calibrationRotationLock)
             {
-                // Only NMProcess resets the tracking references. Later rotation steps keep
+                // Only the first rotation step (fine amplitude) resets the tracking references. Later rotation steps keep
                 // measuring idle time from the movement recorded in earlier steps.
-                if (step == AutoCalibrationStateEnums.NMProcess)
+                if (step == AutoCalibrationStateEnums.FineAmplitudeCalibration)
                 {
                     calibrationRotationTracked = false;
                     calibrationReferenceCounts = null;
@@ -2295,11 +2295,11 @@ namespace BusinessLogicLayer.Encoders
             {
                 while (!done)
                 {
-                    // Checked before each poll. A cancel ends the loop with status None.
+                    // Checked before each poll. A cancel ends the loop with status Unknown.
                     if (calibrationCancelRequested)
                     {
                         logger.Info($"SendSubCommand_0x01: {step} canceled");
-                        status = AutoCalibrationStatusEnums.None;
+                        status = AutoCalibrationStatusEnums.Unknown;
                         errorStr = "Canceled";
                         break;
                     }
@@ -2321,7 +2321,7 @@ namespace BusinessLogicLayer.Encoders
                     {
                         // The status byte is cast straight to the status enum.
                         status = (AutoCalibrationStatusEnums)response[4];
-                        if (status == AutoCalibrationStatusEnums.Execution_Still_In_Progress)
+                        if (status == AutoCalibrationStatusEnums.Working)
                         {
                             // Tracking runs outside the exchange lock, which the poll above has
                             // already released.

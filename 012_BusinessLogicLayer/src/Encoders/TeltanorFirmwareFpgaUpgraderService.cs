@@ -256,7 +256,7 @@ namespace BusinessLogicLayer.Encoders
                 teltanorNcp.GetFirmwareVersion(out int p, out int v);
                 progress?.Report(new UpgradeProgress { Step = "FPGA", Message = $"FW version {p}.{v}" });
 
-                if (teltanorNcp.StartFpgaBurning() != ExecutionResult.Successful)
+                if (teltanorNcp.StartFpgaBurning() != ExecutionResult.Success)
                     return Fail(progress, "StartFpgaBurning failed.");
 
                 // Drops lines starting with "!" and replaces every IRPAUSE with IDLE before
@@ -304,7 +304,7 @@ namespace BusinessLogicLayer.Encoders
                     }
                 }
 
-                if (teltanorNcp.StopFpgaBurning() != ExecutionResult.Successful)
+                if (teltanorNcp.StopFpgaBurning() != ExecutionResult.Success)
                     return Fail(progress, "StopFpgaBurning failed.");
 
                 progress?.Report(new UpgradeProgress { Step = "DONE", Message = "FPGA burn finished successfully. Restart the encoder." });
