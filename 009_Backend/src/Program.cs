@@ -42,7 +42,7 @@ public class Program
 
                 builder.Services.AddHttpClient<DallerelSiteSearch>(client =>
                 {
-                    client.BaseAddress = new Uri("https://encoder-vendor.example/");
+                    client.BaseAddress = new Uri(builder.Configuration["SiteSearch:BaseAddress"] ?? "https://encoder-vendor.example/");
                     // The ten-second timeout bounds how long one site-search call can hold up an
                     // assistant answer.
                     client.Timeout = TimeSpan.FromSeconds(10);

@@ -29,7 +29,8 @@ public class DallerelSiteSearch
         client = httpClient;
     }
 
-    public const string SITE_URL = "https://company-site.example/";
+    /// <summary>The site's address: the client's BaseAddress, from the setting SiteSearch:BaseAddress.</summary>
+    public string SITE_URL => client.BaseAddress!.ToString();
 
     /// <summary>
     /// How many pages are handed back. Twice as many hits are fetched, so that pages whose text says too little

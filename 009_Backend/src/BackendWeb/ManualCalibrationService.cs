@@ -202,13 +202,13 @@ public class ManualCalibrationService
             // CoarseEcr 1 gives 4 and CoarseEcr 2 gives 8; a MidEcr value of 16384 is reported as
             // 180 degrees.
             return new ManualCalibrationInfoDto(
-                IsSuccessful: true,
-                Problem: null,
+                Supported: true,
+                Message: null,
                 ApMode: session.ApMode,
                 ThreeSpeed: session.ThreeSpeed,
-                ChannelFineEcr: session.FineEcr,
-                ChannelMediumEcr: session.MediumEcr,
-                ChannelCoarseEcr: session.CoarseEcr,
+                FineEcr: session.FineEcr,
+                MediumEcr: session.MediumEcr,
+                CoarseEcr: session.CoarseEcr,
                 Channels: session.Channels.Select(c => new ManualCalibrationChannelDto(
                     c.Channel,
                     c.Sampled,
@@ -217,11 +217,11 @@ public class ManualCalibrationService
                     c.OffsetLimitMv,
                     CountsToMv(session, c.SineOffsetBefore),
                     CountsToMv(session, c.CosineOffsetBefore))).ToList(),
-                ThreeSpeedModeAvailable: session.ApMode != 1,
-                CurrentPositionEa: positionEcr * 360.0 / EaResolution,
-                CurrentCaaEa: currentCaa is null ? null : currentCaa.Value * 360.0 / EaResolution,
-                MinSampleCount: Math.Max(3, (int)Math.Ceiling(session.CoarseEcr * 4.0)),
-                MaxPointsToDraw: 125);
+                CaaStageAvailable: session.ApMode != 1,
+                CaaBeforeDeg: positionEcr * 360.0 / EaResolution,
+                MaaBeforeDeg: currentCaa is null ? null : currentCaa.Value * 360.0 / EaResolution,
+                RecommendedCaaPoints: Math.Max(3, (int)Math.Ceiling(session.CoarseEcr * 4.0)),
+                DefaultSamplesPerChannel: 125);
         }
         catch (Exception ex)
         {
@@ -518,7 +518,7 @@ public class ManualCalibrationService
                     session.OffsetsError = error;
                     // A calculation error gives Failed, which ApplyOffsetsAsync refuses; the
                     // message is the same either way and the error goes to OffsetsError.
-                    session.OffsetsPhase = error is null ? ManualCalibrationPhase.Sampled : ManualCalibrationPhase.Failed;
+                    session.OffsetsPhase = error is null ? ManualCalibrationPhase.Calculated : ManualCalibrationPhase.Failed;
                     session.OffsetsMessage = "Sampling is finished";
                 }
 
@@ -681,7 +681,7 @@ public class ManualCalibrationService
                 CurrentChannel: session.CurrentChannel,
                 RotateWarning: session.RotateWarning,
                 Message: session.OffsetsMessage,
-                Problem: session.OffsetsError,
+                Error: session.OffsetsError,
                 Channels: session.Channels.Select(c => new ManualCalibrationOffsetsChannelDto(
                     c.Channel,
                     c.Sine.Count,
@@ -725,7 +725,7 @@ public class ManualCalibrationService
         {
             // Only a completed calculation can be burned; the list of sampled channels is copied
             // under Sync.
-            if (session.OffsetsPhase != ManualCalibrationPhase.Sampled)
+            if (session.OffsetsPhase != ManualCalibrationPhase.Calculated)
             {
                 return new ManualCalibrationResultDto(false, "There are no calculated offsets to apply.");
             }
@@ -813,7 +813,7 @@ public class ManualCalibrationService
         {
             lock (session.Sync)
             {
-                setPhase(success ? ManualCalibrationPhase.Applied : ManualCalibrationPhase.Sampled);
+                setPhase(success ? ManualCalibrationPhase.Applied : ManualCalibrationPhase.Calculated);
             }
 
             return new ManualCalibrationResultDto(success, message);
@@ -926,7 +926,7 @@ public class ManualCalibrationService
                 session.CaaMode = mode;
                 // Auto mode has no target count (0) and ends on Stop; the other modes need 3..9999
                 // points and a sector of 1..360 degrees.
-                session.CaaTotal = mode == ManualCalibrationCaaMode.Auto ? 0 : Math.Clamp(points, 3, 9999);
+                session.CaaTotal = mode == ManualCalibrationCaaMode.Free ? 0 : Math.Clamp(points, 3, 9999);
                 session.CaaSector = Math.Clamp(sector, 1, 360);
                 session.CaaSampled = 0;
                 session.Direction = null;
@@ -949,7 +949,7 @@ public class ManualCalibrationService
             session.Uzp = ReadPosition(session);
             session.IncPos = 0;
 
-            if (mode == ManualCalibrationCaaMode.EqualPoints)
+            if (mode == ManualCalibrationCaaMode.LimitedSection)
             {
                 lock (session.Sync)
                 {
@@ -1033,7 +1033,7 @@ public class ManualCalibrationService
 
         try
         {
-            if (session.CaaMode == ManualCalibrationCaaMode.EqualPoints && session.CaaSampled == 0)
+            if (session.CaaMode == ManualCalibrationCaaMode.LimitedSection && session.CaaSampled == 0)
             {
                 // First point - the zero position is taken here.
                 RestorePositionChannel(session);
@@ -1074,7 +1074,7 @@ public class ManualCalibrationService
             {
                 // In Auto mode, Stop with at least three points calculates the result; an abort,
                 // fewer points or any other mode returns to Idle without a result.
-                if (!abort && session.CaaMode == ManualCalibrationCaaMode.Auto && session.CaaSampled >= 3)
+                if (!abort && session.CaaMode == ManualCalibrationCaaMode.Free && session.CaaSampled >= 3)
                 {
                     CalculateCaa(clientId, session);
                 }
@@ -1217,7 +1217,7 @@ public class ManualCalibrationService
 
             // After the second point the rotation direction is detected from the distance
             // to the first target.
-            if (session.CaaSampled == 2 && session.CaaMode != ManualCalibrationCaaMode.Auto)
+            if (session.CaaSampled == 2 && session.CaaMode != ManualCalibrationCaaMode.Free)
             {
                 // Example: 4 points over a 90 degree sector put target 1 at 30 degrees forward, so
                 // an IncPos of 28 gives Direction 1 and an IncPos of 331 gives -1.
@@ -1227,7 +1227,7 @@ public class ManualCalibrationService
 
         // Non-Auto modes finish on the last point; CalculateCaa then sets Sampled or Failed, and
         // the channel is restored either way.
-        if (session.CaaMode != ManualCalibrationCaaMode.Auto && session.CaaSampled >= session.CaaTotal)
+        if (session.CaaMode != ManualCalibrationCaaMode.Free && session.CaaSampled >= session.CaaTotal)
         {
             CalculateCaa(clientId, session);
             RestorePositionChannel(session);
@@ -1238,7 +1238,7 @@ public class ManualCalibrationService
 
             lock (session.Sync)
             {
-                session.CaaMessage = session.CaaMode == ManualCalibrationCaaMode.Auto
+                session.CaaMessage = session.CaaMode == ManualCalibrationCaaMode.Free
                     ? "Press Continue to sample the next point, or press Stop to finish."
                     : "Rotate the shaft to " + NextPositionText(session) + ", and press Continue.";
             }
@@ -1285,7 +1285,7 @@ public class ManualCalibrationService
             // 956.
             session.CaaAfterCounts = RoundToInt(caaEa * EaResolution / 360.0);
             session.MaaAfterCounts = session.ThreeSpeed ? RoundToInt(maaEa * EaResolution / 360.0) : null;
-            session.CaaPhase = ManualCalibrationPhase.Sampled;
+            session.CaaPhase = ManualCalibrationPhase.Calculated;
             session.CaaMessage = "Calibration is finished. Press Apply to save the results.";
         }
 
@@ -1309,7 +1309,7 @@ public class ManualCalibrationService
         {
             // Only a completed calculation can be burned; the CAA goes to MidEcr and, on
             // three-speed encoders, the MAA to AutoPosApFmEcr.
-            if (session.CaaPhase != ManualCalibrationPhase.Sampled || session.CaaAfterCounts is null)
+            if (session.CaaPhase != ManualCalibrationPhase.Calculated || session.CaaAfterCounts is null)
             {
                 return new ManualCalibrationResultDto(false, "There is no calculated CAA to apply.");
             }
@@ -1350,26 +1350,26 @@ public class ManualCalibrationService
             // That is always true in Auto and for the first EqualPoints point, otherwise only
             // within 5 degrees of a next target, and never once the slip limit is reached.
             bool correctPoint = sampling
-                && (session.CaaMode == ManualCalibrationCaaMode.Auto
-                    || (session.CaaMode == ManualCalibrationCaaMode.EqualPoints && session.CaaSampled == 0)
+                && (session.CaaMode == ManualCalibrationCaaMode.Free
+                    || (session.CaaMode == ManualCalibrationCaaMode.LimitedSection && session.CaaSampled == 0)
                     || IsAtNextTarget(session));
 
             return new ManualCalibrationCaaStatusDto(
                 Phase: session.CaaPhase,
                 Mode: session.CaaMode,
-                SampledPoints: session.CaaSampled,
-                TotalPoints: session.CaaTotal,
-                IncPos: session.IncPos,
-                NextPosition: sampling && session.CaaMode != ManualCalibrationCaaMode.Auto && session.CaaSampled > 0
+                Sampled: session.CaaSampled,
+                Total: session.CaaTotal,
+                IncrementalPositionDeg: session.IncPos,
+                NextPositionText: sampling && session.CaaMode != ManualCalibrationCaaMode.Free && session.CaaSampled > 0
                     ? NextPositionText(session) : "",
-                CorrectPoint: correctPoint,
-                CanContinue: session.CaaPhase == ManualCalibrationPhase.Sampling,
+                ContinueEnabled: correctPoint,
+                StopEnabled: session.CaaPhase == ManualCalibrationPhase.Sampling,
                 Message: session.CaaMessage,
                 ShaftMovementMessage: session.ShaftMovementMessage,
                 SlipLimitReached: session.SlipLimitReached,
                 Error: session.CaaError,
-                CaaDegrees: session.CaaAfterCounts is null ? null : session.CaaAfterCounts.Value * 360.0 / EaResolution,
-                MaaDegrees: session.MaaAfterCounts is null ? null : session.MaaAfterCounts.Value * 360.0 / EaResolution);
+                CaaAfterDeg: session.CaaAfterCounts is null ? null : session.CaaAfterCounts.Value * 360.0 / EaResolution,
+                MaaAfterDeg: session.MaaAfterCounts is null ? null : session.MaaAfterCounts.Value * 360.0 / EaResolution);
         }
     }
 
@@ -1381,7 +1381,7 @@ public class ManualCalibrationService
     /// </summary>
     private static double TargetDeg(Session session, int k, int direction)
     {
-        double stepDeg = session.CaaMode == ManualCalibrationCaaMode.EqualPoints
+        double stepDeg = session.CaaMode == ManualCalibrationCaaMode.LimitedSection
             ? session.CaaSector / Math.Max(1, session.CaaTotal - 1) * k
             : 360.0 / session.CaaTotal * k;
 
@@ -1500,19 +1500,19 @@ public class ManualCalibrationService
     /// Problem carry information.
     /// </summary>
     internal static ManualCalibrationInfoDto Failure(string message) => new ManualCalibrationInfoDto(
-        IsSuccessful: false,
-        Problem: message,
+        Supported: false,
+        Message: message,
         ApMode: 0,
         ThreeSpeed: false,
-        ChannelFineEcr: 0,
-        ChannelMediumEcr: 0,
-        ChannelCoarseEcr: 0,
+        FineEcr: 0,
+        MediumEcr: 0,
+        CoarseEcr: 0,
         Channels: new List<ManualCalibrationChannelDto>(),
-        ThreeSpeedModeAvailable: false,
-        CurrentPositionEa: 0,
-        CurrentCaaEa: null,
-        MinSampleCount: 0,
-        MaxPointsToDraw: 0);
+        CaaStageAvailable: false,
+        CaaBeforeDeg: 0,
+        MaaBeforeDeg: null,
+        RecommendedCaaPoints: 0,
+        DefaultSamplesPerChannel: 0);
 
     /// <summary>
     /// Per-client state shared by the request handlers and the background sampling task. Gate

@@ -45,62 +45,62 @@ namespace Backend.Endpoints;
             // DTO is returned unchanged.
             group.MapGet("/finejitter/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.FineJitter);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.FineJitterTest);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/mediumjitter/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.MediumJitter);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.MediumJitterTest);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/coarsejitter/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CoarseJitter);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CoarseJitterTest);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/fineoffsets/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.FineOffset);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.FineOffsetsCalibration);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/mediumoffsets/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.MediumOffset);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.MediumOffsetsCalibration);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/coarseoffsets/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CoarseOffset);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CoarseOffsetsCalibration);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/fineamplitudecalibration/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.FineAmplitude);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.FineAmplitudeCalibration);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/mediumamplitudecalibration/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.MediumAmplitude);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.MediumAmplitudeCalibration);
                 return Results.Ok(autoCalibrationDto);
             });
 
             group.MapGet("/coarseamplitudecalibration/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CoarseAmplitude);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CoarseAmplitudeCalibration);
                 return Results.Ok(autoCalibrationDto);
             });
 
             // After this step, its parameters can be read through the caamaaparameterslist route.
             group.MapGet("/caamaa/{clientId}", async (string clientId) =>
             {
-                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.Caamaa);
+                var autoCalibrationDto = encoderConnectionManager.GetNCP(clientId).RunCalibrationStep(AutoCalibrationStateEnums.CaaMaa);
                 return Results.Ok(autoCalibrationDto);
             });
 

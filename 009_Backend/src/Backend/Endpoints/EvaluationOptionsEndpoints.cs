@@ -312,7 +312,7 @@ public static class EvaluationOptionsEndpoints
             {
                 // Only ssi and biss resolutions can be written; any other protocol number gets
                 // 400.
-                if (protocolType != (int)ProtocolType.ssi && protocolType != (int)ProtocolType.biss)
+                if (protocolType != (int)ProtocolType.SSi && protocolType != (int)ProtocolType.BiSS)
                 {
                     return Results.BadRequest($"Resolution cannot be written for protocol {protocolType}.");
                 }
@@ -330,7 +330,7 @@ public static class EvaluationOptionsEndpoints
                     // echo of the request.
                     ncp.SetResolution(protocolType, resolutionBits);
                     // The read-back uses the getter that matches the protocol chosen in the path.
-                    var reading = protocolType == (int)ProtocolType.biss ? ncp.GetBissResolution() : ncp.GetSsiResolution();
+                    var reading = protocolType == (int)ProtocolType.BiSS ? ncp.GetBissResolution() : ncp.GetSsiResolution();
                     logger.Debug($"{clientId}: Set resolution={resolutionBits} protocol={protocolType} reading={reading}");
                     return Results.Ok(reading);
                 }
@@ -367,7 +367,7 @@ public static class EvaluationOptionsEndpoints
         apiGroup.MapGet("/setprotocol/{clientId}/{protocolType:int}",
             (string clientId, int protocolType) =>
             {
-                if (protocolType != (int)ProtocolType.ssi && protocolType != (int)ProtocolType.biss)
+                if (protocolType != (int)ProtocolType.SSi && protocolType != (int)ProtocolType.BiSS)
                 {
                     return Results.BadRequest($"Protocol {protocolType} cannot be set.");
                 }
@@ -393,8 +393,8 @@ public static class EvaluationOptionsEndpoints
                 logger.Debug($"{clientId}: Apply Evaluation Options {evaluationOptionsDto}");
                 // Checked first, so an invalid protocol sends nothing to the device and gets 400
                 // instead of a result object.
-                if (evaluationOptionsDto.ProtocolType != (int)ProtocolType.ssi &&
-                    evaluationOptionsDto.ProtocolType != (int)ProtocolType.biss)
+                if (evaluationOptionsDto.ProtocolType != (int)ProtocolType.SSi &&
+                    evaluationOptionsDto.ProtocolType != (int)ProtocolType.BiSS)
                 {
                     return Results.BadRequest($"Protocol {evaluationOptionsDto.ProtocolType} cannot be set.");
                 }

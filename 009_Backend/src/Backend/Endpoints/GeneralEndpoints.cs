@@ -6,7 +6,7 @@
 using BackendWeb;
 
 using BusinessLogicLayer.Encoders;
-using BusinessLogicLayer.Version;
+using static BusinessLogicLayer.Version;
 
 using MinimalApis.Extensions.Results;
 

@@ -6,11 +6,9 @@
  * service call can return null answer 404 in that case, and the rest always answer 200 with the
  * service result. Both apply outcomes are logged with the client id, success flag and message.
  */
-using NLog = global::NLog;
 using BackendWeb;
 using Shared.Dtos;
 using Shared.Enums;
-using Shared.Models.Time;
 using static System.Runtime.InteropServices.JavaScript.JSType;
 
 

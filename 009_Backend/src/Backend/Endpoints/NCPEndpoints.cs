@@ -10,6 +10,7 @@
  */
 using BackendWeb;
 using BusinessLogicLayer.Encoders;
+using Communication;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Net.Http.Headers;
 using Shared.Code;
@@ -17,7 +18,6 @@ using Shared.Enums;
 using Shared.Models;
 using System.Collections.Generic;
 using System.IO.Ports;
-using NLog = global::NLog;
 
 namespace Backend.Endpoints
 {
@@ -292,9 +292,9 @@ namespace Backend.Endpoints
                 logger.Debug("Get NCP Types List");
                 List<NCPTYPE> ncpTypesList = new List<NCPTYPE>();
                 // The selectable types are a fixed list of three, in this order.
-                ncpTypesList.Add(NCPTYPE.Quadro);
-                ncpTypesList.Add(NCPTYPE.Sapphire);
-                ncpTypesList.Add(NCPTYPE.ETT);
+                ncpTypesList.Add(NCPTYPE.Quadro_NCP);
+                ncpTypesList.Add(NCPTYPE.TELTANOR_NCP);
+                ncpTypesList.Add(NCPTYPE.Emulation_Quadro_NCP);
                 return Results.Ok(ncpTypesList);
             });
 

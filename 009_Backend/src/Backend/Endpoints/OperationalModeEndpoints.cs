@@ -18,7 +18,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 using NLog;
 
-using BusinessLogicLayer.Encoders.QuadroNcpCommand;
+using static BusinessLogicLayer.Encoders.QuadroNcpCommand;
 using BusinessLogicLayer.Encoders;
 using BusinessLogicLayer.Devices;
 
@@ -190,7 +190,7 @@ public static class OperationalModeEndpoints {
                         quadro_NCP.Connect(portName);
                         // The reported NCP mode is whether reading the error flags succeeded; the
                         // flag values themselves are not returned.
-                        ncpMode = quadro_NCP.ReadErrorFlags(ref errorBits);
+                        ncpMode = quadro_NCP.ReadErrorFlags(out errorBits);
                     }
 
                     logger.Debug($"{clientId}: Operational mode stopped, NCP mode={ncpMode}");

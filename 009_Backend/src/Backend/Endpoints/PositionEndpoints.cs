@@ -53,7 +53,7 @@ public static class PositionEndpoints
 
             // The boolean result is discarded, so position and counts hold whatever the call left
             // in them, or 0 if it did not assign them.
-            _ = encoderConnectionManager.GetNCP(clientId).GetPositionAndCounts(ref position, ref counts, resolution, unit);
+            _ = encoderConnectionManager.GetNCP(clientId).GetPositionAndCounts(out position, out counts, resolution, unit);
 
             int revolutions = 0;
 

@@ -36,10 +36,10 @@ public static class TalranorTestEndpoints {
             var talranorEp = app.MapGroup("noamtest");
             talranorEp.MapGet("/", async () => {
                 Console.WriteLine($"\nTalranor Test ==> Start");
-                Console.WriteLine($"Talranor Test ==> SetNCP({NCPTYPE.EncoderReal}).");
+                Console.WriteLine($"Talranor Test ==> SetNCP({NCPTYPE.TELTANOR_NCP}).");
                 // SetNCP runs on every request before any connection check, so the NCP checked,
                 // connected and read below is always the one selected here.
-                httpSingletonService.SetNCP(NCPTYPE.EncoderReal);
+                httpSingletonService.SetNCP(NCPTYPE.TELTANOR_NCP);
                 var ncpType = httpSingletonService.GetNCPTYPE();
                 Console.WriteLine($"Talranor Test ==> {ncpType} was Defined.");
                 var isConnected = httpSingletonService.NCP.IsCommunicationAlive();
