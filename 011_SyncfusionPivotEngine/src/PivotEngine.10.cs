@@ -1,7 +1,6 @@
 #if NET6_0 || NETCOREAPP3_0_OR_GREATER || NET5_0
 using Microsoft.AspNetCore.Mvc;
 #endif
-using Syncfusion.Pivot.Engine.Core;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

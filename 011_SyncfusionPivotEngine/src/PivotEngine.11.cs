@@ -133,7 +133,7 @@ namespace Syncfusion.Pivot.Engine
         /// <param name="isDrilled">Determines whether the member is drilled or not.</param>
         /// <param name="isScrolled">Determines whether the member is scrolled or not.</param>
         /// <returns>Tabular pivot member.</returns>
-        internal Matrix<Matrix<AxisSet>> GetTabularPivotValues(bool isDrilled, bool isScrolled)
+        internal Matrix<Matrix<AxisSet>> GetTabularPivotValues(bool isDrilled = false, bool isScrolled = false)
         {
             // A new tabular matrix is built on every call. It is both stored and returned, and
             // GenerateTableInfo assigns it to PivotValues.

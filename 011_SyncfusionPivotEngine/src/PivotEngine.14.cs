@@ -428,7 +428,7 @@ namespace Syncfusion.Pivot.Engine
         /// <param name="fields">field list</param>
         /// <param name="action">drill up or drill down</param>
         /// <param name="isDrill">If the members are in drilled postiion</param>
-        private void UpdateHeadersCount(List<AxisSet> headers, string axis, int position, List<FieldOptions> fields, string action, bool isDrill)
+        private void UpdateHeadersCount(List<AxisSet> headers, string axis, int position, List<FieldOptions> fields, string action, bool isDrill = false)
         {
             // Value fields decide how many cells one header adds or removes.
             var values = this.GetValidFields(this.DataSourceSettings.Values);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Syncfusion.Pivot.Engine.Internal;
 using System.Collections.Concurrent;
 
 namespace Syncfusion.Pivot.Engine
@@ -57,7 +56,7 @@ namespace Syncfusion.Pivot.Engine
         {
             PropHelper.SetHeaderValue(dataInfo, property, index, val, isDefaultValue);
         }
-        internal dynamic GetHeaderValue(dynamic dataInfo, string property, int index = 0)
+        internal object GetHeaderValue(dynamic dataInfo, string property, int index = 0)
         {
             return PropHelper.GetHeaderValue(dataInfo, property, index);
         }

@@ -227,7 +227,7 @@ namespace Syncfusion.Pivot.Engine
             allowDataCompression = customProperties != null && customProperties.AllowDataCompression;
             // Locale arrives as a JSON object string and is deserialized into a dictionary.
             // GetFormattedValue looks up the "Null" and "GroupOutOfRange" entries in it.
-            Locale = customProperties?.Locale != null ? JsonSerializer.Deserialize<Dictionary<string, string>>(customProperties.Locale, null) : new Dictionary<string, string>();
+            Locale = customProperties?.Locale != null ? JsonSerializer.Deserialize<Dictionary<string, string>>(customProperties.Locale, (JsonSerializerOptions)null) : new Dictionary<string, string>();
         }
 
         /// <summary>

@@ -21,7 +21,6 @@ namespace Syncfusion.Pivot.Engine
     /// Specifies the PivotEngine.
     /// </summary>
     /// <typeparam name="TValue">Type parameter <c>TValue</c>.</typeparam>
-    [EditorBrowsable(EditorBrowsableState.Never)]
     public partial class PivotEngine<TValue>
     {
 

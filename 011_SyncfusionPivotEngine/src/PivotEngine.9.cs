@@ -17,7 +17,6 @@ using System.Linq;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Syncfusion.Pivot.Engine.Calculations;
 namespace Syncfusion.Pivot.Engine
 {
     /// <summary>
@@ -663,7 +662,7 @@ namespace Syncfusion.Pivot.Engine
         /// field name when none is given. Position is the field's index among the valid fields of
         /// that axis; a field not found also reports 0, the same as the first field.
         /// </summary>
-        private HeadersInfo GetHeadersInfo(string fieldName, string axis)
+        private HeadersInfo GetHeadersInfo(string fieldName, string axis = null)
         {
             this.RowMembers = this.HeaderInfo.RowHeaders;
             this.ColumnMembers = this.HeaderInfo.ColumnHeaders;

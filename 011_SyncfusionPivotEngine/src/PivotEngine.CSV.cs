@@ -17,7 +17,6 @@ using System.Dynamic;
 using System.Collections;
 using Syncfusion.XlsIO;
 using System.Globalization;
-using Syncfusion.Data.Extensions;
 
 #endregion
 

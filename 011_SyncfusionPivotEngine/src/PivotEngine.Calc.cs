@@ -28,7 +28,7 @@ namespace Syncfusion.Pivot.Engine
         #region UpdateCalculation
 
 
-        private void UpdateCalculatedFields()
+        private void GetCalculatedField()
          {
             // Entries go through AddOrUpdateItem keyed by Name, so a repeated name is stored under
             // the same key; ActualFormula starts out equal to Formula.

@@ -15,7 +15,6 @@ using System.Globalization;
 using System.Text.Json;
 using System.Collections;
 using Syncfusion.XlsIO;
-using Syncfusion.Pivot.Engine.XlsIO;
 
 namespace Syncfusion.Pivot.Engine
 {
