@@ -62,9 +62,9 @@ public partial class Emulation_Quadro_NCP : INCP
         position = Utilities.ConvertCountsToPosition(lastCount, resolution, positionUnit);
         counts = lastCount;
         lastCount += 1172;
-        // Once the converted position reaches 360 both outputs become 0 and the counter restarts,
-        // so the following call reports 0 again before stepping on to 1172.
-        if (position >= 360)
+        // Once the counts reach a full turn (360 degrees in any unit) both outputs become 0 and
+        // the counter restarts, so the following call reports 0 again before stepping on to 1172.
+        if (counts >= 1 << resolution)
         {
             position = 0;
             counts = 0;
