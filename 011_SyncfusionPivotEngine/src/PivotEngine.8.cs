@@ -497,7 +497,9 @@ namespace Syncfusion.Pivot.Engine
                         filters = fSetting.Items.ToList();
                     }
 
-                    if (fSetting.Type == FilterType.Include)
+                    // A label, date or number filter keeps its matching members (And) or, for a
+                    // negative condition, drops them (LabelOr).
+                    if (fSetting.Type == FilterType.Include || fSetting.Type == FilterType.And)
                     {
                         // isInclude is false for the first include filter and true for later ones.
                         // UpdateFilter uses it to intersect a later include with the rows already
