@@ -1,0 +1,72 @@
+/*
+ * Stand-in browser side of SvgPrintExport: prints an SVG element, or exports it as SVG, PNG,
+ * JPEG or a one-page PDF holding the JPEG picture, and downloads the file when asked.
+ */
+window.sfBlazor = window.sfBlazor || {};
+window.sfBlazor.SvgExport = {
+    print: function (element) {
+        if (!element) { return; }
+        var frame = window.open('', '_blank');
+        frame.document.write('<html><body>' + element.outerHTML + '</body></html>');
+        frame.document.close();
+        frame.focus();
+        frame.print();
+        frame.close();
+    },
+    export: function (type, fileName, svgId, orientation, allowDownload) {
+        var svg = document.getElementById(svgId);
+        if (!svg) { return Promise.resolve(''); }
+        var markup = new XMLSerializer().serializeToString(svg);
+        var svgUrl = 'data:image/svg+xml;charset=utf-8,' + encodeURIComponent(markup);
+        var done = function (url, extension) {
+            if (allowDownload) {
+                var link = document.createElement('a');
+                link.href = url;
+                link.download = fileName + '.' + extension;
+                document.body.appendChild(link);
+                link.click();
+                link.remove();
+            }
+            return url;
+        };
+        if (type === 'SVG') { return Promise.resolve(done(svgUrl, 'svg')); }
+        return new Promise(function (resolve) {
+            var image = new Image();
+            var box = svg.getBoundingClientRect();
+            image.onload = function () {
+                var canvas = document.createElement('canvas');
+                canvas.width = box.width; canvas.height = box.height;
+                var context = canvas.getContext('2d');
+                context.fillStyle = '#ffffff';
+                context.fillRect(0, 0, canvas.width, canvas.height);
+                context.drawImage(image, 0, 0);
+                if (type === 'PNG') { resolve(done(canvas.toDataURL('image/png'), 'png')); return; }
+                var jpeg = canvas.toDataURL('image/jpeg', 0.95);
+                if (type === 'JPEG') { resolve(done(jpeg, 'jpeg')); return; }
+                resolve(done(window.sfBlazor.SvgExport.pdf(atob(jpeg.split(',')[1]), canvas.width, canvas.height, orientation), 'pdf'));
+            };
+            image.src = svgUrl;
+        });
+    },
+    // A one-page PDF (A4) with the JPEG picture scaled into the page.
+    pdf: function (jpegBytes, width, height, orientation) {
+        var pageW = orientation === 'landscape' ? 842 : 595, pageH = orientation === 'landscape' ? 595 : 842;
+        var scale = Math.min((pageW - 40) / width, (pageH - 40) / height);
+        var drawW = width * scale, drawH = height * scale;
+        var content = 'q ' + drawW.toFixed(2) + ' 0 0 ' + drawH.toFixed(2) + ' 20 ' + (pageH - 20 - drawH).toFixed(2) + ' cm /Im0 Do Q';
+        var objects = [
+            '<< /Type /Catalog /Pages 2 0 R >>',
+            '<< /Type /Pages /Kids [3 0 R] /Count 1 >>',
+            '<< /Type /Page /Parent 2 0 R /MediaBox [0 0 ' + pageW + ' ' + pageH + '] /Resources << /XObject << /Im0 4 0 R >> >> /Contents 5 0 R >>',
+            '<< /Type /XObject /Subtype /Image /Width ' + width + ' /Height ' + height + ' /ColorSpace /DeviceRGB /BitsPerComponent 8 /Filter /DCTDecode /Length ' + jpegBytes.length + ' >>\nstream\n' + jpegBytes + '\nendstream',
+            '<< /Length ' + content.length + ' >>\nstream\n' + content + '\nendstream'
+        ];
+        var out = '%PDF-1.4\n', offsets = [];
+        objects.forEach(function (body, i) { offsets.push(out.length); out += (i + 1) + ' 0 obj\n' + body + '\nendobj\n'; });
+        var xref = out.length;
+        out += 'xref\n0 ' + (objects.length + 1) + '\n0000000000 65535 f \n';
+        offsets.forEach(function (o) { out += ('0000000000' + o).slice(-10) + ' 00000 n \n'; });
+        out += 'trailer\n<< /Size ' + (objects.length + 1) + ' /Root 1 0 R >>\nstartxref\n' + xref + '\n%%EOF';
+        return 'data:application/pdf;base64,' + btoa(out);
+    }
+};
