@@ -195,7 +195,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                                 case Placement.Center:
                                     // Center adds half the available height, so Y 10 with height
                                     // 400 gives 210.
-                                    y = y + annotationValue.Y + (this.parent.AxisRender?.AvailableSize?.Height.GetValueOrDefault() / 2);
+                                    y = y + annotationValue.Y + ((this.parent.AxisRender?.AvailableSize?.Height ?? 0) / 2);
                                     break;
                                 case Placement.Far:
                                     // Far adds the full available height, so Y 10 with height 400

@@ -13,7 +13,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.Internal;
-using static Syncfusion.Blazor.LinearGauge.LinearGaugeHelper;
+using static Syncfusion.Blazor.LinearGauge.Internal.GaugeHelper;
 
 namespace Syncfusion.Blazor.LinearGauge.Internal
 {
@@ -204,7 +204,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                                 };
                                 // The container renderer builds the rounded outline from the box,
                                 // anchored at the centre, with the capped radius.
-                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(bounds, ContainerType.RoundedRectangle, this.parent.Orientation, LinearGaugeHelper.Point.Center, 0, axis, baseRadius);
+                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(bounds, ContainerType.RoundedRectangle, this.parent.Orientation, GaugeHelper.Point.Center, 0, axis, baseRadius);
                             }
                             else if (this.parent.Container.Type == ContainerType.Thermometer && Math.Abs(startWidth - endWidth) < RangeWidthTolerance)
                             {
@@ -231,7 +231,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                                 // The container width is passed along with the Left anchor and the
                                 // container's corner radius, so the container renderer can shape
                                 // the thermometer outline.
-                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(cRangeBounds, ContainerType.Thermometer, this.parent.Orientation, LinearGaugeHelper.Point.Left, cWidth, axis, this.parent.Container.RoundedCornerRadius);
+                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(cRangeBounds, ContainerType.Thermometer, this.parent.Orientation, GaugeHelper.Point.Left, cWidth, axis, this.parent.Container.RoundedCornerRadius);
                             }
                             else
                             {
@@ -316,7 +316,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                                 };
                                 // The container renderer builds the rounded path from this box,
                                 // anchored at the centre.
-                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(bounds, ContainerType.RoundedRectangle, this.parent.Orientation, LinearGaugeHelper.Point.Center, 0, axis, baseRadius);
+                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(bounds, ContainerType.RoundedRectangle, this.parent.Orientation, GaugeHelper.Point.Center, 0, axis, baseRadius);
                             }
                             else if (this.parent.Container.Type == ContainerType.Thermometer && Math.Abs(startWidth - endWidth) < RangeWidthTolerance)
                             {
@@ -340,7 +340,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                                 };
                                 // Passes the container height with the Left anchor and the
                                 // container corner radius.
-                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(cRangeBounds, ContainerType.Thermometer, this.parent.Orientation, LinearGaugeHelper.Point.Left, cHeight, axis, this.parent.Container.RoundedCornerRadius);
+                                pathString = this.parent.AxisRender.ContainerRender!.GetBox(cRangeBounds, ContainerType.Thermometer, this.parent.Orientation, GaugeHelper.Point.Left, cHeight, axis, this.parent.Container.RoundedCornerRadius);
                             }
                             else
                             {
