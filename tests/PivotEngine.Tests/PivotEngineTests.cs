@@ -119,6 +119,18 @@ public class PivotEngineTests
     }
 
     [Fact]
+    public async Task ValueSort_OrdersTheMembersByTheirValueInTheColumn()
+    {
+        var options = Report();
+        options.ValueSortSettings = new ValueSortSettings { HeaderText = "2023", HeaderDelimiter = ".", SortOrder = Sorting.Ascending };
+        var engine = new PivotEngine<Sale> { Data = Sales() };
+
+        await engine.RenderEngine(options, new CustomProperties { Locale = Locale, EnableValueSorting = true });
+
+        Assert.Equal(new[] { "Germany: 50, 5, 55", "France: 100, 50, 150" }, Rows(engine).Skip(1).Take(2));
+    }
+
+    [Fact]
     public async Task Filter_IncludeKeepsOnlyTheListedMembersInTheTotals()
     {
         var options = Report();
