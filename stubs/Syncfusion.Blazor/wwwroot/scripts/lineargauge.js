@@ -221,14 +221,13 @@
         }
     }
 
-    window.sfBlazor = window.sfBlazor || {};
-    window.sfBlazor.LinearGauge = {
+    var api = {
         initialize: function (element, instance, dotnet, style, allowAnimation) {
             if (!element || !element.id) {
                 return null;
             }
             if (gauges[element.id]) {
-                this.dispose(element.id, true);
+                api.dispose(element.id, true);
             }
             var state = {
                 id: element.id, element: element, instance: instance || {}, dotnet: dotnet,
@@ -353,4 +352,7 @@
             }
         }
     };
+
+    window.sfBlazor = window.sfBlazor || {};
+    window.sfBlazor.LinearGauge = api;
 }());
