@@ -1595,7 +1595,7 @@ namespace Syncfusion.Blazor.Sankey
                 // A click runs its own hit tests instead of using the cached move results, so it
                 // is resolved even with no move before it. Node and link are tested separately, so
                 // both callbacks can fire for one click.
-                var hitNodeInfo = _tooltipHelper != null ? _tooltipHelper.FindHitNode(args.MouseX, args.MouseY) : (new LevelInfo(), new NodeInfo());
+                (LevelInfo levelInfo, NodeInfo nodeInfo) hitNodeInfo = _tooltipHelper != null ? _tooltipHelper.FindHitNode(args.MouseX, args.MouseY) : (new LevelInfo(), new NodeInfo());
                 SankeyDataNode? clickedNode = hitNodeInfo.nodeInfo?.NodeId != null ? GetNodeDataById(hitNodeInfo.nodeInfo.NodeId) : null;
                 if (clickedNode != null)
                 {
@@ -1609,7 +1609,7 @@ namespace Syncfusion.Blazor.Sankey
             {
                 // Without a tooltip helper the empty objects yield a null LinkId and NodeId, and
                 // no link is found.
-                var hitLinkInfo = _tooltipHelper != null ? _tooltipHelper.FindHitLink(args.Target) : (new LinkInfo(), new NodeInfo());
+                (LinkInfo linkInfo, NodeInfo nodeInfo) hitLinkInfo = _tooltipHelper != null ? _tooltipHelper.FindHitLink(args.Target) : (new LinkInfo(), new NodeInfo());
                 SankeyDataLink? clickedLink = hitLinkInfo.linkInfo != null && hitLinkInfo.nodeInfo != null ? GetLinkDataByIds(hitLinkInfo.linkInfo.LinkId!, hitLinkInfo.nodeInfo.NodeId!) : null;
                 if (clickedLink != null)
                 {

@@ -1,0 +1,88 @@
+using System.Globalization;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.Sankey;
+using Syncfusion.Blazor.Sankey.Internal;
+
+namespace Components.Tests;
+
+public class SankeyTests : BunitContext
+{
+    private static List<SankeyDataNode> Nodes() => new()
+    {
+        new SankeyDataNode { Id = "Coal" },
+        new SankeyDataNode { Id = "Gas" },
+        new SankeyDataNode { Id = "Power" },
+        new SankeyDataNode { Id = "Homes" },
+    };
+
+    private static List<SankeyDataLink> Links() => new()
+    {
+        new SankeyDataLink { SourceId = "Coal", TargetId = "Power", Value = 30 },
+        new SankeyDataLink { SourceId = "Gas", TargetId = "Power", Value = 10 },
+        new SankeyDataLink { SourceId = "Power", TargetId = "Homes", Value = 40 },
+        new SankeyDataLink { SourceId = "Gas", TargetId = "Homes", Value = 5 },
+    };
+
+    public SankeyTests()
+    {
+        Services.AddSyncfusionBlazor();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
+    }
+
+    [Fact]
+    public void Nodes_are_levelled_by_their_longest_path_and_weighted_by_their_flow()
+    {
+        var levels = SankeyNodeHelper.CalculateNodeLevels(new SankeyDataModel { Nodes = Nodes(), Links = Links() });
+
+        Assert.Equal(new[] { "Coal", "Gas" }, levels[0].Nodes.Select(n => n.Id));
+        Assert.Equal(new[] { "Power" }, levels[1].Nodes.Select(n => n.Id));
+        // Homes is reached from Gas directly and through Power: the longer path decides.
+        Assert.Equal(new[] { "Homes" }, levels[2].Nodes.Select(n => n.Id));
+        Assert.Equal(45, levels[2].Nodes[0].Weight);
+        Assert.Equal(15, levels[0].Nodes.Single(n => n.Id == "Gas").Weight);
+    }
+
+    [Fact]
+    public void A_link_to_an_unknown_node_is_refused()
+    {
+        var links = Links();
+        links.Add(new SankeyDataLink { SourceId = "Coal", TargetId = "Nowhere", Value = 1 });
+
+        Assert.Throws<KeyNotFoundException>(() => SankeyNodeHelper.CalculateNodeLevels(new SankeyDataModel { Nodes = Nodes(), Links = links }));
+    }
+
+    [Fact]
+    public void The_chart_draws_nodes_and_link_bands_as_thick_as_their_values_and_a_legend_of_the_nodes()
+    {
+        var chart = Render<SfSankey>(p => p
+            .Add(s => s.ID, "flow")
+            .Add(s => s.Width, "600px")
+            .Add(s => s.Height, "400px")
+            .Add(s => s.Nodes, Nodes())
+            .Add(s => s.Links, Links()));
+
+        chart.WaitForAssertion(() => Assert.Equal(4, chart.FindAll("rect[aria-label^='Node:']").Count));
+        double NodeHeight(string id) => Number(chart.Find($"rect[aria-label='Node: {id}']").GetAttribute("height"));
+        Assert.Equal(2.0, NodeHeight("Coal") / NodeHeight("Gas"), 6);
+
+        // Both bands leave their source at x = 30: Coal gives Power 30, Gas gives it 10.
+        double SourceThickness(string label)
+        {
+            var points = chart.Find($"path[aria-label^='{label}']").GetAttribute("d")!
+                .Split(new[] { 'M', 'C', 'L', 'Z', ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(p => p.Split(',')).Where(xy => Number(xy[0]) == 30).Select(xy => Number(xy[1])).ToList();
+            return points.Max() - points.Min();
+        }
+        Assert.Equal(3.0, SourceThickness("Link: Coal 30 to Power") / SourceThickness("Link: Gas 15 to Power"), 6);
+
+        var legend = chart.FindAll("path[id^='legend_shape_']");
+        Assert.Equal(4, legend.Count);
+        var texts = chart.FindAll("text").Select(t => t.TextContent.Trim()).ToList();
+        Assert.All(new[] { "Coal", "Gas", "Power", "Homes" }, name => Assert.Contains(name, texts));
+    }
+
+    private static double Number(string? text) => double.Parse(text!, CultureInfo.InvariantCulture);
+}
