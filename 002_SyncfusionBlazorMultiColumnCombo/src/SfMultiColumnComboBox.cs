@@ -54,14 +54,12 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
         /// </summary>
         private RenderFragment RenderInputAndGridCombined()
         {
-            // The returned fragment emits only ChildContent, always at sequence 0, and emits
-            // nothing when there is no child content.
+            // The returned fragment emits the component's markup (SfMultiColumnComboBox.Render.cs):
+            // the child content with the column definitions, the input with its drop-down icon,
+            // and the popup with the grid.
             return builder2 =>
             {
-                if (ChildContent != null)
-                {
-                    builder2.AddContent(0, ChildContent);
-                }
+                RenderComboBox(builder2);
             };
         }
 
@@ -1619,7 +1617,7 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
             if (DataManager != null && DataManager.Adaptor != null)
             {
                 //DataSource processing in Sync
-                if (DataManager.IsOfflineData != null && DataManager.IsOfflineData.HasDelegate)
+                if (DataManager.IsOfflineData.HasDelegate)
                 {
                     await (DataManager.IsOfflineData.InvokeAsync(DataManager)).ConfigureAwait(true);
                 }
@@ -1882,40 +1880,44 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
 
         private IEnumerable<TItem> ExecuteSimpleQuery(IEnumerable<TItem> data, Query query)
         {
-            // In-memory filter used when there is no data adaptor. It matches against each item's
-            // ToString() rather than a field. The first where clause supplies the operator, value
+            // In-memory filter used when there is no data adaptor. It matches against the where
+            // clause's field of each item, or the item's ToString() when the clause names no field
+            // (primitive items). The first where clause supplies the operator, value
             // and case rule; an empty value, or an operator outside the switch, returns the data
             // unfiltered.
             IEnumerable<TItem> list = data;
             string filterCondition = FilterType.ToString().ToLower(CultureInfo.CurrentCulture);
             StringComparison ignoreCase = StringComparison.OrdinalIgnoreCase;
             string filterValue = string.Empty;
+            string filterField = string.Empty;
             //Filter query procession has been done
             if (query?.Queries?.Where?.Count > 0)
             {
                 var where = query.Queries.Where[0];
                 filterCondition = where.Operator;
                 filterValue = where.value?.ToString();
+                filterField = where.Field;
                 ignoreCase = where.IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
             }
             //Query processing logic has been changed and simplified
             if (!string.IsNullOrEmpty(filterValue))
             {
+                Func<TItem, string> itemText = i => string.IsNullOrEmpty(filterField) ? i.ToString() : GetPropertyValue(i, filterField)?.ToString() ?? string.Empty;
                 switch (filterCondition)
                 {
                     case "startswith":
-                        list = list.Where(i => i.ToString().StartsWith(filterValue, ignoreCase)).ToList();
+                        list = list.Where(i => itemText(i).StartsWith(filterValue, ignoreCase)).ToList();
                         break;
                     case "endswith":
-                        list = list.Where(i => i.ToString().EndsWith(filterValue, ignoreCase)).ToList();
+                        list = list.Where(i => itemText(i).EndsWith(filterValue, ignoreCase)).ToList();
                         break;
                     case "contains":
                         // With contains and ignore-case, "ar" matches items whose text is "Mark"
                         // or "ARIA".
-                        list = list.Where(i => i.ToString().Contains(filterValue, ignoreCase)).ToList();
+                        list = list.Where(i => itemText(i).Contains(filterValue, ignoreCase)).ToList();
                         break;
                     case "equals":
-                        list = list.Where(i => i.ToString().Equals(filterValue, ignoreCase)).ToList();
+                        list = list.Where(i => itemText(i).Equals(filterValue, ignoreCase)).ToList();
                         break;
                 }
             }
@@ -2801,10 +2803,13 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
         [EditorBrowsable(EditorBrowsableState.Never)]
         public async Task KeyActionHandler(KeyActions args)
         {
-            // Entry point for the script's key handling; a null argument is ignored.
+            // Entry point for the script's key handling; a null argument is ignored. A call from
+            // the script is no UI event, so the component renders itself afterwards (an opened
+            // popup is placed in the render that follows).
             if (args != null)
             {
                 await KeyboardActionHandlerAsync(args).ConfigureAwait(true);
+                StateHasChanged();
             }
         }
 
