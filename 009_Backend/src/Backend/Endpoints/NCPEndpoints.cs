@@ -144,7 +144,9 @@ namespace Backend.Endpoints
                 return connectResult;
             }
 
-            group.MapGet("/connect/{clientId}/{port}", async (string clientId, string port) =>
+            // The port is the rest of the path, so a Linux device path arrives whole:
+            // ncp/connect/{clientId}//dev/ttyUSB0 gives "/dev/ttyUSB0".
+            group.MapGet("/connect/{clientId}/{**port}", async (string clientId, string port) =>
             {
                 logger.Debug(clientId + ": Connect request to port: " + port);
                 bool connectResult = ConnectClient(clientId, port);
