@@ -4,8 +4,9 @@
 // fields with their captions and sort order, data fields with their summary (Sum, Count, Average,
 // Min, Max, Product, StdDev, Var...) and number format, header captions, grand totals, layout and
 // tooltips. What ClosedXML cannot write stays a plain record and is not saved: calculated fields,
-// caption/value/date filters, field drag options, the field-list flag, auto-format, and the
-// pivot charts (a chart keeps its settings but no chart is drawn).
+// caption/value/date filters, field drag options, the field-list flag, auto-format, a data field
+// over a column that is also a row, column or page field, and the pivot charts (a chart keeps its
+// settings but no chart is drawn).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -191,6 +192,11 @@ namespace Syncfusion.XlsIO.Implementation.PivotTables
             }
             foreach (var dataField in dataFields)
             {
+                if (axisOrder.Contains(dataField.Field) && dataField.Field.Axis != PivotAxisTypes.None)
+                {
+                    // ClosedXML takes a source column either on an axis or as a value, not both.
+                    continue;
+                }
                 var value = built.Values.Add(dataField.Field.SourceName, dataField.Name).SetSummaryFormula(ToSummary(dataField.Subtotal));
                 string format = dataField.NumberFormat ?? dataField.Field.NumberFormat;
                 if (!string.IsNullOrEmpty(format))

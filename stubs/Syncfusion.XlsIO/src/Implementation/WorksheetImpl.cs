@@ -236,8 +236,10 @@ namespace Syncfusion.XlsIO.Implementation
 
         public void Merge()
         {
-            // A single cell is left as it is: there is nothing to merge.
-            if (Row != LastRow || Column != LastColumn)
+            // A single cell is left as it is: there is nothing to merge. A block that lies inside
+            // an area merged before keeps that area, as merging inside a merged area does in a
+            // spreadsheet.
+            if ((Row != LastRow || Column != LastColumn) && !WorksheetImpl.Sheet.MergedRanges.Any(merged => merged.Contains(XLRange)))
             {
                 XLRange.Merge();
             }
