@@ -51,6 +51,20 @@ public class LinearGaugeTests : BunitContext
     }
 
     [Fact]
+    public void HoveringAPointer_ShowsItsTooltip_AndLeavingHidesIt()
+    {
+        IRenderedComponent<SfLinearGauge> cut = RenderGauge(300);
+        cut.WaitForAssertion(() => Assert.NotNull(cut.Find("#g_AxisIndex_0_MarkerPointer_0")));
+        DomRect line = new DomRect { X = 100, Left = 100, Top = 50, Height = 300 };
+
+        cut.InvokeAsync(() => cut.Instance.TriggerTooltip("g_AxisIndex_0_MarkerPointer_0", 0, 0, 0, 0, new DomRect(), line, new DomRect(), new DomRect { Top = 200, Left = 100, Width = 10, Height = 10 }));
+        cut.WaitForAssertion(() => Assert.Equal("300 mV", cut.Find("#g_LinearGaugeTooltip .e-lineargauge-tooltip-text").TextContent));
+
+        cut.InvokeAsync(() => cut.Instance.TriggerTooltip(string.Empty, -1, -1, 0, 0, new DomRect(), new DomRect(), new DomRect(), new DomRect()));
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("#g_LinearGaugeTooltip")));
+    }
+
+    [Fact]
     public void ValueToCoefficient_FollowsOrientationInversionAndThermometer()
     {
         VisibleRange range = new VisibleRange { Min = 0, Max = 600, Delta = 600, Interval = 100 };
@@ -88,6 +102,11 @@ public class LinearGaugeTests : BunitContext
 
     private static RenderFragment GaugeContent(double value) => builder =>
     {
+        // Tooltip types are left at their default, which shows pointer tooltips.
+        builder.OpenComponent<LinearGaugeTooltipSettings>(2);
+        builder.AddComponentParameter(3, "Enable", true);
+        builder.AddComponentParameter(4, "Format", "{value} mV");
+        builder.CloseComponent();
         builder.OpenComponent<LinearGaugeAxes>(0);
         builder.AddComponentParameter(1, "ChildContent", (RenderFragment)(axes =>
         {
