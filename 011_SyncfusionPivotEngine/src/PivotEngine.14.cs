@@ -526,7 +526,7 @@ namespace Syncfusion.Pivot.Engine
                 // Rows with no member value are shown with the localized out-of-range text for
                 // grouped fields and the localized null text otherwise. English defaults are used
                 // when the locale has no entry.
-                string defaultHeaderText = this.GroupedFields != null && this.GroupedFields.ContainsKey(fieldName) ? (Locale["GroupOutOfRange"] == null ? "OutOfRange" : Locale["GroupOutOfRange"]) : (Locale["Null"] == null ? "Null" : Locale["Null"]);
+                string defaultHeaderText = this.GroupedFields != null && this.GroupedFields.ContainsKey(fieldName) ? (Locale.GetValueOrDefault("GroupOutOfRange") == null ? "OutOfRange" : Locale.GetValueOrDefault("GroupOutOfRange")) : (Locale.GetValueOrDefault("Null") == null ? "Null" : Locale.GetValueOrDefault("Null"));
                 for (int j = 0, cnt = position.Count; j < cnt; j++)
                 {
                     // The cell for this field in the row's valueMatrix entry gives the member

@@ -337,7 +337,7 @@ namespace Syncfusion.Pivot.Engine
                     // Null values get the GroupOutOfRange text for grouped fields and the Null
                     // text otherwise, falling back to "OutOfRange" or "Null" when the locale has
                     // none.
-                    var localeTextForNull = GroupedFields.ContainsKey(fieldName) ? Locale["GroupOutOfRange"] == null ? "OutOfRange" : Locale["GroupOutOfRange"] : Locale["Null"] == null ? "Null" : Locale["Null"];
+                    var localeTextForNull = GroupedFields.ContainsKey(fieldName) ? Locale.GetValueOrDefault("GroupOutOfRange") == null ? "OutOfRange" : Locale.GetValueOrDefault("GroupOutOfRange") : Locale.GetValueOrDefault("Null") == null ? "Null" : Locale.GetValueOrDefault("Null");
                     for (int i = 0, count = CastData.Count; i < count; i++)
                     {
                         object rawValue = GetHeaderValue(CastData[i], fieldName, fieldPosition);

@@ -446,7 +446,7 @@ namespace Syncfusion.Pivot.Engine
         /// </summary>
         internal FormattedMember GetFormattedValue(object val, string fieldName)
         {
-            object actualText = val ?? (GroupedFields != null && GroupedFields.ContainsKey(fieldName) ? Locale["GroupOutOfRange"] != null ? Locale["GroupOutOfRange"] : "OutOfRange" : Locale["Null"] != null ? Locale["Null"] : "Null");
+            object actualText = val ?? (GroupedFields != null && GroupedFields.ContainsKey(fieldName) ? Locale.GetValueOrDefault("GroupOutOfRange") != null ? Locale.GetValueOrDefault("GroupOutOfRange") : "OutOfRange" : Locale.GetValueOrDefault("Null") != null ? Locale.GetValueOrDefault("Null") : "Null");
             string formattedText = actualText != null ? PivotUtils.ConvertToString(actualText) : null;
             FormattedMember actualMemberObj = new FormattedMember()
             {

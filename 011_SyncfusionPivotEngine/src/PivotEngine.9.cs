@@ -467,10 +467,10 @@ namespace Syncfusion.Pivot.Engine
                 }
                 // Empty values are recognised by the localized Null text, or "Null" when Locale
                 // has none.
-                var emptyText = Locale["Null"] == null ? "Null" : Locale["Null"];
+                var emptyText = Locale.GetValueOrDefault("Null") == null ? "Null" : Locale.GetValueOrDefault("Null");
                 // Empty members of grouped fields are captioned with the GroupOutOfRange text, or
                 // "OutOfRange"; other fields use the Null text.
-                var outOfRange = this.GroupedFields.ContainsKey(field.Name) ? (Locale["GroupOutOfRange"] == null ? "OutOfRange" : Locale["GroupOutOfRange"]) : (Locale["Null"] == null ? "Null" : Locale["Null"]);
+                var outOfRange = this.GroupedFields.ContainsKey(field.Name) ? (Locale.GetValueOrDefault("GroupOutOfRange") == null ? "OutOfRange" : Locale.GetValueOrDefault("GroupOutOfRange")) : (Locale.GetValueOrDefault("Null") == null ? "Null" : Locale.GetValueOrDefault("Null"));
                 var hasChild = keyIndex < keys.Count - 1;
                 var fieldMembers = dimension.Members.Values.ToList();
                 for (int i = 0, positionCount = position.Count; i < positionCount; i++)

@@ -251,7 +251,7 @@ namespace Syncfusion.Pivot.Engine
                                 // first gets "c" and then the second group's name, while a keeps
                                 // the first group's name.
                                 groupName = customGroup.Items.Contains(headerValue)
-                                                ? !string.IsNullOrEmpty(customGroup.GroupName) ? customGroup.GroupName : (Locale["Group"] == null ? "Group" : Locale["Group"] + " " + groupCount.ToString())
+                                                ? !string.IsNullOrEmpty(customGroup.GroupName) ? customGroup.GroupName : (Locale.GetValueOrDefault("Group") == null ? "Group" : Locale.GetValueOrDefault("Group") + " " + groupCount.ToString())
                                                 : !string.IsNullOrEmpty(groupName) && !groupName.Equals(headerValue.ToString()) ? groupName : PivotUtils.ConvertToString(headerValue);
                                 SetHeaderValue(data, customGroupFieldName1, Fields.IndexOf(customGroupFieldName1), groupName, true);
                             }
@@ -336,14 +336,14 @@ namespace Syncfusion.Pivot.Engine
                 case DateGroup.Quarters:
                     if (!canSet)
                     {
-                        return Locale["Quarters"] != null ? Locale["Quarters"] + (int)Math.Ceiling(decimal.Parse(((sourceDate.Month + 2) / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) : "Quarter";
+                        return Locale.GetValueOrDefault("Quarters") != null ? Locale.GetValueOrDefault("Quarters") + (int)Math.Ceiling(decimal.Parse(((sourceDate.Month + 2) / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) : "Quarter";
                     }
 
                     return null;
                 case DateGroup.QuarterYear:
                     if (!canSet)
                     {
-                        return Locale["Quarters"] != null ? Locale["Quarters"] + (int)Math.Ceiling(decimal.Parse((sourceDate.Month / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) + " " + Locale["Of"] != null ? Locale["Of"] + " " + sourceDate.Year : "of" : "Quarter";
+                        return Locale.GetValueOrDefault("Quarters") != null ? Locale.GetValueOrDefault("Quarters") + (int)Math.Ceiling(decimal.Parse((sourceDate.Month / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) + " " + Locale.GetValueOrDefault("Of") != null ? Locale.GetValueOrDefault("Of") + " " + sourceDate.Year : "of" : "Quarter";
                     }
 
                     return null;

@@ -23,9 +23,6 @@ public class Sale
 /// </summary>
 public class PivotEngineTests
 {
-    // The component sends its locale texts; the engine reads "Null" and "GroupOutOfRange" from them.
-    private const string Locale = "{\"Null\":\"Null\",\"GroupOutOfRange\":\"Out of range\",\"Group\":\"Group\",\"Quarters\":\"Qtr\"}";
-
     private static List<Sale> Sales() => new List<Sale>
     {
         new Sale { Country = "France", Product = "Bike", Year = 2023, Amount = 100 },
@@ -45,7 +42,7 @@ public class PivotEngineTests
     private static async Task<PivotEngine<Sale>> Render(DataOptions options)
     {
         var engine = new PivotEngine<Sale> { Data = Sales() };
-        await engine.RenderEngine(options, new CustomProperties { Locale = Locale });
+        await engine.RenderEngine(options);
         return engine;
     }
 
@@ -125,7 +122,7 @@ public class PivotEngineTests
         options.ValueSortSettings = new ValueSortSettings { HeaderText = "2023", HeaderDelimiter = ".", SortOrder = Sorting.Ascending };
         var engine = new PivotEngine<Sale> { Data = Sales() };
 
-        await engine.RenderEngine(options, new CustomProperties { Locale = Locale, EnableValueSorting = true });
+        await engine.RenderEngine(options, new CustomProperties { EnableValueSorting = true });
 
         Assert.Equal(new[] { "Germany: 50, 5, 55", "France: 100, 50, 150" }, Rows(engine).Skip(1).Take(2));
     }
