@@ -1,5 +1,5 @@
 // Stand-in: namespaces that the parts import but take no type from (Syncfusion.Blazor.Core,
-// .Internal.Export, .HtmlRenderer, .Infrastructure). A namespace exists only with a type in it, so
+// .Internal.Export, .HtmlRenderer, .Infrastructure, .Layouts, .SplitButtons). A namespace exists only with a type in it, so
 // each holds one empty marker class.
 namespace Syncfusion.Blazor.Core
 {
@@ -25,6 +25,20 @@ namespace Syncfusion.Blazor.HtmlRenderer
 namespace Syncfusion.Blazor.Infrastructure
 {
     public static class InfrastructureNamespaceMarker
+    {
+    }
+}
+
+namespace Syncfusion.Blazor.Layouts
+{
+    public static class LayoutsNamespaceMarker
+    {
+    }
+}
+
+namespace Syncfusion.Blazor.SplitButtons
+{
+    public static class SplitButtonsNamespaceMarker
     {
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in: the extension methods of Syncfusion.Blazor.Internal (replace the vendor's helpers):
-// class-list edits on strings, type conversion and setting a member of a dynamic object.
+// class-list edits on strings, type conversion, the position of an item in a sequence and setting
+// a member of a dynamic object.
 using System.Dynamic;
 using System.Globalization;
 
@@ -40,6 +41,21 @@ namespace Syncfusion.Blazor.Internal
                 return Convert.ChangeType(value, target, CultureInfo.InvariantCulture);
             }
             return value;
+        }
+
+        /// <summary>The position of <paramref name="item"/> in the sequence, or -1.</summary>
+        public static int IndexOf<T>(this IEnumerable<T> source, T item)
+        {
+            int index = 0;
+            foreach (T current in source ?? Enumerable.Empty<T>())
+            {
+                if (EqualityComparer<T>.Default.Equals(current, item))
+                {
+                    return index;
+                }
+                index++;
+            }
+            return -1;
         }
 
         /// <summary>Sets a member of an ExpandoObject, a dictionary or (by reflection) a plain object.</summary>
