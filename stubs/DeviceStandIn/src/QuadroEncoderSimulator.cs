@@ -3,8 +3,9 @@
  * simulated encoder answering the NCP frames that 012's Quadro_NCP sends (0xB0 <command> ...
  * <XOR checksum>), as read from that driver: entry into NCP mode, position, electrical angle,
  * sin/cos, NM index, resets, parameter reads and writes, error flags, firmware version,
- * calibration steps, potentiometer and temperature. The shaft turns by itself at a slow constant
- * speed, so sampled sin/cos points run round the circle. Parameter values are sample values of a
+ * calibration steps, potentiometer and temperature. The shaft turns by itself, slowly
+ * and stepwise (it moves by an eighth of a turn, then holds still), so sampled sin/cos points run
+ * round the circle and the CAA points can be taken at rest. Parameter values are sample values of a
  * three-channel encoder with catalogue number VLP-170-SH-S0-SIM.
  */
 namespace DeviceStandIn;
@@ -14,7 +15,10 @@ public class QuadroEncoderSimulator
     /// <summary>mV per count of the sin/cos values, as the driver's K.</summary>
     private const double K = 7.1806618e-5;
     private const double AmplitudeMv = 350;
-    private const double SecondsPerTurn = 8;
+    /// <summary>The shaft turns by one step in MoveSeconds, then holds still for HoldSeconds.</summary>
+    private const double StepTurns = 1.0 / 8;
+    private const double MoveSeconds = 1;
+    private const double HoldSeconds = 2;
     private const int OutputResolutionBits = 19;
     private const int FirmwareVersion = 5;
 
@@ -83,7 +87,7 @@ public class QuadroEncoderSimulator
     public byte[] Handle(byte[] request)
     {
         byte command = request[1];
-        double turns = clock.Elapsed.TotalSeconds / SecondsPerTurn;
+        double turns = ShaftTurns(clock.Elapsed.TotalSeconds);
         switch (command)
         {
             case 0x01:
@@ -153,6 +157,17 @@ public class QuadroEncoderSimulator
                 // 0x10 and 0x11 (protocol switches) and unknown commands get no answer.
                 return [];
         }
+    }
+
+    /// <summary>
+    /// Turns made by the shaft after this many seconds: it moves and stops by turns, so offset
+    /// sampling sees it turning and CAA sampling finds it still.
+    /// </summary>
+    private static double ShaftTurns(double seconds)
+    {
+        double cycle = MoveSeconds + HoldSeconds;
+        double steps = Math.Floor(seconds / cycle);
+        return (steps + Math.Min(seconds - steps * cycle, MoveSeconds) / MoveSeconds) * StepTurns;
     }
 
     private double ChannelEcr() => channelMode switch
