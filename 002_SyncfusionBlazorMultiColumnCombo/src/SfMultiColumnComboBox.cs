@@ -1637,6 +1637,7 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                     clonedQuery.TakeValue = PageSize;
                     var result = await DataManager.ExecuteQuery<TItem>(clonedQuery).ConfigureAwait(false);
                     dataSource = (IEnumerable<TItem>)result;
+                    await ActionCompleteHandler(new ActionCompleteEventArgs<TItem>() { Result = dataSource, Query = clonedQuery }, true).ConfigureAwait(true);
                 }
                 else
                 {

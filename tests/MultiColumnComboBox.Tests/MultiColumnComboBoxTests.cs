@@ -1,0 +1,115 @@
+// Tests of part 002: the multi-column combo box as the front end's port picker uses it
+// (SfMultiColumnComboBox<string, item> over a list of ports, Value/ValueChanged, OnValueSelect):
+// the popup lists the items, typing filters them, and a click or the keyboard selects one.
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.MultiColumnComboBox;
+using Xunit;
+
+namespace MultiColumnComboBox.Tests
+{
+    public class MultiColumnComboBoxTests : BunitContext
+    {
+        public class PortInfo
+        {
+            public string Port { get; set; } = "";
+            public string Type { get; set; } = "";
+        }
+
+        private readonly List<PortInfo> ports = new()
+        {
+            new PortInfo { Port = "COM1", Type = "Quadro" },
+            new PortInfo { Port = "COM12", Type = "NanoMIC" },
+            new PortInfo { Port = "/dev/ttyUSB0", Type = "Quadro" },
+        };
+
+        private string value;
+        private ValueSelectEventArgs<PortInfo> selected;
+
+        public MultiColumnComboBoxTests()
+        {
+            JSInterop.Mode = JSRuntimeMode.Loose;
+            Services.AddSyncfusionBlazor();
+        }
+
+        private IRenderedComponent<SfMultiColumnComboBox<string, PortInfo>> RenderPicker(bool allowFiltering = false)
+        {
+            return Render<SfMultiColumnComboBox<string, PortInfo>>(parameters => parameters
+                .Add(p => p.DataSource, ports)
+                .Add(p => p.ValueField, "Port")
+                .Add(p => p.TextField, "Port")
+                .Add(p => p.Placeholder, "Port")
+                .Add(p => p.AllowFiltering, allowFiltering)
+                .Add(p => p.DebounceDelay, 0)
+                .Add(p => p.Value, value)
+                .Add(p => p.ValueChanged, (string v) => value = v)
+                .Add(p => p.OnValueSelect, (ValueSelectEventArgs<PortInfo> args) => selected = args));
+        }
+
+        private static string[] RowPorts(IRenderedComponent<SfMultiColumnComboBox<string, PortInfo>> cut)
+        {
+            return cut.FindAll("tr.e-row").Select(row => row.QuerySelector("td").TextContent).ToArray();
+        }
+
+        [Fact]
+        public void DropDownIconOpensPopupGridWithItemColumns()
+        {
+            var cut = RenderPicker();
+            cut.Find(".e-multicolumn-list-icon").Click();
+
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "COM1", "COM12", "/dev/ttyUSB0" }, RowPorts(cut)));
+            // No columns declared: one column per item property.
+            Assert.Equal(new[] { "Port", "Type" }, cut.FindAll("th.e-headercell").Select(th => th.TextContent));
+        }
+
+        [Fact]
+        public void TypingFiltersTheRowsAndAnUnmatchedTextShowsNone()
+        {
+            var cut = RenderPicker(allowFiltering: true);
+            var input = cut.Find("input");
+            input.Input("COM1");
+            input.KeyUp(new KeyboardEventArgs { Key = "1", Code = "Digit1" });
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "COM1", "COM12" }, RowPorts(cut)));
+
+            input.Input("LPT");
+            input.KeyUp(new KeyboardEventArgs { Key = "T", Code = "KeyT" });
+            cut.WaitForAssertion(() => Assert.Empty(RowPorts(cut)));
+            Assert.Single(cut.FindAll("tr.e-emptyrow"));
+        }
+
+        [Fact]
+        public void ClickingARowRaisesOnValueSelectAndSetsTheValue()
+        {
+            var cut = RenderPicker();
+            cut.Find(".e-multicolumn-list-icon").Click();
+            cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("tr.e-row").Count));
+
+            cut.FindAll("tr.e-row")[1].Click(new MouseEventArgs { Type = "click" });
+
+            cut.WaitForAssertion(() => Assert.Equal("COM12", value));
+            Assert.Equal("COM12", selected.ItemData.Port);
+            Assert.True(selected.IsInteracted);
+            Assert.Equal("COM12", cut.Find("input").GetAttribute("value"));
+        }
+
+        [Fact]
+        public void ArrowKeysPreviewARowAndEnterCommitsIt()
+        {
+            var cut = RenderPicker();
+            cut.Find(".e-multicolumn-list-icon").Click();
+            cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("tr.e-row").Count));
+
+            cut.InvokeAsync(() => cut.Instance.KeyActionHandler(new KeyActions { Action = "down" })).Wait();
+            cut.InvokeAsync(() => cut.Instance.KeyActionHandler(new KeyActions { Action = "down" })).Wait();
+            // Moving only previews the row's text; the value is committed by enter.
+            cut.WaitForAssertion(() => Assert.Equal("COM12", cut.Find("input").GetAttribute("value")));
+            Assert.Null(value);
+
+            cut.InvokeAsync(() => cut.Instance.KeyActionHandler(new KeyActions { Action = "enter" })).Wait();
+            cut.WaitForAssertion(() => Assert.Equal("COM12", value));
+        }
+    }
+}
