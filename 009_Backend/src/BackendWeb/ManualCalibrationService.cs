@@ -339,7 +339,7 @@ public class ManualCalibrationService
 
         lock (session.Sync)
         {
-            // A second start is refused while sampling or burning; from Idle, Sampled, Failed or
+            // A second start is refused while sampling or burning; from Idle, Calculated, Failed or
             // Applied, all buffers and results are reset.
             if (session.OffsetsPhase is ManualCalibrationPhase.Sampling or ManualCalibrationPhase.Applying)
             {
@@ -742,7 +742,7 @@ public class ManualCalibrationService
             string name = channel.Channel.ToString();
 
             // The null-forgiving accesses rely on CalculateOffsets setting both After values for
-            // every sampled channel whenever it leaves the phase at Sampled.
+            // every sampled channel whenever it leaves the phase at Calculated.
             if (Math.Abs(channel.SineOffsetAfter!.Value) > OffsetBurnLimitCounts)
             {
                 sanityProblem += $"{name} sine offset {channel.SineOffsetAfter} is too high.\n";
@@ -782,7 +782,7 @@ public class ManualCalibrationService
         }
 
         // The setter routes BurnAsync's phase changes to OffsetsPhase: Applying, then Applied, or
-        // back to Sampled.
+        // back to Calculated.
         ManualCalibrationResultDto result = await BurnAsync(clientId, session, writes,
             phase => session.OffsetsPhase = phase);
 
@@ -802,12 +802,12 @@ public class ManualCalibrationService
 
     /// <summary>
     /// Writes the parameters, resets the encoder (4 attempts), reads the parameters back and verifies them.
-    /// On failure the phase goes back to Sampled.
+    /// On failure the phase goes back to Calculated.
     /// </summary>
     private async Task<ManualCalibrationResultDto> BurnAsync(string clientId, Session session,
         List<(ParameterId Id, int Value)> writes, Action<ManualCalibrationPhase> setPhase)
     {
-        // Sets the final phase under Sync: Applied on success, Sampled on failure so the same
+        // Sets the final phase under Sync: Applied on success, Calculated on failure so the same
         // results can be applied again.
         ManualCalibrationResultDto Result(bool success, string message)
         {
@@ -924,7 +924,7 @@ public class ManualCalibrationService
             lock (session.Sync)
             {
                 session.CaaMode = mode;
-                // Auto mode has no target count (0) and ends on Stop; the other modes need 3..9999
+                // Free mode has no target count (0) and ends on Stop; the other modes need 3..9999
                 // points and a sector of 1..360 degrees.
                 session.CaaTotal = mode == ManualCalibrationCaaMode.Free ? 0 : Math.Clamp(points, 3, 9999);
                 session.CaaSector = Math.Clamp(sector, 1, 360);
@@ -945,7 +945,7 @@ public class ManualCalibrationService
             RestorePositionChannel(session);
 
             // The zero position Uzp is read on the position channel and IncPos restarts at 0;
-            // EqualPoints takes Uzp again when ContinueCaaAsync samples its first point.
+            // LimitedSection takes Uzp again when ContinueCaaAsync samples its first point.
             session.Uzp = ReadPosition(session);
             session.IncPos = 0;
 
@@ -1072,7 +1072,7 @@ public class ManualCalibrationService
         {
             if (session.CaaPhase == ManualCalibrationPhase.Sampling)
             {
-                // In Auto mode, Stop with at least three points calculates the result; an abort,
+                // In Free mode, Stop with at least three points calculates the result; an abort,
                 // fewer points or any other mode returns to Idle without a result.
                 if (!abort && session.CaaMode == ManualCalibrationCaaMode.Free && session.CaaSampled >= 3)
                 {
@@ -1225,7 +1225,7 @@ public class ManualCalibrationService
             }
         }
 
-        // Non-Auto modes finish on the last point; CalculateCaa then sets Sampled or Failed, and
+        // Non-Free modes finish on the last point; CalculateCaa then sets Calculated or Failed, and
         // the channel is restored either way.
         if (session.CaaMode != ManualCalibrationCaaMode.Free && session.CaaSampled >= session.CaaTotal)
         {
@@ -1322,7 +1322,7 @@ public class ManualCalibrationService
             }
         }
 
-        // On failure BurnAsync sets CaaPhase back to Sampled, so Apply can be tried again.
+        // On failure BurnAsync sets CaaPhase back to Calculated, so Apply can be tried again.
         return await BurnAsync(clientId, session, writes, phase => session.CaaPhase = phase);
     }
 
@@ -1347,7 +1347,7 @@ public class ManualCalibrationService
             bool sampling = session.CaaPhase == ManualCalibrationPhase.Sampling && !session.SlipLimitReached;
 
             // CorrectPoint tells the front end whether Continue would sample at a valid position.
-            // That is always true in Auto and for the first EqualPoints point, otherwise only
+            // That is always true in Free and for the first LimitedSection point, otherwise only
             // within 5 degrees of a next target, and never once the slip limit is reached.
             bool correctPoint = sampling
                 && (session.CaaMode == ManualCalibrationCaaMode.Free
@@ -1374,7 +1374,7 @@ public class ManualCalibrationService
     }
 
     /// <summary>
-    /// Target k in degrees from the zero position. EqualPoints splits the sector into CaaTotal - 1
+    /// Target k in degrees from the zero position. LimitedSection splits the sector into CaaTotal - 1
     /// steps, so sector 90 with 4 points gives 30 degrees per step and k = 2 is 60 forward or 300
     /// backward. Other modes spread CaaTotal points over a full turn, so 8 points give 45 degrees
     /// per step.
@@ -1496,8 +1496,8 @@ public class ManualCalibrationService
     }
 
     /// <summary>
-    /// Failed info result with every numeric field zeroed and no channels; only IsSuccessful and
-    /// Problem carry information.
+    /// Failed info result with every numeric field zeroed and no channels; only Supported and
+    /// Message carry information.
     /// </summary>
     internal static ManualCalibrationInfoDto Failure(string message) => new ManualCalibrationInfoDto(
         Supported: false,
@@ -1556,7 +1556,7 @@ public class ManualCalibrationService
         public ManualCalibrationPhase CaaPhase = ManualCalibrationPhase.Idle;
         public ManualCalibrationCaaMode CaaMode;
         /// <summary>
-        /// 0 in Auto mode; otherwise the number of points that ends sampling.
+        /// 0 in Free mode; otherwise the number of points that ends sampling.
         /// </summary>
         public int CaaTotal;
         public double CaaSector;
