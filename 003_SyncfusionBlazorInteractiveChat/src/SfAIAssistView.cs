@@ -19,6 +19,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Internal;
+using ProgressEventArgs = Syncfusion.Blazor.Inputs.ProgressEventArgs;
 
 namespace Syncfusion.Blazor.InteractiveChat
 {

@@ -13,5 +13,13 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// </summary>
     public partial class SfAIAssistView : SfBaseComponent
     {
+        /// <summary>
+        /// Re-renders the component on its dispatcher, so state changed by interop callbacks,
+        /// child registrations and streaming shows.
+        /// </summary>
+        private async Task RefreshView()
+        {
+            await InvokeAsync(StateHasChanged).ConfigureAwait(true);
+        }
     }
 }

@@ -1,0 +1,307 @@
+/*
+ * Declares the children of SfInlineAIAssist: the footer toolbar (InlineToolbar) and its items
+ * (InlineToolbarItem), the command menu listed when the editor is empty (CommandMenu) and the
+ * actions offered on a generated response (ResponseActions). Each registers with the cascaded
+ * inline assistant once, on first initialization; the toolbar also cascades itself to its items.
+ * The assistant creates items with new() for its built-in send and dictation buttons and for
+ * click arguments, and fills them through the internal Update methods.
+ */
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+using Syncfusion.Blazor.Navigations;
+
+namespace Syncfusion.Blazor.InteractiveChat
+{
+    /// <summary>
+    /// The footer toolbar of the inline assistant.
+    /// </summary>
+    public class InlineToolbar : SfOwningComponentBase
+    {
+        /// <summary>
+        /// Gets or sets the cascaded SfInlineAIAssist parent component.
+        /// </summary>
+        [CascadingParameter]
+        internal SfInlineAIAssist? Parent { get; set; }
+
+        /// <summary>
+        /// Gets or sets the toolbar items declared inside the tag.
+        /// </summary>
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        [Parameter]
+        public RenderFragment ChildContent { get; set; }
+
+        /// <summary>
+        /// Gets or sets where the toolbar sits relative to the editor.
+        /// </summary>
+        [Parameter]
+        public ToolbarPosition ToolbarPosition { get; set; } = ToolbarPosition.Inline;
+
+        /// <summary>
+        /// Gets or sets the event raised when a footer item is clicked; setting Cancel skips the
+        /// built-in action of the item.
+        /// </summary>
+        [Parameter]
+        public EventCallback<ToolbarItemClickEventArgs> ItemClick { get; set; }
+
+        /// <summary>
+        /// Registers the toolbar with the parent.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            await base.OnInitializedAsync();
+            if (Parent != null)
+            {
+                await Parent.UpdateFooterToolbar(this);
+            }
+        }
+
+        /// <summary>
+        /// Clears the parent and child content references after base disposal.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing)
+            {
+                Parent = null;
+                ChildContent = null;
+            }
+        }
+
+        /// <summary>
+        /// Cascades this toolbar to the items declared inside it.
+        /// </summary>
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.OpenComponent<CascadingValue<InlineToolbar>>(0);
+            builder.AddAttribute(1, "Value", this);
+            builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
+            builder.CloseComponent();
+        }
+    }
+
+    /// <summary>
+    /// One item of the inline assistant's footer toolbar.
+    /// </summary>
+    public class InlineToolbarItem : SfOwningComponentBase
+    {
+        /// <summary>
+        /// Gets or sets the cascaded SfInlineAIAssist the item registers with.
+        /// </summary>
+        [CascadingParameter]
+        internal SfInlineAIAssist? BaseParent { get; set; }
+
+        [Parameter]
+        public string Text { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Gets or sets the icon class of the item; the built-in send and dictation buttons are
+        /// recognised by it.
+        /// </summary>
+        [Parameter]
+        public string IconCss { get; set; } = string.Empty;
+
+        [Parameter]
+        public ItemType Type { get; set; }
+
+        [Parameter]
+        public ItemAlign Align { get; set; } = ItemAlign.Right;
+
+        [Parameter]
+        public bool Visible { get; set; } = true;
+
+        [Parameter]
+        public bool Disabled { get; set; }
+
+        [Parameter]
+        public string Tooltip { get; set; } = string.Empty;
+
+        [Parameter]
+        public int TabIndex { get; set; } = -1;
+
+        [Parameter]
+        public string CssClass { get; set; } = string.Empty;
+
+        [Parameter]
+        public Dictionary<string, object> HtmlAttributes { get; set; }
+
+        [Parameter]
+        public RenderFragment? Template { get; set; }
+
+        /// <summary>
+        /// Registers the item once; without a cascaded SfInlineAIAssist nothing happens.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            await base.OnInitializedAsync();
+            if (BaseParent != null)
+            {
+                await BaseParent.UpdateFooterToolbarItems(this);
+            }
+        }
+
+        /// <summary>
+        /// Sets the tooltip and icon of a built-in button; an empty tooltip lets the assistant show
+        /// its default text.
+        /// </summary>
+        internal void UpdateFooterToolbar(string tooltip, string iconCss)
+        {
+            Tooltip = tooltip;
+            IconCss = iconCss;
+        }
+
+        /// <summary>
+        /// Copies a clicked toolbar item, or else another item, into this item. A non-null iconCss
+        /// replaces the copied icon.
+        /// </summary>
+        internal void UpdateFooterToolbar(ToolbarItem item, InlineToolbarItem source = null, string iconCss = null)
+        {
+            if (item != null)
+            {
+                Text = item.Text;
+                IconCss = item.PrefixIcon;
+                Type = item.Type;
+                Align = item.Align;
+                Visible = item.Visible;
+                Disabled = item.Disabled;
+                Tooltip = item.TooltipText;
+                TabIndex = item.TabIndex;
+                CssClass = item.CssClass;
+                HtmlAttributes = item.HtmlAttributes;
+                Template = item.Template;
+            }
+            else if (source != null)
+            {
+                Text = source.Text;
+                IconCss = source.IconCss;
+                Type = source.Type;
+                Align = source.Align;
+                Visible = source.Visible;
+                Disabled = source.Disabled;
+                Tooltip = source.Tooltip;
+                TabIndex = source.TabIndex;
+                CssClass = source.CssClass;
+                HtmlAttributes = source.HtmlAttributes;
+                Template = source.Template;
+            }
+
+            if (iconCss != null)
+            {
+                IconCss = iconCss;
+            }
+        }
+
+        /// <summary>
+        /// Sets either the visibility (isVisibility true) or the disabled state (false) to value.
+        /// </summary>
+        internal void UpdateFooterToolbarVisiblity(bool isVisibility, bool value)
+        {
+            if (isVisibility)
+            {
+                Visible = value;
+            }
+            else
+            {
+                Disabled = value;
+            }
+        }
+
+        /// <summary>
+        /// Clears the parent reference after base disposal.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing)
+            {
+                BaseParent = null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The commands the inline assistant lists while its editor is empty; choosing one sends its
+    /// prompt unless ItemSelect cancels it.
+    /// </summary>
+    public class CommandMenu : SfOwningComponentBase
+    {
+        [CascadingParameter]
+        internal SfInlineAIAssist? Parent { get; set; }
+
+        [Parameter]
+        public List<CommandItem> Commands { get; set; } = new List<CommandItem>();
+
+        [Parameter]
+        public string PopupHeight { get; set; } = "auto";
+
+        [Parameter]
+        public string PopupWidth { get; set; } = "auto";
+
+        [Parameter]
+        public EventCallback<CommandItemSelectEventArgs> ItemSelect { get; set; }
+
+        /// <summary>
+        /// Registers the menu with the parent.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            await base.OnInitializedAsync();
+            if (Parent != null)
+            {
+                await Parent.UpdateCommandSettings(this);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing)
+            {
+                Parent = null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Extra actions offered on a generated response, after the built-in Accept and Discard.
+    /// </summary>
+    public class ResponseActions : SfOwningComponentBase
+    {
+        [CascadingParameter]
+        internal SfInlineAIAssist? Parent { get; set; }
+
+        [Parameter]
+        public List<ResponseItem> Items { get; set; } = new List<ResponseItem>();
+
+        [Parameter]
+        public EventCallback<ResponseItemSelectEventArgs> ItemSelect { get; set; }
+
+        /// <summary>
+        /// Registers the actions with the parent.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            await base.OnInitializedAsync();
+            if (Parent != null)
+            {
+                await Parent.UpdateResponseSettings(this);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            if (disposing)
+            {
+                Parent = null;
+            }
+        }
+    }
+}
