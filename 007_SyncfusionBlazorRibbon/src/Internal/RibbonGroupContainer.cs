@@ -141,13 +141,13 @@ namespace Syncfusion.Blazor.Ribbon.Internal
                 return;
             }
             // A Column group places its collections side by side, a Row group stacks them.
-            string layoutClass = group.Orientation == Orientation.Column ? "e-ribbon-group-column" : "e-ribbon-group-row";
+            string layoutClass = group.Orientation == Orientation.Column ? "e-ribbon-collections-inline" : "e-ribbon-collections-stacked";
             builder.OpenElement(40, "div");
             builder.AddAttribute(41, "id", group.ID + "_container");
             if (ribbon.ActiveLayout == RibbonLayout.Simplified)
             {
                 builder.AddAttribute(42, "class", "e-ribbon-group-container e-ribbon-simplified-group");
-                this.RenderCollections(builder, group, "e-ribbon-group-row-simplified");
+                this.RenderCollections(builder, group, "e-ribbon-collections-inline");
                 if (group.EnableGroupOverflow)
                 {
                     this.RenderGroupOverflow(builder, group, ribbon);

@@ -1,0 +1,247 @@
+/*
+ * Stand-in browser side of the ribbon (007): the sfBlazor.Ribbon functions the component calls
+ * through JS interop. It keeps the props the component sends, shows and hides the backstage and
+ * gallery popups, closes overflow drop-downs on a click outside them (through the component's
+ * UpdateDropdownPopupClosingState), closes the file menu on Escape and shows key tips over their
+ * elements (a typed key tip clicks its element). The ribbon is laid out by CSS (flex, wrapping),
+ * so the layout pass measures nothing; the base layout ships with 007 as styles/ribbon.css and is
+ * linked on the first initialize.
+ */
+window.sfBlazor = window.sfBlazor || {};
+window.sfBlazor.Ribbon = (function () {
+    var instances = {};
+
+    function linkStyles() {
+        var href = '_content/Syncfusion.Blazor.Ribbon/styles/ribbon.css';
+        if (document.querySelector('link[href$="' + href + '"]')) {
+            return;
+        }
+        var link = document.createElement('link');
+        link.rel = 'stylesheet';
+        link.href = href;
+        document.head.appendChild(link);
+    }
+
+    function instance(dataId) {
+        return instances[dataId] || (instances[dataId] = { props: {}, listeners: [] });
+    }
+
+    function listen(inst, key, type, handler) {
+        unlisten(inst, key);
+        document.addEventListener(type, handler, true);
+        inst.listeners.push({ key: key, type: type, handler: handler });
+    }
+
+    function unlisten(inst, key) {
+        inst.listeners = inst.listeners.filter(function (l) {
+            if (l.key === key) {
+                document.removeEventListener(l.type, l.handler, true);
+                return false;
+            }
+            return true;
+        });
+    }
+
+    function removeKeyTips(inst) {
+        (inst.keyTipElements || []).forEach(function (el) { el.remove(); });
+        inst.keyTipElements = [];
+        unlisten(inst, 'keytips');
+    }
+
+    function keyTipsOf(inst) {
+        var props = inst.props || {};
+        var list = [];
+        var direct = props.directKeyTips || {};
+        Object.keys(direct).forEach(function (k) { list = list.concat(direct[k] || []); });
+        var byTab = (props.tabIndexBasedKeyTips || {})[props.selectedTab];
+        if (byTab) {
+            ['tab', 'group', 'item', 'launcher'].forEach(function (k) { list = list.concat(byTab[k] || []); });
+        }
+        return list;
+    }
+
+    return {
+        initialize: function (options) {
+            linkStyles();
+            var inst = instance(options.dataId);
+            inst.element = options.element;
+            inst.dotNetRef = options.dotNetRef;
+        },
+
+        updateRibbonProps: function (props, dotNetRef) {
+            var inst = instance(props.dataId);
+            Object.keys(props).forEach(function (k) { inst.props[k] = props[k]; });
+            if (dotNetRef) {
+                inst.dotNetRef = dotNetRef;
+            }
+        },
+
+        refreshLayout: function (options) {
+            // CSS lays the ribbon out; nothing is measured or moved here.
+            instance(options.dataId);
+        },
+
+        showHideKeyTips: function (options) {
+            var inst = instance(options.dataId);
+            removeKeyTips(inst);
+            if (!options.showKeytip || inst.props.enableKeyTips === false) {
+                return;
+            }
+            var tips = keyTipsOf(inst).filter(function (t) { return t.keyTip && document.getElementById(t.id); });
+            tips.forEach(function (t) {
+                var target = document.getElementById(t.id);
+                var rect = target.getBoundingClientRect();
+                var tip = document.createElement('div');
+                tip.className = 'e-ribbon-keytip';
+                tip.textContent = t.keyTip;
+                tip.style.cssText = 'position:fixed;z-index:2000;padding:0 4px;font-size:11px;background:#333;color:#fff;border-radius:3px;' +
+                    'left:' + (rect.left + rect.width / 2 - 6) + 'px;top:' + (rect.bottom - 8) + 'px';
+                document.body.appendChild(tip);
+                inst.keyTipElements.push(tip);
+            });
+            var typed = '';
+            listen(inst, 'keytips', 'keydown', function (e) {
+                if (e.key === 'Escape') {
+                    removeKeyTips(inst);
+                    return;
+                }
+                if (e.key.length !== 1) {
+                    return;
+                }
+                typed += e.key.toUpperCase();
+                var match = tips.filter(function (t) { return t.keyTip.toUpperCase() === typed; })[0];
+                var partial = tips.some(function (t) { return t.keyTip.toUpperCase().indexOf(typed) === 0; });
+                if (match) {
+                    e.preventDefault();
+                    removeKeyTips(inst);
+                    var el = document.getElementById(match.id);
+                    var clickable = el && (el.matches('button, [role=button], input') ? el : el.querySelector('button, input')) || el;
+                    if (clickable) {
+                        clickable.click();
+                    }
+                } else if (!partial) {
+                    removeKeyTips(inst);
+                }
+            });
+        },
+
+        createBackstagePopup: function (options) {
+            var popup = document.getElementById(options.ID + '_backstagepopup');
+            if (!popup) {
+                return;
+            }
+            var inst = instance(options.dataId);
+            inst.ribbonId = options.ID;
+            popup.style.display = 'none';
+            popup.style.position = 'absolute';
+            popup.style.zIndex = '1500';
+            popup.style.width = options.width === 'auto' ? '100%' : options.width;
+            popup.style.height = options.height;
+            if (options.enableRtl) {
+                popup.classList.add('e-rtl');
+            }
+        },
+
+        showHideBackstagePopup: function (options) {
+            var inst = instance(options.dataId);
+            var popup = document.getElementById(options.ID + '_backstagepopup');
+            if (!popup) {
+                return;
+            }
+            popup.style.display = options.isShowPopup ? 'block' : 'none';
+            popup.classList.toggle('e-popup-open', options.isShowPopup);
+            popup.classList.toggle('e-popup-close', !options.isShowPopup);
+            if (!options.isShowPopup) {
+                unlisten(inst, 'backstage');
+                return;
+            }
+            var button = document.getElementById(options.ID + '_backstage');
+            listen(inst, 'backstage', 'mousedown', function (e) {
+                if (popup.contains(e.target) || (button && button.contains(e.target))) {
+                    return;
+                }
+                popup.style.display = 'none';
+                popup.classList.remove('e-popup-open');
+                popup.classList.add('e-popup-close');
+                unlisten(inst, 'backstage');
+                if (inst.dotNetRef) {
+                    inst.dotNetRef.invokeMethodAsync('UpdateBackstageClosingState');
+                }
+            });
+        },
+
+        createGalleryPopup: function (options) {
+            var popup = document.getElementById(options.itemId + '_popupContainer');
+            if (!popup) {
+                return;
+            }
+            popup.style.position = 'absolute';
+            popup.style.zIndex = '1000';
+            popup.style.background = '#fff';
+            popup.style.border = '1px solid #ccc';
+            popup.style.width = options.popupWidth;
+            popup.style.height = options.popupHeight;
+            popup.style.overflow = 'auto';
+        },
+
+        showHideGalleryPopup: function (options) {
+            var popup = document.getElementById(options.itemId + '_popupContainer');
+            if (popup) {
+                popup.style.display = popup.style.display === 'none' ? 'block' : 'none';
+            }
+        },
+
+        switchGalleryItems: function (options) {
+            // All gallery items stay in place; the bar wraps them by CSS.
+            instance(options.dataId).props.activeLayout = options.activeLayout;
+        },
+
+        bindOrUnbindOverflowClick: function (options) {
+            var inst = instance(options.dataId);
+            var key = 'overflow:' + options.targetId;
+            if (options.shouldRemoveListener) {
+                unlisten(inst, key);
+                return;
+            }
+            listen(inst, key, 'mousedown', function (e) {
+                var popup = document.getElementById(options.popupId);
+                // The drop-down button and its popup share one wrapper.
+                var wrapper = popup && popup.parentElement;
+                if (!popup || (wrapper && wrapper.contains(e.target))) {
+                    return;
+                }
+                unlisten(inst, key);
+                if (inst.dotNetRef) {
+                    inst.dotNetRef.invokeMethodAsync('UpdateDropdownPopupClosingState', options.targetId);
+                }
+            });
+        },
+
+        bindOrUnbindOverflowKeyDown: function (options) {
+            var inst = instance(options.dataId);
+            if (options.shouldRemoveListener) {
+                unlisten(inst, 'popupkeys');
+                return;
+            }
+            listen(inst, 'popupkeys', 'keydown', function (e) {
+                if (e.key !== 'Escape' || !options.isFilemenu || !inst.element) {
+                    return;
+                }
+                var button = document.getElementById(inst.element.id + '_filemenu');
+                if (button) {
+                    button.click();
+                }
+            });
+        },
+
+        destroy: function (dataId) {
+            var inst = instances[dataId];
+            if (!inst) {
+                return;
+            }
+            removeKeyTips(inst);
+            inst.listeners.slice().forEach(function (l) { unlisten(inst, l.key); });
+            delete instances[dataId];
+        }
+    };
+})();

@@ -1,0 +1,159 @@
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.Ribbon;
+
+namespace Components.Tests;
+
+public class RibbonTests : BunitContext
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
+
+    private readonly List<string> clicks = new();
+
+    public RibbonTests()
+    {
+        Services.AddSyncfusionBlazor();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        SetRendererInfo(new RendererInfo("Server", isInteractive: true));
+    }
+
+    /// <summary>A component of type T with the given parameters and child content.</summary>
+    private static RenderFragment Node<T>(RenderFragment? child, params (string Name, object Value)[] parameters) where T : IComponent => builder =>
+    {
+        builder.OpenComponent<T>(0);
+        foreach (var (name, value) in parameters)
+        {
+            builder.AddComponentParameter(1, name, value);
+        }
+        if (child != null)
+        {
+            builder.AddComponentParameter(2, "ChildContent", child);
+        }
+        builder.CloseComponent();
+    };
+
+    private static RenderFragment Many(params RenderFragment[] parts) => builder =>
+    {
+        foreach (RenderFragment part in parts)
+        {
+            builder.AddContent(0, part);
+        }
+    };
+
+    private RenderFragment Button(string id, string text) =>
+        Node<RibbonItem>(
+            Node<RibbonButtonSettings>(null, ("Content", text), ("Clicked", EventCallback.Factory.Create<MouseEventArgs>(this, () => clicks.Add(id)))),
+            ("ID", id), ("Type", RibbonItemType.Button));
+
+    private static RenderFragment Group(string id, string header, params RenderFragment[] items) =>
+        Node<RibbonGroup>(Node<RibbonCollections>(Node<RibbonCollection>(Node<RibbonItems>(Many(items)), ("ID", id + "_col"))), ("ID", id), ("HeaderText", header));
+
+    private static RenderFragment Tab(string id, string header, params RenderFragment[] groups) =>
+        Node<RibbonTab>(Node<RibbonGroups>(Many(groups)), ("ID", id), ("HeaderText", header));
+
+    private IRenderedComponent<SfRibbon> RenderRibbon(Action<ComponentParameterCollectionBuilder<SfRibbon>>? parameters = null)
+    {
+        RenderFragment tree = Node<RibbonTabs>(Many(
+            Tab("home", "Home", Group("clipboard", "Clipboard", Button("paste", "Paste"), Button("copy", "Copy"))),
+            Tab("insert", "Insert", Group("tables", "Tables", Button("table", "Table")))));
+        var ribbon = Render<SfRibbon>(p =>
+        {
+            p.Add(r => r.ID, "rb").AddChildContent(tree);
+            parameters?.Invoke(p);
+        });
+        // Loading ends after the first layout pass.
+        ribbon.WaitForState(() => !ribbon.Instance.IsLoading, Wait);
+        return ribbon;
+    }
+
+    [Fact]
+    public void The_tree_renders_tabs_groups_and_items_and_a_button_item_raises_its_click()
+    {
+        var ribbon = RenderRibbon();
+
+        Assert.Equal(new[] { "Home", "Insert" }, ribbon.FindAll(".e-toolbar-item").Select(h => h.TextContent.Trim()));
+        Assert.Equal("Clipboard", ribbon.Find("#clipboard_header").TextContent.Trim());
+        Assert.Equal(2, ribbon.FindAll("#clipboard_col .e-ribbon-item").Count);
+        // Two items stacked in a Column group cannot be large.
+        Assert.Contains("e-ribbon-medium-item", ribbon.Find("#paste_container").ClassName);
+        Assert.Empty(ribbon.FindAll("#tables"));
+
+        ribbon.Find("button#copy").Click();
+
+        Assert.Equal(new[] { "copy" }, clicks);
+    }
+
+    [Fact]
+    public void Selecting_a_tab_raises_the_tab_events_and_shows_its_groups()
+    {
+        var events = new List<string>();
+        var ribbon = RenderRibbon(p => p
+            .Add(r => r.TabSelecting, args => events.Add($"selecting {args.PreviousIndex}->{args.SelectedIndex}"))
+            .Add(r => r.TabSelected, args => events.Add($"selected {args.PreviousIndex}->{args.SelectedIndex}")));
+
+        ribbon.Find("#e-item-insert").Click();
+
+        ribbon.WaitForAssertion(() => Assert.NotNull(ribbon.Find("#tables")), Wait);
+        Assert.Equal(new[] { "selecting 0->1", "selected 0->1" }, events);
+        Assert.Equal(1, ribbon.Instance.SelectedTab);
+        Assert.Empty(ribbon.FindAll("#clipboard"));
+        Assert.Equal("Table", ribbon.Find("button#table").TextContent.Trim());
+    }
+
+    [Fact]
+    public void The_layout_switcher_toggles_between_classic_and_simplified()
+    {
+        var layouts = new List<RibbonLayout>();
+        var ribbon = RenderRibbon(p => p.Add(r => r.ActiveLayoutChanged, layout => layouts.Add(layout)));
+        Assert.NotEmpty(ribbon.FindAll("#clipboard_header"));
+
+        ribbon.Find("#rb_tab_collapsebutton").Click();
+
+        ribbon.WaitForAssertion(() => Assert.Contains("e-ribbon-simplified-mode", ribbon.Find("#rb").ClassName), Wait);
+        Assert.Equal(new[] { RibbonLayout.Simplified }, layouts);
+        // The simplified layout drops the group headers and shows every item at most medium.
+        Assert.Empty(ribbon.FindAll("#clipboard_header"));
+        Assert.Contains("e-ribbon-simplified-group", ribbon.Find("#clipboard_container").ClassName);
+
+        ribbon.WaitForState(() => !ribbon.Instance.IsLoading, Wait);
+        ribbon.Find("#rb_tab_collapsebutton").Click();
+
+        ribbon.WaitForAssertion(() => Assert.DoesNotContain("e-ribbon-simplified-mode", ribbon.Find("#rb").ClassName), Wait);
+        Assert.Equal(new[] { RibbonLayout.Simplified, RibbonLayout.Classic }, layouts);
+        Assert.NotEmpty(ribbon.FindAll("#clipboard_header"));
+    }
+
+    [Fact]
+    public void Items_are_added_disabled_enabled_and_removed_through_the_public_calls()
+    {
+        var ribbon = RenderRibbon();
+        var ribbonInstance = ribbon.Instance;
+        var cutItem = new RibbonItem { ID = "cut", Type = RibbonItemType.Button, ButtonSettings = new RibbonButtonSettings { Content = "Cut" } };
+
+        ribbon.InvokeAsync(() => ribbonInstance.AddItem(cutItem, "clipboard_col", "paste", isAfter: true));
+        ribbon.Render();
+
+        Assert.Equal(new[] { "paste_container", "cut_container", "copy_container" }, ribbon.FindAll("#clipboard_col .e-ribbon-item").Select(e => e.Id));
+        Assert.Same(cutItem, ribbonInstance.GetItem("cut"));
+
+        ribbon.InvokeAsync(() => ribbonInstance.DisableItem("paste"));
+        ribbon.Render();
+        Assert.True(ribbon.Find("button#paste").HasAttribute("disabled"));
+        Assert.Contains("e-disabled", ribbon.Find("#paste_container").ClassName);
+
+        ribbon.InvokeAsync(() => ribbonInstance.EnableItem("paste"));
+        ribbon.Render();
+        Assert.False(ribbon.Find("button#paste").HasAttribute("disabled"));
+
+        ribbon.InvokeAsync(() => ribbonInstance.RemoveItem("cut"));
+        ribbon.Render();
+        Assert.Empty(ribbon.FindAll("#cut_container"));
+        Assert.Null(ribbonInstance.GetItem("cut"));
+        // An unknown collection is ignored.
+        ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "lost" }, "nowhere"));
+        Assert.Null(ribbonInstance.GetItem("lost"));
+    }
+}
