@@ -166,4 +166,14 @@ public class BackendEndpointsTests : IClassFixture<BackendFactory>
         Assert.Equal(HttpStatusCode.InternalServerError, problem.StatusCode);
         Assert.False(await client.GetFromJsonAsync<bool>($"communicationinfo/portlost/{clientId}"));
     }
+
+    [Fact]
+    public async Task DriverNotConnected_IsNotAliveAndReadsFail()
+    {
+        string clientId = Guid.NewGuid().ToString("N");
+        Assert.True(await client.GetFromJsonAsync<bool>($"ncp/setncp/{clientId}/{NCPTYPE.Quadro_NCP}"));
+        Assert.False(await client.GetFromJsonAsync<bool>($"communicationinfo/communicationalive/{clientId}"));
+        var problem = await client.GetAsync($"evaluationoptions/getbuiltintest/{clientId}");
+        Assert.Equal(HttpStatusCode.InternalServerError, problem.StatusCode);
+    }
 }
