@@ -55,7 +55,7 @@ namespace Syncfusion.Blazor.InteractiveChat
 			}
 			else
 			{
-				this.currentResponse = response;
+				this.currentResponse = htmlResponse;
 				// Handle streaming mode specifically
 				if (EnableStreaming && htmlResponse != null && !this.startStreaming)
 				{

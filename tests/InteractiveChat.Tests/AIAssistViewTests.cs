@@ -2,7 +2,8 @@
  * Tests of 003's AI assist view as the front end's AI chat uses it: a prompt typed in the editor
  * (reported by the browser script through UpdateFooterState) and sent with Enter raises
  * PromptRequested, and the handler's Markdown response is shown as HTML; an empty prompt is not
- * sent; a second view declared in AssistViews gets its own header tab and content. The browser
+ * sent; a second view declared in AssistViews gets its own header tab, which shows its content
+ * when clicked. The browser
  * side is absent (bunit's loose JS interop), as the component's interop calls allow.
  */
 using Bunit;
@@ -80,6 +81,40 @@ namespace InteractiveChat.Tests
 
             Assert.Empty(prompts);
             Assert.Empty(cut.FindAll(".e-prompt-container"));
+        }
+
+        [Fact]
+        public void SecondViewGetsAHeaderTabThatShowsItsContent()
+        {
+            int activeView = -1;
+            var cut = Render<SfAIAssistView>(parameters => parameters
+                .Add(p => p.ID, "chat")
+                .Add(p => p.ActiveViewChanged, (int view) => activeView = view)
+                .Add(p => p.ChildContent, (RenderFragment)(views =>
+                {
+                    views.OpenComponent<AssistViews>(0);
+                    views.AddAttribute(1, "ChildContent", (RenderFragment)(view =>
+                    {
+                        view.OpenComponent<AssistView>(2);
+                        view.AddAttribute(3, "Header", "Chat");
+                        view.CloseComponent();
+                        view.OpenComponent<CustomView>(4);
+                        view.AddAttribute(5, "Header", "Notes");
+                        view.AddAttribute(6, "ViewTemplate", (RenderFragment)(content => content.AddMarkupContent(7, "<p class=\"notes\">Saved notes</p>")));
+                        view.CloseComponent();
+                    }));
+                    views.CloseComponent();
+                })));
+
+            var tabs = cut.FindAll(".e-view-header .e-toolbar-item");
+            Assert.Equal(new[] { "Chat", "Notes" }, tabs.Select(tab => tab.TextContent.Trim()));
+            Assert.Empty(cut.FindAll(".notes"));
+
+            cut.Find(".e-custom-view-header button").Click();
+
+            Assert.Equal(1, activeView);
+            Assert.Equal("Saved notes", cut.Find(".e-custom-view .notes").TextContent);
+            Assert.Empty(cut.FindAll(".e-assist-textarea"));
         }
     }
 }
