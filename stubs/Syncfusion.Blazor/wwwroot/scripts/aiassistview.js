@@ -248,15 +248,16 @@ window.sfBlazor.AIAssistView = (function () {
         },
 
         speakText: function (data) {
+            // The component's property names arrive camel-cased (the interop's JSON naming).
             if (!window.speechSynthesis) { return; }
             var inst = instances[data.dataId];
-            var utterance = new SpeechSynthesisUtterance(textOf(data.InputText));
-            utterance.lang = data.Language;
-            utterance.pitch = data.SpeechPitch;
-            utterance.rate = data.SpeechRate;
-            utterance.volume = data.Volume;
-            if (data.Voice) {
-                var voice = window.speechSynthesis.getVoices().filter(function (v) { return v.name === data.Voice; })[0];
+            var utterance = new SpeechSynthesisUtterance(textOf(data.inputText));
+            utterance.lang = data.language;
+            utterance.pitch = data.speechPitch;
+            utterance.rate = data.speechRate;
+            utterance.volume = data.volume;
+            if (data.voice) {
+                var voice = window.speechSynthesis.getVoices().filter(function (v) { return v.name === data.voice; })[0];
                 if (voice) { utterance.voice = voice; }
             }
             utterance.onend = function () {
