@@ -4,7 +4,7 @@
  * the assistant makes: the WordPress REST search (GET wp-json/wp/v2/search?search=...&per_page=N,
  * a JSON array of title and url) and a plain GET of each page, whose text sits in <main>. A page
  * matches a search when every word of it is in the page's title or text, as WordPress searches.
- * Start: dotnet run --project stubs/SiteSearchStandIn (listens on http://127.0.0.1:5200); the back
+ * Start: dotnet run --project stubs/SiteSearchStandIn (listens on http://127.0.0.1:5400); the back
  * end's setting SiteSearch:BaseAddress points at it.
  */
 var builder = WebApplication.CreateBuilder(args);

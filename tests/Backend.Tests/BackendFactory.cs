@@ -35,7 +35,7 @@ public class BackendFactory : WebApplicationFactory<Program>
 /// </summary>
 public class SiteStandInHandler : HttpMessageHandler
 {
-    public const string BaseAddress = "http://127.0.0.1:5200/";
+    public const string BaseAddress = "http://127.0.0.1:5400/";
 
     protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
