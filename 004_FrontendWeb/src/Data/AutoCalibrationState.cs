@@ -18,7 +18,7 @@ public class AutoCalibrationState {
 
     public bool AutoCalibrationCanceledbyUser { get; set; } = false;
 
-    private static AutoCalibrationStateEnums currentState = AutoCalibrationStateEnums.Invalid;
+    private static AutoCalibrationStateEnums currentState = AutoCalibrationStateEnums.NotInitialized;
     public AutoCalibrationStateEnums CurrentState {
         get { return currentState; }
         set {
@@ -29,7 +29,7 @@ public class AutoCalibrationState {
                 this.AutoCalibrationDataChanged?.Invoke(this, value);
             }
             else {
-                currentState = AutoCalibrationStateEnums.Invalid;
+                currentState = AutoCalibrationStateEnums.NotInitialized;
             }
         }
     }

@@ -66,7 +66,7 @@ internal sealed class ConnectionAutoConnector {
         // If this client is already connected there is nothing left to establish.
         // Otherwise add an empty record for it.
         if (this.managerConnectionInformation.IsConnectionInformationExist(clientId) &&
-            this.managerConnectionInformation.Dic[clientId].ConnectionStatus == STATUS.CONNECTED) {
+            this.managerConnectionInformation.Dic[clientId].ConnectionStatus == STATUS.StatusOk) {
             return true;
         }
         if (!this.managerConnectionInformation.IsConnectionInformationExist(clientId)) {
@@ -81,9 +81,9 @@ internal sealed class ConnectionAutoConnector {
 
         // In emulation mode with no listed device, try the emulator's port.
         if (devicesInfoList.Count == 0 && config.EmulationMode == 1) {
-            bool emulationConnected = await TryNcpAsync(clientId, NCPTYPE.EmulationNCP, EmulationPort);
+            bool emulationConnected = await TryNcpAsync(clientId, NCPTYPE.Emulation_Quadro_NCP, EmulationPort);
             if (emulationConnected) {
-                await CompleteConnectionAsync(clientId, NCPTYPE.EmulationNCP, EmulationPort);
+                await CompleteConnectionAsync(clientId, NCPTYPE.Emulation_Quadro_NCP, EmulationPort);
                 return true;
             }
 
@@ -100,18 +100,18 @@ internal sealed class ConnectionAutoConnector {
         DeviceInfoModel deviceInfo = devicesInfoList[0];
 
         string port = deviceInfo.Port;
-        bool connectedWithEncoderNCP = await TryNcpAsync(clientId, NCPTYPE.EncoderNCP, port);
+        bool connectedWithEncoderNCP = await TryNcpAsync(clientId, NCPTYPE.TELTANOR_NCP, port);
         if (connectedWithEncoderNCP) {
-            await CompleteConnectionAsync(clientId, NCPTYPE.EncoderNCP, port);
+            await CompleteConnectionAsync(clientId, NCPTYPE.TELTANOR_NCP, port);
             return true;
         }
 
         // Drops the failed EncoderNCP attempt before the coordinator is tried on the same port.
         await this.ncpClient.DisconnectAsync(clientId);
 
-        bool connectedWithCoordinator = await TryNcpAsync(clientId, NCPTYPE.EncoderNCPCoordinator, port);
+        bool connectedWithCoordinator = await TryNcpAsync(clientId, NCPTYPE.Quadro_NCP, port);
         if (connectedWithCoordinator) {
-            await CompleteConnectionAsync(clientId, NCPTYPE.EncoderNCPCoordinator, port);
+            await CompleteConnectionAsync(clientId, NCPTYPE.Quadro_NCP, port);
             return true;
         }
 
@@ -130,7 +130,7 @@ internal sealed class ConnectionAutoConnector {
             return false;
 
         // The emulator has no communication leg to check.
-        if (ncpType == NCPTYPE.EmulationNCP)
+        if (ncpType == NCPTYPE.Emulation_Quadro_NCP)
             return true;
 
         CommunicationModel communicationInfo = await this.communicationClient.GetCommunicationInfoAsync(clientId);
@@ -143,7 +143,7 @@ internal sealed class ConnectionAutoConnector {
         // GetOrAdd covers a record that is missing at this point, so the status, NCP name and port
         // are still written.
         ConnectionInformationModel connectionInfo = this.managerConnectionInformation.GetOrAdd(clientId);
-        connectionInfo.ConnectionStatus = STATUS.CONNECTED;
+        connectionInfo.ConnectionStatus = STATUS.StatusOk;
         connectionInfo.NCPstr = ncpName;
         connectionInfo.Portstr = port;
 

@@ -30,7 +30,7 @@ namespace Frontend.Web.Components.Pages
 		{
 			logger.Debug(MethodBase.GetCurrentMethod()?.Name);
 
-			int imageSizeConstNum = Convert.ToInt32(imageSizeConst);
+			int imageSizeConstNum = Convert.ToInt32(imageSizeConst ?? "1");
 
 			// Integer division: with "2", 174/2 = 87 and 221/2 = 110, since 110.5 is truncated.
 			imageWidthStr = (contactImageWidth / imageSizeConstNum).ToString();

@@ -14,8 +14,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.JSInterop;
 using NLog;
-using Shared.Definitions;
-using Shared.Helpers;
 using Shared.Records;
 using Syncfusion.Blazor.Popups;
 using System;
@@ -207,14 +205,14 @@ namespace Frontend.Web.Components.Pages
          }
 
 		/// <summary>
-		/// Returns the last write time of the file named after the Program assembly with ".exe", in
-		/// the executing assembly's folder.
+		/// Returns the last write time of the program file named after the Program assembly (with
+		/// ".exe" on Windows), in the executing assembly's folder.
 		/// </summary>
 		public static DateTime GetBuildDate()
 		{
 			var assembly = typeof(Program).Assembly;
 			var location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) ?? "";
-			var dllPath = Path.Combine(location, assembly.GetName().Name + ".exe");
+			var dllPath = Path.Combine(location, assembly.GetName().Name + (OperatingSystem.IsWindows() ? ".exe" : ""));
 			var dateTime = File.GetLastWriteTime(dllPath);
 			return dateTime;
 		}

@@ -541,7 +541,7 @@ public class Calibration : ComponentBase, IDisposable
         __builder.AddComponentParameter(169, "IsModal", true);
         __builder.AddComponentParameter(170, "ShowCloseIcon", true);
         __builder.AddComponentParameter(171, "AllowDragging", false);
-        __builder.AddComponentParameter(172, "Closed", "OnOptionsDialogClosed");
+        __builder.AddComponentParameter(172, "Closed", EventCallback.Factory.Create<Syncfusion.Blazor.Popups.CloseEventArgs>(this, OnOptionsDialogClosed));
         __builder.AddComponentParameter(173, "CssClass", "calibration-options-dialog");
         __builder.AddAttribute(174, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) =>
         {
@@ -722,7 +722,7 @@ public class Calibration : ComponentBase, IDisposable
     {
         // Reset the state left by a previous component instance, if any
         AutoCalibrationState.AutoCalibrationCanceledbyUser = false;
-        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.WaitingForStart;
+        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.Start;
         // Both subscriptions are removed in Dispose; without that, a disposed page would keep
         // receiving stage changes and Options requests.
         AutoCalibrationState.AutoCalibrationDataChanged += AutoCalibrationStateHasChanged;
@@ -943,7 +943,7 @@ public class Calibration : ComponentBase, IDisposable
         offsetsParameterModelListBefore = await AutoCalibrationClient.GetOffsetParametersListAsync(ClientID);
         caamaaParameterModelListBefore = await AutoCalibrationClient.GetCaaMaaParametersListAsync(ClientID);
 
-        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.AutoCalibrationStarted;
+        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.RunAutoCalibration;
         await InvokeAsync(StateHasChanged);
     }
 
@@ -966,10 +966,10 @@ public class Calibration : ComponentBase, IDisposable
     private async Task OnReturnFromError()
     {
         hasError = false;
-        ToastNotification.ClearAllOpenedToast(clearAll: true);
-        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.WaitingForStart;
+        ToastNotification.ClearAllOpenedToast(true);
+        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.Start;
 
-        await SyncUi(Shared.Enums.AutoCalibrationStateEnums.WaitingForStart);
+        await SyncUi(Shared.Enums.AutoCalibrationStateEnums.Start);
     }
 
     /// <summary>
@@ -978,14 +978,14 @@ public class Calibration : ComponentBase, IDisposable
     /// </summary>
     private async Task OnRecalibrate()
     {
-        ToastNotification.ClearAllOpenedToast(clearAll: true);
+        ToastNotification.ClearAllOpenedToast(true);
         offsetsResults = null;
         caamaaResults = null;
         finishBlinkTimer?.Dispose();
         isFinishBlinkDone = false;
-        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.WaitingForStart;
+        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.Start;
 
-        await SyncUi(Shared.Enums.AutoCalibrationStateEnums.WaitingForStart);
+        await SyncUi(Shared.Enums.AutoCalibrationStateEnums.Start);
     }
 
 
@@ -997,10 +997,10 @@ public class Calibration : ComponentBase, IDisposable
     /// </summary>
     private async Task OnButtonStop()
     {
-        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.WaitingForStart;
+        AutoCalibrationState.CurrentState = Shared.Enums.AutoCalibrationStateEnums.Start;
         AutoCalibrationState.AutoCalibrationCanceledbyUser = true;
         // Reset UI immediately
-        await SyncUi(Shared.Enums.AutoCalibrationStateEnums.WaitingForStart);
+        await SyncUi(Shared.Enums.AutoCalibrationStateEnums.Start);
 
         // Stop any calibration step still running and reset the software.
         try { await AutoCalibrationClient.CancelCalibrationStepAsync(ClientID); }
@@ -1028,7 +1028,7 @@ public class Calibration : ComponentBase, IDisposable
     {
         // The wait loop of the running step keeps executing after a user stop; do not let it
         // overwrite the reset UI that OnButtonStop has already applied.
-        if (AutoCalibrationState.AutoCalibrationCanceledbyUser && value != Shared.Enums.AutoCalibrationStateEnums.WaitingForStart)
+        if (AutoCalibrationState.AutoCalibrationCanceledbyUser && value != Shared.Enums.AutoCalibrationStateEnums.Start)
             return;
         await SyncUi(value);
         await InvokeAsync(StateHasChanged);
@@ -1097,7 +1097,7 @@ public class Calibration : ComponentBase, IDisposable
         {
             // Shared reset target for start-up, stop, error return and recalibrate. It also ends
             // the idle monitor and its warning.
-            case Shared.Enums.AutoCalibrationStateEnums.WaitingForStart:
+            case Shared.Enums.AutoCalibrationStateEnums.Start:
                 StopRotationMonitor();
                 currentStageIndex = 0;
                 calibrationMessage = startingMessage;
@@ -1110,16 +1110,16 @@ public class Calibration : ComponentBase, IDisposable
             // Leaves the start message in place and only swaps the image and buttons. Then it
             // jumps to the first jitter stage through SetCalibrationState so the cancel check
             // applies.
-            case Shared.Enums.AutoCalibrationStateEnums.AutoCalibrationStarted:
+            case Shared.Enums.AutoCalibrationStateEnums.RunAutoCalibration:
                 currentStageIndex = 1;
                 isStartDisabled = true;
                 isStopDisabled = false;
                 srcImage = calibratingImage;
-                SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.FineJitterCalibration);
+                SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.FineJitterTest);
                 break;
 
             #region Jitter
-            case Shared.Enums.AutoCalibrationStateEnums.FineJitterCalibration:
+            case Shared.Enums.AutoCalibrationStateEnums.FineJitterTest:
                 var value1 = AutoCalibrationState;
                 // Jitter stages run Fine, Medium, Coarse, then hand over to Fine amplitude; all
                 // three keep stage index 1.
@@ -1127,27 +1127,27 @@ public class Calibration : ComponentBase, IDisposable
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
-                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.MediumJitterCalibration);
+                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.MediumJitterTest);
                     else
                         await ShowErrorToast("Fine Jitter Test Failed");
                 }
 
                 break;
 
-            case Shared.Enums.AutoCalibrationStateEnums.MediumJitterCalibration:
+            case Shared.Enums.AutoCalibrationStateEnums.MediumJitterTest:
                 var value2 = AutoCalibrationState;
                 value2.AutoCalibrationModel = await AutoCalibrationClient.GetMediumJitterAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
-                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.CoarseJitterCalibration);
+                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.CoarseJitterTest);
                     else
                         await ShowErrorToast("Medium Jitter Test Failed");
                 }
 
                 break;
 
-            case Shared.Enums.AutoCalibrationStateEnums.CoarseJitterCalibration:
+            case Shared.Enums.AutoCalibrationStateEnums.CoarseJitterTest:
                 var value3 = AutoCalibrationState;
                 value3.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseJitterAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
@@ -1245,7 +1245,7 @@ public class Calibration : ComponentBase, IDisposable
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
-                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.CaaMaaCalibration);
+                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.CaaMaa);
                     else
                         await ShowErrorToast("Coarse Offsets Calibration Failed");
                 }
@@ -1255,7 +1255,7 @@ public class Calibration : ComponentBase, IDisposable
             #region CAA
 
             // The last measuring stage, shown at index 4; success leads to CalibrationSucceeded.
-            case Shared.Enums.AutoCalibrationStateEnums.CaaMaaCalibration:
+            case Shared.Enums.AutoCalibrationStateEnums.CaaMaa:
                 currentStageIndex = 4;
 
                 var value10 = AutoCalibrationState;
@@ -1263,7 +1263,7 @@ public class Calibration : ComponentBase, IDisposable
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
-                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.CalibrationSucceeded);
+                        SetCalibrationState(Shared.Enums.AutoCalibrationStateEnums.Results);
                     else
                         await ShowErrorToast("CAA/MAA Calibration Failed");
                 }
@@ -1274,7 +1274,7 @@ public class Calibration : ComponentBase, IDisposable
             // results view at index 5 and starts the two-second finish blink. Task.Yield lets that
             // render go out before the success toast, the success flags, the notification and the
             // encoder software reset that follow.
-            case Shared.Enums.AutoCalibrationStateEnums.CalibrationSucceeded:
+            case Shared.Enums.AutoCalibrationStateEnums.Results:
                 StopRotationMonitor();
                 currentStageIndex = 4;
                 await InvokeAsync(StateHasChanged);
@@ -1503,7 +1503,7 @@ public class Calibration : ComponentBase, IDisposable
             return;
 
         rotationWarningVisible = false;
-        ToastNotification.ClearAllOpenedToast(clearAll: true);
+        ToastNotification.ClearAllOpenedToast(true);
     }
 
     /// <summary>
@@ -1595,7 +1595,7 @@ public class Calibration : ComponentBase, IDisposable
         rotationMonitorTimer = null;
         AutoCalibrationState.AutoCalibrationDataChanged -= AutoCalibrationStateHasChanged;
         EventNotification.OpenChartOptions -= HandleOpenOptions;
-        ToastNotification.ClearAllOpenedToast(clearAll: true);
+        ToastNotification.ClearAllOpenedToast(true);
         if (!string.IsNullOrWhiteSpace(ClientID))
         {
             EventNotification.NotifyOn_HideBackButton(new PairRecord<string>() { Id = ClientID, Data = "Calibration" });

@@ -173,8 +173,8 @@ namespace Frontend.Web.Components.Pages.Calibration
         /// Offsets count as calculated once the server phase reaches Review, Applying or Completed.
         /// A null status, Idle or Sampling gives false.
         /// </summary>
-        private bool OffsetsCalculated => offsets?.Phase is ManualCalibrationPhase.Review
-            or ManualCalibrationPhase.Applying or ManualCalibrationPhase.Completed;
+        private bool OffsetsCalculated => offsets?.Phase is ManualCalibrationPhase.Calculated
+            or ManualCalibrationPhase.Applying or ManualCalibrationPhase.Applied;
 
         /// <summary>
         /// Drives the disabled state of the samples dropdown and of the Start and Stop buttons, and
@@ -215,8 +215,8 @@ namespace Frontend.Web.Components.Pages.Calibration
             var radius = Math.Abs(channel.MaxRadiusMv);
             var offset = channel.Channel switch
             {
-                ChannelType.Signal1 => 100.0,
-                ChannelType.Signal2 => 200.0,
+                ChannelType.Fine => 100.0,
+                ChannelType.Medium => 200.0,
                 _ => 300.0,
             };
 
@@ -228,8 +228,8 @@ namespace Frontend.Web.Components.Pages.Calibration
         // The same colour as in the Signal Verification chart's legend.
         private static string ChannelColor(ChannelType channel) => channel switch
         {
-            ChannelType.Signal1 => "#d7df23",
-            ChannelType.Signal2 => "#029993",
+            ChannelType.Fine => "#d7df23",
+            ChannelType.Medium => "#029993",
             _ => "#174450",
         };
 
@@ -532,7 +532,7 @@ namespace Frontend.Web.Components.Pages.Calibration
             // Apply is enabled only once the server reports Review and no save is running. Its
             // label says whether a CAA/MAA stage follows or the page finishes after saving.
             AddButton(builder, 89, "mc-action-button start",
-                offsets?.Phase != ManualCalibrationPhase.Review || busy, OnApplyOffsets,
+                offsets?.Phase != ManualCalibrationPhase.Calculated || busy, OnApplyOffsets,
                 busy ? "Saving data..." : info.CaaStageAvailable ? "CAA / MAA" : "Apply and close");
             // Stop is enabled only while sampling runs.
             AddButton(builder, 96, "mc-action-button stop", !offsetsSampling, OnStopOffsets, "Stop");
@@ -764,10 +764,10 @@ namespace Frontend.Web.Components.Pages.Calibration
             builder.OpenElement(234, "input");
             builder.AddAttribute(235, "type", "radio");
             builder.AddAttribute(236, "name", "mc-range");
-            builder.AddAttribute(237, "checked", caaMode == ManualCalibrationCaaMode.FreeSampling);
+            builder.AddAttribute(237, "checked", caaMode == ManualCalibrationCaaMode.Free);
             builder.AddAttribute(238, "disabled", CaaConfigLocked);
             builder.AddAttribute(239, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this,
-                () => OnCaaModeChanged(ManualCalibrationCaaMode.FreeSampling)));
+                () => OnCaaModeChanged(ManualCalibrationCaaMode.Free)));
             builder.CloseElement();
             builder.AddContent(240, "Free sampling mode");
             builder.CloseElement();
@@ -775,7 +775,7 @@ namespace Frontend.Web.Components.Pages.Calibration
 
             // Free sampling has no fixed point count, so the points row and, further down, the
             // next-position line are hidden.
-            if (caaMode != ManualCalibrationCaaMode.FreeSampling)
+            if (caaMode != ManualCalibrationCaaMode.Free)
             {
                 builder.OpenElement(241, "div");
                 builder.AddAttribute(242, "class", "mc-row");
@@ -842,7 +842,7 @@ namespace Frontend.Web.Components.Pages.Calibration
             builder.AddAttribute(293, "class", "mc-line");
             // With a fixed count this reads, for example, "Sampled 4/12". Before any status
             // exists, the total falls back to the local caaPoints.
-            builder.AddContent(294, caaMode != ManualCalibrationCaaMode.FreeSampling
+            builder.AddContent(294, caaMode != ManualCalibrationCaaMode.Free
                 ? $"Sampled {caa?.Sampled ?? 0}/{caa?.Total ?? caaPoints}"
                 : $"Sampled {caa?.Sampled ?? 0} points");
             builder.CloseElement();
@@ -856,7 +856,7 @@ namespace Frontend.Web.Components.Pages.Calibration
             builder.AddContent(301, " degrees.");
             builder.CloseElement();
 
-            if (caaMode != ManualCalibrationCaaMode.FreeSampling)
+            if (caaMode != ManualCalibrationCaaMode.Free)
             {
                 builder.OpenElement(302, "div");
                 builder.AddAttribute(303, "class", "mc-line");
@@ -946,7 +946,7 @@ namespace Frontend.Web.Components.Pages.Calibration
             // Apply is enabled only in Review and not while saving. Discard is blocked while
             // saving or while sampling runs.
             AddButton(builder, 355, "mc-button primary mc-apply",
-                caa?.Phase != ManualCalibrationPhase.Review || busy, OnApplyCaa,
+                caa?.Phase != ManualCalibrationPhase.Calculated || busy, OnApplyCaa,
                 busy ? "Saving data..." : "Apply and close");
             AddButton(builder, 362, "mc-button", busy || caa?.Phase == ManualCalibrationPhase.Sampling,
                 OnDiscardCaa, "Discard");

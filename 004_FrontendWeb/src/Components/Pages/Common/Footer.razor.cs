@@ -1,8 +1,6 @@
   using System.Threading.Tasks;
-  using Dto.Responses;
   using Frontend.Web.Clients;
   using Frontend.Web.Data;
-  using Frontend.Web.Utilities;
   using Microsoft.AspNetCore.Components;
   using Microsoft.AspNetCore.Components.Rendering;
   using Microsoft.AspNetCore.Components.Routing;

@@ -7,7 +7,7 @@
  * "visible" class to its wrapper. Initialization and disposal send a matching show and hide
  * home-button notification, keyed by this client's instance id.
  */
-using Frontend.Web.Shared.Records;
+using Shared.Records;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

@@ -17,7 +17,6 @@ using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.Cards;
 
 
-[Route("/expandablecard")]
 [SwitchableCard.ServerRenderMode]
 public class SwitchableCard : ComponentBase
 {

@@ -5,7 +5,6 @@
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Data;
-using Frontend.Web.Utils;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Net.Http.Headers;
 using Syncfusion.Blazor.Popups;

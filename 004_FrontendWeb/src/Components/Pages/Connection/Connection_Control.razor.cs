@@ -512,7 +512,7 @@ namespace Frontend.Web.Components.Pages.Connection
 			if (ManagerConnectionInformation.IsConnectionInformationExist(clientId))
 			{
 				// If the encoder has been connected !
-				if (ManagerConnectionInformation.Dic[clientId].ConnectionStatus == STATUS.CONNECTION_OK)
+				if (ManagerConnectionInformation.Dic[clientId].ConnectionStatus == STATUS.StatusOk)
 				{
 					// Restoring an existing connection: the client is marked as having found a
 					// port, so closing a later error dialog does not request Exit.
@@ -612,7 +612,7 @@ namespace Frontend.Web.Components.Pages.Connection
 
 				if (config.EmulationMode == 1)
 				{
-					UIState.CurrentState = UIStateEnums.DALLEREL_UI_EMULATION_MODE;
+					UIState.CurrentState = UIStateEnums.EmulationMode;
 				}
 
 				if (config.EmulationMode == 1 &&
@@ -654,9 +654,9 @@ namespace Frontend.Web.Components.Pages.Connection
 		private NCPTYPE GetNcpType(string port)
 		{
 			if (port == EMULATION_QUADRO_PORT)
-				return NCPTYPE.NCP_DALLEREL_QUADRO_EMULATION;
+				return NCPTYPE.Emulation_Quadro_NCP;
 
-			return NCPTYPE.NCP_AC_SERIAL_PORT;
+			return NCPTYPE.TELTANOR_NCP;
 		}
 
 		/// <summary>
@@ -883,7 +883,7 @@ namespace Frontend.Web.Components.Pages.Connection
 				// restore path in OnInitializedAsync.
 				if (ManagerConnectionInformation.IsConnectionInformationExist(clientId))
 				{
-					ManagerConnectionInformation.Dic[clientId].ConnectionStatus = STATUS.CONNECTION_OK;
+					ManagerConnectionInformation.Dic[clientId].ConnectionStatus = STATUS.StatusOk;
 					ManagerConnectionInformation.Dic[clientId].NCPstr = ncpSelectValue;
 					ManagerConnectionInformation.Dic[clientId].Portstr = portSelectValue;
 				}
@@ -945,7 +945,7 @@ namespace Frontend.Web.Components.Pages.Connection
 			var connect = await NCPClient.ConnectAsync(clientId, port);
 			if (connect)
 			{
-				if (nCPTYPE == NCPTYPE.NCP_DALLEREL_QUADRO_EMULATION)
+				if (nCPTYPE == NCPTYPE.Emulation_Quadro_NCP)
 				{
 					ncpSelectValue = NCPUtilities.GetNcpName(nCPTYPE);
 					return true;

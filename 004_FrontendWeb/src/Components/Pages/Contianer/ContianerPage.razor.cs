@@ -7,7 +7,6 @@
  * act on. Back and Home pass straight through to the parent's callbacks.
  */
 using Frontend.Web.Components.Pages.Calibration;
-using Frontend.Web.Components.Pages.Calibration.Internal;
 using Frontend.Web.Components.Pages.Common;
 using Frontend.Web.Components.Pages.EvaluationOptions;
 using Frontend.Web.Components.Pages.RecordingTool;

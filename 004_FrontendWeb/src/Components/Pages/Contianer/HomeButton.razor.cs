@@ -23,7 +23,7 @@ namespace Frontend.Web.Components.Pages.Contianer
         [Inject]
         private EventNotification EventNotification { get; set; }
 
-        private Position tooltipPosition => Position.TopLeft;
+        private Syncfusion.Blazor.Popups.Position tooltipPosition => Syncfusion.Blazor.Popups.Position.TopLeft;
         /// <summary>
         /// Starts false, so only the style block renders until a matching show event arrives.
         /// </summary>

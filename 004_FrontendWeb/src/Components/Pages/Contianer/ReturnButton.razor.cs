@@ -21,7 +21,7 @@ namespace Frontend.Web.Components.Pages.Contianer
         [Inject]
         private EventNotification EventNotification { get; set; }
 
-        private Position tooltipPosition => Position.TopLeft;
+        private Syncfusion.Blazor.Popups.Position tooltipPosition => Syncfusion.Blazor.Popups.Position.TopLeft;
         /// <summary>
         /// Null or empty means hidden. Any other value is both the tooltip text after "Back to "
         /// and the menu item sent on click.

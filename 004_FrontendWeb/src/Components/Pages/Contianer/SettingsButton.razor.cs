@@ -29,7 +29,7 @@ namespace Frontend.Web.Components.Pages.Contianer
         /// Stored once by an auto-property initialiser, unlike the expression-bodied positions in
         /// the other buttons; the value is the same.
         /// </summary>
-        private Position tooltipPosition { get; } = Position.TopLeft;
+        private Syncfusion.Blazor.Popups.Position tooltipPosition { get; } = Syncfusion.Blazor.Popups.Position.TopLeft;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {

@@ -9,7 +9,6 @@
  */
 #region Using Directives
 using Frontend.Web.Data;
-using Frontend.Web.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Shared.Records;

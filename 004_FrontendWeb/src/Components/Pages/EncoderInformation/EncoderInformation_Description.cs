@@ -15,8 +15,6 @@ using System.Threading.Tasks;
 using Frontend.Web.Clients;
 using Frontend.Web.Components.Pages.Common;
 using Frontend.Web.Data;
-using Frontend.Web.Data.ConfigData;
-using Frontend.Web.Services.ConfigService;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;

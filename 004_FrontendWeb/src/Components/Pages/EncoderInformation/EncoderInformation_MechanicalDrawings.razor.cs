@@ -52,7 +52,7 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
 		/// </summary>
 		protected override async Task OnInitializedAsync()
 		{
-			ToastNotification.ClearAllOpenedToast(clearAlwaysOpenedToast: true);
+			ToastNotification.ClearAllOpenedToast(true);
 
 			// The instance id keys both the Dic lookup and every layout notification, so it must
 			// be read before either.

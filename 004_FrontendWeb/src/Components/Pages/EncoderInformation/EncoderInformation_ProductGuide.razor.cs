@@ -47,7 +47,7 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
 		/// </summary>
 		protected override async Task OnInitializedAsync()
 		{
-			ToastNotification.ClearAllOpenedToast(clearAlwaysOpenedToast: true);
+			ToastNotification.ClearAllOpenedToast(true);
 
 			clientId = (await ClientIdentityProvider.GetAsync()).InstanceId;
 			EventNotification.NotifyOn_HideSettingButton(new Shared.Records.PairRecord<string> { Id = clientId, Data = nameof(EncoderInformation_ProductGuide) });

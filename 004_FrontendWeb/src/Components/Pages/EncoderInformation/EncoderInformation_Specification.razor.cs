@@ -552,7 +552,7 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
         /// </summary>
         private string Communication => protocol switch
         {
-            ProtocolType.SSI => ProtocolType.SSI.ToString(),
+            ProtocolType.SSi => ProtocolType.SSi.ToString(),
             _ => protocol?.ToString() ?? string.Empty
         };
 

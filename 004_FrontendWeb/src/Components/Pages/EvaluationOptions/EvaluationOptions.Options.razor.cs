@@ -4,7 +4,6 @@
  * the stored config as 1 or 0, and finally raises OnChanged.
  */
 using Frontend.Web.Data;
-using Frontend.Web.Services;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.Buttons;
 

@@ -11,7 +11,6 @@
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Components.Pages.Common;
-using Frontend.Web.Components.Pages.Dialog;
 using Frontend.Web.Data;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -256,7 +255,7 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
         /// The protocol shown before the first read completes. A failed read also falls back to
         /// SSI.
         /// </summary>
-        private const Shared.Enums.ProtocolType DefaultProtocol = Shared.Enums.ProtocolType.SSI;
+        private const Shared.Enums.ProtocolType DefaultProtocol = Shared.Enums.ProtocolType.SSi;
         private const bool DefaultBuiltInTestEnabled = false;
 
         // The working frequency choices, in kHz.
@@ -529,8 +528,8 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
                 {
                     // Both the device value and the selection fall back to SSI, so no protocol
                     // change looks pending after a failed read.
-                    deviceProtocol = ProtocolType.SSI;
-                    protocol = ProtocolType.SSI;
+                    deviceProtocol = ProtocolType.SSi;
+                    protocol = ProtocolType.SSi;
                     ShowToast("Protocol read failed.", "e-toast-danger", DefaultToastTimeOut);
                     logger.Error(ex, ClientID + ": Evaluation Options failed to read the protocol.");
                 }
@@ -1105,7 +1104,7 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
         // With BiSS the transmitted word carries an 8-bit header before the resolution bits and
         // a 4-bit trailer after them.
         private int bissHeaderRunBits
-            => protocol == ProtocolType.BiSS3 ? BissHeaderBits : 0;
+            => protocol == ProtocolType.BiSS ? BissHeaderBits : 0;
 
         /// <summary>
         /// An unticked counter contributes nothing, whatever size stays in the box.
@@ -1115,14 +1114,14 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
 
         // With BiSS the build-in test rides in the header's error bit and takes no bit of its own.
         private int builtInTestRunBits
-            => builtInTestEnabled && protocol != ProtocolType.BiSS3 ? BuiltInTestFieldBits : 0;
+            => builtInTestEnabled && protocol != ProtocolType.BiSS ? BuiltInTestFieldBits : 0;
 
         /// <summary>
         /// Together these sum to transmittedBits. For example, SSI at 26 bit with BIT on gives 26 +
         /// 1 = 27, and BiSS at 20 bit with a 12-bit counter gives 8 + 20 + 12 + 4 = 44.
         /// </summary>
         private int bissTrailerRunBits
-            => protocol == ProtocolType.BiSS3 ? BissTrailerBits : 0;
+            => protocol == ProtocolType.BiSS ? BissTrailerBits : 0;
 
         // What the configuration transmits — the count held against the budget.
         private int transmittedBits
@@ -1437,7 +1436,7 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
                 string model = segments[2];
                 char protocolCode = protocol switch
                 {
-                    ProtocolType.BiSS3 => 'I',
+                    ProtocolType.BiSS => 'I',
                     ProtocolType.AqB => 'Q',
                     _ => 'S'
                 };
@@ -1833,8 +1832,8 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
             builder.AddAttribute(21, "type", "radio");
             builder.AddAttribute(22, "name", "evo-protocol");
             builder.AddAttribute(23, "disabled", !protocolEditable);
-            builder.AddAttribute(24, "checked", protocol == ProtocolType.SSI);
-            builder.AddAttribute(25, "onchange", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, () => OnProtocolSelected(ProtocolType.SSI)));
+            builder.AddAttribute(24, "checked", protocol == ProtocolType.SSi);
+            builder.AddAttribute(25, "onchange", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, () => OnProtocolSelected(ProtocolType.SSi)));
             builder.CloseElement();
             builder.AddMarkupContent(27, "<span>SSi</span>");
             builder.CloseElement();
@@ -1845,8 +1844,8 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
             builder.AddAttribute(32, "type", "radio");
             builder.AddAttribute(33, "name", "evo-protocol");
             builder.AddAttribute(34, "disabled", !protocolEditable);
-            builder.AddAttribute(35, "checked", protocol == ProtocolType.BiSS3);
-            builder.AddAttribute(36, "onchange", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, () => OnProtocolSelected(ProtocolType.BiSS3)));
+            builder.AddAttribute(35, "checked", protocol == ProtocolType.BiSS);
+            builder.AddAttribute(36, "onchange", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, () => OnProtocolSelected(ProtocolType.BiSS)));
             builder.CloseElement();
             builder.AddMarkupContent(38, "<span>BiSS</span>");
             builder.CloseElement();

@@ -5,10 +5,9 @@
  */
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using Shared.Interfaces;
 using Shared.Models;
 using Shared.Records;
-using static Shared.Enums;
+using Shared.Enums;
 
 namespace Frontend.Web.Components.Pages.Help
 {

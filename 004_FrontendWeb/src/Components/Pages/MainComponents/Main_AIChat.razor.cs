@@ -11,7 +11,6 @@ using System.Net;
 using System.Text;
 using Frontend.Web.Clients;
 using Frontend.Web.Data;
-using Frontend.Web.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -98,7 +97,7 @@ namespace Frontend.Web.Components.Pages.MainComponents
 			// The tooltip wraps the reset button, which is handed to it as its ChildContent
 			// fragment.
 			builder.OpenComponent<SfTooltip>(6);
-			builder.AddComponentParameter(7, "Position", Position.BottomCenter);
+			builder.AddComponentParameter(7, "Position", Syncfusion.Blazor.Popups.Position.BottomCenter);
 			builder.AddComponentParameter(8, "Content", "Start a new conversation");
 			builder.AddComponentParameter(9, "CssClass", "dallerel-tooltip");
 			builder.AddAttribute(10, "ChildContent", (RenderFragment)(content =>
@@ -188,7 +187,7 @@ namespace Frontend.Web.Components.Pages.MainComponents
 			else
 			{
 				builder.OpenComponent<SfTooltip>(44);
-				builder.AddComponentParameter(45, "Position", Position.LeftCenter);
+				builder.AddComponentParameter(45, "Position", Syncfusion.Blazor.Popups.Position.LeftCenter);
 				builder.AddComponentParameter(46, "Content", "AI Assistant");
 				builder.AddComponentParameter(47, "CssClass", "dallerel-tooltip");
 				builder.AddAttribute(48, "ChildContent", (RenderFragment)(content =>

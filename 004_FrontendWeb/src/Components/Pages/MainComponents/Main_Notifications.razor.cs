@@ -215,7 +215,7 @@ namespace Frontend.Web.Components.Pages.MainComponents
         private static void AddTooltip(RenderTreeBuilder builder, string targetId, string containerId, string title, Action<RenderTreeBuilder> addRows)
         {
             builder.OpenComponent<SfTooltip>(0);
-            builder.AddComponentParameter(1, "Position", Position.BottomCenter);
+            builder.AddComponentParameter(1, "Position", Syncfusion.Blazor.Popups.Position.BottomCenter);
             builder.AddComponentParameter(2, "Target", "#" + targetId);
             builder.AddComponentParameter(3, "WindowCollision", true);
             builder.AddComponentParameter(4, "TargetContainer", "#" + containerId);
@@ -274,9 +274,9 @@ namespace Frontend.Web.Components.Pages.MainComponents
             await FixClientId();
             SetProfile((await ConfigService.LoadAsync()).Profile);
             // The link shows as connected only when a ClientID is known, Dic holds an entry for it
-            // and that entry's status is STATUS.OK. Otherwise the defaults stay: "Not Connected"
+            // and that entry's status is STATUS.StatusOk. Otherwise the defaults stay: "Not Connected"
             // with the port hidden.
-            if (!string.IsNullOrEmpty(ClientID) && ManagerConnectionInformation.Dic.TryGetValue(ClientID, out ConnectionInformationModel? connectionInformation) && connectionInformation.ConnectionStatus == STATUS.OK)
+            if (!string.IsNullOrEmpty(ClientID) && ManagerConnectionInformation.Dic.TryGetValue(ClientID, out ConnectionInformationModel? connectionInformation) && connectionInformation.ConnectionStatus == STATUS.StatusOk)
             {
                 connectionPort = connectionInformation.Portstr ?? "";
                 connectionStyle = showStyle;

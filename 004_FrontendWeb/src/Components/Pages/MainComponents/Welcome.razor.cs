@@ -18,7 +18,7 @@ using Syncfusion.Blazor.Buttons;
 
 namespace Frontend.Web.Components.Pages.MainComponents;
 
-[Route("/welcome"), RenderModeInteractiveServer]
+[RenderModeInteractiveServer]
 public class Welcome : ComponentBase, IDisposable
 {
 	/// <summary>

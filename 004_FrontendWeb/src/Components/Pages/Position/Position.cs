@@ -102,7 +102,7 @@ namespace Frontend.Web.Components.Pages.Position
             builder.AddComponentParameter(24, "IsModal", true);
             builder.AddComponentParameter(25, "ShowCloseIcon", true);
             builder.AddComponentParameter(26, "AllowDragging", false);
-            builder.AddComponentParameter(27, "Closed", "OnSettingsDialogClosed");
+            builder.AddComponentParameter(27, "Closed", EventCallback.Factory.Create<CloseEventArgs>(this, OnSettingsDialogClosed));
             builder.AddComponentParameter(28, "CssClass", "position-settings-dialog");
             builder.AddAttribute(29, "ChildContent", (RenderFragment)(dialogBuilder =>
             {

@@ -147,7 +147,7 @@ public partial class Position_EncoderInformation : ComponentBase, IDisposable
             // read, when there is no encoder information, or after a failed fetch; all of these
             // show blank.
             if (protocol == null) return string.Empty;
-            if (protocol == ProtocolType.SSI) return nameof(ProtocolType.SSI);
+            if (protocol == ProtocolType.SSi) return nameof(ProtocolType.SSi);
             // For any other value, the enum's text form is shown. The null-forgiving operator only
             // silences the nullable warning, because null was already handled above.
             return protocol.ToString()!;

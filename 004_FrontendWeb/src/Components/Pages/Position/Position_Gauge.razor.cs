@@ -597,19 +597,19 @@ namespace Frontend.Web.Components.Pages.Position
         {
             switch (unit)
             {
-                case PositionUnit.degree:
+                case PositionUnit.Degree:
                     endScale360 = 360.0;
                     endScale359 = 359.9;
                     majorTicksInterval = 30.0;
                     minorTicksInterval = 10.0;
                     break;
-                case PositionUnit.mils:
+                case PositionUnit.Mils:
                     endScale360 = 360.0;
                     endScale359 = 359.9;
                     majorTicksInterval = 30.0;
                     minorTicksInterval = 10.0;
                     break;
-                case PositionUnit.counts:
+                case PositionUnit.Counts:
                     endScale360 = 6.28 * 1000 * 1000;
                     endScale359 = 6.278 * 1000 * 1000;
                     majorTicksInterval = 785000;

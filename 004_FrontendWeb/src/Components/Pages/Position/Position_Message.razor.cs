@@ -5,7 +5,6 @@
  * only hides the box. The handlers are attached on init and detached on disposal.
  */
 using Frontend.Web.Data;
-using Frontend.Web.Services;
 
 using Microsoft.AspNetCore.Components;
 

@@ -19,7 +19,6 @@ using Shared.Records;
 using System.ComponentModel.Design;
 using System.Net.Mail;
 using Microsoft.AspNetCore.SignalR;
-using Shared.Contract;
 using Shared.Dtos;
 using Syncfusion.Blazor.Popups;
 

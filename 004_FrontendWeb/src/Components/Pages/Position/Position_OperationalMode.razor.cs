@@ -10,7 +10,6 @@
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Data;
-using Frontend.Web.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Configuration;
@@ -117,7 +116,7 @@ namespace Frontend.Web.Components.Pages.Position
         private string ResolutionText => resolutionBits is > 0 ? $"{resolutionBits} bit" : "N/A";
 
         // Legacy label: green "OK" if (data_valid | error_raised | warning_raised) == 0
-        private bool? DataValid => protocol == ProtocolType.SSI && lastReading is not null
+        private bool? DataValid => protocol == ProtocolType.SSi && lastReading is not null
                                    ? lastReading.Valid && lastReading.ErrorRaised != true && lastReading.WarningRaised != true
                                    : null;
 

@@ -32,7 +32,6 @@ namespace Frontend.Web.Components.Pages.Position;
 /// Syncfusion card component with a toggle switch for enabling/disabling
 /// motor reverse rotation direction on a client manager.
 /// </summary>
-[Route("/expandablecard")]
 [InteractiveServerRenderMode]
 public class Position_ReverseRotation : ComponentBase
 {

@@ -485,15 +485,15 @@ namespace Frontend.Web.Components.Pages.Position
         {
             switch (value)
             {
-                case PositionUnit.Degrees:
+                case PositionUnit.Degree:
                     unitStr = "##.## Degrees";
                     step = 0.01;
                     break;
-                case PositionUnit.Radians:
+                case PositionUnit.Radian:
                     unitStr = "##.## Degrees";
                     step = 0.01;
                     break;
-                case PositionUnit.RadiansRatio:
+                case PositionUnit.MicroRadian:
                     unitStr = "##.# μRadian";
                     step = 0.1;
                     break;

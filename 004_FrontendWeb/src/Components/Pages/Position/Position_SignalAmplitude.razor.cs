@@ -480,8 +480,8 @@ public class Position_SignalAmplitude : ComponentBase, IDisposable
             {
                 // Both values must come from the same attempt, so a positive low with a
                 // non-positive high repeats both requests on the next attempt.
-                double low = await PositionClient.GetSignalAmplitudeMinLimitAsync(clientId, ChannelType.Signal);
-                double high = await PositionClient.GetSignalAmplitudeMaxLimitAsync(clientId, ChannelType.Signal);
+                double low = await PositionClient.GetSignalAmplitudeMinLimitAsync(clientId, ChannelType.Fine);
+                double high = await PositionClient.GetSignalAmplitudeMaxLimitAsync(clientId, ChannelType.Fine);
 
                 if (low > 0 && high > 0)
                 {
@@ -539,7 +539,7 @@ public class Position_SignalAmplitude : ComponentBase, IDisposable
         {
             firstAmplitudeDisplayed = true;
 
-            ToastNotification.ClearAllOpenedToast(force: true);
+            ToastNotification.ClearAllOpenedToast(true);
         }
 
         // InvokeAsync runs the re-render on the component's dispatcher, whichever context raised

@@ -811,7 +811,7 @@ public class Position_UserZeroPosition : ComponentBase, IDisposable
             // The server returns the user zero as counts. It is converted to degrees at the known
             // resolution and stored rounded to whole degrees.
             var positionCount = await PositionClient.GetUZPAsync(ClientID);
-            value = Convert.ToInt32(Utilities.ConvertCountsToPosition(positionCount, resolution, PositionUnit.Degrees));
+            value = Convert.ToInt32(Utilities.ConvertCountsToPosition(positionCount, resolution, PositionUnit.Degree));
             currentUzpPosition = value;
         }
 
@@ -906,7 +906,7 @@ public class Position_UserZeroPosition : ComponentBase, IDisposable
         // value get the two-decimal degrees format and a 0.01 step.
         switch (value)
         {
-            case PositionUnit.Degrees:
+            case PositionUnit.Degree:
                 unitStr = "0.## Degrees";
                 step = 0.01;
                 break;
@@ -914,7 +914,7 @@ public class Position_UserZeroPosition : ComponentBase, IDisposable
                 unitStr = "0.## Degrees";
                 step = 0.01;
                 break;
-            case PositionUnit.Microradian:
+            case PositionUnit.MicroRadian:
                 unitStr = "0.# μRadian";
                 step = 0.1;
                 break;
@@ -989,7 +989,7 @@ public class Position_UserZeroPosition : ComponentBase, IDisposable
             // Current mode shifts the existing zero by the shown position. The stored zero is read
             // fresh from the server rather than taken from currentUzpPosition.
             var uzpPositionCount = await PositionClient.GetUZPAsync(ClientID ?? string.Empty);
-            var uzpCurrentPosition = Utilities.ConvertCountsToPosition(uzpPositionCount, resolution, PositionUnit.Degrees);
+            var uzpCurrentPosition = Utilities.ConvertCountsToPosition(uzpPositionCount, resolution, PositionUnit.Degree);
             // Example: a stored zero of 300° and a shown position of 90° give 390°, which wraps to
             // 30°. The sum is wrapped once and only when it is above 360, so exactly 360° is sent
             // as is.

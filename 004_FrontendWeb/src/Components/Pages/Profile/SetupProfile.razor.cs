@@ -6,7 +6,6 @@
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Data;
-using Frontend.Web.Data.StopWatcher;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using System;

@@ -10,10 +10,7 @@
  * differs.
  */
 using Frontend.Web.Clients;
-using Frontend.Web.Common;
 using Frontend.Web.Data;
-using Frontend.Web.Records;
-using Frontend.Web.ViewModels;
 using Microsoft.AspNetCore.Components;
 using NLog;
 using Shared.Code;
@@ -1006,7 +1003,7 @@ public partial class RecordingTool : IDisposable
         isPollTickRunning = true;
         try
         {
-            await positionReader.ReadPositionAndCountsAsync(resolution, PositionUnit.Degrees);
+            await positionReader.ReadPositionAndCountsAsync(resolution, PositionUnit.Degree);
         }
         catch
         {
@@ -1525,7 +1522,7 @@ public partial class RecordingTool : IDisposable
         try
         {
             var counts = (int)value.Data.Counts;
-            var position = Utilities.ConvertCountsToPosition(counts, resolution, PositionUnit.Degrees);
+            var position = Utilities.ConvertCountsToPosition(counts, resolution, PositionUnit.Degree);
             ManagerPositionAndCount.Dic[ClientID] = new PositionAndCountModel
             {
                 Id = ClientID,
@@ -1573,7 +1570,7 @@ public partial class RecordingTool : IDisposable
 
             var sampleTime = firstSampleTime + sampleInterval * index;
             lastCounts = (int)batch.Counts[index];
-            lastPosition = Utilities.ConvertCountsToPosition(lastCounts, resolution, PositionUnit.Degrees);
+            lastPosition = Utilities.ConvertCountsToPosition(lastCounts, resolution, PositionUnit.Degree);
             recordedSamples.Add((sampleTime.ToString(BATCH_SAMPLE_TIMESTAMP_FORMAT, CultureInfo.InvariantCulture), lastPosition, lastCounts));
         }
 

@@ -7,7 +7,6 @@
  * from the Initial* parameters, then kept locally and sent up through the *Changed callbacks.
  * Dispose removes the same four handlers.
  */
-using Frontend.Web.Components.Pages.Tube;
 using Frontend.Web.Data;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;

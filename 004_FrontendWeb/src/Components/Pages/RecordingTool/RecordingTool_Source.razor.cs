@@ -15,7 +15,6 @@ using System.Linq.Expressions;
 using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.DropDowns;
 using Frontend.Web.Data;
-using Frontend.Web.Components.Pages.Tube;
 
 namespace Frontend.Web.Components.Pages.RecordingTool
 {

@@ -10,10 +10,6 @@
  */
 using System.Diagnostics;
 using Frontend.Web.Components.Pages.Common;
-using Frontend.Web.Components.Pages.Lissajous;
-using Frontend.Web.Components.Pages.PotentiometerCalibration;
-using Frontend.Web.Components.Pages.VseFir.Results.VseElectricAngle;
-using Frontend.Web.Components.Pages.VseFir.Results.VseRadius;
 using Frontend.Web.Clients;
 using Frontend.Web.Data;
 using Microsoft.AspNetCore.Components;

@@ -138,7 +138,7 @@ public class SignalAnalyzer_Potentiometer : ComponentBase
 
     // The channel whose potentiometer this panel steps and saves. Each channel keeps its own current level.
     [Parameter]
-    public ChannelType Channel { get; set; } = ChannelType.FINE;
+    public ChannelType Channel { get; set; } = ChannelType.Fine;
 
     /// <summary>
     /// Only hides the saved Medium readout. Stepping is still governed by Channel alone.
@@ -185,8 +185,8 @@ public class SignalAnalyzer_Potentiometer : ComponentBase
     /// </summary>
     private int SavedLevel(ChannelType channel) => channel switch
     {
-        ChannelType.MEDIUM => info?.Medium ?? 0,
-        ChannelType.COARSE => info?.Coarse ?? 0,
+        ChannelType.Medium => info?.Medium ?? 0,
+        ChannelType.Coarse => info?.Coarse ?? 0,
         _ => info?.Fine ?? 0
     };
 
@@ -352,9 +352,9 @@ public class SignalAnalyzer_Potentiometer : ComponentBase
         {
             // Seeds each working level with its saved value, so no channel shows "Not saved" until
             // it is changed.
-            levels[ChannelType.FINE] = info.Fine;
-            levels[ChannelType.MEDIUM] = info.Medium;
-            levels[ChannelType.COARSE] = info.Coarse;
+            levels[ChannelType.Fine] = info.Fine;
+            levels[ChannelType.Medium] = info.Medium;
+            levels[ChannelType.Coarse] = info.Coarse;
             visible = info.Supported && !info.Hidden;
         }
     }

@@ -865,11 +865,11 @@ public partial class OrderingCodeGenerator : IDisposable
             // empty segments do not double the dashes. Fields coded 12, AB, 3, empty and C, with
             // separators on all but the 3, give P-12-AB3-C.
             var partNumber = family!.Prefix;
-            foreach (var field in family.Fields)
+            foreach (var @field in family.Fields)
             {
-                if (field.Separator && !partNumber.EndsWith('-'))
+                if (@field.Separator && !partNumber.EndsWith('-'))
                     partNumber += "-";
-                partNumber += SegmentCode(field);
+                partNumber += SegmentCode(@field);
             }
             return partNumber.TrimEnd('-');
         }
