@@ -175,8 +175,8 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
 
         /// <summary>
         /// Gate for FilterKeyUpHandler and FilteringAction. InputHandlerAsync sets it when the text
-        /// actually changes, and FilteringAction clears it, so key-ups that do not edit the text,
-        /// such as arrow keys, never start a filter.
+        /// actually changes, and FilterKeyUpHandler and FilteringAction clear it, so key-ups that
+        /// do not edit the text, such as arrow keys, never start a filter.
         /// </summary>
         private bool IsValidFilterAction { get; set; }
 
@@ -766,6 +766,9 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                                 }
                                 break;
                         }
+                        // A text change serves one key-up, as in FilteringAction, so later key-ups
+                        // that edit nothing (arrows, enter) do not open the popup again.
+                        IsValidFilterAction = false;
                     }
                 }
             }

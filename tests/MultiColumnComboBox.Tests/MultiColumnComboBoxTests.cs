@@ -96,10 +96,12 @@ namespace MultiColumnComboBox.Tests
         }
 
         [Fact]
-        public void ArrowKeysPreviewARowAndEnterCommitsIt()
+        public void TypingOpensThePopupArrowsPreviewAndEnterCommitsWithoutReopening()
         {
             var cut = RenderPicker();
-            cut.Find(".e-multicolumn-list-icon").Click();
+            var input = cut.Find("input");
+            input.Input("C");
+            input.KeyUp(new KeyboardEventArgs { Key = "C", Code = "KeyC" });
             cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("tr.e-row").Count));
 
             cut.InvokeAsync(() => cut.Instance.KeyActionHandler(new KeyActions { Action = "down" })).Wait();
@@ -110,6 +112,11 @@ namespace MultiColumnComboBox.Tests
 
             cut.InvokeAsync(() => cut.Instance.KeyActionHandler(new KeyActions { Action = "enter" })).Wait();
             cut.WaitForAssertion(() => Assert.Equal("COM12", value));
+            Assert.Equal("false", cut.Find("input").GetAttribute("aria-expanded"));
+
+            // The enter key's own key-up edits nothing and must not open the popup again.
+            cut.Find("input").KeyUp(new KeyboardEventArgs { Key = "Enter", Code = "Enter" });
+            Assert.Equal("false", cut.Find("input").GetAttribute("aria-expanded"));
         }
     }
 }
