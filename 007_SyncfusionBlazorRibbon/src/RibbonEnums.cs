@@ -1,7 +1,7 @@
 /*
  * The ribbon's enums: item sizes and types, the two layouts, per-item display modes, group button
- * selection and the ribbon's own group orientation. RibbonItemSize and DisplayMode are flag sets:
- * the code combines and tests them with | and &.
+ * selection, the ribbon's own group orientation and the size mode 001 names. RibbonItemSize and
+ * DisplayMode are flag sets: the code combines and tests them with | and &.
  */
 using System.Text.Json.Serialization;
 
@@ -66,6 +66,17 @@ public enum GroupButtonSelection
     Single,
     Multiple,
     None,
+}
+
+/// <summary>
+/// A size choice named by 001's spreadsheet ribbon (in a using alias only; no value of it is used
+/// in the repository). Its values are the item sizes.
+/// </summary>
+public enum SizeMode
+{
+    Small,
+    Medium,
+    Large,
 }
 
 /// <summary>

@@ -159,12 +159,6 @@ namespace Syncfusion.Blazor.Navigations
         [Parameter]
         public RenderFragment ContentTemplate { get; set; }
 
-        /// <summary>Set through SfTab.HideTabAsync.</summary>
-        internal bool IsHidden { get; set; }
-
-        /// <summary>Set through SfTab.EnableTabAsync.</summary>
-        internal bool IsDisabled { get; set; }
-
         protected override void OnInitialized()
         {
             Parent?.AddItem(this);
@@ -184,6 +178,10 @@ namespace Syncfusion.Blazor.Navigations
     public partial class SfTab : SfBaseComponent
     {
         private readonly List<TabItem> items = new List<TabItem>();
+        // Hidden and disabled states belong to positions, as the index-based calls set them, so
+        // they hold for items declared again (or later) at those positions.
+        private readonly HashSet<int> hiddenIndexes = new HashSet<int>();
+        private readonly HashSet<int> disabledIndexes = new HashSet<int>();
         private bool refreshQueued;
 
         [Parameter]
@@ -262,9 +260,16 @@ namespace Syncfusion.Blazor.Navigations
         /// <summary>Hides (or shows again) the tab at <paramref name="index"/>.</summary>
         public Task HideTabAsync(int index, bool hide = true)
         {
-            if (index >= 0 && index < items.Count)
+            if (index >= 0)
             {
-                items[index].IsHidden = hide;
+                if (hide)
+                {
+                    hiddenIndexes.Add(index);
+                }
+                else
+                {
+                    hiddenIndexes.Remove(index);
+                }
                 StateHasChanged();
             }
             return Task.CompletedTask;
@@ -273,9 +278,16 @@ namespace Syncfusion.Blazor.Navigations
         /// <summary>Enables (or disables) the tab at <paramref name="index"/>.</summary>
         public Task EnableTabAsync(int index, bool isEnable)
         {
-            if (index >= 0 && index < items.Count)
+            if (index >= 0)
             {
-                items[index].IsDisabled = !isEnable;
+                if (isEnable)
+                {
+                    disabledIndexes.Remove(index);
+                }
+                else
+                {
+                    disabledIndexes.Add(index);
+                }
                 StateHasChanged();
             }
             return Task.CompletedTask;
@@ -326,7 +338,8 @@ namespace Syncfusion.Blazor.Navigations
             {
                 TabItem item = items[index];
                 int current = index;
-                bool disabled = item.Disabled || item.IsDisabled;
+                bool disabled = item.Disabled || disabledIndexes.Contains(index);
+                bool hidden = hiddenIndexes.Contains(index) || !item.Visible;
                 builder.OpenElement(14, "div");
                 builder.SetKey(item);
                 if (!string.IsNullOrEmpty(item.ID))
@@ -334,10 +347,10 @@ namespace Syncfusion.Blazor.Navigations
                     builder.AddAttribute(15, "id", item.ID);
                 }
                 builder.AddAttribute(16, "class", WidgetHelpers.Classes("e-toolbar-item", index == SelectedItem ? "e-active" : null,
-                    disabled ? "e-disabled" : null, item.IsHidden || !item.Visible ? "e-hidden" : null, item.CssClass));
+                    disabled ? "e-disabled" : null, hidden ? "e-hidden" : null, item.CssClass));
                 builder.AddAttribute(17, "role", "tab");
                 builder.AddAttribute(18, "aria-selected", index == SelectedItem ? "true" : "false");
-                builder.AddAttribute(19, "style", (item.IsHidden || !item.Visible ? "display:none;" : "") + "padding:6px 12px;cursor:pointer;"
+                builder.AddAttribute(19, "style", (hidden ? "display:none;" : "") + "padding:6px 12px;cursor:pointer;"
                     + (index == SelectedItem ? "border-bottom:2px solid #0078d4;" : "") + (disabled ? "opacity:.5;pointer-events:none;" : ""));
                 if (!disabled)
                 {
