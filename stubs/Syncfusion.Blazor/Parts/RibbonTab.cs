@@ -166,7 +166,11 @@ namespace Syncfusion.Blazor.Navigations
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
+            BuildItemContent(builder);
         }
+
+        /// <summary>Hook for other parts' members declared inside the item (none for the ribbon).</summary>
+        partial void BuildItemContent(RenderTreeBuilder builder);
 
         public void Dispose()
         {
@@ -327,6 +331,11 @@ namespace Syncfusion.Blazor.Navigations
             }
         }
 
+        /// <summary>Hooks for other parts' header and content members (the ribbon gives templates).</summary>
+        partial void RenderItemHeader(RenderTreeBuilder builder, TabItem item);
+
+        partial void RenderItemContent(RenderTreeBuilder builder, TabItem item);
+
         /// <summary>The header strip; drawn by TabItems where it stands.</summary>
         internal void RenderHeaders(RenderTreeBuilder builder)
         {
@@ -360,7 +369,14 @@ namespace Syncfusion.Blazor.Navigations
                 builder.AddAttribute(22, "class", "e-tab-wrap");
                 builder.OpenElement(23, "div");
                 builder.AddAttribute(24, "class", "e-tab-text");
-                builder.AddContent(25, item.HeaderTemplate);
+                if (item.HeaderTemplate != null)
+                {
+                    builder.AddContent(25, item.HeaderTemplate);
+                }
+                else
+                {
+                    RenderItemHeader(builder, item);
+                }
                 builder.CloseElement();
                 builder.CloseElement();
                 builder.CloseElement();
@@ -405,7 +421,14 @@ namespace Syncfusion.Blazor.Navigations
                 {
                     builder.AddAttribute(17, "style", "display:none");
                 }
-                builder.AddContent(18, item.ContentTemplate);
+                if (item.ContentTemplate != null)
+                {
+                    builder.AddContent(18, item.ContentTemplate);
+                }
+                else
+                {
+                    RenderItemContent(builder, item);
+                }
                 builder.CloseElement();
             }
             builder.CloseElement();
