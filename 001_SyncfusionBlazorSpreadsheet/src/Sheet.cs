@@ -9,6 +9,7 @@
  */
 using System.Collections.Generic;
 using System.Linq;
+using Syncfusion.Blazor.Spreadsheet.Internal;
 
 namespace Syncfusion.Blazor.Spreadsheet
 {

@@ -33,7 +33,6 @@ namespace Syncfusion.Blazor.Spreadsheet
     using Syncfusion.Blazor.Popups;
     using Syncfusion.Blazor.Ribbon;
     using Syncfusion.Blazor.SplitButtons;
-    using Syncfusion.Blazor.Spreadsheet.EventArgs;
     using Syncfusion.Blazor.Spreadsheet.Internal;
     using Syncfusion.XlsIO;
     using global::Syncfusion.Blazor.Core;

@@ -13,7 +13,7 @@ using System;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.XlsIO;
 using Syncfusion.XlsIO.Implementation;
-using static Syncfusion.Blazor.Spreadsheet.SpreadsheetUtils;
+using static Syncfusion.Blazor.Spreadsheet.Internal.SpreadsheetUtils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;

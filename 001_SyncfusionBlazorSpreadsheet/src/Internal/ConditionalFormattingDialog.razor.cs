@@ -21,7 +21,7 @@ using Syncfusion.Blazor.Buttons;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.Blazor.Popups;
-using static Syncfusion.Blazor.Spreadsheet.SpreadsheetLocaleKeys;
+using static Syncfusion.Blazor.Spreadsheet.Internal.SpreadsheetLocaleKeys;
 
 namespace Syncfusion.Blazor.Spreadsheet.Internal
 {

@@ -15,7 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Syncfusion.Blazor.Spreadsheet.Internal.Events;
 using Syncfusion.Blazor.DropDowns;
 using Syncfusion.Blazor.Calendars;
 using Syncfusion.Blazor.Popups;
@@ -24,7 +23,7 @@ using Syncfusion.Blazor.Buttons;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.XlsIO;
-using Operator = Syncfusion.Blazor.Spreadsheet.Internal.Events.Operator;
+using Operator = Syncfusion.Blazor.Spreadsheet.Internal.Operator;
 using Syncfusion.XlsIO.Implementation;
 using Syncfusion.Blazor.Internal;
 

@@ -22,7 +22,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.ComponentModel.DataAnnotations;
-using static Syncfusion.Blazor.Spreadsheet.MethodInvoker;
 using Syncfusion.XlsIO.Implementation.Collections;
 
 namespace Syncfusion.Blazor.Spreadsheet.Internal

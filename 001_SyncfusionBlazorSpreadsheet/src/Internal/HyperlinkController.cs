@@ -17,7 +17,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Syncfusion.XlsIO;
 using static Syncfusion.Blazor.Spreadsheet.Internal.Constants;
-using static Syncfusion.Blazor.Spreadsheet.SpreadsheetUtils;
+using static Syncfusion.Blazor.Spreadsheet.Internal.SpreadsheetUtils;
 using Syncfusion.XlsIO.Implementation;
 namespace Syncfusion.Blazor.Spreadsheet.Internal
 {

@@ -27,10 +27,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
     using System.Threading.Channels;
     using System.Threading.Tasks;
     using Syncfusion.Blazor.Inputs;
-    using static Syncfusion.Blazor.Spreadsheet.SpreadsheetHelper;
     using System.Collections.Generic;
-    using Syncfusion.Blazor.Spreadsheet.Events;
-    using Syncfusion.Blazor.Spreadsheet.Serialization.Json;
     using System.Linq;
     using Microsoft.JSInterop;
     using Syncfusion.Blazor.Internal;

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Navigations.Internal;
-using Syncfusion.Blazor.Spreadsheet.Interop;
 using Syncfusion.XlsIO;
 using static Syncfusion.Blazor.Spreadsheet.Internal.Constants;
 using Microsoft.AspNetCore.Components;

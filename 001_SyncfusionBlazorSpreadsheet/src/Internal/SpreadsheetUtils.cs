@@ -7,8 +7,7 @@
  * column IDs. Row and column sizing keeps each Sheet's ResizedRowHeights and Columns collections
  * in step with the XlsIO worksheet, so that worksheet must be loaded before those helpers run.
  */
-using Syncfusion.Blazor.Spreadsheet.Internal.Enums;
-using Syncfusion.Blazor.Spreadsheet.Internal.Interfaces;
+using Syncfusion.XlsIO;
 using Syncfusion.XlsIO.Implementation;
 using Syncfusion.XlsIO.Implementation.Collections;
 using System;
@@ -25,7 +24,6 @@ using System;
 using System.Threading.Tasks;
 using Syncfusion.XlsIO.Interfaces;
 using Syncfusion.XlsIO.Calculate;
-using Syncfusion.Blazor.Spreadsheet.Resources.Localization;
 using System.Data.Common;
 using System.Collections.Generic;
 using Syncfusion.Blazor.Spreadsheet.Internal;

@@ -9,7 +9,7 @@ using Syncfusion.Drawing;
 namespace Syncfusion.XlsIO
 {
     /// <summary>The spreadsheet application: default file format and the workbooks it makes.</summary>
-    public interface IApplication
+    public partial interface IApplication
     {
         ExcelVersion DefaultVersion { get; set; }
 
@@ -17,7 +17,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The workbooks of an application.</summary>
-    public interface IWorkbooks
+    public partial interface IWorkbooks
     {
         /// <summary>Creates a workbook with the given number of empty worksheets.</summary>
         IWorkbook Create(int worksheetsQuantity);
@@ -27,7 +27,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>A workbook.</summary>
-    public interface IWorkbook
+    public partial interface IWorkbook
     {
         IApplication Application { get; }
 
@@ -45,7 +45,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The worksheets of a workbook.</summary>
-    public interface IWorksheets : IEnumerable<IWorksheet>
+    public partial interface IWorksheets : IEnumerable<IWorksheet>
     {
         int Count { get; }
 
@@ -55,13 +55,13 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>A sheet tab: a worksheet or a chart sheet.</summary>
-    public interface ITabSheet
+    public partial interface ITabSheet
     {
         string Name { get; set; }
     }
 
     /// <summary>A worksheet.</summary>
-    public interface IWorksheet : ITabSheet
+    public partial interface IWorksheet : ITabSheet
     {
         IWorkbook Workbook { get; }
 
@@ -93,7 +93,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>A cell or a block of cells.</summary>
-    public interface IRange
+    public partial interface IRange
     {
         IWorksheet Worksheet { get; }
 
@@ -139,7 +139,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The format of a range's cells.</summary>
-    public interface IStyle
+    public partial interface IStyle
     {
         Color Color { get; set; }
 
@@ -161,7 +161,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The font of a range's cells.</summary>
-    public interface IFont
+    public partial interface IFont
     {
         Color RGBColor { get; set; }
 
@@ -179,7 +179,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The borders of a range; setting Color or LineStyle here sets the four edges.</summary>
-    public interface IBorders
+    public partial interface IBorders
     {
         IBorder this[ExcelBordersIndex index] { get; }
 
@@ -189,7 +189,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>One border of a range.</summary>
-    public interface IBorder
+    public partial interface IBorder
     {
         ExcelKnownColors Color { get; set; }
 
@@ -201,7 +201,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The pictures of a worksheet.</summary>
-    public interface IPictures
+    public partial interface IPictures
     {
         int Count { get; }
 
@@ -210,7 +210,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>A picture on a worksheet; sizes in pixels.</summary>
-    public interface IPictureShape
+    public partial interface IPictureShape
     {
         int Width { get; set; }
 
@@ -355,17 +355,17 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The charts of a worksheet.</summary>
-    public interface ICharts
+    public partial interface ICharts
     {
         int Count { get; }
 
-        IChart this[int index] { get; }
+        IChartShape this[int index] { get; }
 
         IChartShape Add();
     }
 
     /// <summary>A chart.</summary>
-    public interface IChart
+    public partial interface IChart
     {
         string ChartTitle { get; set; }
 
@@ -373,7 +373,7 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>A chart placed on a worksheet, possibly fed by a pivot table.</summary>
-    public interface IChartShape : IChart
+    public partial interface IChartShape : IChart
     {
         IPivotTable PivotSource { get; set; }
 

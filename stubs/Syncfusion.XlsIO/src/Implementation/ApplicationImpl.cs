@@ -14,7 +14,7 @@ using Syncfusion.XlsIO.Implementation.PivotTables;
 namespace Syncfusion.XlsIO.Implementation
 {
     /// <summary>The application: default version and the workbooks it made.</summary>
-    public class ApplicationImpl : IApplication, IWorkbooks
+    public partial class ApplicationImpl : IApplication, IWorkbooks
     {
         private readonly List<WorkbookImpl> workbooks = new List<WorkbookImpl>();
 
@@ -51,7 +51,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>A workbook over a ClosedXML workbook.</summary>
-    public class WorkbookImpl : IWorkbook, IWorksheets, IPivotCaches
+    public partial class WorkbookImpl : IWorkbook, IWorksheets, IPivotCaches
     {
         private readonly Dictionary<IXLWorksheet, WorksheetImpl> sheets = new Dictionary<IXLWorksheet, WorksheetImpl>();
 

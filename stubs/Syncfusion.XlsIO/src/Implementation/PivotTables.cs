@@ -327,7 +327,7 @@ namespace Syncfusion.XlsIO.Implementation.PivotTables
 namespace Syncfusion.XlsIO.Implementation
 {
     /// <summary>A recorded chart: it keeps its settings and its tab name, but no chart is drawn or saved.</summary>
-    public class ChartShapeImpl : IChartShape, ITabSheet
+    public partial class ChartShapeImpl : IChartShape, ITabSheet
     {
         public string Name { get; set; } = "Chart1";
 

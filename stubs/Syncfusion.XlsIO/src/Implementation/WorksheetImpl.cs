@@ -14,7 +14,7 @@ using Syncfusion.XlsIO.Implementation.PivotTables;
 namespace Syncfusion.XlsIO.Implementation
 {
     /// <summary>A worksheet over a ClosedXML worksheet.</summary>
-    public class WorksheetImpl : IWorksheet, IPictures, ICharts
+    public partial class WorksheetImpl : IWorksheet, IPictures, ICharts
     {
         private readonly List<ChartShapeImpl> charts = new List<ChartShapeImpl>();
 
@@ -83,7 +83,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         int ICharts.Count => charts.Count;
 
-        IChart ICharts.this[int index] => charts[index];
+        IChartShape ICharts.this[int index] => charts[index];
 
         public IChartShape Add()
         {
@@ -96,7 +96,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>A picture on a worksheet; sizes in pixels.</summary>
-    public class PictureShapeImpl : IPictureShape
+    public partial class PictureShapeImpl : IPictureShape
     {
         private readonly IXLPicture picture;
 
@@ -119,7 +119,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>A block of cells over a ClosedXML range. Indexers address the worksheet (1-based).</summary>
-    public class RangeImpl : IRange
+    public partial class RangeImpl : IRange
     {
         internal RangeImpl(WorksheetImpl worksheet, IXLRange range)
         {
@@ -278,7 +278,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>The format of a range's cells, over the ClosedXML style of the range.</summary>
-    public class ExtendedFormatImpl : IStyle
+    public partial class ExtendedFormatImpl : IStyle
     {
         internal ExtendedFormatImpl(IXLRange range)
         {
@@ -379,7 +379,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>The font of a range's cells.</summary>
-    public class FontImpl : IFont
+    public partial class FontImpl : IFont
     {
         private readonly IXLFont font;
 
@@ -432,7 +432,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>The borders of a range; Color and LineStyle here set the four outer edges of every cell.</summary>
-    public class BordersImpl : IBorders
+    public partial class BordersImpl : IBorders
     {
         private readonly IXLRange range;
 
@@ -469,7 +469,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>One border of a range's cells.</summary>
-    public class BorderImpl : IBorder
+    public partial class BorderImpl : IBorder
     {
         internal static readonly ExcelBordersIndex[] Edges = { ExcelBordersIndex.EdgeLeft, ExcelBordersIndex.EdgeTop, ExcelBordersIndex.EdgeRight, ExcelBordersIndex.EdgeBottom };
 

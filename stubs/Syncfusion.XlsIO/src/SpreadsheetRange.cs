@@ -1,0 +1,991 @@
+// Stand-in: the range, style, font, picture, chart, filter, sort, name, hyperlink, conditional-format
+// and data-validation members of Syncfusion.XlsIO that the 001 spreadsheet calls (replaces more of
+// the vendor's RangeImpl and its collections). Values, formulas (ClosedXML calculates them), formats,
+// merges, borders, hyperlinks and names work on the ClosedXML workbook; charts, conditional formats,
+// data validations and filter conditions are a plain model.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ClosedXML.Excel;
+using ClosedXML.Excel.Drawings;
+using Syncfusion.Drawing;
+using Syncfusion.XlsIO.Implementation.Collections;
+
+namespace Syncfusion.XlsIO.Implementation
+{
+    public partial class RangeImpl
+    {
+        public IRange this[string name]
+        {
+            get
+            {
+                WorksheetImpl sheet = WorksheetImpl;
+                string address = name;
+                int bang = name.LastIndexOf('!');
+                if (bang > 0)
+                {
+                    string sheetName = name.Substring(0, bang).Trim('\'');
+                    sheet = (WorksheetImpl)WorksheetImpl.WorkbookImpl[sheetName] ?? sheet;
+                    address = name.Substring(bang + 1);
+                }
+                address = address.Replace("$", string.Empty, StringComparison.Ordinal);
+                return new RangeImpl(sheet, sheet.Sheet.Range(address));
+            }
+        }
+
+        public string AddressLocal
+        {
+            get
+            {
+                string first = XLRange.RangeAddress.FirstAddress.ToStringRelative();
+                return Row == LastRow && Column == LastColumn ? first : first + ":" + XLRange.RangeAddress.LastAddress.ToStringRelative();
+            }
+        }
+
+        public string Address
+        {
+            get
+            {
+                string first = XLRange.RangeAddress.FirstAddress.ToStringFixed();
+                string local = Row == LastRow && Column == LastColumn ? first : first + ":" + XLRange.RangeAddress.LastAddress.ToStringFixed();
+                return WorksheetImpl.Name + "!" + local;
+            }
+        }
+
+        public string CalculatedValue => FirstCell.HasFormula ? FormatValue(FirstCell.Value) : null;
+
+        public IRange[] Cells => XLRange.Cells(false).Select(c => (IRange)new RangeImpl(WorksheetImpl, c.AsRange())).ToArray();
+
+        public IRange[] Rows => Enumerable.Range(Row, LastRow - Row + 1).Select(r => this[r, Column, r, LastColumn]).ToArray();
+
+        public IRange[] Columns => Enumerable.Range(Column, LastColumn - Column + 1).Select(c => this[Row, c, LastRow, c]).ToArray();
+
+        public IConditionalFormats ConditionalFormats => WorksheetImpl.conditionalFormats.For(AddressLocal);
+
+        public IDataValidation DataValidation
+        {
+            get
+            {
+                var existing = FindDataValidation();
+                if (existing != null)
+                {
+                    return existing;
+                }
+                var created = new DataValidationImpl(this);
+                WorksheetImpl.dataValidations[AddressLocal] = created;
+                return created;
+            }
+        }
+
+        public bool HasDataValidation => FindDataValidation() != null;
+
+        private DataValidationImpl FindDataValidation()
+        {
+            if (WorksheetImpl.dataValidations.TryGetValue(AddressLocal, out var own))
+            {
+                return own;
+            }
+            return WorksheetImpl.dataValidations.Values.FirstOrDefault(v => v.Contains(Row, Column));
+        }
+
+        public string DisplayText => FirstCell.GetFormattedString();
+
+        public IRange EntireRow => this[Row, 1, LastRow, XLHelper.MaxColumnNumber];
+
+        public string Formula
+        {
+            get => FirstCell.HasFormula ? "=" + FirstCell.FormulaA1 : null;
+            set
+            {
+                foreach (var cell in XLRange.Cells(false))
+                {
+                    if (string.IsNullOrEmpty(value))
+                    {
+                        cell.FormulaA1 = null;
+                    }
+                    else
+                    {
+                        cell.FormulaA1 = value.StartsWith('=') ? value.Substring(1) : value;
+                    }
+                }
+            }
+        }
+
+        public object FormulaValue => FirstCell.HasFormula ? ToObject(FirstCell.Value) : null;
+
+        public bool HasDateTime => FirstCell.Value.IsDateTime || (FirstCell.Value.IsNumber && InnerNumberFormat.GetFormatType(1) == ExcelFormatType.DateTime);
+
+        public bool HasFormula => FirstCell.HasFormula;
+
+        public bool HasFormulaBoolValue => FirstCell.HasFormula && FirstCell.Value.IsBoolean;
+
+        public bool HasFormulaNumberValue => FirstCell.HasFormula && FirstCell.Value.IsNumber;
+
+        public string HtmlString => FirstCell.HasRichText ? string.Concat(FirstCell.GetRichText().Select(t => t.Text)) : null;
+
+        public IList<IHyperLink> Hyperlinks =>
+            XLRange.Cells(false).Where(c => c.HasHyperlink).Select(c => (IHyperLink)new HyperLinkImpl(WorksheetImpl, c)).ToList();
+
+        public bool IsBlank => XLRange.Cells(false).All(c => c.Value.IsBlank && !c.HasFormula);
+
+        public bool IsMerged => FirstCell.IsMerged();
+
+        public IRange MergeArea
+        {
+            get
+            {
+                var merged = FirstCell.MergedRange();
+                return merged == null ? null : new RangeImpl(WorksheetImpl, merged);
+            }
+        }
+
+        public double Number
+        {
+            get => FirstCell.Value.IsNumber ? FirstCell.Value.GetNumber() : double.NaN;
+            set
+            {
+                foreach (var cell in XLRange.Cells(false))
+                {
+                    cell.Value = value;
+                }
+            }
+        }
+
+        public object Value2
+        {
+            get => ToObject(FirstCell.Value);
+            set
+            {
+                XLCellValue cellValue = ToCellValue(value);
+                foreach (var cell in XLRange.Cells(false))
+                {
+                    cell.Value = cellValue;
+                }
+            }
+        }
+
+        /// <summary>The index of a recorded copy of the first cell's format; setting it gives the cells that format back.</summary>
+        public ushort ExtendedFormatIndex
+        {
+            get => WorksheetImpl.WorkbookImpl.StoreFormat(FirstCell.Style);
+            set
+            {
+                var stored = WorksheetImpl.WorkbookImpl.StoredFormat(value);
+                if (stored != null)
+                {
+                    XLRange.Style = stored.Style;
+                }
+            }
+        }
+
+        public FormatImpl InnerNumberFormat => new FormatImpl(FirstCell.Style.NumberFormat.Format, FirstCell.Style.NumberFormat.NumberFormatId);
+
+        /// <summary>The colour a [Colour] section of the number format gives the first cell's value, or Empty.</summary>
+        public Color GetNumberFormatColor(ExtendedFormatImpl format)
+        {
+            string numberFormat = format?.NumberFormat ?? NumberFormat;
+            if (string.IsNullOrEmpty(numberFormat) || !FirstCell.Value.IsNumber)
+            {
+                return Color.Empty;
+            }
+            string[] sections = numberFormat.Split(';');
+            double value = FirstCell.Value.GetNumber();
+            string section = value < 0 && sections.Length > 1 ? sections[1] : value == 0 && sections.Length > 2 ? sections[2] : sections[0];
+            var match = Regex.Match(section, @"\[(Black|Blue|Cyan|Green|Magenta|Red|White|Yellow)\]", RegexOptions.IgnoreCase);
+            return match.Success ? Color.FromName(CultureInfo.InvariantCulture.TextInfo.ToTitleCase(match.Groups[1].Value.ToLowerInvariant())) : Color.Empty;
+        }
+
+        public void Activate()
+        {
+            WorksheetImpl.SetActiveCell(AddressLocal);
+            FirstCell.SetActive();
+        }
+
+        public void AutoFill(IRange destination, ExcelAutoFillType fillType)
+        {
+            var target = (RangeImpl)destination;
+            bool vertical = target.Column == Column && target.LastColumn == LastColumn;
+            int sourceCount = vertical ? LastRow - Row + 1 : LastColumn - Column + 1;
+            int lines = vertical ? LastColumn - Column + 1 : LastRow - Row + 1;
+            for (int line = 0; line < lines; line++)
+            {
+                var source = Enumerable.Range(0, sourceCount).Select(i => vertical ? WorksheetImpl.Sheet.Cell(Row + i, Column + line) : WorksheetImpl.Sheet.Cell(Row + line, Column + i)).ToList();
+                bool numeric = fillType == ExcelAutoFillType.FillSeries && source.All(c => c.Value.IsNumber && !c.HasFormula);
+                double step = numeric && source.Count > 1 ? (source[^1].Value.GetNumber() - source[0].Value.GetNumber()) / (source.Count - 1) : 1;
+                int start = vertical ? target.Row : target.Column;
+                int end = vertical ? target.LastRow : target.LastColumn;
+                int first = vertical ? Row : Column;
+                for (int position = start; position <= end; position++)
+                {
+                    var cell = vertical ? WorksheetImpl.Sheet.Cell(position, Column + line) : WorksheetImpl.Sheet.Cell(Row + line, position);
+                    int offset = position - first;
+                    if (offset >= 0 && offset < sourceCount)
+                    {
+                        continue;
+                    }
+                    var from = source[((offset % sourceCount) + sourceCount) % sourceCount];
+                    bool values = fillType != ExcelAutoFillType.FillFormatting;
+                    bool formats = fillType != ExcelAutoFillType.FillWithoutFormatting;
+                    if (numeric)
+                    {
+                        cell.Value = source[0].Value.GetNumber() + (step * offset);
+                    }
+                    else if (values)
+                    {
+                        from.CopyTo(cell);
+                        if (!formats)
+                        {
+                            continue;
+                        }
+                    }
+                    if (formats)
+                    {
+                        cell.Style = from.Style;
+                    }
+                }
+            }
+        }
+
+        public void BorderAround(ExcelLineStyle borderLine) => BorderAround(borderLine, Color.Black);
+
+        public void BorderAround(ExcelLineStyle borderLine, Color borderColor)
+        {
+            foreach (ExcelBordersIndex edge in BorderImpl.Edges)
+            {
+                var border = new BorderImpl(XLRange, edge);
+                border.LineStyle = borderLine;
+                if (borderLine != ExcelLineStyle.None)
+                {
+                    border.ColorRGB = borderColor;
+                }
+            }
+        }
+
+        public void BorderInside(ExcelLineStyle borderLine) => BorderInside(borderLine, Color.Black);
+
+        public void BorderInside(ExcelLineStyle borderLine, Color borderColor)
+        {
+            var border = new BorderImpl(XLRange, ExcelBordersIndex.InsideHorizontal);
+            border.LineStyle = borderLine;
+            if (borderLine != ExcelLineStyle.None)
+            {
+                border.ColorRGB = borderColor;
+            }
+        }
+
+        public void Clear() => Clear(ExcelClearOptions.ClearAll);
+
+        public void Clear(bool isClearFormat) => Clear(isClearFormat ? ExcelClearOptions.ClearAll : ExcelClearOptions.ClearContent);
+
+        public void Clear(ExcelClearOptions option)
+        {
+            if (option.HasFlag(ExcelClearOptions.ClearContent))
+            {
+                XLRange.Clear(XLClearOptions.Contents);
+            }
+            if (option.HasFlag(ExcelClearOptions.ClearFormat))
+            {
+                XLRange.Clear(XLClearOptions.NormalFormats);
+            }
+            if (option.HasFlag(ExcelClearOptions.ClearConditionalFormats))
+            {
+                ConditionalFormats.Remove();
+            }
+            if (option.HasFlag(ExcelClearOptions.ClearDataValidations))
+            {
+                foreach (var key in WorksheetImpl.dataValidations.Where(v => v.Value.Intersects(this)).Select(v => v.Key).ToList())
+                {
+                    WorksheetImpl.dataValidations.Remove(key);
+                }
+            }
+        }
+
+        public void CopyTo(IRange destination)
+        {
+            var target = (RangeImpl)destination;
+            XLRange.CopyTo(target.XLRange.FirstCell());
+        }
+
+        /// <summary>The formula cells of the worksheet whose formula names this cell, or null.</summary>
+        public IRange[] GetDependents()
+        {
+            string address = FirstCell.Address.ToStringRelative();
+            var pattern = new Regex(@"(?<![A-Z0-9_])\$?" + Regex.Escape(FirstCell.Address.ColumnLetter) + @"\$?" + FirstCell.Address.RowNumber.ToString(CultureInfo.InvariantCulture) + @"(?![0-9])", RegexOptions.IgnoreCase);
+            var dependents = WorksheetImpl.Sheet.CellsUsed(XLCellsUsedOptions.Contents, c => c.HasFormula && pattern.IsMatch(c.FormulaA1))
+                .Select(c => (IRange)new RangeImpl(WorksheetImpl, c.AsRange())).ToArray();
+            return dependents.Length == 0 ? null : dependents;
+        }
+
+        public void MoveTo(IRange destination)
+        {
+            CopyTo(destination);
+            XLRange.Clear(XLClearOptions.All);
+        }
+
+        public void UnMerge() => XLRange.Unmerge();
+
+        public IEnumerator<IRange> GetEnumerator() => ((IEnumerable<IRange>)Cells).GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        /// <summary>A cell value as XlsIO hands it out: double, bool, DateTime, text, error text, or null.</summary>
+        internal static object ToObject(XLCellValue value)
+        {
+            if (value.IsBlank) return null;
+            if (value.IsNumber) return value.GetNumber();
+            if (value.IsBoolean) return value.GetBoolean();
+            if (value.IsDateTime) return value.GetDateTime();
+            if (value.IsTimeSpan) return value.GetTimeSpan();
+            return value.ToString(CultureInfo.InvariantCulture);
+        }
+
+        internal static XLCellValue ToCellValue(object value) => value switch
+        {
+            null => Blank.Value,
+            string text => Parse(text),
+            bool flag => flag,
+            DateTime date => date,
+            TimeSpan time => time,
+            IConvertible number when value is not char => Convert.ToDouble(number, CultureInfo.InvariantCulture),
+            _ => value.ToString()
+        };
+
+        private static string FormatValue(XLCellValue value) => value.IsNumber ? value.GetNumber().ToString(CultureInfo.InvariantCulture) : ToObject(value)?.ToString() ?? string.Empty;
+    }
+
+    public partial class ExtendedFormatImpl : IExtendedFormat
+    {
+        public bool Locked
+        {
+            get => Range.Style.Protection.Locked;
+            set => Range.Style.Protection.Locked = value;
+        }
+    }
+
+    public partial class FontImpl
+    {
+        public bool Strikethrough
+        {
+            get => font.Strikethrough;
+            set => font.Strikethrough = value;
+        }
+    }
+
+    public partial class PictureShapeImpl : Syncfusion.XlsIO.Implementation.Shapes.ShapeImpl
+    {
+        protected override string ShapeName { get => Name; set => Name = value; }
+
+        protected override int ShapeLeft { get => Left; set => Left = value; }
+
+        protected override int ShapeTop { get => Top; set => Top = value; }
+
+        protected override int ShapeWidth { get => Width; set => Width = value; }
+
+        protected override int ShapeHeight { get => Height; set => Height = value; }
+
+        protected override int ShapeLeftColumn => picture.TopLeftCell.Address.ColumnNumber;
+
+        protected override int ShapeTopRow => picture.TopLeftCell.Address.RowNumber;
+
+        protected override void ShapeRemove() => Remove();
+
+        public string Name
+        {
+            get => picture.Name;
+            set => picture.Name = value;
+        }
+
+        public int Left
+        {
+            get => picture.Left;
+            set => picture.Left = value;
+        }
+
+        public int Top
+        {
+            get => picture.Top;
+            set => picture.Top = value;
+        }
+
+        public Image Picture
+        {
+            get
+            {
+                picture.ImageStream.Position = 0;
+                using var copy = new MemoryStream();
+                picture.ImageStream.CopyTo(copy);
+                return new Image(copy.ToArray());
+            }
+        }
+
+        public void Remove() => picture.Delete();
+    }
+
+    /// <summary>A chart's shape; charts are kept as a plain model, not drawn into the saved file.</summary>
+    public partial class ChartShapeImpl : IChartLegend, IChartSeries
+    {
+        internal WorksheetImpl Parent { get; set; }
+
+        public int Left { get; set; }
+
+        public int Top { get; set; }
+
+        public int Width { get; set; } = 480;
+
+        public int Height { get; set; } = 288;
+
+        public ExcelChartType ChartType { get; set; }
+
+        public IRange DataRange { get; set; }
+
+        public bool HasTitle { get; set; }
+
+        public bool IsSeriesInRows { get; set; }
+
+        public IChartLegend Legend => this;
+
+        public ExcelLegendPosition Position { get; set; }
+
+        public IChartCategoryAxis PrimaryCategoryAxis { get; } = new ChartAxisImpl();
+
+        public IChartValueAxis PrimaryValueAxis { get; } = new ChartAxisImpl();
+
+        public IChartSeries Series => this;
+
+        /// <summary>One series per data column (or row when IsSeriesInRows) after the first.</summary>
+        public int Count => DataRange == null ? 0 : Math.Max(1, IsSeriesInRows ? DataRange.LastRow - DataRange.Row : DataRange.LastColumn - DataRange.Column);
+
+        private readonly List<ChartSerieImpl> series = new List<ChartSerieImpl>();
+
+        public IChartSerie this[int index]
+        {
+            get
+            {
+                while (series.Count <= index)
+                {
+                    series.Add(new ChartSerieImpl());
+                }
+                return series[index];
+            }
+        }
+
+        public IWorkbook Workbook => Parent?.Workbook;
+
+        public int Index => -1;
+
+        public bool IsPasswordProtected => false;
+
+        public ExcelSheetProtection Protection => ExcelSheetProtection.None;
+
+        public WorksheetVisibility Visibility { get; set; }
+
+        public IPictures Pictures => Parent?.Pictures;
+
+        public ICharts Charts => Parent?.Charts;
+
+        public void Protect(string password, ExcelSheetProtection options)
+        {
+        }
+
+        public void Unprotect(string password)
+        {
+        }
+
+        public void Remove() => Parent?.RemoveChart(this);
+    }
+
+    /// <summary>A chart axis (plain model).</summary>
+    public class ChartAxisImpl : IChartCategoryAxis, IChartValueAxis
+    {
+        public bool HasMajorGridLines { get; set; } = true;
+
+        public bool HasMinorGridLines { get; set; }
+
+        public string Title { get; set; }
+
+        public bool Visible { get; set; } = true;
+    }
+
+    /// <summary>A chart series (plain model).</summary>
+    public class ChartSerieImpl : IChartSerie, IChartDataPoints, IChartDataPoint, IChartDataLabels
+    {
+        public IChartDataPoints DataPoints => this;
+
+        public IChartDataPoint DefaultDataPoint => this;
+
+        public IChartDataLabels DataLabels => this;
+
+        public bool IsValue { get; set; }
+
+        public ExcelDataLabelPosition Position { get; set; }
+    }
+
+    /// <summary>The auto-filters of a worksheet over its filter range.</summary>
+    public class AutoFiltersImpl : IAutoFilters
+    {
+        private readonly WorksheetImpl sheet;
+        private readonly List<AutoFilterImpl> filters = new List<AutoFilterImpl>();
+        private IRange filterRange;
+
+        internal AutoFiltersImpl(WorksheetImpl sheet)
+        {
+            this.sheet = sheet;
+        }
+
+        public int Count => filterRange == null ? 0 : filterRange.LastColumn - filterRange.Column + 1;
+
+        public IAutoFilter this[int index]
+        {
+            get
+            {
+                while (filters.Count <= index)
+                {
+                    filters.Add(new AutoFilterImpl(filters.Count));
+                }
+                return filters[index];
+            }
+        }
+
+        /// <summary>The filtered block; setting it puts the filter buttons on its first row of the saved file.</summary>
+        public IRange FilterRange
+        {
+            get => filterRange;
+            set
+            {
+                filterRange = value;
+                filters.Clear();
+                if (value == null)
+                {
+                    if (sheet.Sheet.AutoFilter.IsEnabled)
+                    {
+                        sheet.Sheet.AutoFilter.Clear();
+                    }
+                }
+                else
+                {
+                    ((RangeImpl)value).XLRange.SetAutoFilter();
+                }
+            }
+        }
+
+        public IDataSort DataSorter => new DataSortImpl { SortRange = filterRange };
+    }
+
+    /// <summary>The filter of one column (plain model; the spreadsheet hides the rows itself).</summary>
+    public class AutoFilterImpl : IAutoFilter
+    {
+        internal int m_colIndex;
+
+        internal AutoFilterImpl(int columnIndex)
+        {
+            m_colIndex = columnIndex + 1;
+            FirstCondition = new AutoFilterConditionImpl(this);
+            SecondCondition = new AutoFilterConditionImpl(this);
+        }
+
+        public IAutoFilterCondition FirstCondition { get; }
+
+        public IAutoFilterCondition SecondCondition { get; }
+
+        public bool IsAnd { get; set; } = true;
+
+        public bool IsFirstCondition { get; set; }
+
+        public bool IsSecondCondition { get; set; }
+
+        public bool IsFiltered => FilteredItems != null || IsFirstCondition || IsSecondCondition;
+
+        public object FilteredItems { get; private set; }
+
+        public void AddTextFilter(string filterValue) => AddTextFilter(new[] { filterValue });
+
+        public void AddTextFilter(IEnumerable<string> filterValues)
+        {
+            var combination = FilteredItems as CombinationFilter ?? new CombinationFilter();
+            foreach (var value in filterValues)
+            {
+                if (string.IsNullOrEmpty(value))
+                {
+                    combination.IsBlank = true;
+                }
+                else
+                {
+                    combination.Items.Add(new TextFilter { Text = value });
+                }
+            }
+            FilteredItems = combination;
+        }
+
+        public void AddDynamicFilter(DynamicFilterType dateFilterType) => FilteredItems = new DynamicFilter { DateFilterType = dateFilterType };
+
+        public void Clear()
+        {
+            FilteredItems = null;
+            FirstCondition.Clear();
+            SecondCondition.Clear();
+            IsFirstCondition = false;
+            IsSecondCondition = false;
+            IsAnd = true;
+        }
+    }
+
+    /// <summary>One condition of a column filter.</summary>
+    public class AutoFilterConditionImpl : IAutoFilterCondition
+    {
+        private readonly AutoFilterImpl filter;
+
+        internal AutoFilterConditionImpl(AutoFilterImpl filter)
+        {
+            this.filter = filter;
+        }
+
+        public ExcelFilterCondition ConditionOperator { get; set; } = ExcelFilterCondition.Equal;
+
+        public ExcelFilterDataType DataType { get; set; }
+
+        public string String { get; set; }
+
+        public double Double { get; set; }
+
+        public string Value { get; set; }
+
+        public void Clear()
+        {
+            ConditionOperator = ExcelFilterCondition.Equal;
+            DataType = ExcelFilterDataType.NotUsed;
+            String = null;
+            Double = 0;
+        }
+    }
+
+    /// <summary>Sorts a range by its fields through ClosedXML.</summary>
+    public class DataSortImpl : IDataSort, ISortFields
+    {
+        private readonly List<SortFieldImpl> fields = new List<SortFieldImpl>();
+
+        public IRange SortRange { get; set; }
+
+        public bool HasHeader { get; set; }
+
+        public ISortFields SortFields => this;
+
+        public int Count => fields.Count;
+
+        public ISortField this[int index] => fields[index];
+
+        public ISortField Add(int key, SortOn sortBasedOn, OrderBy orderBy)
+        {
+            var field = new SortFieldImpl { Key = key, Order = orderBy };
+            fields.Add(field);
+            return field;
+        }
+
+        /// <summary>Keys are absolute column indexes (0-based) of the sheet.</summary>
+        public void Sort()
+        {
+            var range = (RangeImpl)SortRange;
+            var block = range.XLRange;
+            if (HasHeader && range.LastRow > range.Row)
+            {
+                block = range.WorksheetImpl.Sheet.Range(range.Row + 1, range.Column, range.LastRow, range.LastColumn);
+            }
+            var orders = fields.Select(f => (f.Key - range.Column + 2).ToString(CultureInfo.InvariantCulture) + (f.Order == OrderBy.Descending ? " DESC" : " ASC"));
+            block.Sort(string.Join(", ", orders), XLSortOrder.Ascending, false, true);
+        }
+    }
+
+    /// <summary>A sort field.</summary>
+    public class SortFieldImpl : ISortField
+    {
+        public int Key { get; set; }
+
+        public OrderBy Order { get; set; }
+
+        public int Priority { get; private set; }
+
+        public void SetPriority(int priority) => Priority = priority;
+    }
+
+    /// <summary>A collection of ranges.</summary>
+    public class RangesImpl : List<IRange>, IRanges
+    {
+    }
+
+    /// <summary>The defined names of a workbook (sheet null) or worksheet.</summary>
+    public class NamesImpl : INames
+    {
+        private readonly WorkbookImpl book;
+        private readonly WorksheetImpl sheet;
+
+        internal NamesImpl(WorkbookImpl book, WorksheetImpl sheet)
+        {
+            this.book = book;
+            this.sheet = sheet;
+        }
+
+        private IXLDefinedNames Names => sheet == null ? book.Book.DefinedNames : sheet.Sheet.DefinedNames;
+
+        public int Count => Names.Count();
+
+        public IName Add(string name) => new NameImpl(book, name, sheet?.Name);
+
+        public IName Add(string name, IRange namedRange)
+        {
+            Names.Add(name, ((RangeImpl)namedRange).XLRange);
+            return new NameImpl(book, name, sheet?.Name);
+        }
+
+        public void Remove(string name)
+        {
+            if (Names.Contains(name))
+            {
+                Names.Delete(name);
+            }
+        }
+
+        public IEnumerator<IName> GetEnumerator() => Names.Select(n => (IName)new NameImpl(book, n.Name, sheet?.Name)).ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A defined name.</summary>
+    public class NameImpl : IName
+    {
+        private readonly WorkbookImpl book;
+
+        internal bool m_isTableName;
+
+        internal bool m_isTableNamedRange;
+
+        internal NameImpl(WorkbookImpl book, string name, string scope)
+        {
+            this.book = book;
+            Name = name;
+            Scope = scope ?? "Workbook";
+        }
+
+        public string Name { get; }
+
+        public string Scope { get; }
+
+        private IXLDefinedName Defined => Scope == "Workbook"
+            ? (book.Book.DefinedNames.TryGetValue(Name, out var name) ? name : null)
+            : (book.Book.Worksheet(Scope).DefinedNames.TryGetValue(Name, out var local) ? local : null);
+
+        public IRange RefersToRange
+        {
+            get
+            {
+                var range = Defined?.Ranges.FirstOrDefault();
+                return range == null ? null : new RangeImpl(book.Wrap(range.Worksheet), range.AsRange());
+            }
+            set
+            {
+                var target = ((RangeImpl)value).XLRange;
+                if (Defined == null)
+                {
+                    var names = Scope == "Workbook" ? book.Book.DefinedNames : book.Book.Worksheet(Scope).DefinedNames;
+                    names.Add(Name, target);
+                }
+                else
+                {
+                    Defined.SetRefersTo(target);
+                }
+            }
+        }
+    }
+
+    /// <summary>A hyperlink of a cell.</summary>
+    public class HyperLinkImpl : IHyperLink
+    {
+        private readonly WorksheetImpl sheet;
+        private readonly IXLCell cell;
+        private ExcelHyperLinkType type;
+
+        internal HyperLinkImpl(WorksheetImpl sheet, IXLCell cell)
+        {
+            this.sheet = sheet;
+            this.cell = cell;
+            type = cell.HasHyperlink && !cell.GetHyperlink().IsExternal ? ExcelHyperLinkType.Workbook : ExcelHyperLinkType.Url;
+        }
+
+        public ExcelHyperLinkType Type
+        {
+            get => type;
+            set => type = value;
+        }
+
+        public string Address
+        {
+            get
+            {
+                if (!cell.HasHyperlink)
+                {
+                    return null;
+                }
+                var link = cell.GetHyperlink();
+                return link.IsExternal ? link.ExternalAddress?.OriginalString : link.InternalAddress;
+            }
+            set
+            {
+                if (string.IsNullOrEmpty(value))
+                {
+                    Delete();
+                }
+                else if (type == ExcelHyperLinkType.Workbook)
+                {
+                    cell.SetHyperlink(new XLHyperlink(value.TrimStart('#')));
+                }
+                else
+                {
+                    cell.SetHyperlink(Uri.TryCreate(value, UriKind.Absolute, out var uri) ? new XLHyperlink(uri) : new XLHyperlink(value));
+                }
+            }
+        }
+
+        public string TextToDisplay
+        {
+            get => cell.GetFormattedString();
+            set => cell.Value = value;
+        }
+
+        public IRange Range => new RangeImpl(sheet, cell.AsRange());
+
+        internal void Delete()
+        {
+            if (cell.HasHyperlink)
+            {
+                cell.GetHyperlink().Delete();
+            }
+        }
+    }
+
+    /// <summary>A conditional format rule (plain model, evaluated by the spreadsheet itself).</summary>
+    public class ConditionalFormatImpl : IConditionalFormat, ITopBottom, IAboveBelowAverage, IDataBar, IColorScale, IIconSet
+    {
+        private readonly List<IColorConditionValue> criteria = new List<IColorConditionValue>();
+        private readonly List<IConditionValue> iconCriteria = new List<IConditionValue> { new ConditionValueImpl(), new ConditionValueImpl(), new ConditionValueImpl() };
+
+        public ExcelCFType FormatType { get; set; }
+
+        public ExcelComparisonOperator Operator { get; set; }
+
+        public string FirstFormula { get; set; }
+
+        public string SecondFormula { get; set; }
+
+        public string Text { get; set; }
+
+        public CFTimePeriods TimePeriodType { get; set; }
+
+        public Color BackColorRGB { get; set; }
+
+        public Color FontColorRGB { get; set; }
+
+        public bool IsBold { get; set; }
+
+        public bool IsItalic { get; set; }
+
+        public ITopBottom TopBottom => this;
+
+        public IAboveBelowAverage AboveBelowAverage => this;
+
+        public IDataBar DataBar => this;
+
+        public IColorScale ColorScale => this;
+
+        public IIconSet IconSet => this;
+
+        ExcelCFTopBottomType ITopBottom.Type { get; set; }
+
+        public bool Percent { get; set; }
+
+        public int Rank { get; set; } = 10;
+
+        public ExcelCFAverageType AverageType { get; set; }
+
+        public Color BarColor { get; set; }
+
+        public bool ShowValue { get; set; } = true;
+
+        public IList<IColorConditionValue> Criteria => criteria;
+
+        public void SetConditionCount(int count)
+        {
+            criteria.Clear();
+            for (int i = 0; i < count; i++)
+            {
+                criteria.Add(new ConditionValueImpl());
+            }
+        }
+
+        ExcelIconSetType IIconSet.IconSet { get; set; }
+
+        public IList<IConditionValue> IconCriteria => iconCriteria;
+
+        public bool ShowIconOnly { get; set; }
+    }
+
+    /// <summary>A condition value of a colour scale or icon set.</summary>
+    public class ConditionValueImpl : IColorConditionValue
+    {
+        public ConditionValueType Type { get; set; }
+
+        public string Value { get; set; }
+
+        public Color FormatColorRGB { get; set; }
+    }
+
+    /// <summary>A data validation of a range (plain model, checked by the spreadsheet itself).</summary>
+    public class DataValidationImpl : IDataValidation
+    {
+        private readonly RangeImpl range;
+
+        internal DataValidationImpl(RangeImpl range)
+        {
+            this.range = range;
+        }
+
+        public ExcelDataType AllowType { get; set; }
+
+        public ExcelDataValidationComparisonOperator CompareOperator { get; set; }
+
+        public string FirstFormula { get; set; }
+
+        public string SecondFormula { get; set; }
+
+        public DateTime FirstDateTime { get; set; }
+
+        public DateTime SecondDateTime { get; set; }
+
+        public bool IsEmptyCellAllowed { get; set; } = true;
+
+        public bool IsSuppressDropDownArrow { get; set; }
+
+        public string[] ListOfValues { get; set; }
+
+        public IRange DataRange => range;
+
+        internal bool Contains(int row, int column) => row >= range.Row && row <= range.LastRow && column >= range.Column && column <= range.LastColumn;
+
+        internal bool Intersects(IRange other) => other.Row <= range.LastRow && other.LastRow >= range.Row && other.Column <= range.LastColumn && other.LastColumn >= range.Column;
+    }
+}
+
+namespace Syncfusion.Drawing
+{
+    /// <summary>An image's bytes (the picture of a picture shape).</summary>
+    public class Image
+    {
+        public Image(byte[] imageData)
+        {
+            ImageData = imageData;
+        }
+
+        public byte[] ImageData { get; }
+    }
+}
