@@ -1,8 +1,9 @@
 /*
  * The other half of DeviceDetector: the USB location path of a device, through WMI device
- * properties on Windows, and the whole device list through sysfs elsewhere. On both paths the
- * location path is that of the hub the USB device hangs on, so a NanoMIC and the FTDI encoder
- * port in the same box share it.
+ * properties on Windows, and the whole device list through sysfs elsewhere, with any devices a
+ * setting adds (such as a device stand-in on a pseudo-terminal). On both paths the location path
+ * is that of the hub the USB device hangs on, so a NanoMIC and the FTDI encoder port in the same
+ * box share it.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -102,6 +103,37 @@ namespace Communication
                 list.Add(info);
             }
 
+            return list;
+        }
+
+        /// <summary>
+        /// The environment variable naming devices that sysfs does not show, such as a device
+        /// stand-in on a pseudo-terminal.
+        /// </summary>
+        internal const string ExtraDevicesVariable = "DEVICEDETECTOR_EXTRA_DEVICES";
+
+        /// <summary>
+        /// The devices of the ExtraDevicesVariable setting: "port=VID:PID" entries separated by
+        /// ';', e.g. "/dev/pts/3=03EB:2404" for a NanoMIC. They have no location path and take the
+        /// labels of the sysfs devices.
+        /// </summary>
+        internal static List<DeviceInfoModel> GetExtraDevices(string? setting)
+        {
+            var list = new List<DeviceInfoModel>();
+            foreach (string entry in (setting ?? "").Split(';', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries))
+            {
+                int separator = entry.LastIndexOf('=');
+                string[] ids = entry.Substring(separator + 1).ToUpperInvariant().Split(':');
+                var info = new DeviceInfoModel
+                {
+                    Port = entry.Substring(0, System.Math.Max(separator, 0)),
+                    VID = ids[0],
+                    PID = ids.Length > 1 ? ids[1] : "",
+                    UsbLocationPath = ""
+                };
+                info.DeviceType = Classify(info.VID, info.PID);
+                list.Add(info);
+            }
             return list;
         }
 

@@ -87,9 +87,10 @@ namespace Communication
         /// <returns>List of detected DeviceInfoModel objects representing connected communication peripherals.</returns>
         public static List<DeviceInfoModel> GetComDevices()
         {
-            // WMI exists on Windows only; elsewhere the serial devices are read from sysfs.
+            // WMI exists on Windows only; elsewhere the serial devices are read from sysfs, plus
+            // any the setting names.
             if (!System.OperatingSystem.IsWindows())
-                return GetComDevicesFromSysfs(SysfsRoot);
+                return [.. GetComDevicesFromSysfs(SysfsRoot), .. GetExtraDevices(System.Environment.GetEnvironmentVariable(ExtraDevicesVariable))];
 
             // There is one entry per matching entity, in the order WMI returns them. Entries are
             // never merged or deduplicated.

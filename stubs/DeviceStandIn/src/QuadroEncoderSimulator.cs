@@ -3,14 +3,15 @@
  * simulated encoder answering the NCP frames that 012's Quadro_NCP sends (0xB0 <command> ...
  * <XOR checksum>), as read from that driver: entry into NCP mode, position, electrical angle,
  * sin/cos, NM index, resets, parameter reads and writes, error flags, firmware version,
- * calibration steps, potentiometer and temperature. The shaft turns by itself, slowly
+ * calibration steps, potentiometer and temperature; and the position word of its SSI / BiSS-C
+ * line, which a NanoMIC box samples (NanoMicSimulator). The shaft turns by itself, slowly
  * and stepwise (it moves by an eighth of a turn, then holds still), so sampled sin/cos points run
  * round the circle and the CAA points can be taken at rest. Parameter values are sample values of a
  * three-channel encoder with catalogue number VLP-170-SH-S0-SIM.
  */
 namespace DeviceStandIn;
 
-public class QuadroEncoderSimulator
+public class QuadroEncoderSimulator : ISerialDevice
 {
     /// <summary>mV per count of the sin/cos values, as the driver's K.</summary>
     private const double K = 7.1806618e-5;
@@ -82,6 +83,10 @@ public class QuadroEncoderSimulator
                 return 0;
         }
     }
+
+    byte ISerialDevice.FrameStart => 0xB0;
+
+    int? ISerialDevice.RequestLength(IReadOnlyList<byte> buffer) => RequestLength(buffer);
 
     /// <summary>The reply to one request frame, or an empty array when the frame gets none.</summary>
     public byte[] Handle(byte[] request)
@@ -157,6 +162,38 @@ public class QuadroEncoderSimulator
                 // 0x10 and 0x11 (protocol switches) and unknown commands get no answer.
                 return [];
         }
+    }
+
+    /// <summary>Seconds on the encoder's clock, the time base of its turning shaft.</summary>
+    public double Seconds => clock.Elapsed.TotalSeconds;
+
+    /// <summary>
+    /// The position word the encoder clocks out on its position line at this many seconds of its
+    /// clock, laid out as 012's OperationalModeDecoder reads it. Parameter 0x40 = 1 gives SSI:
+    /// [built-in test error bit, 0][multi-turn][single-turn]; else BiSS-C: [1010][multi-turn]
+    /// [single-turn][error, warning: 1 = not raised][CRC-6 of x^6+x+1 over position and status,
+    /// inverted]. The multi-turn field is there when parameter 0x26 has bit 0 set, (0x26 &amp;
+    /// 0x7C) &gt;&gt; 2 bits wide.
+    /// </summary>
+    public uint PositionWord(double seconds)
+    {
+        double turns = ShaftTurns(seconds);
+        int flags = parameters.GetValueOrDefault((byte)0x26);
+        int multiTurnBits = (flags & 0x01) != 0 ? (flags & 0x7C) >> 2 : 0;
+        ulong position = (((ulong)Math.Floor(turns) & ((1UL << multiTurnBits) - 1)) << OutputResolutionBits) | (uint)AbsoluteCounts(turns);
+        if (parameters.GetValueOrDefault((byte)0x40) == 1)
+        {
+            return (uint)position;
+        }
+        int frameBits = multiTurnBits + OutputResolutionBits + 2;
+        ulong frame = (position << 2) | 0b11;
+        uint crc = 0;
+        for (int i = frameBits - 1; i >= 0; i--)
+        {
+            uint feedback = (uint)(frame >> i & 1) ^ (crc >> 5);
+            crc = ((crc << 1) & 0x3F) ^ (feedback * 0x03);
+        }
+        return (uint)((0b1010UL << (frameBits + 6)) | (frame << 6) | (~crc & 0x3F));
     }
 
     /// <summary>

@@ -1,22 +1,27 @@
 /*
- * Part of the device stand-in (stubs/DeviceStandIn), which replaces a real Quadro encoder on a USB
- * serial port. Serves a simulated encoder on a pseudo-terminal: gathers the bytes the back end
- * writes into request frames and writes each reply back. Runs on a background thread until
- * disposed.
+ * Part of the device stand-in (stubs/DeviceStandIn), which replaces a real Quadro encoder or
+ * NanoMIC box on a USB serial port. Serves a simulated device (by default the Quadro encoder) on a
+ * pseudo-terminal: gathers the bytes the back end writes into request frames and writes each reply
+ * back. Runs on a background thread until disposed.
  */
 namespace DeviceStandIn;
 
 public sealed class SerialLine : IDisposable
 {
     private readonly Pty pty = new Pty();
-    private readonly QuadroEncoderSimulator encoder = new QuadroEncoderSimulator();
+    private readonly ISerialDevice device;
     private readonly Thread reader;
 
     /// <summary>The serial port name the back end connects to.</summary>
     public string PortName => pty.SlavePath;
 
-    public SerialLine()
+    public SerialLine() : this(new QuadroEncoderSimulator())
     {
+    }
+
+    public SerialLine(ISerialDevice device)
+    {
+        this.device = device;
         reader = new Thread(Serve) { IsBackground = true, Name = "DeviceStandIn" };
         reader.Start();
     }
@@ -38,12 +43,12 @@ public sealed class SerialLine : IDisposable
                 buffer.AddRange(chunk.AsSpan(0, read).ToArray());
                 while (buffer.Count > 0)
                 {
-                    if (buffer[0] != 0xB0)
+                    if (buffer[0] != device.FrameStart)
                     {
                         buffer.RemoveAt(0);
                         continue;
                     }
-                    int? length = QuadroEncoderSimulator.RequestLength(buffer);
+                    int? length = device.RequestLength(buffer);
                     if (length == 0)
                     {
                         // An unknown command: drop what has come.
@@ -56,7 +61,7 @@ public sealed class SerialLine : IDisposable
                     }
                     byte[] request = buffer.GetRange(0, length.Value).ToArray();
                     buffer.RemoveRange(0, length.Value);
-                    byte[] reply = encoder.Handle(request);
+                    byte[] reply = device.Handle(request);
                     if (reply.Length > 0)
                     {
                         pty.Master.Write(reply, 0, reply.Length);
