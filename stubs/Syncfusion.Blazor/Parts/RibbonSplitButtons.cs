@@ -3,10 +3,12 @@
 // components (DropDownButtonEvents, SplitButtonEvents), DropDownMenuItems/DropDownMenuItem, the
 // open/close/select/click event args and SplitButtonIconPosition. A button toggles a popup rendered
 // under it: the PopupContent when given, else a list of the Items; choosing an item raises
-// ItemSelected and closes the popup. Partial, so other parts' helpers may add members.
+// ItemSelected and closes the popup; a click outside the button and its popup closes it too
+// (wwwroot/scripts/dropdownbutton.js). Partial, so other parts' helpers may add members.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
 using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.SplitButtons
@@ -321,9 +323,28 @@ namespace Syncfusion.Blazor.SplitButtons
             }
         }
 
+        /// <summary>Whether the browser listens for a click outside the open popup.</summary>
+        private bool outsideClickBound;
+
+        /// <summary>Called by the script on a click outside the button and its open popup.</summary>
+        [JSInvokable]
+        public async Task ClosePopupOnOutsideClick()
+        {
+            outsideClickBound = false;
+            if (renderPopup)
+            {
+                await ClosePopupAsync().ConfigureAwait(true);
+            }
+        }
+
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             await base.OnAfterRenderAsync(firstRender).ConfigureAwait(true);
+            if (renderPopup != outsideClickBound && !IsDisposed)
+            {
+                outsideClickBound = renderPopup;
+                await InvokeMethod(renderPopup ? "sfBlazor.DropDownButton.bindOutsideClick" : "sfBlazor.DropDownButton.unbindOutsideClick", dataId, DotnetObjectReference).ConfigureAwait(true);
+            }
             if (renderPopup && PopupContent == null && ItemRenderCallback.HasDelegate)
             {
                 foreach (DropDownMenuItem item in MenuItems.Where(item => renderedItems.Add(item)).ToList())
