@@ -1894,7 +1894,7 @@ namespace Syncfusion.Blazor.Chart3D
                 // With a Result, Count is used or 0 if missing; otherwise a Count property on the
                 // returned object's runtime type is read through reflection, 0 when it holds null,
                 // and without that property the object is treated as a List<object>.
-                this.Count = dataResult.Result != null ? (dataResult.Count ?? 0) : (dataResult.GetType().GetProperty("Count") != null ? (dataResult.GetType().GetProperty("Count").GetValue(dataResult) != null ? (int)dataResult.GetType().GetProperty("Count").GetValue(dataResult) : 0) : (dataResult as List<object>).Count);
+                this.Count = dataResult.Result != null ? (dataResult.Count ?? 0) : (dataResult.GetType().GetProperty("Count") != null ? (dataResult.GetType().GetProperty("Count").GetValue(dataResult) != null ? (int)dataResult.GetType().GetProperty("Count").GetValue(dataResult) : 0) : ((object)dataResult as List<object>).Count);
                 if (this.Chart3DSeriesRendererContainer != null)
                 {
                     this.Chart3DSeriesRendererContainer.Data = this.Result;

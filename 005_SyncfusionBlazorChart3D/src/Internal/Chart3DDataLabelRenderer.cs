@@ -162,7 +162,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                         // these arguments; from here on, the values are read back from args and
                         // not from the series settings.
                         var args = new Chart3DTextRenderEventArgs(
-                            nameof(Chart3DDataLabelRenderer.DataLabelRendering),
+                            nameof(SfChart3D.DataLabelRendering),
                             false,
                             Series,
                             point,

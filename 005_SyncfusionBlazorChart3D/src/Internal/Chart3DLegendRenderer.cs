@@ -24,7 +24,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
     /// Represents the class that renders the legend of the <b>SfChart3D</b> component.
     /// </summary>
     /// <exclude />
-    public class Chart3DLegendRenderer : Chart3DLegendBase, IChart3DLegendMethods
+    public partial class Chart3DLegendRenderer : Chart3DLegendBase, IChart3DLegendMethods
     {
         /// <summary> Specifies the available drawing area for rendering the chart3D legend. </summary>
         internal Rect? availableRect;

@@ -663,9 +663,9 @@ namespace Syncfusion.Blazor.Chart3D.Internal
 
             var xType = xAxis.ValueType;
             var xFormatValue = xAxis.Format;
-            if (xType is ValueType.DateTime or ValueType.DateTimeCategory)
+            if (xType is Chart3DValueType.DateTime or Chart3DValueType.DateTimeCategory)
             {
-                if (xType == ValueType.DateTime)
+                if (xType == Chart3DValueType.DateTime)
                 {
                     // With no axis Format, DateFormat "d" becomes the current short date pattern,
                     // "T" becomes "hh:mm:ss tt", and any other value is used as it stands. An
@@ -725,7 +725,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             {
                 // The currency symbol is mapped only when a non-category x axis or the y axis has
                 // a label format, and at least one of the formats lacks "{value}".
-                if ((xType != ValueType.Category && !string.IsNullOrEmpty(xFormat)) || !string.IsNullOrEmpty(yFormat))
+                if ((xType != Chart3DValueType.Category && !string.IsNullOrEmpty(xFormat)) || !string.IsNullOrEmpty(yFormat))
                 {
                     if (!xFormat.Contains("{value}", StringComparison.InvariantCulture) || !yFormat.Contains("{value}", StringComparison.InvariantCulture))
                     {

@@ -8,7 +8,7 @@ using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.DataVizCommon
 {
-    public class TextOptions
+    public partial class TextOptions
     {
         public string Id { get; set; } = string.Empty;
         public string Text { get; set; } = string.Empty;
@@ -25,7 +25,7 @@ namespace Syncfusion.Blazor.DataVizCommon
         public string AccessibilityText { get; set; } = string.Empty;
     }
 
-    public class PathOptions
+    public partial class PathOptions
     {
         public string Id { get; set; } = string.Empty;
         public string Direction { get; set; } = string.Empty;
@@ -40,7 +40,7 @@ namespace Syncfusion.Blazor.DataVizCommon
         public string Title { get; set; } = string.Empty;
     }
 
-    public class RectOptions
+    public partial class RectOptions
     {
         public string Id { get; set; } = string.Empty;
         public double X { get; set; }
