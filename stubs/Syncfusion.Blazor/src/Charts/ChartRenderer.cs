@@ -35,8 +35,8 @@ namespace Syncfusion.Blazor.Charts
         {
             public double X;
             public double Y;
-            public double High;
-            public double Low;
+            public double High = double.NaN;
+            public double Low = double.NaN;
             public string Color;
         }
 

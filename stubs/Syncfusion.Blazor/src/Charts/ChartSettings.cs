@@ -59,7 +59,7 @@ namespace Syncfusion.Blazor.Charts
                 {
                     case null:
                         break;
-                    case string or ValueType:
+                    case string or System.ValueType:
                         text.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
                         break;
                     case IList list when list.Count < 64 && property.Name != "DataSource":

@@ -13,6 +13,14 @@ namespace Syncfusion.Blazor.Charts
         Column,
         Bar,
         Scatter,
+        StackingColumn,
+        StackingColumn100,
+        StackingBar,
+        StackingBar100,
+        StackingArea,
+        StackingArea100,
+        StackingLine,
+        StackingLine100,
     }
 
     public enum ValueType
@@ -93,7 +101,7 @@ namespace Syncfusion.Blazor.Charts
     }
 
     /// <summary>Raised for each axis label before it is drawn; set Text or Cancel to change or hide it.</summary>
-    public class AxisLabelRenderEventArgs
+    public partial class AxisLabelRenderEventArgs
     {
         public string AxisName { get; set; }
 

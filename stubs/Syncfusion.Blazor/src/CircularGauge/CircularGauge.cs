@@ -726,7 +726,8 @@ namespace Syncfusion.Blazor.CircularGauge
                     var (x1, y1) = At(cx, cy, radius - majorOffset, angle);
                     var (x2, y2) = At(cx, cy, radius - majorOffset - majorHeight, angle);
                     ticks.Append('M').Append(F(x1)).Append(' ').Append(F(y1)).Append('L').Append(F(x2)).Append(' ').Append(F(y2));
-                    if (Sweep(axis) >= 359 && value > axis.Minimum && Math.Abs(AngleOf(axis, value) - AngleOf(axis, axis.Minimum)) % 360 < 1)
+                    double apart = Math.Abs(AngleOf(axis, value) - AngleOf(axis, axis.Minimum)) % 360;
+                    if (value > axis.Minimum && Math.Min(apart, 360 - apart) < 1)
                     {
                         continue;
                     }

@@ -29,7 +29,7 @@ namespace Syncfusion.Blazor.DropDowns
         public object Event { get; set; }
     }
 
-    public class PopupEventArgs
+    public partial class PopupEventArgs
     {
         public bool Cancel { get; set; }
 
