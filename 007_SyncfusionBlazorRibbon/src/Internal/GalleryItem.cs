@@ -343,7 +343,7 @@ namespace Syncfusion.Blazor.Ribbon.Internal
                 string containerStyle = UpdateGalleryContainerStyle(gallerySettings, groupIndex);
                 __builder.OpenElement(3, "ol");
                 __builder.AddAttribute(4, "id", containerId);
-                __builder.AddAttribute(5, "class", "e-ribbon-gallery-container galleryGroup.CssClass)");
+                __builder.AddAttribute(5, "class", "e-ribbon-gallery-container " + galleryGroup.CssClass);
                 __builder.AddAttribute(6, "data-sf-style", containerStyle);
                 for (int itemIndex = 0; itemIndex < galleryGroup.Items?.Count; itemIndex++)
                 {

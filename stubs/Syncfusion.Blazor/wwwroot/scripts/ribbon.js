@@ -1,11 +1,12 @@
 /*
  * Stand-in browser side of the ribbon (007): the sfBlazor.Ribbon functions the component calls
- * through JS interop. It keeps the props the component sends, shows and hides the backstage and
- * gallery popups, closes overflow drop-downs on a click outside them (through the component's
- * UpdateDropdownPopupClosingState), closes the file menu on Escape and shows key tips over their
- * elements (a typed key tip clicks its element). The ribbon is laid out by CSS (flex, wrapping),
- * so the layout pass measures nothing; the base layout ships with 007 as styles/ribbon.css and is
- * linked on the first initialize.
+ * through JS interop. It applies the ribbon's data-sf-style attributes as inline styles (also for
+ * elements Blazor adds later), keeps the props the component sends, shows and hides the
+ * backstage and gallery popups, closes overflow drop-downs on a click outside them (through the
+ * component's UpdateDropdownPopupClosingState), closes the file menu on Escape and shows key tips
+ * over their elements (a typed key tip clicks its element). The ribbon is laid out by CSS (flex,
+ * wrapping), so the layout pass measures nothing; the base layout ships with 007 as
+ * styles/ribbon.css and is linked on the first initialize.
  */
 window.sfBlazor = window.sfBlazor || {};
 window.sfBlazor.Ribbon = (function () {
@@ -20,6 +21,23 @@ window.sfBlazor.Ribbon = (function () {
         link.rel = 'stylesheet';
         link.href = href;
         document.head.appendChild(link);
+    }
+
+    function applyStyle(element) {
+        var style = element.getAttribute('data-sf-style');
+        if (style !== null && element.getAttribute('data-sf-applied') !== style) {
+            element.style.cssText += ';' + style;
+            element.setAttribute('data-sf-applied', style);
+        }
+    }
+
+    function applyStyles(root) {
+        if (root.hasAttribute && root.hasAttribute('data-sf-style')) {
+            applyStyle(root);
+        }
+        if (root.querySelectorAll) {
+            root.querySelectorAll('[data-sf-style]').forEach(applyStyle);
+        }
     }
 
     function instance(dataId) {
@@ -66,6 +84,24 @@ window.sfBlazor.Ribbon = (function () {
             var inst = instance(options.dataId);
             inst.element = options.element;
             inst.dotNetRef = options.dotNetRef;
+            if (inst.element && window.MutationObserver) {
+                var root = inst.element;
+                applyStyles(root);
+                inst.observer = new MutationObserver(function (mutations) {
+                    mutations.forEach(function (mutation) {
+                        if (mutation.type === 'attributes') {
+                            applyStyle(mutation.target);
+                        } else {
+                            mutation.addedNodes.forEach(function (node) {
+                                if (node.nodeType === 1) {
+                                    applyStyles(node);
+                                }
+                            });
+                        }
+                    });
+                });
+                inst.observer.observe(root, { subtree: true, childList: true, attributes: true, attributeFilter: ['data-sf-style'] });
+            }
         },
 
         updateRibbonProps: function (props, dotNetRef) {
@@ -240,6 +276,9 @@ window.sfBlazor.Ribbon = (function () {
                 return;
             }
             removeKeyTips(inst);
+            if (inst.observer) {
+                inst.observer.disconnect();
+            }
             inst.listeners.slice().forEach(function (l) { unlisten(inst, l.key); });
             delete instances[dataId];
         }
