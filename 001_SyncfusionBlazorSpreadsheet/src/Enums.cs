@@ -672,7 +672,17 @@ namespace Syncfusion.Blazor.Spreadsheet
         /// <summary>
         /// Represents the row as inserted below the selected cells.
         /// </summary>
-        Below
+        Below,
+
+        /// <summary>
+        /// The name newer callers use for Above.
+        /// </summary>
+        Top = Above,
+
+        /// <summary>
+        /// The name newer callers use for Below.
+        /// </summary>
+        Bottom = Below
     }
 
     /// <summary>
@@ -725,7 +735,17 @@ namespace Syncfusion.Blazor.Spreadsheet
         /// <summary>
         /// Specifies searching in the entire workbook.
         /// </summary>
-        EntireWorkbook
+        EntireWorkbook,
+
+        /// <summary>
+        /// The name newer callers use for CurrentSheet.
+        /// </summary>
+        Sheet = CurrentSheet,
+
+        /// <summary>
+        /// The name newer callers use for EntireWorkbook.
+        /// </summary>
+        Workbook = EntireWorkbook
     }
 
     /// <summary>

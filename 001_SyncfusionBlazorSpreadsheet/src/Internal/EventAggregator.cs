@@ -20,7 +20,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             return (name != null) && _eventList.TryGetValue(name, out var value) && value.Count > 0;
         }
 
-        public void Notify(string name, object args)
+        public void Notify(string name, object args = null)
         {
             if (string.IsNullOrEmpty(name))
             {
@@ -53,6 +53,18 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 _eventList[name].Add(handler);
             }
+        }
+
+        /// <summary>Adds a handler typed by its argument; an Action&lt;object&gt; is added as it is.</summary>
+        public void Add<T>(string name, Action<T> handler)
+        {
+            this.Add(name, handler as Action<object>);
+        }
+
+        /// <summary>Removes a handler added through Add&lt;T&gt;.</summary>
+        public void Remove<T>(string name, Action<T> handler)
+        {
+            this.Remove(name, handler as Action<object>);
         }
 
         public void Remove(string name, Action<object> handler)

@@ -1263,7 +1263,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
                     // Passes the start cell and size: a range over rows 2 to 10 and columns 1 to 4
                     // gives start (2, 1), 9 rows and 4 columns.
-                    _ = await this.Parent.ChartController
+                    await this.Parent.ChartController
                         .RefreshChartAsync(
                             sheet.Index,
                             attributes[0],

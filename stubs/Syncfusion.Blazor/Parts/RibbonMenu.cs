@@ -51,7 +51,7 @@ namespace Syncfusion.Blazor.Navigations
     }
 
     /// <summary>Raised before a sub-menu opens or closes; Cancel keeps it as it is.</summary>
-    public class BeforeOpenCloseMenuEventArgs<T>
+    public partial class BeforeOpenCloseMenuEventArgs<T>
     {
         public bool Cancel { get; set; }
 

@@ -36,7 +36,7 @@ namespace Syncfusion.Blazor.Navigations
     }
 
     /// <summary>Raised before a tab is selected; Cancel keeps the current one.</summary>
-    public class SelectingEventArgs
+    public partial class SelectingEventArgs
     {
         public bool Cancel { get; set; }
 
@@ -48,7 +48,7 @@ namespace Syncfusion.Blazor.Navigations
     }
 
     /// <summary>Raised after a tab was selected.</summary>
-    public class SelectEventArgs
+    public partial class SelectEventArgs
     {
         public bool IsInteracted { get; set; }
 

@@ -224,10 +224,10 @@ namespace Syncfusion.XlsIO.Implementation.Shapes
         public int Height { get => ShapeHeight; set => ShapeHeight = value; }
 
         /// <summary>The 1-based column of the top-left corner.</summary>
-        public int LeftColumn => ShapeLeftColumn;
+        public int LeftColumn { get => ShapeLeftColumn; set => ShapeLeftColumn = value; }
 
         /// <summary>The 1-based row of the top-left corner.</summary>
-        public int TopRow => ShapeTopRow;
+        public int TopRow { get => ShapeTopRow; set => ShapeTopRow = value; }
 
         public void Remove() => ShapeRemove();
 
@@ -241,9 +241,9 @@ namespace Syncfusion.XlsIO.Implementation.Shapes
 
         protected virtual int ShapeHeight { get => height; set => height = value; }
 
-        protected virtual int ShapeLeftColumn => 1;
+        protected virtual int ShapeLeftColumn { get; set; } = 1;
 
-        protected virtual int ShapeTopRow => 1;
+        protected virtual int ShapeTopRow { get; set; } = 1;
 
         protected virtual void ShapeRemove()
         {

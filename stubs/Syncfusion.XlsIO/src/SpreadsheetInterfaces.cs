@@ -62,6 +62,8 @@ namespace Syncfusion.XlsIO
         void Remove(int index);
 
         void Remove(IWorksheet sheet);
+
+        int IndexOf(IWorksheet sheet);
     }
 
     public partial interface ITabSheet
@@ -87,6 +89,9 @@ namespace Syncfusion.XlsIO
 
     public partial interface IWorksheet
     {
+        /// <summary>A cell or block by A1 address.</summary>
+        IRange this[string name] { get; }
+
         IAutoFilters AutoFilters { get; }
 
         CalcEngine CalcEngine { get; }
@@ -430,10 +435,12 @@ namespace Syncfusion.XlsIO
         int Key { get; set; }
 
         OrderBy Order { get; set; }
+
+        void SetPriority(int priority);
     }
 
     /// <summary>A collection of ranges.</summary>
-    public interface IRanges : IEnumerable<IRange>
+    public interface IRanges : IRange
     {
         void Add(IRange range);
     }
@@ -556,7 +563,7 @@ namespace Syncfusion.XlsIO
 
         string[] ListOfValues { get; set; }
 
-        IRange DataRange { get; }
+        IRange DataRange { get; set; }
     }
 
     /// <summary>A hyperlink of a cell.</summary>

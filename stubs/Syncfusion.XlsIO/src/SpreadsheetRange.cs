@@ -387,9 +387,17 @@ namespace Syncfusion.XlsIO.Implementation
 
         protected override int ShapeHeight { get => Height; set => Height = value; }
 
-        protected override int ShapeLeftColumn => picture.TopLeftCell.Address.ColumnNumber;
+        protected override int ShapeLeftColumn
+        {
+            get => picture.TopLeftCell.Address.ColumnNumber;
+            set => picture.MoveTo(picture.Worksheet.Cell(ShapeTopRow, value));
+        }
 
-        protected override int ShapeTopRow => picture.TopLeftCell.Address.RowNumber;
+        protected override int ShapeTopRow
+        {
+            get => picture.TopLeftCell.Address.RowNumber;
+            set => picture.MoveTo(picture.Worksheet.Cell(value, ShapeLeftColumn));
+        }
 
         protected override void ShapeRemove() => Remove();
 
@@ -578,7 +586,7 @@ namespace Syncfusion.XlsIO.Implementation
     /// <summary>The filter of one column (plain model; the spreadsheet hides the rows itself).</summary>
     public class AutoFilterImpl : IAutoFilter
     {
-        internal int m_colIndex;
+        public int m_colIndex;
 
         internal AutoFilterImpl(int columnIndex)
         {
@@ -710,9 +718,20 @@ namespace Syncfusion.XlsIO.Implementation
         public void SetPriority(int priority) => Priority = priority;
     }
 
-    /// <summary>A collection of ranges.</summary>
-    public class RangesImpl : List<IRange>, IRanges
+    /// <summary>A collection of ranges (a non-contiguous range); as a range it stands for its first area.</summary>
+    public class RangesImpl : RangeImpl, IRanges
     {
+        internal readonly List<IRange> Areas = new List<IRange>();
+
+        internal RangesImpl(WorksheetImpl sheet)
+            : base(sheet, sheet.Sheet.Range(1, 1, 1, 1))
+        {
+        }
+
+        public void Add(IRange range) => Areas.Add(range);
+
+        /// <summary>The areas as a reference with sheet names, for a defined name.</summary>
+        internal string RefersTo => string.Join(",", Areas.Select(a => ((RangeImpl)a).XLRange.RangeAddress.ToStringFixed(XLReferenceStyle.A1, true)));
     }
 
     /// <summary>The defined names of a workbook (sheet null) or worksheet.</summary>
@@ -735,7 +754,14 @@ namespace Syncfusion.XlsIO.Implementation
 
         public IName Add(string name, IRange namedRange)
         {
-            Names.Add(name, ((RangeImpl)namedRange).XLRange);
+            if (namedRange is RangesImpl areas)
+            {
+                Names.Add(name, areas.RefersTo);
+            }
+            else
+            {
+                Names.Add(name, ((RangeImpl)namedRange).XLRange);
+            }
             return new NameImpl(book, name, sheet?.Name);
         }
 
@@ -757,9 +783,9 @@ namespace Syncfusion.XlsIO.Implementation
     {
         private readonly WorkbookImpl book;
 
-        internal bool m_isTableName;
+        public bool m_isTableName;
 
-        internal bool m_isTableNamedRange;
+        public bool m_isTableNamedRange;
 
         internal NameImpl(WorkbookImpl book, string name, string scope)
         {
@@ -785,7 +811,7 @@ namespace Syncfusion.XlsIO.Implementation
             }
             set
             {
-                var target = ((RangeImpl)value).XLRange;
+                string target = value is RangesImpl areas ? areas.RefersTo : ((RangeImpl)value).XLRange.RangeAddress.ToStringFixed(XLReferenceStyle.A1, true);
                 if (Defined == null)
                 {
                     var names = Scope == "Workbook" ? book.Book.DefinedNames : book.Book.Worksheet(Scope).DefinedNames;
@@ -948,6 +974,7 @@ namespace Syncfusion.XlsIO.Implementation
         internal DataValidationImpl(RangeImpl range)
         {
             this.range = range;
+            DataRange = range;
         }
 
         public ExcelDataType AllowType { get; set; }
@@ -968,7 +995,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public string[] ListOfValues { get; set; }
 
-        public IRange DataRange => range;
+        public IRange DataRange { get; set; }
 
         internal bool Contains(int row, int column) => row >= range.Row && row <= range.LastRow && column >= range.Column && column <= range.LastColumn;
 

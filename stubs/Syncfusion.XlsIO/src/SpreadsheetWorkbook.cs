@@ -25,7 +25,7 @@ namespace Syncfusion.XlsIO.Implementation
         public static bool IsTelemetryFeatureLogEnabled { get; set; }
 
         /// <summary>Width in pixels of a space in the standard font.</summary>
-        public int SpaceWidth => 7;
+        public int SpaceWidth { get; set; } = 7;
 
         public event SubstituteFontEventHandler SubstituteFont;
 
@@ -46,7 +46,7 @@ namespace Syncfusion.XlsIO.Implementation
     public partial class WorkbookImpl : ICalculationOptions
     {
         /// <summary>Whether the workbook was read from CSV text.</summary>
-        internal bool m_isCSVFile;
+        public bool m_isCSVFile;
 
         private readonly List<IXLCell> formatStore = new List<IXLCell>();
         private XLWorkbook formatBook;
@@ -136,6 +136,8 @@ namespace Syncfusion.XlsIO.Implementation
 
         public void Remove(IWorksheet sheet) => ((WorksheetImpl)sheet).Sheet.Delete();
 
+        public int IndexOf(IWorksheet sheet) => sheet == null ? -1 : sheet.Index;
+
         private string NextSheetName()
         {
             int n = Book.Worksheets.Count + 1;
@@ -161,7 +163,7 @@ namespace Syncfusion.XlsIO.Implementation
     }
 
     /// <summary>A worksheet's row visibility and height state.</summary>
-    public partial class WorksheetImpl : IInternalWorksheet, IPageSetup
+    public partial class WorksheetImpl : WorksheetBaseImpl, IInternalWorksheet, IPageSetup
     {
         private readonly HashSet<int> customHeightRows = new HashSet<int>();
         private AutoFiltersImpl autoFilters;
@@ -296,7 +298,9 @@ namespace Syncfusion.XlsIO.Implementation
 
         public void Calculate() => WorkbookImpl.Book.RecalculateAllFormulas();
 
-        public IRanges CreateRangesCollection() => new RangesImpl();
+        public IRanges CreateRangesCollection() => new RangesImpl(this);
+
+        IRange IWorksheet.this[string name] => Range[name];
 
         public void DeleteColumn(int index, int count) => Sheet.Columns(index, index + count - 1).Delete();
 
@@ -492,9 +496,12 @@ namespace Syncfusion.XlsIO.Implementation
     {
     }
 
-    /// <summary>The data in a workbook was not a valid formula or file.</summary>
+    /// <summary>The base of worksheets: the last row and column the sheet reports as used.</summary>
     public class WorksheetBaseImpl
     {
+        public int LastRow { get; set; }
+
+        public int LastColumn { get; set; }
     }
 
     /// <summary>The font-substitution request raised during PDF export.</summary>

@@ -1,0 +1,266 @@
+// Stand-in: members of the Syncfusion.Blazor widgets that only the 001 spreadsheet uses (replaces
+// the vendor's dialog events, icon, tab header and tab methods, tree-view check methods, menu item
+// visibility, popup offsets, text-box input type and chart data-label and minor-gridline settings).
+using System.Reflection;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
+
+namespace Syncfusion.Blazor.Popups
+{
+    /// <summary>The events of a dialog, raised when its visibility changes.</summary>
+    public class DialogEvents : ComponentBase
+    {
+        private bool? lastVisible;
+
+        [CascadingParameter]
+        internal SfDialog Parent { get; set; }
+
+        [Parameter]
+        public EventCallback<object> Created { get; set; }
+
+        [Parameter]
+        public EventCallback<object> OnOpen { get; set; }
+
+        [Parameter]
+        public EventCallback<OpenEventArgs> Opened { get; set; }
+
+        [Parameter]
+        public EventCallback<BeforeCloseEventArgs> OnClose { get; set; }
+
+        [Parameter]
+        public EventCallback<CloseEventArgs> Closed { get; set; }
+
+        protected override Task OnInitializedAsync() => Created.InvokeAsync(null);
+
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            bool visible = Parent?.Visible ?? false;
+            if (lastVisible.HasValue && lastVisible.Value != visible)
+            {
+                if (visible)
+                {
+                    await OnOpen.InvokeAsync(null);
+                    await Opened.InvokeAsync(new OpenEventArgs());
+                }
+                else
+                {
+                    await OnClose.InvokeAsync(new BeforeCloseEventArgs { IsInteracted = true });
+                    await Closed.InvokeAsync(new CloseEventArgs { IsInteracted = true });
+                }
+            }
+            lastVisible = visible;
+        }
+    }
+
+    /// <summary>A dialog position as numbers.</summary>
+    public class DialogPositionData
+    {
+        public string X { get; set; }
+
+        public string Y { get; set; }
+    }
+}
+
+namespace Syncfusion.Blazor.Buttons
+{
+    public enum IconName { Warning, Info, Error, Success, Close }
+
+    public enum IconSize { Small, Medium, Large }
+
+    /// <summary>A font icon.</summary>
+    public class SfIcon : ComponentBase
+    {
+        [Parameter]
+        public IconName Name { get; set; }
+
+        [Parameter]
+        public IconSize Size { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.OpenElement(0, "span");
+            builder.AddAttribute(1, "class", "e-icons e-" + Name.ToString().ToLowerInvariant() + " e-" + Size.ToString().ToLowerInvariant());
+            builder.AddAttribute(2, "aria-hidden", "true");
+            builder.CloseElement();
+        }
+    }
+}
+
+namespace Syncfusion.Blazor.Inputs
+{
+    /// <summary>The input type of a text box.</summary>
+    public enum InputType { Text, Password, Email, Number, Tel, Url }
+}
+
+namespace Syncfusion.Blazor.DropDowns
+{
+    /// <summary>The templates of a drop-down list.</summary>
+    public class DropDownListTemplates<TItem> : ComponentBase
+    {
+        [CascadingParameter]
+        internal IDropDownFieldsOwner Owner { get; set; }
+
+        [Parameter]
+        public RenderFragment<TItem> ItemTemplate { get; set; }
+    }
+
+    /// <summary>The popup of a drop-down, positioned by offsets.</summary>
+    public class PopupModel
+    {
+        public int OffsetX { get; set; }
+
+        public int OffsetY { get; set; }
+    }
+
+    public partial class PopupEventArgs
+    {
+        public PopupModel Popup { get; set; } = new PopupModel();
+    }
+}
+
+namespace Syncfusion.Blazor.Navigations
+{
+    /// <summary>The header of a tab.</summary>
+    public class TabHeader : ComponentBase
+    {
+        [Parameter]
+        public string Text { get; set; }
+
+        [Parameter]
+        public string IconCss { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder) => builder.AddContent(0, Text);
+    }
+
+    public partial class TabItem
+    {
+        [Parameter]
+        public TabHeader Header { get; set; }
+
+        [Parameter]
+        public string Content { get; set; }
+
+        [Parameter]
+        public int TabIndex { get; set; }
+    }
+
+    public partial class SfTab
+    {
+        /// <summary>The owner renders its tab items from its own model; adding asks for a render.</summary>
+        public Task AddTab(List<TabItem> items, int index) => RefreshAsync();
+
+        /// <summary>The owner renders its tab items from its own model; removing asks for a render.</summary>
+        public Task RemoveTab(int index) => RefreshAsync();
+
+        public Task RefreshAsync() => InvokeAsync(StateHasChanged);
+    }
+
+    public partial class MenuItem
+    {
+        public bool Hidden { get; set; }
+    }
+
+    public partial class SfTreeView<TValue>
+    {
+        private bool renderPrevented;
+
+        [Parameter]
+        public bool AutoCheck { get; set; } = true;
+
+        [Parameter]
+        public bool ShowCheckBox { get; set; }
+
+        [Parameter]
+        public string[] CheckedNodes { get; set; }
+
+        [Parameter]
+        public EventCallback<string[]> CheckedNodesChanged { get; set; }
+
+        /// <summary>The bound items, or the one whose Id is given.</summary>
+        public List<TValue> GetTreeData(string nodeId = null)
+        {
+            var items = (boundData ?? Enumerable.Empty<TValue>()).ToList();
+            return nodeId == null ? items : items.Where(i => string.Equals(NodeIdOf(i), nodeId, StringComparison.Ordinal)).ToList();
+        }
+
+        public Task CheckAllAsync(string[] nodeIds = null) => SetCheckedAsync(nodeIds, true);
+
+        public Task UncheckAllAsync(string[] nodeIds = null) => SetCheckedAsync(nodeIds, false);
+
+        private static string NodeIdOf(TValue item) => item?.GetType().GetProperty("Id")?.GetValue(item)?.ToString();
+
+        /// <summary>Whether the next render is skipped.</summary>
+        public void PreventRender(bool preventRender = true) => renderPrevented = preventRender;
+
+        private async Task SetCheckedAsync(string[] nodeIds, bool isChecked)
+        {
+            foreach (var item in GetTreeData())
+            {
+                if (nodeIds == null || nodeIds.Contains(NodeIdOf(item)))
+                {
+                    item?.GetType().GetProperty("IsChecked")?.SetValue(item, isChecked);
+                }
+            }
+            CheckedNodes = GetTreeData().Where(i => i?.GetType().GetProperty("IsChecked")?.GetValue(i) is true).Select(IdOf).ToArray();
+            await CheckedNodesChanged.InvokeAsync(CheckedNodes);
+            Refresh();
+        }
+    }
+
+    public partial class BeforeOpenCloseMenuEventArgs<T>
+    {
+        public object Element { get; set; }
+
+        public string Name { get; set; }
+
+        public double ScrollHeight { get; set; }
+
+        public double Top { get; set; }
+
+        public double Left { get; set; }
+    }
+
+    public partial class SelectingEventArgs
+    {
+        public int SelectingIndex { get; set; }
+    }
+
+    public partial class SelectEventArgs
+    {
+        public bool PreventFocus { get; set; }
+    }
+}
+
+namespace Syncfusion.Blazor.Charts
+{
+    /// <summary>Minor grid lines of an axis.</summary>
+    public class ChartAxisMinorGridLines : ComponentBase
+    {
+        [Parameter]
+        public double Width { get; set; }
+
+        [Parameter]
+        public string Color { get; set; }
+    }
+
+    /// <summary>Data labels of a series' markers.</summary>
+    public class ChartDataLabel : ComponentBase
+    {
+        [Parameter]
+        public bool Visible { get; set; }
+
+        [Parameter]
+        public LabelPosition Position { get; set; }
+    }
+
+    /// <summary>The axis an axis label belongs to.</summary>
+    public class ChartAxisInfo
+    {
+        public string Name { get; set; }
+    }
+
+    public partial class AxisLabelRenderEventArgs
+    {
+        public ChartAxisInfo Axis { get; set; } = new ChartAxisInfo();
+    }
+}
