@@ -18,7 +18,7 @@ public class GlobalsShared
     /// <summary>
     /// FolderSeparatorChar is a string, unlike CsvSeparatorChar, which is a char.
     /// </summary>
-    public static string FolderSeparatorChar = "\\";
+    public static string FolderSeparatorChar = Path.DirectorySeparatorChar.ToString();
     public static string CsvRecordedFileExt = "csv";
     public static char CsvSeparatorChar = ',';
 
