@@ -1660,7 +1660,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             // ApplyBorders receives no address, so the target range reaches it only through the
             // selection prepared here; skipping this step would border whatever was selected
             // before.
-            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, sheetIndex, targetAddress).ConfigureAwait(false))
+            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, sheetIndex, targetAddress, true).ConfigureAwait(false))
             {
                 return;
             }
@@ -2318,7 +2318,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             // text.
             if (SpreadsheetFilterDialog.IsTimePeriodFilterValue(cellValue))
             {
-                await this.GetActiveSheet().FilteredColumns[columnIndex].ApplyFilter(cellValue.ToString()).ConfigureAwait(false);
+                await this.FilterModule.ApplyDateTimeFilterAsync(this.GetActiveSheet().FilteredColumns[columnIndex], cellValue.ToString()).ConfigureAwait(false);
             }
             else
             {
@@ -2474,7 +2474,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             // RequestType is set only around the content notification so subscribers know it came
             // from filtering.
             this.RequestType = Constants.FILTERACTION;
-            this.EventAggregator.Notify(UpdateView.CONTENT_STATE_CHANGE);
+            this.EventAggregator.Notify(Constants.EventTypes.ContentStateChange);
             this.RequestType = string.Empty;
             await this.InvokeMethod("sfBlazor.Spreadsheet.updateHiddenRows", this.DataId, this.GetActiveSheet().HiddenRows).ConfigureAwait(false);
             await this.InvokeMethod("sfBlazor.Spreadsheet.focus", this.DataId, null, this.GetActiveSheet().ActiveCell).ConfigureAwait(false);
@@ -2534,8 +2534,8 @@ namespace Syncfusion.Blazor.Spreadsheet
                 int columnIndex = entry.Key;
                 // The XlsIO autofilter is fetched with the stored column key.
                 IAutoFilter autofilter = sheet.AutoFilters[columnIndex];
-                string conditonValue1 = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info1) ? info1.Value1 : null;
-                string conditonValue2 = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info2) ? info2.Value2 : null;
+                string conditonValue1 = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info1) ? info1.Value1 as string : null;
+                string conditonValue2 = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info2) ? info2.Value2 as string : null;
                 autofilter.FirstCondition.Value = conditonValue1;
                 autofilter.SecondCondition.Value = conditonValue2;
                 autofilter.FirstCondition.Clear();
@@ -2582,9 +2582,9 @@ namespace Syncfusion.Blazor.Spreadsheet
                 var combineOperator = logCondition == null ? FilterPredicatesType.None :
                     logCondition.ToLower() == "and" ? FilterPredicatesType.And :
                     FilterPredicatesType.Or;
-                autofilter.FirstCondition.ConditionOperator = operatorType;
-                autofilter.SecondCondition.ConditionOperator = secondOperator;
-                autofilter.FirstCondition.Logical = combineOperator;
+                autofilter.FirstCondition.ConditionOperator = (ExcelFilterCondition)operatorType;
+                autofilter.SecondCondition.ConditionOperator = (ExcelFilterCondition)secondOperator;
+                autofilter.IsAnd = combineOperator == FilterPredicatesType.And;
             }
 
             // The browser is asked to reapply only when the sheet model has a filter and the
@@ -2593,7 +2593,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             {
                 if (sheet.AutoFilters.Count > 0)
                 {
-                    await this.InvokeMethod(Constants.APPLYFILTER, this.DataId, this.GetActiveSheet().AutoFilterRange, this.GetActiveSheet().FilteredColumns, filterValues).ConfigureAwait(false);
+                    await this.InvokeMethod(Constants.APPLYFILTER, this.DataId, sheet.AutoFilters.FilterRange?.AddressLocal, this.GetActiveSheet().FilteredColumns, filterValues).ConfigureAwait(false);
                 }
             }
 
@@ -2954,7 +2954,7 @@ namespace Syncfusion.Blazor.Spreadsheet
 
             // ApplyNumberFormat receives only the format, so the prepared selection is what
             // decides which cells change.
-            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, sheetIndex, targetAddress).ConfigureAwait(false))
+            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, sheetIndex, targetAddress, true).ConfigureAwait(false))
             {
                 return;
             }
@@ -2992,7 +2992,7 @@ namespace Syncfusion.Blazor.Spreadsheet
 
             // Unlike number formatting, the range is also passed explicitly to ApplyCellStyle
             // after the selection is prepared.
-            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, ActiveSheet, cellRange).ConfigureAwait(false))
+            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, ActiveSheet, cellRange, true).ConfigureAwait(false))
             {
                 return;
             }
@@ -3372,7 +3372,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                 return;
             }
 
-            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, sheetIndex, targetAddress).ConfigureAwait(false))
+            if (!await SpreadsheetUtils.PrepareTargetSelectionAsync(this, sheetIndex, targetAddress, false).ConfigureAwait(false))
             {
                 return;
             }
@@ -4044,7 +4044,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             // stops the insert.
             if (!SpreadsheetUtils.TryParseTargetAddress(this, chart.Range, out int targetSheetIndex, out string targetAddress) ||
                 !SpreadsheetUtils.IsValidOptionalRange(this, this.WorkBook.Worksheets[targetSheetIndex], targetAddress) ||
-                !await SpreadsheetUtils.PrepareTargetSelectionAsync(this, targetSheetIndex, targetAddress).ConfigureAwait(false))
+                !await SpreadsheetUtils.PrepareTargetSelectionAsync(this, targetSheetIndex, targetAddress, false).ConfigureAwait(false))
             {
                 return;
             }

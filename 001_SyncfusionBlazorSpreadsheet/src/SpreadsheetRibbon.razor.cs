@@ -1042,7 +1042,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                     // When Unprotect throws any of the three exception types caught below, no UI
                     // update runs and the unprotect dialog is shown instead.
                     ws.Unprotect("");
-                    SpreadsheetTelemetry.LogTelemetry(parent: _parent, isProtect: true, settingName: "Protection");
+                    SpreadsheetTelemetry.LogTelemetry(_parent, true, "Protection");
 
                     // Update UI state after unprotect
                     await UnprotectWorksheetAsync().ConfigureAwait(false);
@@ -1104,7 +1104,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                     // unprotect dialog, and no client update is made.
                     wb.Unprotect("");
 
-                    SpreadsheetTelemetry.LogTelemetry(parent: _parent, isProtect: true, settingName: "Protection");
+                    SpreadsheetTelemetry.LogTelemetry(_parent, true, "Protection");
 
                     // Update UI state after unprotect
                     await _parent.InvokeMethod("sfBlazor.Spreadsheet.updateWorkbookOptions", _parent.DataId, false).ConfigureAwait(false);

@@ -76,10 +76,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             ChartOperationType operationType,
             ChartInfo chartInfo,
             ChartSeriesData seriesData,
-            string axisIdentifier,
-            string optionIdentifier,
+            string axisIdentifier = null,
+            string optionIdentifier = null,
             // To capture current state for prior state
-            int priorTop, int priorLeft, double priorWidth, double priorHeight)
+            int topOld = 0, int leftOld = 0, double widthOld = 0, double heightOld = 0)
         {
             _controller = controller;
             SfSpreadsheet = sfSpreadsheet;
@@ -94,10 +94,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             _seriesData = seriesData != null ? ChartSeriesDataCloner.Clone(seriesData) : null;
             _axisIdentifier = axisIdentifier;
             _optionIdentifier = optionIdentifier;
-            _priorTop = priorTop;
-            _priorLeft = priorLeft;
-            _priorWidth = priorWidth;
-            _priorHeight = priorHeight;
+            _priorTop = topOld;
+            _priorLeft = leftOld;
+            _priorWidth = widthOld;
+            _priorHeight = heightOld;
 
             // Capture current selection state for restoration
             if (sfSpreadsheet.GetActiveSheet() != null)

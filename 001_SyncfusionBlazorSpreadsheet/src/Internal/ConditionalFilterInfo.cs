@@ -33,5 +33,25 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// Accepted values: "AND", "OR".
         /// </summary>
         public string Predicate { get; set; }
+
+        /// <summary>
+        /// The operator of the stored column condition, as ReapplyFiltersAsync reads it.
+        /// </summary>
+        public string Operator { get; set; }
+
+        /// <summary>
+        /// The logical operator joining the two stored conditions ("and" or "or").
+        /// </summary>
+        public string LogicalOperator { get; set; }
+
+        /// <summary>
+        /// Whether the first stored condition is a negated ("Not...") operator.
+        /// </summary>
+        public bool NotCondition1 { get; set; }
+
+        /// <summary>
+        /// Whether the second stored condition is a negated ("Not...") operator.
+        /// </summary>
+        public bool NotCondition2 { get; set; }
     }
 }

@@ -23,7 +23,6 @@ using Syncfusion.Blazor.Buttons;
 using Microsoft.AspNetCore.Components;
 using Syncfusion.Blazor.Inputs;
 using Syncfusion.XlsIO;
-using Operator = Syncfusion.Blazor.Spreadsheet.Internal.Operator;
 using Syncfusion.XlsIO.Implementation;
 using Syncfusion.Blazor.Internal;
 

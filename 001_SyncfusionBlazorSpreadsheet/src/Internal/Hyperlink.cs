@@ -641,7 +641,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // Every close of the SfDialog, not only Cancel, runs the same hide, reset and refocus
             // sequence.
             builder.AddAttribute(5, "OnClose", EventCallback.Factory.Create<BeforeCloseEventArgs>(this, HideDialogAndFocusCell));
-            builder.AddAttribute(6, "Opened", EventCallback.Factory.Create<OpenEventArgs>(this, OpenedHandler));
+            builder.AddAttribute(6, "Opened", EventCallback.Factory.Create<Syncfusion.Blazor.Popups.OpenEventArgs>(this, OpenedHandler));
             builder.CloseComponent();
         }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.ComponentModel;
 using System.Text.Json.Serialization;
@@ -86,5 +87,17 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// </returns>
         [JsonIgnore]
         internal Type ValueType { get; set; } = null;
+
+        /// <summary>
+        /// Gets or sets the values the column is filtered by (FilterByCellValueAsync).
+        /// </summary>
+        [JsonIgnore]
+        internal List<object> FilterValue { get; set; }
+
+        /// <summary>
+        /// Gets or sets the column's filter condition, keyed by the Constants filter keys.
+        /// </summary>
+        [JsonIgnore]
+        internal Dictionary<string, string> FilterCondition { get; set; }
     }
 }

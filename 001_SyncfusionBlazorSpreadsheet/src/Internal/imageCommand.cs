@@ -97,7 +97,7 @@ internal class imageCommand : HistoryCommandBase
     /// <param name="memoryStream">The memory stream containing the image data.</param>
     ///  <param name="isNewImage">Indicates the new image</param>
     /// <param name="isRowColumnResize">Indicates if this command is from a row or column resize operation. When true, image position properties are not modified.</param>
-    internal imageCommand(SfSpreadsheet sfSpreadsheet, IWorksheet activeWorksheet, string activeCell, int sheetIndex, double scrollTop, double scrollLeft, int top, int left, int width, int height, string id, int rowIndexes, int colIndexes, MemoryStream memoryStream, bool isNewImage, bool isRowColumnResize = false)
+    internal imageCommand(SfSpreadsheet sfSpreadsheet, IWorksheet activeWorksheet, string activeCell, int sheetIndex, double scrollTop, double scrollLeft, int top, int left, int width, int height, string id, int rowIndexes, int colIndexes, MemoryStream memoryStream, bool isInsert, bool isUpdate = false)
     {
         this.SfSpreadsheet = sfSpreadsheet;
         this.ActiveWorkSheet = activeWorksheet;
@@ -115,8 +115,8 @@ internal class imageCommand : HistoryCommandBase
         // Each command keeps its own copy, so later writes to the caller's stream, or moving its
         // position, cannot change what gets restored.
         this.ImageMemoryStream = memoryStream != null ? CloneMemoryStream(memoryStream) : null;
-        this.IsNewImage = isNewImage;
-        this.IsRowColumnResize = isRowColumnResize;
+        this.IsNewImage = isInsert;
+        this.IsRowColumnResize = isUpdate;
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ namespace Syncfusion.Blazor.Charts
         public RenderFragment ChildContent { get; set; }
 
         /// <summary>Draws the chart again.</summary>
-        public void Refresh() => StateHasChanged();
+        public void Refresh(bool shouldAnimate = true) => StateHasChanged();
 
         internal void SeriesChanged() => InvokeAsync(StateHasChanged);
 

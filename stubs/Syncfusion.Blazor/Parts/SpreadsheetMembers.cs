@@ -52,11 +52,13 @@ namespace Syncfusion.Blazor.Popups
         }
     }
 
-    /// <summary>A dialog position as numbers.</summary>
-    public class DialogPositionData
+    /// <summary>The position of a dialog inside its target ("center", "top" or a pixel offset).</summary>
+    public class DialogPositionData : ComponentBase
     {
+        [Parameter]
         public string X { get; set; }
 
+        [Parameter]
         public string Y { get; set; }
     }
 }
@@ -92,8 +94,37 @@ namespace Syncfusion.Blazor.Inputs
     public enum InputType { Text, Password, Email, Number, Tel, Url }
 }
 
+namespace Syncfusion.Blazor.Data
+{
+    /// <summary>Sequence helpers.</summary>
+    public static class EnumerableExtensions
+    {
+        /// <summary>The position of item in source, or -1.</summary>
+        public static int IndexOf<T>(IEnumerable<T> source, T item)
+        {
+            int index = 0;
+            foreach (var element in source)
+            {
+                if (EqualityComparer<T>.Default.Equals(element, item))
+                {
+                    return index;
+                }
+                index++;
+            }
+            return -1;
+        }
+    }
+}
+
 namespace Syncfusion.Blazor.DropDowns
 {
+    public partial class SfDropDownList<TValue, TItem>
+    {
+        /// <summary>The position of the selected item in the DataSource.</summary>
+        [Parameter]
+        public int? Index { get; set; }
+    }
+
     /// <summary>The templates of a drop-down list.</summary>
     public class DropDownListTemplates<TItem> : ComponentBase
     {
@@ -209,15 +240,15 @@ namespace Syncfusion.Blazor.Navigations
 
     public partial class BeforeOpenCloseMenuEventArgs<T>
     {
-        public object Element { get; set; }
+        public ElementReference Element { get; set; }
 
         public string Name { get; set; }
 
         public double ScrollHeight { get; set; }
 
-        public double Top { get; set; }
+        public double? Top { get; set; }
 
-        public double Left { get; set; }
+        public double? Left { get; set; }
     }
 
     public partial class SelectingEventArgs
