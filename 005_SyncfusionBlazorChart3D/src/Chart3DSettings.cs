@@ -37,9 +37,10 @@ namespace Syncfusion.Blazor.Chart3D
             }
         }
 
-        protected override void OnAfterRender(bool firstRender)
+        protected override void OnParametersSet()
         {
-            if (firstRender && pushed)
+            base.OnParametersSet();
+            if (pushed)
             {
                 pushed = false;
                 Tracker?.PopSubcomponent();

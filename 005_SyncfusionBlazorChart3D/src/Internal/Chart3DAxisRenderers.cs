@@ -53,7 +53,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             double start = Math.Ceiling((VisibleRange.Start / interval) - 1e-9) * interval;
             for (double value = start; value <= VisibleRange.End + (interval * 1e-9); value += interval)
             {
-                double rounded = Math.Round(value, 10);
+                double rounded = Math.Round(value, 10) + 0.0;
                 TriggerLabelRender(rounded, FormatValue(rounded));
             }
             GetMaxLabelWidth();

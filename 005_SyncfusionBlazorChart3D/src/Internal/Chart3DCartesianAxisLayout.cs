@@ -758,11 +758,11 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             {
                 if (axis?.ValueType != ValueType.DateTimeCategory)
                 {
-                    x = renderer.VisibleLabels[i] != null ? renderer.VisibleLabels[i].Value - ticksbtwLabel : renderer.VisibleLabels[i - 1].Value + renderer.VisibleInterval - ticksbtwLabel;
+                    x = i < renderer.VisibleLabels.Count && renderer.VisibleLabels[i] != null ? renderer.VisibleLabels[i].Value - ticksbtwLabel : renderer.VisibleLabels[i - 1].Value + renderer.VisibleInterval - ticksbtwLabel;
                 }
                 else
                 {
-                    x = renderer.VisibleLabels[i] != null ? renderer.VisibleLabels[i].Value - ticksbtwLabel : renderer.VisibleRange.End;
+                    x = i < renderer.VisibleLabels.Count && renderer.VisibleLabels[i] != null ? renderer.VisibleLabels[i].Value - ticksbtwLabel : renderer.VisibleRange.End;
                 }
 
                 double x1 = 0;

@@ -216,7 +216,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 Chart3DMatrixRenderer.GetMatrixMultiplication(Chart3DMatrixRenderer.Translate(-transform.Center.X, -transform.Center.Y, -transform.Center.Z), rotation),
                 Chart3DMatrixRenderer.Translate(transform.Center.X, transform.Center.Y, transform.Center.Z));
             double angle = transform.PerspectiveAngle;
-            transform.ViewDistance = double.IsNaN(angle) || angle <= 0 || angle >= 180 ? double.PositiveInfinity : Math.Max(width, height) / 2 / Math.Tan(Rad(angle) / 2) + (transform.Depth / 2);
+            transform.ViewDistance = double.IsNaN(angle) || angle <= 0 || angle >= 180 ? double.PositiveInfinity : Math.Max(width, height) / 2 / Math.Tan(Rad(angle) / 2);
         }
 
         private static double Rad(double degree) => double.IsNaN(degree) ? 0 : degree * Math.PI / 180;
@@ -238,7 +238,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             double factor = 1;
             if (!double.IsInfinity(transform.ViewDistance))
             {
-                double distance = transform.ViewDistance + (p.Z - transform.Center.Z);
+                double distance = transform.ViewDistance + p.Z;
                 factor = distance > 1e-6 ? transform.ViewDistance / distance : 1;
             }
             return new Chart3DInternalLocation
@@ -257,7 +257,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             {
                 return (Chart3DMatrixRenderer.GetMatrixVectorAnd(inverse, new Chart3DVector { X = 0, Y = 0, Z = -1 }), true);
             }
-            var eye = new Chart3DVector { X = 0, Y = 0, Z = -transform.ViewDistance };
+            var eye = new Chart3DVector { X = 0, Y = 0, Z = -transform.ViewDistance - transform.Center.Z };
             Chart3DVector rotated = Chart3DMatrixRenderer.GetMatrixVectorAnd(inverse, eye);
             return (new Chart3DVector { X = rotated.X + transform.Center.X, Y = rotated.Y + transform.Center.Y, Z = rotated.Z + transform.Center.Z }, false);
         }
@@ -426,7 +426,42 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 node.Front = Insert(node.Front, item);
                 return node;
             }
-            double distance = item.VectorPoints.Average(p => Distance(divider, p));
+            if (item.Element != null && item.VectorPoints.Count >= 3)
+            {
+                Chart3DVector start = item.VectorPoints[0];
+                Chart3DVector end = item.VectorPoints[2];
+                double d0 = Distance(divider, start);
+                double d2 = Distance(divider, end);
+                if ((d0 > Epsilon && d2 < -Epsilon) || (d0 < -Epsilon && d2 > Epsilon))
+                {
+                    double t = d0 / (d0 - d2);
+                    var cut = new Chart3DVector { X = start.X + ((end.X - start.X) * t), Y = start.Y + ((end.Y - start.Y) * t), Z = start.Z + ((end.Z - start.Z) * t) };
+                    Chart3DPolygon first = item.CopyWith(new List<Chart3DVector> { start, start, cut });
+                    Chart3DPolygon second = item.CopyWith(new List<Chart3DVector> { cut, cut, end });
+                    if (d0 > 0)
+                    {
+                        node.Front = Insert(node.Front, first);
+                        node.Back = Insert(node.Back, second);
+                    }
+                    else
+                    {
+                        node.Back = Insert(node.Back, first);
+                        node.Front = Insert(node.Front, second);
+                    }
+                    return node;
+                }
+                double side = Math.Abs(d0) > Math.Abs(d2) ? d0 : d2;
+                if (side >= 0)
+                {
+                    node.Front = Insert(node.Front, item);
+                }
+                else
+                {
+                    node.Back = Insert(node.Back, item);
+                }
+                return node;
+            }
+            double distance = item.LabelElement != null ? Distance(divider, item.VectorPoints[0]) : item.VectorPoints.Average(p => Distance(divider, p));
             if (distance >= 0)
             {
                 node.Front = Insert(node.Front, item);

@@ -98,8 +98,14 @@ namespace Syncfusion.Blazor.Chart3D.Internal
         {
         }
 
+        /// <summary>Called when the element this renderer draws is paired with it; a series renderer takes the series' local data as its current view.</summary>
         internal virtual void OnParentParameterSet()
         {
+            if (this is Chart3DSeriesRenderer renderer && renderer.Series?.DataSource != null && !renderer.Series.CurrentViewData.Any())
+            {
+                renderer.Series.CurrentViewData = renderer.Series.DataSource;
+                renderer.UpdateCurrentViewData(renderer.Series.DataSource);
+            }
         }
 
         internal bool IsStaticSSR() => IsStaticServerRendering();
@@ -124,7 +130,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
 
         internal bool ContainerPrerender { get; set; }
 
-        internal bool ContainerUpdate { get; set; }
+        internal bool ContainerUpdate { get; set; } = true;
 
         internal virtual List<Type> DefaultRendererType { get; set; } = new List<Type>();
 
