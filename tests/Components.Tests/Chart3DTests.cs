@@ -1,0 +1,137 @@
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.Chart3D;
+using Syncfusion.Blazor.Chart3D.Internal;
+using Syncfusion.Blazor.DataVizCommon;
+
+namespace Components.Tests;
+
+public class Chart3DTests : BunitContext
+{
+    public record Sale(string Month, double Amount, double Other);
+
+    private static readonly List<object> Sales = new() { new Sale("Jan", 10, 5), new Sale("Feb", 30, 10), new Sale("Mar", 20, 15) };
+
+    public Chart3DTests()
+    {
+        Services.AddSyncfusionBlazor();
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
+    }
+
+    private IRenderedComponent<SfChart3D> RenderChart(Chart3DSeriesType type, bool twoSeries = false, bool legend = false)
+    {
+        var chart = Render<SfChart3D>(p =>
+        {
+            p.Add(c => c.ID, "c3d").Add(c => c.Width, "600px").Add(c => c.Height, "400px")
+             .AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "PrimaryXAxis").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Category));
+            if (legend)
+            {
+                p.AddChildContent<Chart3DLegendSettings>(l => l.Add(x => x.Visible, true));
+            }
+            p.AddChildContent<Chart3DSeriesCollection>(s => s.AddChildContent(builder =>
+            {
+                builder.OpenComponent<Chart3DSeries>(0);
+                builder.AddAttribute(1, "DataSource", Sales);
+                builder.AddAttribute(2, "XName", "Month");
+                builder.AddAttribute(3, "YName", "Amount");
+                builder.AddAttribute(4, "Name", "Amount");
+                builder.AddAttribute(5, "Type", type);
+                builder.CloseComponent();
+                if (twoSeries)
+                {
+                    builder.OpenComponent<Chart3DSeries>(6);
+                    builder.AddAttribute(7, "DataSource", Sales);
+                    builder.AddAttribute(8, "XName", "Month");
+                    builder.AddAttribute(9, "YName", "Other");
+                    builder.AddAttribute(10, "Name", "Other");
+                    builder.AddAttribute(11, "Type", type);
+                    builder.CloseComponent();
+                }
+            }));
+        });
+        chart.WaitForState(() => chart.Markup.Contains("region-series-0-point-2"), TimeSpan.FromSeconds(5));
+        return chart;
+    }
+
+    private static double Top(string markup, int series, int point)
+    {
+        // The smallest y of all faces of one column: its top on the screen.
+        return Regex.Matches(markup, "id=\"c3d-svg-\\d-region-series-" + series + "-point-" + point + "\"[^>]*? d=\"([^\"]*)\"")
+            .SelectMany(m => Regex.Matches(m.Groups[1].Value, "-?[0-9.]+ (-?[0-9.]+)").Select(n => double.Parse(n.Groups[1].Value, CultureInfo.InvariantCulture)))
+            .Min();
+    }
+
+    [Fact]
+    public void A_column_chart_draws_one_box_per_point_with_heights_following_the_values()
+    {
+        var chart = RenderChart(Chart3DSeriesType.Column);
+        string markup = chart.Markup;
+
+        for (int point = 0; point < 3; point++)
+        {
+            Assert.Equal(6, Regex.Matches(markup, "id=\"c3d-svg-\\d-region-series-0-point-" + point + "\"").Count);
+        }
+        // Feb (30) is the tallest and Jan (10) the lowest: the smaller y, the higher on the screen.
+        Assert.True(Top(markup, 0, 1) < Top(markup, 0, 2));
+        Assert.True(Top(markup, 0, 2) < Top(markup, 0, 0));
+        Assert.Contains(">Jan</text>", markup);
+        Assert.Contains(">Mar</text>", markup);
+    }
+
+    [Fact]
+    public void Stacked_columns_start_where_the_series_below_ends()
+    {
+        var chart = RenderChart(Chart3DSeriesType.StackingColumn, twoSeries: true, legend: true);
+        var renderers = chart.Instance.Chart3DVisibleSeriesRenderers;
+
+        Assert.Equal(new double[] { 10, 30, 20 }, renderers[1].StackedValues.StartValues);
+        Assert.Equal(new double[] { 15, 40, 35 }, renderers[1].StackedValues.EndValues);
+        Assert.Contains(">Other</text>", chart.Markup);
+    }
+
+    [Fact]
+    public void The_numeric_axis_rounds_its_range_to_nice_intervals_and_labels_them()
+    {
+        var chart = RenderChart(Chart3DSeriesType.Column);
+        Chart3DAxisRenderer y = chart.Instance.Chart3DAxisRendererContainer.Axes["PrimaryYAxis"].Renderer;
+        Chart3DAxisRenderer x = chart.Instance.Chart3DAxisRendererContainer.Axes["PrimaryXAxis"].Renderer;
+
+        Assert.IsType<Chart3DNumericAxisRenderer>(y);
+        Assert.Equal(0, y.VisibleRange.Start);
+        Assert.True(y.VisibleRange.End > 30 && y.VisibleRange.End % y.VisibleInterval == 0);
+        Assert.Equal(y.VisibleRange.Start, y.VisibleLabels[0].Value);
+        Assert.Equal(y.VisibleInterval, y.VisibleLabels[1].Value - y.VisibleLabels[0].Value);
+        Assert.Equal(y.VisibleRange.End, y.VisibleLabels[^1].Value);
+
+        Assert.IsType<Chart3DCategoryAxisRenderer>(x);
+        Assert.Equal(new[] { "Jan", "Feb", "Mar" }, x.VisibleLabels.Select(l => l.Text));
+        Assert.Equal(-0.5, x.VisibleRange.Start);
+        Assert.Equal(2.5, x.VisibleRange.End);
+    }
+
+    [Fact]
+    public void The_depth_order_puts_far_faces_first_and_follows_the_rotation()
+    {
+        var chart = new SfChart3D();
+        var vectors = new Chart3DVectorRenderer(0, 0, 0);
+        var polygons = new Chart3DPolygonRenderer();
+        var front = polygons.Polygon3D(new List<Chart3DVector> { vectors.Vector(0, 0, 10), vectors.Vector(100, 0, 10), vectors.Vector(100, 100, 10), vectors.Vector(0, 100, 10) }, chart, "0", "", 0, 1, "red", "front");
+        var back = polygons.Polygon3D(new List<Chart3DVector> { vectors.Vector(0, 0, 90), vectors.Vector(100, 0, 90), vectors.Vector(100, 100, 90), vectors.Vector(0, 100, 90) }, chart, "0", "", 0, 1, "blue", "back");
+        chart.Chart3DPolygons = new List<Chart3DPolygon> { front, back };
+        var graphics = new Chart3DGraphicsRenderer();
+
+        graphics.PrepareView(90, 100, 0, 0, new Size(100, 100), chart);
+        Assert.Equal(new[] { "back", "front" }, graphics.GetSortedPolygons(chart).Select(p => p.Name));
+        var straight = chart.Chart3DTransformRenderer.ToScreen(vectors.Vector(0, 0, 90), chart.Chart3DBasicRenderer.Transform);
+
+        // Turned half round, the former back face is nearest and is drawn last.
+        graphics.PrepareView(90, 100, 180, 0, new Size(100, 100), chart);
+        Assert.Equal(new[] { "front", "back" }, graphics.GetSortedPolygons(chart).Select(p => p.Name));
+        var turned = chart.Chart3DTransformRenderer.ToScreen(vectors.Vector(0, 0, 90), chart.Chart3DBasicRenderer.Transform);
+        Assert.NotEqual(straight.X, turned.X, 3);
+    }
+}
