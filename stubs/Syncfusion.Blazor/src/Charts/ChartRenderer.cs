@@ -409,12 +409,17 @@ namespace Syncfusion.Blazor.Charts
             }
             SfChart.AxisScale xScale = Scale(xAxis, xValues, Math.Max(2, plotWidth / 90), false, padding);
             List<(double Value, string Text)> xTicks = Ticks(xAxis, xScale);
-            chart.SetPlot(new SfChart.PlotInfo { Left = left, Top = top, Width = plotWidth, Height = plotHeight, X = xScale, Y = yScale });
+            var plotInfo = new SfChart.PlotInfo { Left = left, Top = top, Width = plotWidth, Height = plotHeight, X = xScale, Y = yScale };
+            chart.SetPlot(plotInfo);
 
             double xSpan = xScale.VisibleMax - xScale.VisibleMin;
             double ySpan = yScale.VisibleMax - yScale.VisibleMin;
             Func<double, double> px = value => left + ((value - xScale.VisibleMin) / xSpan * plotWidth);
             Func<double, double> py = value => top + plotHeight - ((value - yScale.VisibleMin) / ySpan * plotHeight);
+            if (chart.Tooltip?.Enable == true)
+            {
+                plotInfo.TooltipPoints = TooltipPoints(series, points, px, py, xAxis, left, top, plotWidth, plotHeight);
+            }
 
             builder.OpenElement(0, "svg");
             builder.AddAttribute(1, "id", chart.ID + "_svg");
@@ -572,6 +577,32 @@ namespace Syncfusion.Blazor.Charts
                 builder.CloseRegion();
             }
             builder.CloseElement();
+        }
+
+        /// <summary>The visible points the tooltip can show: position, series name and the x and y texts (at most 3000).</summary>
+        private List<object[]> TooltipPoints(List<ChartSeries> series, Dictionary<ChartSeries, List<Point>> points, Func<double, double> px, Func<double, double> py, ChartAxis xAxis, double left, double top, double width, double height)
+        {
+            var result = new List<object[]>();
+            foreach (ChartSeries item in series.Where(item => item.EnableTooltip))
+            {
+                foreach (Point point in points[item])
+                {
+                    if (result.Count >= 3000)
+                    {
+                        return result;
+                    }
+                    double x = px(point.X);
+                    double y = py(point.Y);
+                    if (!double.IsFinite(x) || !double.IsFinite(y) || x < left || x > left + width || y < top || y > top + height)
+                    {
+                        continue;
+                    }
+                    string xText = Label(xAxis, point.X) ?? F(point.X);
+                    string yText = Math.Round(point.Y, 4).ToString(CultureInfo.CurrentCulture);
+                    result.Add(new object[] { Math.Round(x, 1), Math.Round(y, 1), item.Name ?? string.Empty, xText, yText, chart.SeriesColor(item) });
+                }
+            }
+            return result;
         }
 
         private static double MinSpacing(List<double> values)

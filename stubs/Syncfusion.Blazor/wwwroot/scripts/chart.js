@@ -1,6 +1,7 @@
 // Stand-in browser side of SfChart (replaces the vendor's chart script): reports the chart
-// element's size, and turns mouse-wheel, selection and pan gestures on the plot area into zoom
-// calls (the visible part of each axis as fractions of the current view).
+// element's size, turns mouse-wheel, selection and pan gestures on the plot area into zoom calls
+// (the visible part of each axis as fractions of the current view), and shows the tooltip of the
+// point nearest to the mouse.
 (function () {
     const sf = window.sfBlazor = window.sfBlazor || {};
     const charts = {};
@@ -109,6 +110,58 @@
         document.addEventListener('mouseup', up);
     }
 
+    function text(value, point, name) {
+        return String(value).split('${point.x}').join(point[3]).split('${point.y}').join(point[4]).split('${series.name}').join(name);
+    }
+
+    function onMove(inst, e) {
+        const tip = inst.options.tooltip;
+        if (!tip || !tip.points || !tip.points.length) {
+            hideTip(inst);
+            return;
+        }
+        const p = svgPoint(inst, e);
+        if (!inPlot(inst, p)) {
+            hideTip(inst);
+            return;
+        }
+        let best = null;
+        let bestDistance = Infinity;
+        for (const point of tip.points) {
+            const dx = point[0] - p.x;
+            const dy = point[1] - p.y;
+            const d = dx * dx + dy * dy;
+            if (d < bestDistance) {
+                bestDistance = d;
+                best = point;
+            }
+        }
+        if (!best) {
+            hideTip(inst);
+            return;
+        }
+        if (!inst.tip) {
+            inst.tip = document.createElement('div');
+            inst.tip.className = 'e-chart-tooltip';
+            inst.tip.style.cssText = 'position:absolute;pointer-events:none;z-index:4;background:#363f4c;color:#fff;padding:4px 8px;border-radius:4px;font-size:12px;white-space:nowrap';
+            inst.element.appendChild(inst.tip);
+        }
+        const header = tip.header ? text(tip.header, best, best[2]) : (best[2] ? '<b>' + best[2] + '</b>' : '');
+        const body = text(tip.format || '${point.x} : <b>${point.y}</b>', best, best[2]);
+        inst.tip.innerHTML = (header ? header + '<br/>' : '') + body;
+        const host = inst.element.getBoundingClientRect();
+        inst.tip.style.left = (p.rect.left - host.left + best[0] / p.sx + 10) + 'px';
+        inst.tip.style.top = (p.rect.top - host.top + best[1] / p.sy - 10 - inst.tip.offsetHeight) + 'px';
+        inst.tip.style.borderLeft = '3px solid ' + best[5];
+        inst.tip.style.display = 'block';
+    }
+
+    function hideTip(inst) {
+        if (inst.tip) {
+            inst.tip.style.display = 'none';
+        }
+    }
+
     sf.Chart = {
         initialize(id, element, dotnet, options) {
             if (!element) {
@@ -120,6 +173,10 @@
             inst.down = e => onDown(inst, e);
             element.addEventListener('wheel', inst.wheel, { passive: false });
             element.addEventListener('mousedown', inst.down);
+            inst.move = e => onMove(inst, e);
+            inst.leave = () => hideTip(inst);
+            element.addEventListener('mousemove', inst.move);
+            element.addEventListener('mouseleave', inst.leave);
             let timer = 0;
             const report = () => {
                 const r = element.getBoundingClientRect();
@@ -155,6 +212,8 @@
             }
             inst.element.removeEventListener('wheel', inst.wheel);
             inst.element.removeEventListener('mousedown', inst.down);
+            inst.element.removeEventListener('mousemove', inst.move);
+            inst.element.removeEventListener('mouseleave', inst.leave);
             if (inst.observer) {
                 inst.observer.disconnect();
             }
