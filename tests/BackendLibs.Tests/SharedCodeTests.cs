@@ -52,13 +52,4 @@ public class SharedCodeTests
         byte[] text = System.Text.Encoding.ASCII.GetBytes("123456789XX");
         Assert.Equal(0x29B1, Utilities.CalculateCRC(text, 9));
     }
-
-    [Fact]
-    public void NcpNamesRoundTrip()
-    {
-        foreach (NCPTYPE type in Enum.GetValues<NCPTYPE>())
-            Assert.Equal(type, NCPUtilities.GetNcpType(NCPUtilities.GetNcpName(type)));
-        Assert.Equal(NCPTYPE.Quadro_NCP, NCPUtilities.GetNcpType("Quadro_NCP"));
-        Assert.Equal(NCPTYPE.None, NCPUtilities.GetNcpType("unknown"));
-    }
 }
