@@ -683,6 +683,10 @@ namespace Syncfusion.Blazor.Chart3D
 
         protected override void OnInitialized()
         {
+            if (Series?.DataLabel != null && Series.DataLabel != this)
+            {
+                Renderer ??= Series.DataLabel.Renderer;
+            }
             Series?.UpdateSeriesProperties("DataLabel", this);
         }
     }
@@ -863,7 +867,7 @@ namespace Syncfusion.Blazor.Chart3D
         public double Padding { get; set; } = 8;
 
         [Parameter]
-        public double ItemPadding { get; set; } = double.NaN;
+        public double ItemPadding { get; set; }
 
         [Parameter]
         public double ShapeWidth { get; set; } = 10;
@@ -893,7 +897,7 @@ namespace Syncfusion.Blazor.Chart3D
         public Chart3DLegendTitlePosition TitlePosition { get; set; } = Chart3DLegendTitlePosition.Top;
 
         [Parameter]
-        public double MaximumLabelWidth { get; set; } = double.NaN;
+        public double MaximumLabelWidth { get; set; }
 
         [Parameter]
         public LabelOverflow TextOverflow { get; set; } = LabelOverflow.Ellipsis;

@@ -15,6 +15,8 @@ namespace Syncfusion.Blazor.Chart3D
             Chart3DRenderers = new List<Chart3DRenderer>();
             Chart3DVisibleSeriesRenderers = new List<Chart3DSeriesRenderer>();
             Chart3DPolygons = new List<Chart3DPolygon>();
+            Chart3DTransformRenderer = new Chart3DTransformRenderer();
+            Chart3DBasicRenderer = new Chart3DBasicRenderer();
             Chart3DAxes = new List<IChart3DAxis>();
             Chart3DSeries = new List<IChart3DSeries>();
             ElementOffset = new DomRect();

@@ -238,7 +238,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             double factor = 1;
             if (!double.IsInfinity(transform.ViewDistance))
             {
-                double distance = transform.ViewDistance + p.Z;
+                double distance = transform.ViewDistance + Math.Max(p.Z, 0);
                 factor = distance > 1e-6 ? transform.ViewDistance / distance : 1;
             }
             return new Chart3DInternalLocation
