@@ -295,3 +295,95 @@ namespace Syncfusion.Blazor.Charts
         public ChartAxisInfo Axis { get; set; } = new ChartAxisInfo();
     }
 }
+
+namespace Syncfusion.Blazor.Charts
+{
+    public partial class ChartEvents
+    {
+        [Parameter]
+        public Action<TooltipRenderEventArgs> TooltipRender { get; set; }
+    }
+
+    public partial class ChartLegendSettings
+    {
+        [Parameter]
+        public LegendPosition Position { get; set; }
+    }
+
+    public partial class ChartPrimaryXAxis
+    {
+        [Parameter]
+        public IntervalType IntervalType { get; set; }
+
+        [Parameter]
+        public double MinorTicksPerInterval { get; set; }
+    }
+
+    public partial class ChartPrimaryYAxis
+    {
+        [Parameter]
+        public double MinorTicksPerInterval { get; set; }
+    }
+}
+
+namespace Syncfusion.Blazor.DropDowns
+{
+    public partial class DropDownListEvents<TValue, TItem>
+    {
+        [Parameter]
+        public EventCallback<PopupEventArgs> Opened { get; set; }
+    }
+}
+
+namespace Syncfusion.Blazor.Navigations
+{
+    public partial class TabAnimationSettings
+    {
+        [Parameter]
+        public RenderFragment ChildContent { get; set; }
+    }
+
+    public partial class TabEvents
+    {
+        [Parameter]
+        public EventCallback<DragEventArgs> Dragged { get; set; }
+    }
+
+    public partial class TabItem
+    {
+        private RenderFragment childContent;
+
+        /// <summary>The header (a TabHeader) when no HeaderTemplate is given.</summary>
+        [Parameter]
+        public RenderFragment ChildContent
+        {
+            get => childContent;
+            set
+            {
+                childContent = value;
+                HeaderTemplate ??= value;
+            }
+        }
+    }
+
+    public partial class TreeViewEvents<TValue>
+    {
+        [Parameter]
+        public EventCallback<NodeCheckEventArgs> NodeChecking { get; set; }
+
+        [Parameter]
+        public EventCallback<NodeClickEventArgs> NodeClicked { get; set; }
+
+        [Parameter]
+        public EventCallback<NodeExpandEventArgs> NodeCollapsing { get; set; }
+
+        [Parameter]
+        public EventCallback<NodeExpandEventArgs> NodeExpanding { get; set; }
+    }
+
+    public partial class TreeViewFieldsSettings<TValue>
+    {
+        [Parameter]
+        public string IsChecked { get; set; }
+    }
+}

@@ -1016,3 +1016,27 @@ namespace Syncfusion.Drawing
         public byte[] ImageData { get; }
     }
 }
+
+namespace Syncfusion.XlsIO.Implementation
+{
+    // A ClosedXML range object made for an address keeps a style of its own that starts as the
+    // worksheet default, so the formats shown by the cells are read from the first cell's style;
+    // changes still go to the whole range.
+    public partial class FontImpl
+    {
+        private readonly IXLFont shown;
+
+        internal FontImpl(IXLFont font, IXLFont shown)
+            : this(font)
+        {
+            this.shown = shown;
+        }
+
+        private IXLFont Shown => shown ?? font;
+    }
+
+    public partial class BorderImpl
+    {
+        private IXLBorder Shown => range.FirstCell().Style.Border;
+    }
+}

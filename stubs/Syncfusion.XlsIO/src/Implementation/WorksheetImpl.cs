@@ -192,7 +192,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public string NumberFormat
         {
-            get => XLRange.Style.NumberFormat.Format;
+            get => FirstCell.Style.NumberFormat.Format;
             set => XLRange.Style.NumberFormat.Format = value;
         }
 
@@ -289,7 +289,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public Syncfusion.Drawing.Color Color
         {
-            get => KnownColors.ToColor(Range.Style.Fill.BackgroundColor);
+            get => KnownColors.ToColor(Range.FirstCell().Style.Fill.BackgroundColor);
             set => Range.Style.Fill.BackgroundColor = XLColor.FromArgb(value.ToArgb());
         }
 
@@ -309,17 +309,17 @@ namespace Syncfusion.XlsIO.Implementation
             }
         }
 
-        public IFont Font => new FontImpl(Range.Style.Font);
+        public IFont Font => new FontImpl(Range.Style.Font, Range.FirstCell().Style.Font);
 
         public string NumberFormat
         {
-            get => Range.Style.NumberFormat.Format;
+            get => Range.FirstCell().Style.NumberFormat.Format;
             set => Range.Style.NumberFormat.Format = value;
         }
 
         public ExcelHAlign HorizontalAlignment
         {
-            get => Range.Style.Alignment.Horizontal switch
+            get => Range.FirstCell().Style.Alignment.Horizontal switch
             {
                 XLAlignmentHorizontalValues.Left => ExcelHAlign.HAlignLeft,
                 XLAlignmentHorizontalValues.Center => ExcelHAlign.HAlignCenter,
@@ -345,7 +345,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public ExcelVAlign VerticalAlignment
         {
-            get => Range.Style.Alignment.Vertical switch
+            get => Range.FirstCell().Style.Alignment.Vertical switch
             {
                 XLAlignmentVerticalValues.Top => ExcelVAlign.VAlignTop,
                 XLAlignmentVerticalValues.Center => ExcelVAlign.VAlignCenter,
@@ -365,13 +365,13 @@ namespace Syncfusion.XlsIO.Implementation
 
         public bool WrapText
         {
-            get => Range.Style.Alignment.WrapText;
+            get => Range.FirstCell().Style.Alignment.WrapText;
             set => Range.Style.Alignment.WrapText = value;
         }
 
         public int IndentLevel
         {
-            get => Range.Style.Alignment.Indent;
+            get => Range.FirstCell().Style.Alignment.Indent;
             set => Range.Style.Alignment.Indent = value;
         }
 
@@ -390,7 +390,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public Syncfusion.Drawing.Color RGBColor
         {
-            get => KnownColors.ToColor(font.FontColor);
+            get => KnownColors.ToColor(Shown.FontColor);
             set => font.FontColor = XLColor.FromArgb(value.ToArgb());
         }
 
@@ -402,31 +402,31 @@ namespace Syncfusion.XlsIO.Implementation
 
         public string FontName
         {
-            get => font.FontName;
+            get => Shown.FontName;
             set => font.FontName = value;
         }
 
         public double Size
         {
-            get => font.FontSize;
+            get => Shown.FontSize;
             set => font.FontSize = value;
         }
 
         public bool Bold
         {
-            get => font.Bold;
+            get => Shown.Bold;
             set => font.Bold = value;
         }
 
         public bool Italic
         {
-            get => font.Italic;
+            get => Shown.Italic;
             set => font.Italic = value;
         }
 
         public ExcelUnderline Underline
         {
-            get => font.Underline == XLFontUnderlineValues.Single ? ExcelUnderline.Single : font.Underline == XLFontUnderlineValues.Double ? ExcelUnderline.Double : ExcelUnderline.None;
+            get => Shown.Underline == XLFontUnderlineValues.Single ? ExcelUnderline.Single : Shown.Underline == XLFontUnderlineValues.Double ? ExcelUnderline.Double : ExcelUnderline.None;
             set => font.Underline = value == ExcelUnderline.Single ? XLFontUnderlineValues.Single : value == ExcelUnderline.Double ? XLFontUnderlineValues.Double : XLFontUnderlineValues.None;
         }
     }
@@ -494,11 +494,11 @@ namespace Syncfusion.XlsIO.Implementation
         {
             get => KnownColors.ToColor(index switch
             {
-                ExcelBordersIndex.EdgeLeft => Border.LeftBorderColor,
-                ExcelBordersIndex.EdgeTop => Border.TopBorderColor,
-                ExcelBordersIndex.EdgeRight => Border.RightBorderColor,
-                ExcelBordersIndex.EdgeBottom => Border.BottomBorderColor,
-                _ => Border.DiagonalBorderColor
+                ExcelBordersIndex.EdgeLeft => Shown.LeftBorderColor,
+                ExcelBordersIndex.EdgeTop => Shown.TopBorderColor,
+                ExcelBordersIndex.EdgeRight => Shown.RightBorderColor,
+                ExcelBordersIndex.EdgeBottom => Shown.BottomBorderColor,
+                _ => Shown.DiagonalBorderColor
             });
             set => SetColor(XLColor.FromArgb(value.ToArgb()));
         }
@@ -507,11 +507,11 @@ namespace Syncfusion.XlsIO.Implementation
         {
             get => FromXL(index switch
             {
-                ExcelBordersIndex.EdgeLeft => Border.LeftBorder,
-                ExcelBordersIndex.EdgeTop => Border.TopBorder,
-                ExcelBordersIndex.EdgeRight => Border.RightBorder,
-                ExcelBordersIndex.EdgeBottom => Border.BottomBorder,
-                _ => Border.DiagonalBorder
+                ExcelBordersIndex.EdgeLeft => Shown.LeftBorder,
+                ExcelBordersIndex.EdgeTop => Shown.TopBorder,
+                ExcelBordersIndex.EdgeRight => Shown.RightBorder,
+                ExcelBordersIndex.EdgeBottom => Shown.BottomBorder,
+                _ => Shown.DiagonalBorder
             });
             set
             {
@@ -531,7 +531,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public bool ShowDiagonalLine
         {
-            get => index == ExcelBordersIndex.DiagonalUp ? Border.DiagonalUp : index == ExcelBordersIndex.DiagonalDown && Border.DiagonalDown;
+            get => index == ExcelBordersIndex.DiagonalUp ? Shown.DiagonalUp : index == ExcelBordersIndex.DiagonalDown && Shown.DiagonalDown;
             set
             {
                 if (index == ExcelBordersIndex.DiagonalUp)
