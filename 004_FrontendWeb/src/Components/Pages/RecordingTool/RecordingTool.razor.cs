@@ -332,12 +332,20 @@ public partial class RecordingTool : IDisposable
     /// Indexes the full ChartData rather than the thinned display list, so the marker sits on the
     /// exact extreme even when thinning removed neighbours.
     /// </summary>
-    private List<ChartPoint> HighlightedMinPoints => IsNewRecordingMode || MinPointIndex < 0
-        ? []
-        : [ChartData[MinPointIndex]];
-    private List<ChartPoint> HighlightedMaxPoints => IsNewRecordingMode || MaxPointIndex < 0
-        ? []
-        : [ChartData[MaxPointIndex]];
+    private List<ChartPoint> HighlightedMinPoints => highlightedMinPoints = SameOrNewPoints(highlightedMinPoints, IsNewRecordingMode || MinPointIndex < 0
+        ? null
+        : ChartData[MinPointIndex]);
+    private List<ChartPoint> HighlightedMaxPoints => highlightedMaxPoints = SameOrNewPoints(highlightedMaxPoints, IsNewRecordingMode || MaxPointIndex < 0
+        ? null
+        : ChartData[MaxPointIndex]);
+    private List<ChartPoint> highlightedMinPoints = [];
+    private List<ChartPoint> highlightedMaxPoints = [];
+    /// <summary>
+    /// A series handed another list redraws the chart, which renders its series again: an unchanged
+    /// marker keeps its list so that the render ends.
+    /// </summary>
+    private static List<ChartPoint> SameOrNewPoints(List<ChartPoint> current, ChartPoint? point) =>
+        (point == null ? current.Count == 0 : current.Count == 1 && ReferenceEquals(current[0], point)) ? current : point == null ? [] : [point];
     private string SelectedCsvPath => GetSelectedCsvPath();
     private string? currentRecordingFileName;
     private const string SerialNumberHeader = "Serial Number";
