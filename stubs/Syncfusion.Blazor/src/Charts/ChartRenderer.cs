@@ -579,7 +579,7 @@ namespace Syncfusion.Blazor.Charts
             builder.CloseElement();
         }
 
-        /// <summary>The visible points the tooltip can show: position, series name and the x and y texts (at most 3000).</summary>
+        /// <summary>The visible points the tooltip can show: position, series name and the x and y texts (at most 1500).</summary>
         private List<object[]> TooltipPoints(List<ChartSeries> series, Dictionary<ChartSeries, List<Point>> points, Func<double, double> px, Func<double, double> py, ChartAxis xAxis, double left, double top, double width, double height)
         {
             var result = new List<object[]>();
@@ -587,7 +587,7 @@ namespace Syncfusion.Blazor.Charts
             {
                 foreach (Point point in points[item])
                 {
-                    if (result.Count >= 3000)
+                    if (result.Count >= 1500)
                     {
                         return result;
                     }
