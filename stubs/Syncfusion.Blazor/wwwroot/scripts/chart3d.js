@@ -59,7 +59,9 @@ window.sfBlazor = window.sfBlazor || {};
         if (!tooltip.enable) { return; }
         var info = seriesInfo(state, hit.series);
         if (!info.enableTooltip) { return; }
-        var point = info.points[hit.point] || {};
+        var raw = info.points[hit.point] || {};
+        var point = { x: raw.x !== undefined ? raw.x : raw.X, y: raw.y !== undefined ? raw.y : raw.Y, text: raw.text !== undefined ? raw.text : raw.Text, tooltip: raw.tooltip !== undefined ? raw.tooltip : raw.Tooltip };
+        if (typeof point.x === 'string' && /^\d{4}-\d\d-\d\dT/.test(point.x)) { point.x = new Date(point.x).toLocaleDateString(); }
         var text = (point.tooltip || '') !== '' ? point.tooltip : (point.x + ' : ' + (point.text || point.y));
         var args = mouseArgs(state, e);
         var host = state.element.getBoundingClientRect();
