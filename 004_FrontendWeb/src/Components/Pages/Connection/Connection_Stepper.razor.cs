@@ -195,6 +195,9 @@
         // Paired with the removal in the explicit IDisposable.Dispose, so the shared
         // ConnectionInfo does not keep calling a component that has been disposed.
         this.ConnectionInfo.ConnectionStepChanged += this.ConnectionStepChanged;
+        // The connect card may set the step before this list subscribes (it restores a connected
+        // session at once), so the current step is shown from the start.
+        this.ConnectionStepChanged(this, this.ConnectionInfo.Step);
       }
 
       /// <summary>

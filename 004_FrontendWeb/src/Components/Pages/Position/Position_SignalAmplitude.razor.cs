@@ -514,14 +514,24 @@ public class Position_SignalAmplitude : ComponentBase, IDisposable
     /// <summary>
     /// The string argument is not inspected, so every card with a reader responds to every trigger.
     /// The limits are passed as they stand, which is 0 and 0 until OnParametersSetAsync applies a
-    /// loaded pair. Declared async void to fit the event, so nothing awaits the read.
+    /// loaded pair. Declared async void to fit the event, so nothing awaits the read; a failed read
+    /// is caught and logged.
     /// </summary>
     private async void GetSignalAmplitude(object? sender, string value)
     {
         // Reader is only constructed for a non-empty ClientID.
         if (positionReader is not null)
         {
-            await positionReader.ReadSignalAmplitudeAsync(okLowLimit, okHighLimit);
+            // Nothing awaits this handler, so a failed read (the back end answering 500 while
+            // operational mode starts, or gone) is logged here instead of ending the process.
+            try
+            {
+                await positionReader.ReadSignalAmplitudeAsync(okLowLimit, okHighLimit);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ClientID + ": GetSignalAmplitude error: " + ex.Message);
+            }
         }
     }
 
