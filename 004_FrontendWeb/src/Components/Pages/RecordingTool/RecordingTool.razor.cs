@@ -1011,7 +1011,7 @@ public partial class RecordingTool : IDisposable
         isPollTickRunning = true;
         try
         {
-            await positionReader.ReadPositionAndCountsAsync(resolution, PositionUnit.Degree);
+            await positionReader.ReadAndRecordPositionAndCountsAsync(resolution, PositionUnit.Degree);
         }
         catch
         {
