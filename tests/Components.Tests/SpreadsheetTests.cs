@@ -58,4 +58,15 @@ public class SpreadsheetTests : BunitContext
         Assert.Equal(14, reopened.Worksheet("Prices").Cell("A2").GetDouble());
         Assert.Equal(20, reopened.Worksheet("Prices").Cell("A4").GetDouble());
     }
+
+    [Fact]
+    public void The_ribbon_renders_its_tabs_inside_the_spreadsheet()
+    {
+        var spreadsheet = Render<SfSpreadsheet>(p => p
+            .Add(s => s.DataSource, Workbook())
+            .AddChildContent<SpreadsheetRibbon>());
+
+        Assert.Contains("Home", spreadsheet.Markup);
+        Assert.Contains("Formulas", spreadsheet.Markup);
+    }
 }
