@@ -122,6 +122,8 @@ namespace Syncfusion.Blazor.Chart3D.Internal
     {
         private readonly HashSet<string> pairedKeys = new HashSet<string>();
 
+        private readonly Dictionary<IChart3DElementRenderer, IChart3DElement> defaultRenderers = new Dictionary<IChart3DElementRenderer, IChart3DElement>();
+
         internal List<dynamic> Elements { get; set; } = new List<dynamic>();
 
         internal List<dynamic> Renderers { get; set; } = new List<dynamic>();
@@ -148,11 +150,19 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             if (element != null && Elements.Remove(element))
             {
                 pairedKeys.Remove(element.RendererKey);
+                foreach (IChart3DElementRenderer renderer in defaultRenderers.Where(pair => pair.Value == element).Select(pair => pair.Key).ToList())
+                {
+                    defaultRenderers.Remove(renderer);
+                }
                 OnElementRemoved(element);
             }
         }
 
-        /// <summary>Takes a new renderer and pairs it with the first element that has none yet (null for a default renderer).</summary>
+        /// <summary>
+        /// Takes a new renderer and pairs it with the first element that has none yet. Without one, a
+        /// renderer of the same type that was drawn as a default (before its element existed) is
+        /// replaced by the new one; otherwise the renderer is a default one (element null).
+        /// </summary>
         public virtual void AddRenderer(IChart3DElementRenderer renderer)
         {
             if (renderer == null || Renderers.Contains(renderer))
@@ -168,6 +178,20 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                     break;
                 }
             }
+            if (element == null)
+            {
+                IChart3DElementRenderer replaced = defaultRenderers.Keys.FirstOrDefault(r => r.GetType() == renderer.GetType());
+                if (replaced != null)
+                {
+                    element = defaultRenderers[replaced];
+                    defaultRenderers.Remove(replaced);
+                    int index = Renderers.IndexOf(replaced);
+                    Renderers.Remove(replaced);
+                    Renderers.Insert(index < 0 ? Renderers.Count : index, renderer);
+                    OnRendererAdded(renderer, element);
+                    return;
+                }
+            }
             if (element != null)
             {
                 pairedKeys.Add(element.RendererKey ?? string.Empty);
@@ -176,7 +200,9 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             OnRendererAdded(renderer, element);
             if (element == null && Elements.Count > 0)
             {
-                pairedKeys.Add(((IChart3DElement)Elements[Elements.Count - 1]).RendererKey ?? string.Empty);
+                var added = (IChart3DElement)Elements[Elements.Count - 1];
+                pairedKeys.Add(added.RendererKey ?? string.Empty);
+                defaultRenderers[renderer] = added;
             }
         }
 
@@ -224,6 +250,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             }
         }
 
+        /// <summary>One renderer per element, in element order (the first in the same place as a default renderer, so that it is kept).</summary>
         protected virtual void BuildRenderers(RenderTreeBuilder builder)
         {
             foreach (IChart3DElement element in Elements.ToArray())
@@ -231,16 +258,21 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 if (element.RendererType != null)
                 {
                     builder.OpenComponent(0, element.RendererType);
-                    builder.SetKey(element.RendererKey + "_Renderer");
                     builder.CloseComponent();
                 }
             }
         }
 
+        /// <summary>Rows and columns render their renderers directly; the series and axis containers cascade themselves to theirs.</summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             if (builder == null)
             {
+                return;
+            }
+            if (this is Chart3DRowRendererContainer || this is Chart3DColumnRendererContainer)
+            {
+                BuildRenderers(builder);
                 return;
             }
             builder.OpenComponent<CascadingValue<Chart3DRendererContainer>>(0);
