@@ -109,7 +109,7 @@ namespace Syncfusion.XlsIO
 
         int LastColumn { get; }
 
-        /// <summary>The first cell's value as text; setting it stores a number, a boolean or a date when the text reads as one, else the text.</summary>
+        /// <summary>The first cell's formula ("=...") or value as text; setting a text that starts with "=" stores a formula, else a number, a boolean or a date when the text reads as one, else the text.</summary>
         string Value { get; set; }
 
         /// <summary>The first cell's text; setting it always stores text.</summary>

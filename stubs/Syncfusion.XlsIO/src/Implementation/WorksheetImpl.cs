@@ -153,11 +153,25 @@ namespace Syncfusion.XlsIO.Implementation
         {
             get
             {
+                // A formula cell gives its formula, as a cell shows it in the formula bar.
+                if (FirstCell.HasFormula)
+                {
+                    return "=" + FirstCell.FormulaA1;
+                }
                 XLCellValue value = FirstCell.Value;
                 return value.IsBlank ? string.Empty : value.IsNumber ? value.GetNumber().ToString(CultureInfo.InvariantCulture) : value.ToString(CultureInfo.InvariantCulture);
             }
             set
             {
+                // A text that starts with '=' is a formula.
+                if (value != null && value.Length > 1 && value[0] == '=')
+                {
+                    foreach (var cell in XLRange.Cells(false))
+                    {
+                        cell.FormulaA1 = value.Substring(1);
+                    }
+                    return;
+                }
                 XLCellValue parsed = Parse(value);
                 foreach (var cell in XLRange.Cells(false))
                 {
