@@ -465,7 +465,9 @@ namespace Frontend.Web.Components.Pages.Position
 
         /// <summary>
         /// Collects candidate folders in priority order and returns the first one that already
-        /// exists, or an empty string when none does; it never creates a folder.
+        /// exists; when none does, it returns the data root's position-logs folder, which the
+        /// Position page creates (an empty string would put the file at the root of the disk). It
+        /// never creates a folder.
         /// </summary>
         private string ResolveLocalCsvDirectory()
         {
@@ -514,7 +516,7 @@ namespace Frontend.Web.Components.Pages.Position
             return candidates
                 .Where(path => !string.IsNullOrWhiteSpace(path))
                 .Distinct(StringComparer.OrdinalIgnoreCase)
-                .FirstOrDefault(Directory.Exists) ?? string.Empty;
+                .FirstOrDefault(Directory.Exists) ?? GlobalsShared.DataRootFolder + GlobalsShared.FolderSeparatorChar + GlobalsShared.PositionLogsFolder;
         }
 
         /// <summary>
