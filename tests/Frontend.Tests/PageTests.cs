@@ -115,6 +115,11 @@ public class PageTests : IClassFixture<TestBackend>, IDisposable
         await cut.InvokeAsync(() => events.NotifyOn_SelectingMenuItem(new PairRecord<string> { Id = "other", Data = "About" }));
         Assert.Equal("Recording Tool", SubPage());
 
+        var enc = new Shared.Models.EncoderInformationModel { Family = "VLP-140", SerialNumber = "1", CatalogNumber = "C" };
+        ctx.Services.GetRequiredService<ManagerEncoderInformation>().AddEncoderInformation(clientId, enc);
+        await cut.InvokeAsync(() => events.NotifyOn_NewEncoderInformation(enc));
+        Assert.Equal("VLP-140", (string)cut.FindComponent<Stub<ContianerPage>>().Instance.Parameters["CatalogNumberTitle"]!);
+
         // Auto-connect finds the emulated encoder (no device on this machine) and opens Position.
         await cut.InvokeAsync(() => events.NotifyOn_SelectingMenuItem(new PairRecord<string> { Id = clientId, Data = "AutoConnect" }));
         cut.WaitForAssertion(() => Assert.Equal("Position", SubPage()), TimeSpan.FromSeconds(10));

@@ -97,6 +97,9 @@ namespace Frontend.Web.Components.Pages.MainComponents
 
             connected = ManagerConnectionInformation.IsConnectionInformationExist(ClientID)
                         && ManagerConnectionInformation.Dic[ClientID].ConnectionStatus == STATUS.StatusOk;
+            // A reloaded tab keeps its client id and its connection: show the encoder it has.
+            if (connected && ManagerEncoderInformation.IsEncoderInformationExist(ClientID))
+                ShowEncoder(ManagerEncoderInformation.Dic[ClientID]);
 
             // First run: the welcome screen (unless switched off), then internet approval, which
             // hands on to the profile choice or to auto-connect by itself.
@@ -294,11 +297,16 @@ namespace Frontend.Web.Components.Pages.MainComponents
                         || (ManagerEncoderInformation.Dic.TryGetValue(ClientID, out var stored) && ReferenceEquals(stored, value));
             if (!mine)
                 return;
+            ShowEncoder(value);
+            await InvokeAsync(StateHasChanged);
+        }
+
+        private void ShowEncoder(EncoderInformationModel value)
+        {
             catalogNumberTitle = value.Family ?? "";
             serialNumberTitle = value.SerialNumber ?? "";
             catalogNumber = value.CatalogNumber ?? "";
             TabTitleState.SetFamily(value.Family);
-            await InvokeAsync(StateHasChanged);
         }
 
         private async void OnShowBackButton(object? sender, PairRecord<string> value)
