@@ -86,8 +86,10 @@ public static class CommunicationEndpoints
               }
 
               // Lost means the name is missing from the ports the system lists right now, compared
-              // without case, so "COM3" matches "com3".
-              bool isPortLost = !Array.Exists(SerialPort.GetPortNames(), p => string.Equals(p, portName, StringComparison.OrdinalIgnoreCase));
+              // without case, so "COM3" matches "com3", and from the devices the detector lists
+              // (which off Windows also holds the ports named by DEVICEDETECTOR_EXTRA_DEVICES).
+              bool isPortLost = !Array.Exists(SerialPort.GetPortNames(), p => string.Equals(p, portName, StringComparison.OrdinalIgnoreCase))
+                  && !Communication.DeviceDetector.GetComDevices().Exists(d => string.Equals(d.Port, portName, StringComparison.OrdinalIgnoreCase));
 
               if (isPortLost)
               {

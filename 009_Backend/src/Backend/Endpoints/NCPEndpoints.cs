@@ -155,8 +155,9 @@ namespace Backend.Endpoints
 
 
             // Returns "none" if the client has no recorded port or no registered connection.
-            // Returns "waiting" if the port is missing from the OS port names (compared
-            // case-insensitively) or the connect fails, and "reconnected" on success.
+            // Returns "waiting" if the port is missing from the OS port names and the detected
+            // devices (compared case-insensitively) or the connect fails, and "reconnected" on
+            // success.
             group.MapGet("/reconnect/{clientId}", async (string clientId) =>
             {
                 string lastPort;
@@ -168,7 +169,10 @@ namespace Backend.Endpoints
                 {
                     return Results.Ok("none");
                 }
-                bool portPresent = SerialPort.GetPortNames().Contains(lastPort, StringComparer.OrdinalIgnoreCase);
+                // A port the device detector lists (off Windows also those named by
+                // DEVICEDETECTOR_EXTRA_DEVICES) counts as present too, as in communicationinfo/portlost.
+                bool portPresent = SerialPort.GetPortNames().Contains(lastPort, StringComparer.OrdinalIgnoreCase)
+                    || DeviceDetector.GetComDevices().Exists(d => string.Equals(d.Port, lastPort, StringComparison.OrdinalIgnoreCase));
                 if (!portPresent)
                 {
                     return Results.Ok("waiting");
