@@ -24,6 +24,8 @@ public class ClientsAndDataTests : IClassFixture<TestBackend>
         string file = Path.Combine(Path.GetTempPath(), $"fe-config-{Guid.NewGuid():N}", "Config", "AppConfig.json");
         var service = new ConfigService(file);
         Assert.Equal(-1, service.Load().ForceOfflineInternetConnection);
+        // The default data folder is absolute even where the documents folder does not exist yet.
+        Assert.True(Path.IsPathRooted(new AppConfig().OutputFolder));
 
         AppConfig config = await service.LoadAsync();
         config.Profile = "Expert";

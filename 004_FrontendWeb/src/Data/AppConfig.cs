@@ -7,8 +7,11 @@ namespace Frontend.Web.Data;
 
 public class AppConfig
 {
-    /// <summary>Where logs, recordings, exports and captures go; sub-folders are made on use.</summary>
-    public string OutputFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Encoder Studio");
+    /// <summary>
+    /// Where logs, recordings, exports and captures go; sub-folders are made on use. The documents
+    /// folder is named even where it does not exist yet (it is made on first save).
+    /// </summary>
+    public string OutputFolder { get; set; } = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify), "Encoder Studio");
 
     public int AutoCollapse { get; set; } = 1;
     public int ShowLeftToRightViews { get; set; } = 0;
