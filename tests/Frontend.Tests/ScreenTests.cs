@@ -84,6 +84,7 @@ public class ScreenTests : IClassFixture<TestBackend>, IDisposable
         // As the connection page does: the encoder's information is kept for the tab.
         var info = await new EncoderInfoClient(backend.CreateClient()).GetEncoderInfoAsync(clientId);
         ctx.Services.GetRequiredService<ManagerEncoderInformation>().AddEncoderInformation(clientId, info);
+        ctx.SetRendererInfo(new RendererInfo("Server", true));
         return clientId;
     }
 
@@ -113,6 +114,30 @@ public class ScreenTests : IClassFixture<TestBackend>, IDisposable
         var cut = RenderPage(page, clientId);
 
         cut.WaitForAssertion(() => Assert.Contains(expected, cut.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task PositionMain_TheDialPollsThePositionOfTheTurningEncoder()
+    {
+        string clientId = await ConnectedTabAsync();
+        var positions = ctx.Services.GetRequiredService<ManagerPositionAndCount>();
+
+        var cut = RenderPage(typeof(Pages.Position.Position_Main), clientId);
+
+        Assert.NotEmpty(cut.FindAll(".e-circulargauge"));
+        cut.WaitForAssertion(() => Assert.NotEqual(0, positions.Dic[clientId].Counts), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task SignalAnalyzer_SamplesReachTheScopeAndTheElectricAngle()
+    {
+        string clientId = await ConnectedTabAsync();
+
+        var cut = RenderPage(typeof(Pages.SignalAnalyzer.SignalAnalyzer), clientId);
+
+        // The emulated signals swing between -300 and 300 mV; the angle readout leaves "--" once fed.
+        cut.WaitForAssertion(() => Assert.Contains("-300.0", cut.Find(".sa-scope").TextContent), TimeSpan.FromSeconds(10));
+        cut.WaitForAssertion(() => Assert.DoesNotContain("--", cut.Find(".sa-angle .sa-readout-value").TextContent), TimeSpan.FromSeconds(10));
     }
 
     public void Dispose()
