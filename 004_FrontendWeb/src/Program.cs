@@ -25,7 +25,8 @@ GlobalsShared.DataRootFolder = configService.Load().OutputFolder;
 builder.Logging.ClearProviders();
 builder.Host.UseNLog();
 
-builder.Services.AddRazorComponents().AddInteractiveServerComponents();
+// Page pictures sent back from the browser (Save to PDF) are far larger than the default 32 KB message.
+builder.Services.AddRazorComponents().AddInteractiveServerComponents().AddHubOptions(o => o.MaximumReceiveMessageSize = 10 * 1024 * 1024);
 builder.Services.AddSyncfusionBlazor();
 
 // Typed clients of the backend, all on the address of the BackendUrl setting.

@@ -240,7 +240,8 @@ namespace Syncfusion.Blazor.DropDowns
         private TValue ValueOf(TItem item)
         {
             object value = string.IsNullOrEmpty(valueField) ? item : DataUtil.GetObject(valueField, item);
-            if (value == null)
+            // Before the field settings have registered, an item that is not itself a value has none yet.
+            if (value == null || (string.IsNullOrEmpty(valueField) && item is not TValue))
             {
                 return default;
             }
