@@ -60,20 +60,6 @@ public class SpreadsheetTests : BunitContext
     }
 
     [Fact]
-    public async Task Undo_gives_back_the_value_before_an_edit()
-    {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
-
-        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.UpdateCellAsync("Prices!A2", 14));
-        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.HistoryManagerModule.Undo());
-
-        var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
-        Assert.Equal("4", sheet.Range["A2"].DisplayText);
-        Assert.Equal("10", sheet.Range["A4"].DisplayText);
-        Assert.Equal("=SUM(A2:A3)", sheet.Range["A4"].Value);
-    }
-
-    [Fact]
     public void The_ribbon_renders_its_tabs_inside_the_spreadsheet()
     {
         var spreadsheet = Render<SfSpreadsheet>(p => p

@@ -580,7 +580,19 @@ namespace Syncfusion.XlsIO.Implementation
             }
         }
 
-        public IDataSort DataSorter => new DataSortImpl { SortRange = filterRange };
+        /// <summary>Sorts the filter range below its header row; its sort fields stay for the sort icons.</summary>
+        public IDataSort DataSorter
+        {
+            get
+            {
+                sorter ??= new DataSortImpl();
+                sorter.SortRange = filterRange;
+                sorter.HasHeader = true;
+                return sorter;
+            }
+        }
+
+        private DataSortImpl sorter;
     }
 
     /// <summary>The filter of one column (plain model; the spreadsheet hides the rows itself).</summary>
@@ -685,9 +697,11 @@ namespace Syncfusion.XlsIO.Implementation
 
         public ISortField this[int index] => fields[index];
 
+        /// <summary>Adds a sort field; a field already on the same column is replaced.</summary>
         public ISortField Add(int key, SortOn sortBasedOn, OrderBy orderBy)
         {
-            var field = new SortFieldImpl { Key = key, Order = orderBy };
+            fields.RemoveAll(f => f.Key == key);
+            var field = new SortFieldImpl(fields) { Key = key, Order = orderBy };
             fields.Add(field);
             return field;
         }
@@ -709,13 +723,23 @@ namespace Syncfusion.XlsIO.Implementation
     /// <summary>A sort field.</summary>
     public class SortFieldImpl : ISortField
     {
+        private readonly List<SortFieldImpl> fields;
+
+        internal SortFieldImpl(List<SortFieldImpl> fields)
+        {
+            this.fields = fields;
+        }
+
         public int Key { get; set; }
 
         public OrderBy Order { get; set; }
 
-        public int Priority { get; private set; }
-
-        public void SetPriority(int priority) => Priority = priority;
+        /// <summary>Moves the field to the given place among the sort keys (0 sorts by it first).</summary>
+        public void SetPriority(int priority)
+        {
+            fields.Remove(this);
+            fields.Insert(Math.Max(0, Math.Min(priority, fields.Count)), this);
+        }
     }
 
     /// <summary>A collection of ranges (a non-contiguous range); as a range it stands for its first area.</summary>

@@ -205,7 +205,9 @@ namespace Syncfusion.XlsIO.Implementation
 
         public CalcEngine CalcEngine => calcEngine;
 
-        public IDataSort DataSorter => new DataSortImpl();
+        public IDataSort DataSorter => dataSorter ??= new DataSortImpl();
+
+        private DataSortImpl dataSorter;
 
         public IHyperLinks HyperLinks => hyperLinks ??= new HyperLinksCollection(this);
 
