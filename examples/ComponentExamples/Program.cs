@@ -6,6 +6,8 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 builder.Services.AddRazorComponents().AddInteractiveServerComponents();
 builder.Services.AddSyncfusionBlazor();
+// The spreadsheet injects an HttpClient (opening and saving files).
+builder.Services.AddScoped(sp => new HttpClient());
 
 var app = builder.Build();
 app.UseStaticFiles();
