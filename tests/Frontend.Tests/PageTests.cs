@@ -135,6 +135,8 @@ public class PageTests : IClassFixture<TestBackend>, IDisposable
         cut.Find("#report-description").Change("The dial stops after a reconnect.");
         cut.Find("button.help-report-save").Click();
 
+        // The report is written asynchronously after the click; the page shows its path once saved.
+        cut.WaitForAssertion(() => Assert.Contains("Saved:", cut.Markup), TimeSpan.FromSeconds(10));
         string report = Directory.GetFiles(Path.Combine(configService.Load().OutputFolder, "Problem_Reports")).Single();
         Assert.Contains("The dial stops after a reconnect.", File.ReadAllText(report));
         Assert.Equal("Tester", configService.Load().ReporterName);
