@@ -4,6 +4,9 @@
  * td.e-cell elements whose data-uid is their address); this script reports the sheet size, opens
  * and reads workbook files chosen in the browser, downloads saved files, places and reads the cell
  * editor, marks the selection, and forwards undo/redo keys to the component's JSInvokable handlers.
+ * The vendor theme stylesheet is absent too, so the script adds the few layout rules the sheet needs
+ * (header, row header and cell tables side by side in the sheet panel) and forwards cell clicks,
+ * arrow keys and typing (start of an edit) to the component.
  */
 window.sfBlazor = window.sfBlazor || {};
 (function () {
@@ -11,6 +14,43 @@ window.sfBlazor = window.sfBlazor || {};
     var CHUNK = 32000;
 
     function get(dataId) { return instances[dataId]; }
+
+    // Layout of the sheet panel: the rendered cell window scrolls vertically (over the height of the
+    // content's virtual track) under a fixed column header, beside a row header; the horizontal
+    // scroller is not used here.
+    var CSS = [
+        '.e-spreadsheet{display:flex;flex-direction:column;box-sizing:border-box;border:1px solid #d0d0d0;font-family:Calibri,Arial,sans-serif}',
+        '.e-spreadsheet>*{flex:none}',
+        '.e-spreadsheet:focus{outline:none}',
+        '.e-spreadsheet .e-formula-bar-panel{display:flex;align-items:center;gap:4px;border-top:1px solid #d0d0d0;padding:2px}',
+        '.e-spreadsheet .e-formula-bar-panel .e-formula-bar{flex:1 1 auto;resize:none;height:20px}',
+        '.e-spreadsheet .e-sheet-panel{flex:1 1 0;min-height:0;height:auto!important;position:relative;overflow:hidden;border-top:1px solid #d0d0d0}',
+        '.e-spreadsheet .e-sheet{position:relative;height:100%;display:flex;flex-direction:column}',
+        '.e-spreadsheet .e-header-panel{position:relative;flex:none;height:21px;overflow:hidden;margin-right:0!important;background:#f3f3f3}',
+        '.e-spreadsheet .e-selectall-container{position:absolute;left:0;top:0;height:100%;box-sizing:border-box;border-right:1px solid #d0d0d0}',
+        '.e-spreadsheet .e-selectall{display:none}',
+        '.e-spreadsheet .e-column-header{position:absolute;top:0;height:100%;overflow:hidden}',
+        '.e-spreadsheet .e-main-panel{position:relative;flex:1 1 0;min-height:0;overflow-y:auto;overflow-x:hidden}',
+        '.e-spreadsheet .e-row-header{position:absolute;left:0;top:0;overflow:hidden;background:#f3f3f3}',
+        '.e-spreadsheet .e-sheet-content{position:absolute;top:0;overflow-x:clip;overflow-y:visible}',
+        '.e-spreadsheet .e-sheet-content>.e-virtualtrack{position:absolute;top:0;left:0;width:1px!important;visibility:hidden}',
+        '.e-spreadsheet .e-header-panel .e-virtualtrack,.e-spreadsheet .e-scrollbar,.e-spreadsheet .e-file-input,.e-spreadsheet .e-hide{display:none!important}',
+        '.e-spreadsheet .e-table{border-collapse:separate;border-spacing:0;table-layout:fixed;width:0}',
+        '.e-spreadsheet .e-table td,.e-spreadsheet .e-table th{box-sizing:border-box;padding:0 3px;border-right:1px solid #e0e0e0;border-bottom:1px solid #e0e0e0;overflow:hidden;white-space:nowrap;font-size:14px;line-height:18px;vertical-align:bottom;font-weight:normal}',
+        '.e-spreadsheet .e-table .e-header-cell{text-align:center;vertical-align:middle;font-size:12px;color:#333;background:#f3f3f3;border-color:#d0d0d0;position:relative}',
+        '.e-spreadsheet .e-table td.e-right-align{text-align:right}',
+        '.e-spreadsheet .e-table td.e-selected{background-image:linear-gradient(rgba(33,115,70,.12),rgba(33,115,70,.12))}',
+        '.e-spreadsheet .e-spreadsheet-edit{display:none;box-sizing:border-box;padding:0 3px;font-size:14px;line-height:18px;white-space:pre;outline:2px solid #217346;outline-offset:-2px}',
+        '.e-spreadsheet .e-sheet-tab-panel{display:flex;align-items:center;border-top:1px solid #d0d0d0}'
+    ].join('\n');
+
+    function addStyles() {
+        if (document.getElementById('e-spreadsheet-standin-style')) { return; }
+        var style = document.createElement('style');
+        style.id = 'e-spreadsheet-standin-style';
+        style.textContent = CSS;
+        document.head.appendChild(style);
+    }
 
     function cell(root, address) {
         return address ? root.querySelector('td.e-cell[data-uid="' + String(address).split(':')[0] + '"]') : null;
@@ -40,6 +80,7 @@ window.sfBlazor = window.sfBlazor || {};
                 }
             });
         });
+        if (activeCell) { s.active = String(activeCell).split(':')[0]; }
         var active = cell(s.element, activeCell || (range || '').split(' ').pop());
         if (active) { active.style.outline = '2px solid #217346'; active.style.outlineOffset = '-2px'; }
     }
@@ -51,11 +92,150 @@ window.sfBlazor = window.sfBlazor || {};
 
     function noop() { }
 
+    // 3, 2 -> "B3"
+    function address(row, col) {
+        var name = '';
+        for (var c = col; c > 0; c = Math.floor((c - 1) / 26)) { name = String.fromCharCode(65 + (c - 1) % 26) + name; }
+        return name + row;
+    }
+
+    function editorOf(s) { return s.element.querySelector('.e-spreadsheet-edit'); }
+
+    function editing(s) { var editor = editorOf(s); return !!editor && editor.style.display === 'block'; }
+
+    // Selects the cells from the anchor to the target and tells the component (zero-based row).
+    function selectCells(s, anchor, target) {
+        var range = anchor + ':' + target;
+        s.active = anchor;
+        markSelection(s.dataId, range, anchor);
+        s.dotnetRef.invokeMethodAsync('UpdateSelectedRange', range, 'CellSelected', parse(anchor).row - 1, false);
+    }
+
+    function placeCaretAtEnd(editor) {
+        var range = document.createRange();
+        range.selectNodeContents(editor);
+        range.collapse(false);
+        var selection = window.getSelection();
+        selection.removeAllRanges();
+        selection.addRange(range);
+    }
+
+    function placeEditor(s, editor, td) {
+        if (!editor || !td) { return; }
+        var box = td.getBoundingClientRect();
+        editor.style.position = 'fixed';
+        editor.style.left = box.left + 'px';
+        editor.style.top = box.top + 'px';
+        editor.style.minWidth = box.width + 'px';
+        editor.style.minHeight = box.height + 'px';
+        editor.style.display = 'block';
+        editor.style.background = '#fff';
+        editor.style.zIndex = 10;
+    }
+
+    // Opens the cell editor on a cell with the given text (the cell's shown text when none), and
+    // tells the component that editing has started (zero-based row and column).
+    function openEditor(s, target, text) {
+        var editor = editorOf(s);
+        var td = cell(s.element, target);
+        if (!editor || !td) { return; }
+        var wasOpen = editing(s);
+        placeEditor(s, editor, td);
+        editor.textContent = text != null ? text : td.textContent;
+        editor.focus();
+        placeCaretAtEnd(editor);
+        setTimeout(function () { placeCaretAtEnd(editor); }, 0);
+        if (wasOpen) { return; }
+        var p = parse(target);
+        s.dotnetRef.invokeMethodAsync('StartEdit', true, p.row - 1, p.col - 1, false).then(function (started) {
+            if (!started) { window.sfBlazor.Spreadsheet.exitEditMode(s.dataId, editor); }
+        });
+    }
+
+    // Vertical virtual scrolling: when the visible rows leave the rendered window, the component is
+    // asked for a new window (one-based rows) moved down by the default row height per row.
+    function onVerticalScroll(s, panel) {
+        var rows = s.element.querySelectorAll('.e-content-table tbody tr[aria-rowindex]');
+        if (!rows.length) { return; }
+        var height = rows[0].getBoundingClientRect().height || 20;
+        var first = Math.floor(panel.scrollTop / height) + 1;
+        var visible = Math.ceil(panel.clientHeight / height) + 1;
+        var start = parseInt(rows[0].getAttribute('aria-rowindex'), 10);
+        var end = parseInt(rows[rows.length - 1].getAttribute('aria-rowindex'), 10);
+        if (first >= start && first + visible <= end) { return; }
+        var newStart = Math.max(1, first - 5);
+        s.dotnetRef.invokeMethodAsync('VirtualRefresh', {
+            axis: 'Y', virtualStartIndex: newStart, virtualEndIndex: first + visible + 10, translateY: (newStart - 1) * 20
+        }, Math.round(panel.scrollTop));
+    }
+
+    function attachSheetEvents(s) {
+        var root = s.element;
+        var panel = root.querySelector('.e-main-panel');
+        if (panel) {
+            var pending = false;
+            panel.addEventListener('scroll', function () {
+                if (pending) { return; }
+                pending = true;
+                requestAnimationFrame(function () { pending = false; onVerticalScroll(s, panel); });
+            });
+        }
+        root.addEventListener('mousedown', function (e) {
+            var td = e.target.closest && e.target.closest('.e-sheet-content td.e-cell[data-uid]');
+            if (!td || e.button !== 0) { return; }
+            var target = td.getAttribute('data-uid');
+            e.preventDefault();
+            if (editing(s)) {
+                // A click on another cell ends the edit as Enter does, then selects that cell.
+                s.pendingSelect = target;
+                editorOf(s).dispatchEvent(new KeyboardEvent('keydown', { key: 'Enter', code: 'Enter', bubbles: true }));
+                return;
+            }
+            selectCells(s, e.shiftKey && s.active ? s.active : target, target);
+            root.focus();
+        });
+        // Enter and Tab end the edit in the component; they must not also go into the editor text.
+        var editor = editorOf(s);
+        if (editor) {
+            editor.addEventListener('keydown', function (e) {
+                if ((e.key === 'Enter' && !e.altKey) || e.key === 'Tab') { e.preventDefault(); }
+            });
+        }
+        root.addEventListener('keydown', function (e) {
+            if (editing(s) || e.defaultPrevented) { return; }
+            var tag = e.target.tagName;
+            if (tag === 'INPUT' || tag === 'TEXTAREA' || tag === 'SELECT' || (e.target.isContentEditable)) { return; }
+            if (!e.target.closest('.e-sheet-panel') && e.target !== root) { return; }
+            var p = parse(s.active || 'A1');
+            var moves = { ArrowUp: [-1, 0], ArrowDown: [1, 0], ArrowLeft: [0, -1], ArrowRight: [0, 1], Enter: [1, 0], Tab: [0, 1] };
+            if (moves[e.key] && !e.ctrlKey && !e.metaKey && !e.altKey) {
+                e.preventDefault();
+                var d = moves[e.key];
+                var next = address(Math.max(1, p.row + (e.shiftKey && e.key === 'Enter' ? -1 : d[0])), Math.max(1, p.col + (e.shiftKey && e.key === 'Tab' ? -1 : d[1])));
+                s.active = next;
+                markSelection(s.dataId, next + ':' + next, next);
+                s.dotnetRef.invokeMethodAsync('SheetKeyDown', next, next + ':' + next, '', '');
+                var td = cell(root, next);
+                if (td && td.scrollIntoView) { td.scrollIntoView({ block: 'nearest', inline: 'nearest' }); }
+            } else if (e.key === 'F2') {
+                // The component opens the editor from a cell's double click (with its formula).
+                e.preventDefault();
+                var active = cell(root, s.active);
+                if (active) { active.dispatchEvent(new MouseEvent('dblclick', { bubbles: true })); }
+            } else if (e.key.length === 1 && !e.ctrlKey && !e.metaKey && !e.altKey) {
+                e.preventDefault();
+                openEditor(s, s.active, e.key);
+            }
+        });
+    }
+
     window.sfBlazor.Spreadsheet = {
         initialize: function (dataId, element, options, dotnetRef) {
             if (!element) { return; }
-            var state = { element: element, dotnetRef: dotnetRef, options: options, files: {} };
+            var state = { element: element, dotnetRef: dotnetRef, options: options, files: {}, dataId: dataId, active: 'A1' };
             instances[dataId] = state;
+            addStyles();
+            attachSheetEvents(state);
             dotnetRef.invokeMethodAsync('SetHeightAndWidth', sizeArgs(element));
             var input = element.querySelector('#e-spreadsheet-open');
             if (input) {
@@ -79,6 +259,11 @@ window.sfBlazor = window.sfBlazor || {};
                     e.preventDefault();
                     dotnetRef.invokeMethodAsync('KeyActionHandler', key, true);
                 }
+                var fontStyles = { b: 'Bold', i: 'Italic', u: 'Underline', 5: 'Strikethrough' };
+                if ((e.ctrlKey || e.metaKey) && fontStyles[key] && !editing(state)) {
+                    e.preventDefault();
+                    dotnetRef.invokeMethodAsync('UpdateFontStyle', fontStyles[key]);
+                }
             });
         },
         destroy: function (dataId) { delete instances[dataId]; },
@@ -90,8 +275,17 @@ window.sfBlazor = window.sfBlazor || {};
             var s = get(dataId);
             if (s) { s.dotnetRef.invokeMethodAsync('SetHeightAndWidth', sizeArgs(s.element)); }
         },
-        focus: function (dataId, element, activeCell) {
+        // After an edit ends (Enter, Tab, arrows) the component names the next active cell here:
+        // the editor closes and the selection moves to that cell.
+        focus: function (dataId, element, activeCell, sheet, isArrowKey, isEditEnd) {
             var s = get(dataId);
+            if (s && isEditEnd && activeCell) {
+                window.sfBlazor.Spreadsheet.exitEditMode(dataId, editorOf(s));
+                activeCell = s.pendingSelect || activeCell;
+                s.pendingSelect = null;
+                if (activeCell !== s.active) { selectCells(s, activeCell, activeCell); }
+            }
+            if (typeof element === 'string') { element = null; }
             var target = element || (s && cell(s.element, activeCell)) || (s && s.element);
             if (target && target.focus) { target.focus(); }
         },
@@ -107,24 +301,18 @@ window.sfBlazor = window.sfBlazor || {};
         setActiveCell: function (dataId, address) { markSelection(dataId, address, address); },
         highlightHeaders: noop,
         clearCopyIndicator: noop,
-        // Places the editor over the active cell with the cell's text and focuses it.
-        refreshEditor: function (dataId, editorId, cellRef, isEdit, activeCell) {
+        // Opens the editor over the active cell: on a double click (isEdit, with the cell's formula
+        // or value) and when a formula is put in from the suggestions or the Insert Function dialog.
+        // Otherwise it only moves an open editor over the active cell.
+        refreshEditor: function (dataId, editorId, cellRef, isEdit, activeCell, hasFormula, formula, insert, displayText) {
             var s = get(dataId);
             if (!s) { return; }
-            var editor = editorId ? document.getElementById(editorId) : s.element.querySelector('.e-spreadsheet-edit');
-            var td = cell(s.element, activeCell);
-            if (!editor || !td) { return; }
-            var box = td.getBoundingClientRect();
-            editor.style.position = 'fixed';
-            editor.style.left = box.left + 'px';
-            editor.style.top = box.top + 'px';
-            editor.style.minWidth = box.width + 'px';
-            editor.style.minHeight = box.height + 'px';
-            editor.style.display = 'block';
-            editor.style.background = '#fff';
-            editor.style.zIndex = 10;
-            if (isEdit) { editor.textContent = td.textContent; }
-            editor.focus();
+            if (isEdit || (hasFormula && typeof formula === 'string')) {
+                var text = hasFormula && formula != null ? formula : (displayText != null ? displayText : null);
+                openEditor(s, String(activeCell || s.active).split(':')[0], text);
+            } else if (editing(s)) {
+                placeEditor(s, editorOf(s), cell(s.element, activeCell || s.active));
+            }
         },
         selectAllAndFocusEditor: function (dataId, editor) { if (editor && editor.focus) { editor.focus(); } },
         getEditedValue: function (dataId, editor) { return [editor ? editor.innerText.replace(/\n$/, '') : '']; },
