@@ -15,9 +15,9 @@ window.sfBlazor = window.sfBlazor || {};
 
     function get(dataId) { return instances[dataId]; }
 
-    // Layout of the sheet panel: the rendered cell window scrolls vertically (over the height of the
-    // content's virtual track) under a fixed column header, beside a row header; the horizontal
-    // scroller is not used here.
+    // Layout of the sheet panel: the rendered cell window scrolls (vertically over the height of the
+    // content's virtual track, horizontally over the rendered columns) under the column header and
+    // beside the row header, which follow the scroll; the separate horizontal scroller is not used.
     var CSS = [
         '.e-spreadsheet{display:flex;flex-direction:column;box-sizing:border-box;border:1px solid #d0d0d0;font-family:Calibri,Arial,sans-serif}',
         '.e-spreadsheet>*{flex:none}',
@@ -30,9 +30,9 @@ window.sfBlazor = window.sfBlazor || {};
         '.e-spreadsheet .e-selectall-container{position:absolute;left:0;top:0;height:100%;box-sizing:border-box;border-right:1px solid #d0d0d0}',
         '.e-spreadsheet .e-selectall{display:none}',
         '.e-spreadsheet .e-column-header{position:absolute;top:0;height:100%;overflow:hidden}',
-        '.e-spreadsheet .e-main-panel{position:relative;flex:1 1 0;min-height:0;overflow-y:auto;overflow-x:hidden}',
-        '.e-spreadsheet .e-row-header{position:absolute;left:0;top:0;overflow:hidden;background:#f3f3f3}',
-        '.e-spreadsheet .e-sheet-content{position:absolute;top:0;overflow-x:clip;overflow-y:visible}',
+        '.e-spreadsheet .e-main-panel{position:relative;flex:1 1 0;min-height:0;overflow:auto}',
+        '.e-spreadsheet .e-row-header{position:absolute;left:0;top:0;overflow:hidden;background:#f3f3f3;z-index:2}',
+        '.e-spreadsheet .e-sheet-content{position:absolute;top:0}',
         '.e-spreadsheet .e-sheet-content>.e-virtualtrack{position:absolute;top:0;left:0;width:1px!important;visibility:hidden}',
         '.e-spreadsheet .e-header-panel .e-virtualtrack,.e-spreadsheet .e-scrollbar,.e-spreadsheet .e-file-input,.e-spreadsheet .e-hide{display:none!important}',
         '.e-spreadsheet .e-table{border-collapse:separate;border-spacing:0;table-layout:fixed;width:0}',
@@ -177,7 +177,14 @@ window.sfBlazor = window.sfBlazor || {};
             panel.addEventListener('scroll', function () {
                 if (pending) { return; }
                 pending = true;
-                requestAnimationFrame(function () { pending = false; onVerticalScroll(s, panel); });
+                requestAnimationFrame(function () {
+                    pending = false;
+                    var header = root.querySelector('.e-column-header');
+                    var rowHeader = root.querySelector('.e-row-header');
+                    if (header) { header.scrollLeft = panel.scrollLeft; }
+                    if (rowHeader) { rowHeader.style.left = panel.scrollLeft + 'px'; }
+                    onVerticalScroll(s, panel);
+                });
             });
         }
         root.addEventListener('mousedown', function (e) {
