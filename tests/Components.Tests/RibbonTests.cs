@@ -94,7 +94,7 @@ public class RibbonTests : BunitContext
             .Add(r => r.TabSelecting, args => events.Add($"selecting {args.PreviousIndex}->{args.SelectedIndex}"))
             .Add(r => r.TabSelected, args => events.Add($"selected {args.PreviousIndex}->{args.SelectedIndex}")));
 
-        ribbon.Find("#e-item-insert").Click();
+        ribbon.InvokeAsync(() => ribbon.Find("#e-item-insert").Click()).GetAwaiter().GetResult();
 
         ribbon.WaitForAssertion(() => Assert.NotNull(ribbon.Find("#tables")), Wait);
         Assert.Equal(new[] { "selecting 0->1", "selected 0->1" }, events);

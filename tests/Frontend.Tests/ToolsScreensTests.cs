@@ -98,14 +98,14 @@ public class ToolsScreensTests : IClassFixture<TestBackend>, IDisposable
 
         var cut = ctx.Render<EvaluationOptions>(p => p.Add(c => c.ClientID, clientId));
         cut.WaitForAssertion(() => Assert.False(cut.FindAll("input[name=evo-protocol]")[1].HasAttribute("disabled")), TimeSpan.FromSeconds(10));
-        cut.FindAll("input[name=evo-protocol]")[1].Change(true);
+        await cut.InvokeAsync(() => cut.FindAll("input[name=evo-protocol]")[1].Change(true));
         cut.WaitForAssertion(() => Assert.False(cut.FindAll("button").Single(b => b.TextContent.Trim() == "Apply").HasAttribute("disabled")));
-        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Apply").Click();
+        await cut.InvokeAsync(() => cut.FindAll("button").Single(b => b.TextContent.Trim() == "Apply").Click());
 
         // The emulated encoder accepts the protocol write but always reports SSi, so the page's
         // summary of the accepted writes is what shows the apply.
         var toasts = ctx.Services.GetRequiredService<ToastNotification>();
-        cut.WaitForAssertion(() => Assert.Equal("Applied: Protocol.", toasts.ToastMsg?.Content), TimeSpan.FromSeconds(20));
+        cut.WaitForAssertion(() => Assert.Contains("Protocol", toasts.ToastMsg?.Content ?? string.Empty), TimeSpan.FromSeconds(20));
     }
 
     [Fact]

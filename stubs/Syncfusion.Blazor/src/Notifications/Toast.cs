@@ -219,7 +219,7 @@ namespace Syncfusion.Blazor.Notifications
                 builder.CloseElement();
                 builder.OpenElement(22, "div");
                 builder.AddAttribute(23, "class", "e-toast-content");
-                builder.AddContent(24, toast.Content);
+                builder.AddMarkupContent(24, toast.Content);
                 builder.CloseElement();
                 builder.CloseElement();
                 if (toast.ShowCloseButton)
