@@ -338,15 +338,25 @@ namespace Frontend.Web.Components.Pages.Position
 
         /// <summary>
         /// Events for other encoders are ignored. StateHasChanged goes through InvokeAsync because
-        /// the event may be raised outside the component's dispatcher.
+        /// the event may be raised outside the component's dispatcher. Nothing awaits this handler,
+        /// so a failed load is caught and logged.
         /// </summary>
         private async void OnNewEncoderInformation(object? sender, global::Shared.Models.EncoderInformationModel model)
         {
             if (model.Id == ClientID)
             {
-                ApplyFamilyDefaults();
-                await LoadMultiTurnStatus();
-                await InvokeAsync(StateHasChanged);
+                // A failed load (the back end answering 500 while connecting, or gone) is logged
+                // here instead of ending the process.
+                try
+                {
+                    ApplyFamilyDefaults();
+                    await LoadMultiTurnStatus();
+                    await InvokeAsync(StateHasChanged);
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ClientID + ": OnNewEncoderInformation error: " + ex.Message);
+                }
             }
         }
 
