@@ -1431,6 +1431,9 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                     {
                         ItemData = args.Data;
                         await TriggerValueChangeAsync().ConfigureAwait(true);
+                        // An unchanged value leaves the text alone in TriggerValueChangeAsync, so
+                        // typed filter text is replaced by the clicked row's text here.
+                        await SetInputValue(GetPropertyValue(ItemData, TextField)?.ToString()).ConfigureAwait(true);
                         await HidePopupAsync().ConfigureAwait(true);
                     }
                     else if (IsKeyBoardSelection)

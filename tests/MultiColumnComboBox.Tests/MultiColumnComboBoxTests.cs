@@ -96,6 +96,22 @@ namespace MultiColumnComboBox.Tests
         }
 
         [Fact]
+        public void ClickingTheSelectedRowAfterFilteringPutsItsTextBack()
+        {
+            value = "COM12";
+            var cut = RenderPicker(allowFiltering: true);
+            var input = cut.Find("input");
+            input.Input("COM");
+            input.KeyUp(new KeyboardEventArgs { Key = "M", Code = "KeyM" });
+            cut.WaitForAssertion(() => Assert.Equal(new[] { "COM1", "COM12" }, RowPorts(cut)));
+
+            cut.InvokeAsync(() => cut.FindAll("tr.e-row")[1].Click(new MouseEventArgs { Type = "click" })).Wait();
+
+            cut.WaitForAssertion(() => Assert.Equal("COM12", cut.Find("input").GetAttribute("value")));
+            Assert.Equal("COM12", value);
+        }
+
+        [Fact]
         public void TypingOpensThePopupArrowsPreviewAndEnterCommitsWithoutReopening()
         {
             var cut = RenderPicker();
