@@ -60,6 +60,21 @@ public class SpreadsheetTests : BunitContext
     }
 
     [Fact]
+    public async Task A_formula_that_refers_to_its_own_cell_does_not_break_editing_or_rendering()
+    {
+        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
+        var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
+        sheet.Range["B3"].Formula = "=B3*2";
+
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.UpdateCellAsync("Prices!A2", 14));
+        spreadsheet.Render();
+
+        Assert.Equal("=B3*2", sheet.Range["B3"].Formula);
+        Assert.Equal("20", sheet.Range["A4"].DisplayText);
+        Assert.Equal("0", sheet.Range["B3"].DisplayText);
+    }
+
+    [Fact]
     public void The_ribbon_renders_its_tabs_inside_the_spreadsheet()
     {
         var spreadsheet = Render<SfSpreadsheet>(p => p

@@ -93,7 +93,8 @@ namespace Syncfusion.XlsIO.Calculate
         /// <summary>Computes the formulas of the workbook again (ClosedXML follows the dependencies).</summary>
         public void RefreshRange(RangeInfo range)
         {
-            sheet.WorkbookImpl.Book.RecalculateAllFormulas();
+            // A circular reference stays uncomputed (its cells read 0), as in a spreadsheet.
+            try { sheet.WorkbookImpl.Book.RecalculateAllFormulas(); } catch (InvalidOperationException) { }
         }
     }
 }

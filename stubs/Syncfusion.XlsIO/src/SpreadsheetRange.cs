@@ -56,7 +56,7 @@ namespace Syncfusion.XlsIO.Implementation
             }
         }
 
-        public string CalculatedValue => FirstCell.HasFormula ? FormatValue(FirstCell.Value) : null;
+        public string CalculatedValue => FirstCell.HasFormula ? FormatValue(FirstValue) : null;
 
         public IRange[] Cells => XLRange.Cells(false).Select(c => (IRange)new RangeImpl(WorksheetImpl, c.AsRange())).ToArray();
 
@@ -92,7 +92,7 @@ namespace Syncfusion.XlsIO.Implementation
             return WorksheetImpl.dataValidations.Values.FirstOrDefault(v => v.Contains(Row, Column));
         }
 
-        public string DisplayText => FirstCell.GetFormattedString();
+        public string DisplayText => Formatted(FirstCell);
 
         public IRange EntireRow => this[Row, 1, LastRow, XLHelper.MaxColumnNumber];
 
@@ -115,22 +115,22 @@ namespace Syncfusion.XlsIO.Implementation
             }
         }
 
-        public object FormulaValue => FirstCell.HasFormula ? ToObject(FirstCell.Value) : null;
+        public object FormulaValue => FirstCell.HasFormula ? ToObject(FirstValue) : null;
 
-        public bool HasDateTime => FirstCell.Value.IsDateTime || (FirstCell.Value.IsNumber && InnerNumberFormat.GetFormatType(1) == ExcelFormatType.DateTime);
+        public bool HasDateTime => FirstValue.IsDateTime || (FirstValue.IsNumber && InnerNumberFormat.GetFormatType(1) == ExcelFormatType.DateTime);
 
         public bool HasFormula => FirstCell.HasFormula;
 
-        public bool HasFormulaBoolValue => FirstCell.HasFormula && FirstCell.Value.IsBoolean;
+        public bool HasFormulaBoolValue => FirstCell.HasFormula && FirstValue.IsBoolean;
 
-        public bool HasFormulaNumberValue => FirstCell.HasFormula && FirstCell.Value.IsNumber;
+        public bool HasFormulaNumberValue => FirstCell.HasFormula && FirstValue.IsNumber;
 
         public string HtmlString => FirstCell.HasRichText ? string.Concat(FirstCell.GetRichText().Select(t => t.Text)) : null;
 
         public IList<IHyperLink> Hyperlinks =>
             XLRange.Cells(false).Where(c => c.HasHyperlink).Select(c => (IHyperLink)new HyperLinkImpl(WorksheetImpl, c)).ToList();
 
-        public bool IsBlank => XLRange.Cells(false).All(c => c.Value.IsBlank && !c.HasFormula);
+        public bool IsBlank => XLRange.Cells(false).All(c => ValueOf(c).IsBlank && !c.HasFormula);
 
         public bool IsMerged => FirstCell.IsMerged();
 
@@ -145,7 +145,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public double Number
         {
-            get => FirstCell.Value.IsNumber ? FirstCell.Value.GetNumber() : double.NaN;
+            get => FirstValue.IsNumber ? FirstValue.GetNumber() : double.NaN;
             set
             {
                 foreach (var cell in XLRange.Cells(false))
@@ -157,7 +157,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public object Value2
         {
-            get => ToObject(FirstCell.Value);
+            get => ToObject(FirstValue);
             set
             {
                 XLCellValue cellValue = ToCellValue(value);
@@ -188,12 +188,12 @@ namespace Syncfusion.XlsIO.Implementation
         public Color GetNumberFormatColor(ExtendedFormatImpl format)
         {
             string numberFormat = format?.NumberFormat ?? NumberFormat;
-            if (string.IsNullOrEmpty(numberFormat) || !FirstCell.Value.IsNumber)
+            if (string.IsNullOrEmpty(numberFormat) || !FirstValue.IsNumber)
             {
                 return Color.Empty;
             }
             string[] sections = numberFormat.Split(';');
-            double value = FirstCell.Value.GetNumber();
+            double value = FirstValue.GetNumber();
             string section = value < 0 && sections.Length > 1 ? sections[1] : value == 0 && sections.Length > 2 ? sections[2] : sections[0];
             var match = Regex.Match(section, @"\[(Black|Blue|Cyan|Green|Magenta|Red|White|Yellow)\]", RegexOptions.IgnoreCase);
             return match.Success ? Color.FromName(CultureInfo.InvariantCulture.TextInfo.ToTitleCase(match.Groups[1].Value.ToLowerInvariant())) : Color.Empty;
@@ -214,7 +214,7 @@ namespace Syncfusion.XlsIO.Implementation
             for (int line = 0; line < lines; line++)
             {
                 var source = Enumerable.Range(0, sourceCount).Select(i => vertical ? WorksheetImpl.Sheet.Cell(Row + i, Column + line) : WorksheetImpl.Sheet.Cell(Row + line, Column + i)).ToList();
-                bool numeric = fillType == ExcelAutoFillType.FillSeries && source.All(c => c.Value.IsNumber && !c.HasFormula);
+                bool numeric = fillType == ExcelAutoFillType.FillSeries && source.All(c => ValueOf(c).IsNumber && !c.HasFormula);
                 double step = numeric && source.Count > 1 ? (source[^1].Value.GetNumber() - source[0].Value.GetNumber()) / (source.Count - 1) : 1;
                 int start = vertical ? target.Row : target.Column;
                 int end = vertical ? target.LastRow : target.LastColumn;
@@ -353,6 +353,21 @@ namespace Syncfusion.XlsIO.Implementation
             IConvertible number when value is not char => Convert.ToDouble(number, CultureInfo.InvariantCulture),
             _ => value.ToString()
         };
+
+        /// <summary>The first cell's value (see <see cref="ValueOf"/>).</summary>
+        private XLCellValue FirstValue => ValueOf(FirstCell);
+
+        /// <summary>A cell's value; a formula in a circular reference, which ClosedXML leaves blank or cannot compute, gives 0 as a spreadsheet shows it.</summary>
+        internal static XLCellValue ValueOf(IXLCell cell)
+        {
+            try { return cell.HasFormula && cell.Value.IsBlank ? 0 : cell.Value; } catch (InvalidOperationException) { return 0; }
+        }
+
+        /// <summary>A cell's formatted text; a formula in a circular reference gives "0".</summary>
+        internal static string Formatted(IXLCell cell)
+        {
+            try { return cell.HasFormula && cell.Value.IsBlank ? "0" : cell.GetFormattedString(); } catch (InvalidOperationException) { return "0"; }
+        }
 
         private static string FormatValue(XLCellValue value) => value.IsNumber ? value.GetNumber().ToString(CultureInfo.InvariantCulture) : ToObject(value)?.ToString() ?? string.Empty;
     }

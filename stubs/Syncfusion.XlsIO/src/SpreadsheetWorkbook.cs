@@ -298,7 +298,11 @@ namespace Syncfusion.XlsIO.Implementation
             Sheet.Row(rowIndex).AdjustToContents();
         }
 
-        public void Calculate() => WorkbookImpl.Book.RecalculateAllFormulas();
+        public void Calculate()
+        {
+            // A circular reference stays uncomputed (its cells read 0), as in a spreadsheet.
+            try { WorkbookImpl.Book.RecalculateAllFormulas(); } catch (InvalidOperationException) { }
+        }
 
         public IRanges CreateRangesCollection() => new RangesImpl(this);
 
@@ -324,7 +328,7 @@ namespace Syncfusion.XlsIO.Implementation
                 var values = new object[range.LastColumn - range.Column + 1];
                 for (int column = range.Column; column <= range.LastColumn; column++)
                 {
-                    values[column - range.Column] = RangeImpl.ToObject(Sheet.Cell(row, column).Value) ?? DBNull.Value;
+                    values[column - range.Column] = RangeImpl.ToObject(RangeImpl.ValueOf(Sheet.Cell(row, column))) ?? DBNull.Value;
                 }
                 table.Rows.Add(values);
             }
@@ -360,7 +364,7 @@ namespace Syncfusion.XlsIO.Implementation
             var found = new List<IRange>();
             foreach (var cell in Sheet.CellsUsed(XLCellsUsedOptions.Contents).OrderBy(c => c.Address.RowNumber).ThenBy(c => c.Address.ColumnNumber))
             {
-                string text = flags.HasFlag(ExcelFindType.Formula) && cell.HasFormula ? "=" + cell.FormulaA1 : cell.GetFormattedString();
+                string text = flags.HasFlag(ExcelFindType.Formula) && cell.HasFormula ? "=" + cell.FormulaA1 : RangeImpl.Formatted(cell);
                 bool match = whole ? string.Equals(text, findValue, comparison) : text.IndexOf(findValue ?? string.Empty, comparison) >= 0;
                 if (match)
                 {
@@ -404,7 +408,7 @@ namespace Syncfusion.XlsIO.Implementation
                     var cells = new List<string>();
                     for (int column = 1; column <= lastColumn; column++)
                     {
-                        string value = Sheet.Cell(row, column).GetFormattedString();
+                        string value = RangeImpl.Formatted(Sheet.Cell(row, column));
                         if (value.Contains(separator, StringComparison.Ordinal) || value.Contains('"') || value.Contains('\n'))
                         {
                             value = "\"" + value.Replace("\"", "\"\"", StringComparison.Ordinal) + "\"";
@@ -460,14 +464,14 @@ namespace Syncfusion.XlsIO.Implementation
             {
                 return TRangeValueType.Formula;
             }
-            var value = cell.Value;
+            var value = RangeImpl.ValueOf(cell);
             var type = value.IsBlank ? TRangeValueType.Blank : value.IsBoolean ? TRangeValueType.Boolean : value.IsError ? TRangeValueType.Error : value.IsText ? TRangeValueType.String : TRangeValueType.Number;
             return cell.HasFormula ? TRangeValueType.Formula | type : type;
         }
 
         public string GetText(int row, int column)
         {
-            var value = Sheet.Cell(row, column).Value;
+            var value = RangeImpl.ValueOf(Sheet.Cell(row, column));
             return value.IsText ? value.GetText() : null;
         }
 

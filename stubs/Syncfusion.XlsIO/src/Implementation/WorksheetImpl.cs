@@ -158,7 +158,7 @@ namespace Syncfusion.XlsIO.Implementation
                 {
                     return "=" + FirstCell.FormulaA1;
                 }
-                XLCellValue value = FirstCell.Value;
+                XLCellValue value = FirstValue;
                 return value.IsBlank ? string.Empty : value.IsNumber ? value.GetNumber().ToString(CultureInfo.InvariantCulture) : value.ToString(CultureInfo.InvariantCulture);
             }
             set
@@ -182,7 +182,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public string Text
         {
-            get => FirstCell.GetFormattedString();
+            get => Formatted(FirstCell);
             set
             {
                 foreach (var cell in XLRange.Cells(false))
@@ -194,7 +194,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public DateTime DateTime
         {
-            get => FirstCell.Value.IsDateTime ? FirstCell.Value.GetDateTime() : DateTime.MinValue;
+            get => FirstValue.IsDateTime ? FirstValue.GetDateTime() : DateTime.MinValue;
             set
             {
                 foreach (var cell in XLRange.Cells(false))
