@@ -17,9 +17,13 @@ using Syncfusion.Blazor.Navigations;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// The header toolbar of the assist view; its items are shown after the view tabs.
+    /// What the assist view's toolbars share: the cascaded assist view, the items declared inside
+    /// the tag, registration with the assist view on first initialization (without a cascaded
+    /// SfAIAssistView nothing happens, though the items still render), and the cascade of the
+    /// toolbar to its items under its own type.
     /// </summary>
-    public class AssistViewToolbar : SfOwningComponentBase
+    public abstract class AssistViewToolbarBase<TToolbar> : SfOwningComponentBase
+        where TToolbar : AssistViewToolbarBase<TToolbar>
     {
         /// <summary>
         /// Gets or sets the cascaded SfAIAssistView parent component.
@@ -34,22 +38,14 @@ namespace Syncfusion.Blazor.InteractiveChat
         [Parameter]
         public RenderFragment ChildContent { get; set; }
 
-        /// <summary>
-        /// Gets or sets the event raised when one of the toolbar's items is clicked.
-        /// </summary>
-        [Parameter]
-        public EventCallback<AssistViewToolbarItemClickedEventArgs> ItemClicked { get; set; }
+        internal abstract Task RegisterAsync(SfAIAssistView parent);
 
-        /// <summary>
-        /// Registers the toolbar with the parent; without a cascaded SfAIAssistView nothing
-        /// happens, though the items still render.
-        /// </summary>
         protected override async Task OnInitializedAsync()
         {
             await base.OnInitializedAsync();
             if (Parent != null)
             {
-                await Parent.UpdateAIAssistToolbarView(this);
+                await RegisterAsync(Parent);
             }
         }
 
@@ -72,32 +68,33 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// </summary>
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            builder.OpenComponent<CascadingValue<AssistViewToolbar>>(0);
-            builder.AddAttribute(1, "Value", this);
+            builder.OpenComponent<CascadingValue<TToolbar>>(0);
+            builder.AddAttribute(1, "Value", (TToolbar)this);
             builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
             builder.CloseComponent();
         }
     }
 
     /// <summary>
+    /// The header toolbar of the assist view; its items are shown after the view tabs.
+    /// </summary>
+    public class AssistViewToolbar : AssistViewToolbarBase<AssistViewToolbar>
+    {
+        /// <summary>
+        /// Gets or sets the event raised when one of the toolbar's items is clicked.
+        /// </summary>
+        [Parameter]
+        public EventCallback<AssistViewToolbarItemClickedEventArgs> ItemClicked { get; set; }
+
+        internal override Task RegisterAsync(SfAIAssistView parent) => parent.UpdateAIAssistToolbarView(this);
+    }
+
+    /// <summary>
     /// The toolbar shown under each prompt; a width other than auto or an ItemClicked handler shows
     /// it even without items.
     /// </summary>
-    public class PromptToolbar : SfOwningComponentBase
+    public class PromptToolbar : AssistViewToolbarBase<PromptToolbar>
     {
-        /// <summary>
-        /// Gets or sets the cascaded SfAIAssistView parent component.
-        /// </summary>
-        [CascadingParameter]
-        internal SfAIAssistView? Parent { get; set; }
-
-        /// <summary>
-        /// Gets or sets the toolbar items declared inside the tag.
-        /// </summary>
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [Parameter]
-        public RenderFragment ChildContent { get; set; }
-
         /// <summary>
         /// Gets or sets the width of the toolbar.
         /// </summary>
@@ -110,63 +107,15 @@ namespace Syncfusion.Blazor.InteractiveChat
         [Parameter]
         public EventCallback<AssistViewToolbarItemClickedEventArgs> ItemClicked { get; set; }
 
-        /// <summary>
-        /// Registers the toolbar with the parent.
-        /// </summary>
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            if (Parent != null)
-            {
-                await Parent.UpdatePromptToolbarView(this);
-            }
-        }
-
-        /// <summary>
-        /// Clears the parent and child content references after base disposal.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                Parent = null;
-                ChildContent = null;
-            }
-        }
-
-        /// <summary>
-        /// Cascades this toolbar to the items declared inside it.
-        /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenComponent<CascadingValue<PromptToolbar>>(0);
-            builder.AddAttribute(1, "Value", this);
-            builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
-            builder.CloseComponent();
-        }
+        internal override Task RegisterAsync(SfAIAssistView parent) => parent.UpdatePromptToolbarView(this);
     }
 
     /// <summary>
     /// The toolbar shown under each response; a width other than auto or an ItemClicked handler
     /// shows it even without items.
     /// </summary>
-    public class ResponseToolbar : SfOwningComponentBase
+    public class ResponseToolbar : AssistViewToolbarBase<ResponseToolbar>
     {
-        /// <summary>
-        /// Gets or sets the cascaded SfAIAssistView parent component.
-        /// </summary>
-        [CascadingParameter]
-        internal SfAIAssistView? Parent { get; set; }
-
-        /// <summary>
-        /// Gets or sets the toolbar items declared inside the tag.
-        /// </summary>
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [Parameter]
-        public RenderFragment ChildContent { get; set; }
-
         /// <summary>
         /// Gets or sets the width of the toolbar.
         /// </summary>
@@ -179,63 +128,15 @@ namespace Syncfusion.Blazor.InteractiveChat
         [Parameter]
         public EventCallback<AssistViewToolbarItemClickedEventArgs> ItemClicked { get; set; }
 
-        /// <summary>
-        /// Registers the toolbar with the parent.
-        /// </summary>
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            if (Parent != null)
-            {
-                await Parent.UpdateResponseToolbarView(this);
-            }
-        }
-
-        /// <summary>
-        /// Clears the parent and child content references after base disposal.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                Parent = null;
-                ChildContent = null;
-            }
-        }
-
-        /// <summary>
-        /// Cascades this toolbar to the items declared inside it.
-        /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenComponent<CascadingValue<ResponseToolbar>>(0);
-            builder.AddAttribute(1, "Value", this);
-            builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
-            builder.CloseComponent();
-        }
+        internal override Task RegisterAsync(SfAIAssistView parent) => parent.UpdateResponseToolbarView(this);
     }
 
     /// <summary>
     /// The footer toolbar beside the prompt editor; its items replace or join the built-in attach,
     /// speech, clear and send buttons.
     /// </summary>
-    public class AssistViewFooterToolbar : SfOwningComponentBase
+    public class AssistViewFooterToolbar : AssistViewToolbarBase<AssistViewFooterToolbar>
     {
-        /// <summary>
-        /// Gets or sets the cascaded SfAIAssistView parent component.
-        /// </summary>
-        [CascadingParameter]
-        internal SfAIAssistView? Parent { get; set; }
-
-        /// <summary>
-        /// Gets or sets the toolbar items declared inside the tag.
-        /// </summary>
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [Parameter]
-        public RenderFragment ChildContent { get; set; }
-
         /// <summary>
         /// Gets or sets where the toolbar sits relative to the prompt editor.
         /// </summary>
@@ -249,41 +150,6 @@ namespace Syncfusion.Blazor.InteractiveChat
         [Parameter]
         public EventCallback<AssistViewToolbarItemClickedEventArgs> ItemClick { get; set; }
 
-        /// <summary>
-        /// Registers the toolbar with the parent.
-        /// </summary>
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            if (Parent != null)
-            {
-                await Parent.UpdateFooterToolbar(this);
-            }
-        }
-
-        /// <summary>
-        /// Clears the parent and child content references after base disposal.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                Parent = null;
-                ChildContent = null;
-            }
-        }
-
-        /// <summary>
-        /// Cascades this toolbar to the items declared inside it.
-        /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenComponent<CascadingValue<AssistViewFooterToolbar>>(0);
-            builder.AddAttribute(1, "Value", this);
-            builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
-            builder.CloseComponent();
-        }
+        internal override Task RegisterAsync(SfAIAssistView parent) => parent.UpdateFooterToolbar(this);
     }
 }
