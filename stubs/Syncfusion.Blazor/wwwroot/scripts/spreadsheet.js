@@ -401,4 +401,15 @@ window.sfBlazor = window.sfBlazor || {};
             link.remove();
         }
     };
+
+    // State and helpers the script's other pieces share.
+    window.sfBlazor.SpreadsheetStandIn = {
+        get: get, cell: cell, parse: parse, address: address, markSelection: markSelection, selectCells: selectCells,
+        editing: editing, editorOf: editorOf, openEditor: openEditor
+    };
 })();
+
+// The other pieces of the stand-in script, each adding its functions to sfBlazor.Spreadsheet.
+await Promise.all(['grid', 'overlays', 'data', 'dialogs'].map(function (piece) {
+    return import('./spreadsheet-' + piece + '.js');
+}));
