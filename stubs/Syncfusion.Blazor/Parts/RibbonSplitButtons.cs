@@ -334,6 +334,11 @@ namespace Syncfusion.Blazor.SplitButtons
             if (renderPopup)
             {
                 await ClosePopupAsync().ConfigureAwait(true);
+                if (renderPopup)
+                {
+                    // The close was cancelled: render again so the next outside click is heard.
+                    StateHasChanged();
+                }
             }
         }
 
@@ -538,7 +543,7 @@ namespace Syncfusion.Blazor.SplitButtons
             builder.OpenElement(0, "span");
             builder.AddMultipleAttributes(1, WidgetHelpers.Without(HtmlAttributes, "class", "type", "onclick"));
             builder.AddAttribute(2, "class", WidgetHelpers.Classes("e-split-btn-wrapper", vertical ? "e-vertical" : null, EnableRtl ? "e-rtl" : null, CssClass));
-            builder.AddAttribute(3, "style", "position:relative;display:inline-flex");
+            builder.AddAttribute(3, "style", "position:relative;display:inline-flex;" + WidgetHelpers.Attribute(HtmlAttributes, "style"));
             builder.AddContent(4, RenderChildContent);
             builder.OpenElement(5, "button");
             builder.AddAttribute(6, "type", "button");

@@ -1,6 +1,8 @@
 // Stand-in: Syncfusion.Blazor.Inputs (replaces the vendor's inputs): SfNumericTextBox,
 // SfTextBox, SfColorPicker with ColorPickerEventArgs, FloatLabelType and the input base SfInputBase
-// (with IInputBase) that other widgets build on. Each renders a plain HTML input bound to its value.
+// (with IInputBase) that other widgets build on. Each renders a plain HTML input bound to its value;
+// the colour picker shows a palette of tiles in Palette mode, the browser's colour input in Picker
+// mode, and a button that switches between them when ModeSwitcher is set.
 using System.Globalization;
 using System.Linq.Expressions;
 using Microsoft.AspNetCore.Components;
@@ -274,11 +276,33 @@ namespace Syncfusion.Blazor.Inputs
         [Parameter]
         public FloatLabelType FloatLabelType { get; set; }
 
+        [Parameter]
+        public string ID { get; set; }
+
+        [Parameter]
+        public InputType Type { get; set; }
+
+        [Parameter]
+        public bool EnableRtl { get; set; }
+
+        /// <summary>Raised on each keystroke.</summary>
+        [Parameter]
+        public EventCallback<InputEventArgs> Input { get; set; }
+
+        [Parameter]
+        public EventCallback<Microsoft.AspNetCore.Components.ChangeEventArgs> OnInput { get; set; }
+
+        /// <summary>Raised when the input loses focus.</summary>
+        [Parameter]
+        public EventCallback<FocusOutEventArgs> Blur { get; set; }
+
         [Parameter(CaptureUnmatchedValues = true)]
         public Dictionary<string, object> HtmlAttributes { get; set; }
 
         [CascadingParameter]
         private EditContext EditContext { get; set; }
+
+        private string typed;
 
         private async Task Changed(Microsoft.AspNetCore.Components.ChangeEventArgs args)
         {
@@ -286,6 +310,16 @@ namespace Syncfusion.Blazor.Inputs
             Value = args.Value?.ToString();
             await SfBaseUtils.UpdateProperty(Value, previous, ValueChanged, EditContext, ValueExpression).ConfigureAwait(true);
         }
+
+        private async Task Typed(Microsoft.AspNetCore.Components.ChangeEventArgs args)
+        {
+            string previous = typed ?? Value;
+            typed = args.Value?.ToString();
+            await SfBaseUtils.InvokeEvent(OnInput, args).ConfigureAwait(true);
+            await SfBaseUtils.InvokeEvent(Input, new InputEventArgs { Value = typed, PreviousValue = previous }).ConfigureAwait(true);
+        }
+
+        private Task Left(FocusEventArgs args) => SfBaseUtils.InvokeEvent(Blur, new FocusOutEventArgs { Value = typed ?? Value });
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -298,9 +332,13 @@ namespace Syncfusion.Blazor.Inputs
             builder.AddComponentParameter(6, nameof(SfInputBase.Width), Width);
             builder.AddComponentParameter(7, nameof(SfInputBase.ShowClearButton), ShowClearButton);
             builder.AddComponentParameter(8, nameof(SfInputBase.FloatLabelType), FloatLabelType);
-            builder.AddComponentParameter(9, nameof(SfInputBase.InputAttributes), HtmlAttributes);
+            builder.AddComponentParameter(9, nameof(SfInputBase.InputAttributes), new Dictionary<string, object>(HtmlAttributes ?? new Dictionary<string, object>()) { ["type"] = Type.ToString().ToLowerInvariant() });
             builder.AddComponentParameter(10, nameof(SfInputBase.OnChange), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, Changed));
             builder.AddComponentParameter(11, nameof(SfInputBase.OnClearClick), EventCallback.Factory.Create<MouseEventArgs>(this, () => Changed(new Microsoft.AspNetCore.Components.ChangeEventArgs { Value = string.Empty })));
+            builder.AddComponentParameter(12, nameof(SfInputBase.ID), ID);
+            builder.AddComponentParameter(13, nameof(SfInputBase.EnableRtl), EnableRtl);
+            builder.AddComponentParameter(14, nameof(SfInputBase.OnInput), EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, Typed));
+            builder.AddComponentParameter(15, nameof(SfInputBase.OnBlur), EventCallback.Factory.Create<FocusEventArgs>(this, Left));
             builder.CloseComponent();
         }
     }
@@ -547,8 +585,32 @@ namespace Syncfusion.Blazor.Inputs
         [Parameter]
         public string CssClass { get; set; }
 
+        /// <summary>Raised after the mode was switched (Palette or Picker).</summary>
+        [Parameter]
+        public EventCallback<ModeSwitchEventArgs> ModeSwitched { get; set; }
+
+        /// <summary>Raised when a colour was chosen and the picker is done (it closes).</summary>
+        [Parameter]
+        public EventCallback<BeforeOpenCloseEventArgs> OnClose { get; set; }
+
         [Parameter(CaptureUnmatchedValues = true)]
         public Dictionary<string, object> HtmlAttributes { get; set; }
+
+        /// <summary>The tiles of the palette.</summary>
+        private static readonly string[] PaletteColors =
+        {
+            "#000000", "#ffffff", "#e7e6e6", "#44546a", "#4472c4", "#ed7d31", "#a5a5a5", "#ffc000", "#5b9bd5", "#70ad47",
+            "#c00000", "#ff0000", "#ffc000", "#ffff00", "#92d050", "#00b050", "#00b0f0", "#0070c0", "#002060", "#7030a0",
+        };
+
+        /// <summary>The mode shown; starts at Mode and changes with the mode switcher.</summary>
+        private ColorPickerMode? shownMode;
+
+        private async Task SwitchModeAsync()
+        {
+            shownMode = (shownMode ?? Mode) == ColorPickerMode.Palette ? ColorPickerMode.Picker : ColorPickerMode.Palette;
+            await SfBaseUtils.InvokeEvent(ModeSwitched, new ModeSwitchEventArgs { Mode = shownMode.Value }).ConfigureAwait(true);
+        }
 
         /// <summary>"#rgb", "#rrggbb" or "#rrggbbaa" (also with "!important" or spaces) as "#rrggbb".</summary>
         internal static string ToInputColor(string value)
@@ -586,31 +648,72 @@ namespace Syncfusion.Blazor.Inputs
             int r = Convert.ToInt32(color.Substring(1, 2), 16);
             int g = Convert.ToInt32(color.Substring(3, 2), 16);
             int b = Convert.ToInt32(color.Substring(5, 2), 16);
-            return new ColorPickerValue { Hex = color + "ff", Rgba = $"rgba({r},{g},{b},1)" };
+            return new ColorPickerValue { Hex = color, Rgba = $"rgba({r},{g},{b},1)" };
         }
 
-        private async Task Changed(Microsoft.AspNetCore.Components.ChangeEventArgs args)
+        private Task Changed(Microsoft.AspNetCore.Components.ChangeEventArgs args)
+        {
+            return ChooseAsync(args.Value?.ToString());
+        }
+
+        private async Task ChooseAsync(string chosen)
         {
             string previous = Value;
-            string chosen = args.Value?.ToString();
             ColorPickerValue current = ToValue(chosen);
             Value = current.Hex;
             await SfBaseUtils.InvokeEvent(ValueChanged, Value).ConfigureAwait(true);
             await SfBaseUtils.InvokeEvent(ValueChange, new ColorPickerEventArgs { CurrentValue = current, PreviousValue = ToValue(previous), Name = "ValueChange" }).ConfigureAwait(true);
+            await SfBaseUtils.InvokeEvent(OnClose, new BeforeOpenCloseEventArgs { Name = "OnClose" }).ConfigureAwait(true);
         }
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
+            bool palette = (shownMode ?? Mode) == ColorPickerMode.Palette;
             builder.OpenElement(0, "span");
             builder.AddMultipleAttributes(1, WidgetHelpers.Without(HtmlAttributes, "class"));
-            builder.AddAttribute(2, "class", WidgetHelpers.Classes("e-colorpicker-wrapper", CssClass, WidgetHelpers.Attribute(HtmlAttributes, "class")));
-            builder.OpenElement(3, "input");
-            builder.AddAttribute(4, "type", "color");
-            builder.AddAttribute(5, "class", "e-colorpicker");
-            builder.AddAttribute(6, "value", ToInputColor(Value));
-            builder.AddAttribute(7, "disabled", Disabled);
-            builder.AddAttribute(8, "onchange", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, Changed));
-            builder.CloseElement();
+            builder.AddAttribute(2, "class", WidgetHelpers.Classes("e-colorpicker-wrapper", palette ? "e-palette-mode" : null, CssClass, WidgetHelpers.Attribute(HtmlAttributes, "class")));
+            if (palette)
+            {
+                builder.OpenElement(9, "span");
+                builder.AddAttribute(10, "class", "e-palette");
+                builder.AddAttribute(11, "style", "display:grid;grid-template-columns:repeat(10,18px);gap:2px;padding:4px");
+                foreach (string color in PaletteColors)
+                {
+                    string tile = color;
+                    builder.OpenElement(12, "span");
+                    builder.AddAttribute(13, "class", WidgetHelpers.Classes("e-tile", ToInputColor(Value) == tile ? "e-selected" : null));
+                    builder.AddAttribute(14, "title", tile);
+                    builder.AddAttribute(15, "aria-label", tile);
+                    builder.AddAttribute(16, "style", "width:18px;height:18px;box-sizing:border-box;border:1px solid #ccc;cursor:pointer;background:" + tile);
+                    builder.AddAttribute(17, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => Disabled ? Task.CompletedTask : ChooseAsync(tile)));
+                    builder.CloseElement();
+                }
+                builder.CloseElement();
+            }
+            else
+            {
+                builder.OpenElement(3, "input");
+                builder.AddAttribute(4, "type", "color");
+                builder.AddAttribute(5, "class", "e-colorpicker");
+                builder.AddAttribute(6, "value", ToInputColor(Value));
+                builder.AddAttribute(7, "disabled", Disabled);
+                builder.AddAttribute(8, "onchange", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.ChangeEventArgs>(this, Changed));
+                // A click on the input opens the browser's dialog; it is not a click on what holds the picker.
+                builder.AddEventStopPropagationAttribute(18, "onclick", true);
+                builder.CloseElement();
+            }
+            if (ModeSwitcher && Inline)
+            {
+                builder.OpenElement(19, "button");
+                builder.AddAttribute(20, "type", "button");
+                builder.AddAttribute(21, "class", "e-mode-switch-btn e-btn");
+                builder.AddAttribute(22, "title", palette ? "Picker" : "Palette");
+                builder.AddAttribute(23, "disabled", Disabled);
+                builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SwitchModeAsync));
+                builder.AddEventStopPropagationAttribute(25, "onclick", true);
+                builder.AddContent(26, palette ? "Picker" : "Palette");
+                builder.CloseElement();
+            }
             builder.CloseElement();
         }
     }
