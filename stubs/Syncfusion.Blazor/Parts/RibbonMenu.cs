@@ -100,6 +100,9 @@ namespace Syncfusion.Blazor.Navigations
         [Parameter]
         public EventCallback<MenuEventArgs<TValue>> ItemSelected { get; set; }
 
+        [Parameter]
+        public EventCallback<object> Created { get; set; }
+
         protected override void OnInitialized()
         {
             if (Parent != null)
@@ -107,6 +110,8 @@ namespace Syncfusion.Blazor.Navigations
                 Parent.Events = this;
             }
         }
+
+        protected override Task OnAfterRenderAsync(bool firstRender) => firstRender ? Created.InvokeAsync(null) : Task.CompletedTask;
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
@@ -218,7 +223,11 @@ namespace Syncfusion.Blazor.Navigations
             }
             await SfBaseUtils.InvokeEvent(Events?.ItemSelected ?? default, new MenuEventArgs<TValue> { Item = item, Event = args }).ConfigureAwait(true);
             await CloseFromAsync(0).ConfigureAwait(true);
+            await OnItemSelectedAsync().ConfigureAwait(true);
         }
+
+        /// <summary>Called after a leaf item was chosen (a context menu closes itself here).</summary>
+        internal virtual Task OnItemSelectedAsync() => Task.CompletedTask;
 
         /// <summary>Closes the open sub-menus from <paramref name="level"/> on, innermost first.</summary>
         private async Task CloseFromAsync(int level)
@@ -267,6 +276,10 @@ namespace Syncfusion.Blazor.Navigations
                 TValue current = item;
                 var menuItem = current as MenuItem;
                 List<TValue> subItems = SubItems(current);
+                if (menuItem?.Hidden == true)
+                {
+                    continue;
+                }
                 bool open = openPath.Count > level && EqualityComparer<TValue>.Default.Equals(openPath[level], current);
                 builder.OpenElement(4, "li");
                 builder.SetKey(current);

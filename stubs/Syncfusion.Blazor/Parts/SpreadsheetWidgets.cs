@@ -466,14 +466,18 @@ namespace Syncfusion.Blazor.DropDowns
 
 namespace Syncfusion.Blazor.Navigations
 {
-    /// <summary>A menu shown at a position on OpenAsync and hidden on CloseAsync or an item choice.</summary>
+    /// <summary>
+    /// A vertical menu shown at a position on OpenAsync and hidden on CloseAsync or an item choice.
+    /// A right click in the Target element opens it at the pointer (OnOpen first, cancellable) and a
+    /// press outside it closes it (OnClose), through wwwroot/scripts/contextmenu.js.
+    /// </summary>
     public class SfContextMenu<TValue> : SfMenu<TValue>
     {
         private bool open;
         private double left;
         private double top;
 
-        /// <summary>The selector of the element whose right click opens the menu (opened by the caller here).</summary>
+        /// <summary>The selector of the element whose right click opens the menu.</summary>
         [Parameter]
         public string Target { get; set; }
 
@@ -496,11 +500,52 @@ namespace Syncfusion.Blazor.Navigations
             return Task.CompletedTask;
         }
 
+        protected override void OnInitialized()
+        {
+            base.OnInitialized();
+            Orientation = Orientation.Vertical;
+        }
+
+        internal override Task OnAfterScriptRendered()
+        {
+            return string.IsNullOrEmpty(Target) ? Task.CompletedTask : InvokeMethod("sfBlazor.ContextMenu.register", Target, DotnetObjectReference);
+        }
+
+        /// <summary>A right click in the target: OnOpen may cancel or move the menu, then it opens there.</summary>
+        [Microsoft.JSInterop.JSInvokable]
+        public async Task OpenFromBrowserAsync(double x, double y)
+        {
+            var opening = new BeforeOpenCloseMenuEventArgs<TValue> { Items = Items, Left = x, Top = y };
+            await SfBaseUtils.InvokeEvent(Events?.OnOpen ?? default, opening).ConfigureAwait(true);
+            if (!opening.Cancel)
+            {
+                await OpenAsync(opening.Left ?? x, opening.Top ?? y).ConfigureAwait(true);
+            }
+        }
+
+        /// <summary>A press outside the open menu, or an item choice: OnClose may keep it open.</summary>
+        [Microsoft.JSInterop.JSInvokable]
+        public async Task CloseFromBrowserAsync()
+        {
+            if (!open)
+            {
+                return;
+            }
+            var closing = new BeforeOpenCloseMenuEventArgs<TValue> { Items = Items };
+            await SfBaseUtils.InvokeEvent(Events?.OnClose ?? default, closing).ConfigureAwait(true);
+            if (!closing.Cancel)
+            {
+                await CloseAsync().ConfigureAwait(true);
+            }
+        }
+
+        internal override Task OnItemSelectedAsync() => CloseFromBrowserAsync();
+
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "e-contextmenu-wrapper");
-            builder.AddAttribute(2, "style", open ? FormattableString.Invariant($"position:fixed;left:{left}px;top:{top}px;z-index:1000") : "display:none");
+            builder.AddAttribute(2, "style", open ? FormattableString.Invariant($"position:fixed;left:{left}px;top:{top}px;z-index:1000;background:#fff;border:1px solid #ccc;box-shadow:0 2px 6px rgba(0,0,0,.2)") : "display:none");
             builder.AddContent(3, base.BuildRenderTree);
             builder.CloseElement();
         }

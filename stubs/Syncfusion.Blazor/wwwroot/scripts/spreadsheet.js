@@ -83,6 +83,9 @@ window.sfBlazor = window.sfBlazor || {};
         if (activeCell) { s.active = String(activeCell).split(':')[0]; }
         var active = cell(s.element, activeCell || (range || '').split(' ').pop());
         if (active) { active.style.outline = '2px solid #217346'; active.style.outlineOffset = '-2px'; }
+        // The selected range, and a hook the grid piece uses to move what follows the selection.
+        s.range = range || '';
+        if (s.onMark) { s.onMark(); }
     }
 
     function sizeArgs(element) {
