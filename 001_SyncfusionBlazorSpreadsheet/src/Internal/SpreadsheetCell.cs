@@ -1133,7 +1133,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         builder.AddAttribute(1, "class", "e-hyperlink e-hyperlink-style");
                         builder.AddAttribute(2, "href", hyperlinkAddress);
                         builder.AddAttribute(3, "target", "_blank");
-                        builder.AddAttribute(4, "onclick:preventDefault", true);
+                        builder.AddEventPreventDefaultAttribute(4, "onclick", true);
                         builder.AddAttribute(5, "onclick", EventCallback.Factory.Create(this, async () =>
                         {
                             await Parent.HyperlinkController.ProcessHyperlinkClick(hyperlinkAddress, cell.AddressLocal,
@@ -1148,7 +1148,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         // handler does not also run.
                         builder.OpenElement(0, "a");
                         builder.AddAttribute(1, "class", "e-hyperlink e-hyperlink-style");
-                        builder.AddAttribute(2, "onclick:stopPropagation", true);
+                        builder.AddEventStopPropagationAttribute(2, "onclick", true);
                         builder.AddAttribute(3, "onclick", EventCallback.Factory.Create(this, async () =>
                         {
                             await Parent.HyperlinkController.ProcessHyperlinkClick(hyperlinkAddress, cell.AddressLocal,

@@ -35,7 +35,8 @@ namespace Syncfusion.Blazor.Popups
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             bool visible = Parent?.Visible ?? false;
-            if (lastVisible.HasValue && lastVisible.Value != visible)
+            // A dialog rendered open (first render) counts as opened too.
+            if ((lastVisible ?? false) != visible)
             {
                 if (visible)
                 {
@@ -253,7 +254,8 @@ namespace Syncfusion.Blazor.Navigations
 
     public partial class SelectingEventArgs
     {
-        public int SelectingIndex { get; set; }
+        /// <summary>The index of the tab being selected (the same as SelectedIndex).</summary>
+        public int SelectingIndex { get => SelectedIndex; set => SelectedIndex = value; }
     }
 
     public partial class SelectEventArgs

@@ -128,7 +128,21 @@ namespace Syncfusion.XlsIO.Implementation
         public string HtmlString => FirstCell.HasRichText ? string.Concat(FirstCell.GetRichText().Select(t => t.Text)) : null;
 
         public IList<IHyperLink> Hyperlinks =>
-            XLRange.Cells(false).Where(c => c.HasHyperlink).Select(c => (IHyperLink)new HyperLinkImpl(WorksheetImpl, c)).ToList();
+            new RangeHyperLinks(XLRange.Cells(false).Where(c => c.HasHyperlink).Select(c => (IHyperLink)new HyperLinkImpl(WorksheetImpl, c)).ToList());
+
+        /// <summary>The links of a range's cells; removing one deletes it from its cell.</summary>
+        private sealed class RangeHyperLinks : System.Collections.ObjectModel.Collection<IHyperLink>
+        {
+            internal RangeHyperLinks(IList<IHyperLink> links) : base(links)
+            {
+            }
+
+            protected override void RemoveItem(int index)
+            {
+                ((HyperLinkImpl)this[index]).Delete();
+                base.RemoveItem(index);
+            }
+        }
 
         public bool IsBlank => XLRange.Cells(false).All(c => ValueOf(c).IsBlank && !c.HasFormula);
 
@@ -256,7 +270,15 @@ namespace Syncfusion.XlsIO.Implementation
         {
             foreach (ExcelBordersIndex edge in BorderImpl.Edges)
             {
-                var border = new BorderImpl(XLRange, edge);
+                // Each edge is set on the cells along that side only, not on every cell.
+                IXLRange side = edge switch
+                {
+                    ExcelBordersIndex.EdgeLeft => XLRange.FirstColumn().AsRange(),
+                    ExcelBordersIndex.EdgeTop => XLRange.FirstRow().AsRange(),
+                    ExcelBordersIndex.EdgeRight => XLRange.LastColumn().AsRange(),
+                    _ => XLRange.LastRow().AsRange()
+                };
+                var border = new BorderImpl(side, edge);
                 border.LineStyle = borderLine;
                 if (borderLine != ExcelLineStyle.None)
                 {
@@ -567,7 +589,7 @@ namespace Syncfusion.XlsIO.Implementation
             {
                 while (filters.Count <= index)
                 {
-                    filters.Add(new AutoFilterImpl(filters.Count));
+                    filters.Add(new AutoFilterImpl(this, (filterRange?.Column ?? 1) - 1 + filters.Count));
                 }
                 return filters[index];
             }
@@ -579,6 +601,12 @@ namespace Syncfusion.XlsIO.Implementation
             get => filterRange;
             set
             {
+                if (filters.Any(f => f.IsFiltered))
+                {
+                    // The rows the old filters hid are shown again.
+                    filters.Clear();
+                    Apply();
+                }
                 filterRange = value;
                 filters.Clear();
                 if (value == null)
@@ -608,15 +636,44 @@ namespace Syncfusion.XlsIO.Implementation
         }
 
         private DataSortImpl sorter;
+
+        /// <summary>
+        /// Filters the range as the vendor library does on each change of a column filter: a row
+        /// below the header row is hidden when some column's filter rejects its cell, else shown.
+        /// </summary>
+        internal void Apply()
+        {
+            if (filterRange == null)
+            {
+                return;
+            }
+            IXLWorksheet xl = sheet.Sheet;
+            for (int row = filterRange.Row + 1; row <= filterRange.LastRow; row++)
+            {
+                bool shown = filters.All(f => f.Matches(xl.Cell(row, f.m_colIndex)));
+                if (shown && xl.Row(row).IsHidden)
+                {
+                    xl.Row(row).Unhide();
+                }
+                else if (!shown && !xl.Row(row).IsHidden)
+                {
+                    xl.Row(row).Hide();
+                }
+            }
+        }
     }
 
-    /// <summary>The filter of one column (plain model; the spreadsheet hides the rows itself).</summary>
+    /// <summary>The filter of one column: its values, relative-date filter or conditions filter the owner's range.</summary>
     public class AutoFilterImpl : IAutoFilter
     {
         public int m_colIndex;
 
-        internal AutoFilterImpl(int columnIndex)
+        private readonly AutoFiltersImpl owner;
+        private bool isAnd = true;
+
+        internal AutoFilterImpl(AutoFiltersImpl owner, int columnIndex)
         {
+            this.owner = owner;
             m_colIndex = columnIndex + 1;
             FirstCondition = new AutoFilterConditionImpl(this);
             SecondCondition = new AutoFilterConditionImpl(this);
@@ -626,15 +683,73 @@ namespace Syncfusion.XlsIO.Implementation
 
         public IAutoFilterCondition SecondCondition { get; }
 
-        public bool IsAnd { get; set; } = true;
+        public bool IsAnd
+        {
+            get => isAnd;
+            set { isAnd = value; Changed(); }
+        }
 
-        public bool IsFirstCondition { get; set; }
+        /// <summary>A condition is in use once it has a value.</summary>
+        public bool IsFirstCondition => ((AutoFilterConditionImpl)FirstCondition).InUse;
 
-        public bool IsSecondCondition { get; set; }
+        public bool IsSecondCondition => ((AutoFilterConditionImpl)SecondCondition).InUse;
 
         public bool IsFiltered => FilteredItems != null || IsFirstCondition || IsSecondCondition;
 
         public object FilteredItems { get; private set; }
+
+        internal void Changed() => owner?.Apply();
+
+        /// <summary>Whether the cell passes this column's filter.</summary>
+        internal bool Matches(IXLCell cell)
+        {
+            string text = RangeImpl.Formatted(cell);
+            if (FilteredItems is CombinationFilter combination)
+            {
+                string value = cell.Value.IsNumber ? cell.Value.GetNumber().ToString(CultureInfo.InvariantCulture) : cell.Value.ToString(CultureInfo.InvariantCulture);
+                return text.Length == 0 ? combination.IsBlank : combination.TextFiltersCollection.Any(t => string.Equals(t.Text, text, StringComparison.OrdinalIgnoreCase) || string.Equals(t.Text, value, StringComparison.OrdinalIgnoreCase));
+            }
+            if (FilteredItems is DynamicFilter dynamic)
+            {
+                return cell.Value.IsDateTime && InPeriod(cell.Value.GetDateTime().Date, dynamic.DateFilterType);
+            }
+            bool first = ((AutoFilterConditionImpl)FirstCondition).Matches(cell, text);
+            if (!IsSecondCondition)
+            {
+                return first;
+            }
+            bool second = ((AutoFilterConditionImpl)SecondCondition).Matches(cell, text);
+            return IsAnd ? first && second : first || second;
+        }
+
+        private static bool InPeriod(DateTime date, DynamicFilterType type)
+        {
+            DateTime today = DateTime.Today;
+            DateTime week = today.AddDays(-(int)today.DayOfWeek);
+            int quarter = (today.Month - 1) / 3;
+            DateTime quarterStart = new DateTime(today.Year, quarter * 3 + 1, 1);
+            DateTime month = new DateTime(today.Year, today.Month, 1);
+            (DateTime from, DateTime to) = type switch
+            {
+                DynamicFilterType.Today => (today, today.AddDays(1)),
+                DynamicFilterType.Yesterday => (today.AddDays(-1), today),
+                DynamicFilterType.Tomorrow => (today.AddDays(1), today.AddDays(2)),
+                DynamicFilterType.ThisWeek => (week, week.AddDays(7)),
+                DynamicFilterType.LastWeek => (week.AddDays(-7), week),
+                DynamicFilterType.NextWeek => (week.AddDays(7), week.AddDays(14)),
+                DynamicFilterType.ThisMonth => (month, month.AddMonths(1)),
+                DynamicFilterType.LastMonth => (month.AddMonths(-1), month),
+                DynamicFilterType.NextMonth => (month.AddMonths(1), month.AddMonths(2)),
+                DynamicFilterType.ThisQuarter => (quarterStart, quarterStart.AddMonths(3)),
+                DynamicFilterType.LastQuarter => (quarterStart.AddMonths(-3), quarterStart),
+                DynamicFilterType.NextQuarter => (quarterStart.AddMonths(3), quarterStart.AddMonths(6)),
+                DynamicFilterType.ThisYear => (new DateTime(today.Year, 1, 1), new DateTime(today.Year + 1, 1, 1)),
+                DynamicFilterType.LastYear => (new DateTime(today.Year - 1, 1, 1), new DateTime(today.Year, 1, 1)),
+                DynamicFilterType.NextYear => (new DateTime(today.Year + 1, 1, 1), new DateTime(today.Year + 2, 1, 1)),
+                _ => (DateTime.MinValue, DateTime.MaxValue),
+            };
+            return date >= from && date < to;
+        }
 
         public void AddTextFilter(string filterValue) => AddTextFilter(new[] { filterValue });
 
@@ -653,18 +768,22 @@ namespace Syncfusion.XlsIO.Implementation
                 }
             }
             FilteredItems = combination;
+            Changed();
         }
 
-        public void AddDynamicFilter(DynamicFilterType dateFilterType) => FilteredItems = new DynamicFilter { DateFilterType = dateFilterType };
+        public void AddDynamicFilter(DynamicFilterType dateFilterType)
+        {
+            FilteredItems = new DynamicFilter { DateFilterType = dateFilterType };
+            Changed();
+        }
 
         public void Clear()
         {
             FilteredItems = null;
-            FirstCondition.Clear();
-            SecondCondition.Clear();
-            IsFirstCondition = false;
-            IsSecondCondition = false;
-            IsAnd = true;
+            ((AutoFilterConditionImpl)FirstCondition).Reset();
+            ((AutoFilterConditionImpl)SecondCondition).Reset();
+            isAnd = true;
+            Changed();
         }
     }
 
@@ -678,22 +797,95 @@ namespace Syncfusion.XlsIO.Implementation
             this.filter = filter;
         }
 
-        public ExcelFilterCondition ConditionOperator { get; set; } = ExcelFilterCondition.Equal;
+        private ExcelFilterCondition conditionOperator = ExcelFilterCondition.Equal;
+        private string text;
+        private double number;
+        private string value;
+
+        public ExcelFilterCondition ConditionOperator
+        {
+            get => conditionOperator;
+            set { conditionOperator = value; filter.Changed(); }
+        }
 
         public ExcelFilterDataType DataType { get; set; }
 
-        public string String { get; set; }
+        /// <summary>A text value (the condition compares cell texts).</summary>
+        public string String
+        {
+            get => text;
+            set { text = value; DataType = value == null ? ExcelFilterDataType.NotUsed : ExcelFilterDataType.String; filter.Changed(); }
+        }
 
-        public double Double { get; set; }
+        /// <summary>A number value (the condition compares cell numbers).</summary>
+        public double Double
+        {
+            get => number;
+            set { number = value; DataType = ExcelFilterDataType.FloatingPoint; filter.Changed(); }
+        }
 
-        public string Value { get; set; }
+        public string Value
+        {
+            get => value;
+            set { this.value = value; filter.Changed(); }
+        }
+
+        internal bool InUse => DataType != ExcelFilterDataType.NotUsed || value != null;
 
         public void Clear()
         {
-            ConditionOperator = ExcelFilterCondition.Equal;
+            Reset();
+            filter.Changed();
+        }
+
+        internal void Reset()
+        {
+            conditionOperator = ExcelFilterCondition.Equal;
             DataType = ExcelFilterDataType.NotUsed;
-            String = null;
-            Double = 0;
+            text = null;
+            number = 0;
+        }
+
+        /// <summary>Whether the cell (with its shown text) meets the condition; an unused condition passes all.</summary>
+        internal bool Matches(IXLCell cell, string shown)
+        {
+            if (!InUse)
+            {
+                return true;
+            }
+            int order;
+            string operand = DataType == ExcelFilterDataType.FloatingPoint ? null : text ?? value ?? string.Empty;
+            double target = number;
+            if (operand == null || (cell.Value.IsNumber && double.TryParse(operand, NumberStyles.Any, CultureInfo.CurrentCulture, out target)))
+            {
+                if (!cell.Value.IsNumber)
+                {
+                    return conditionOperator == ExcelFilterCondition.NotEqual || conditionOperator == ExcelFilterCondition.DoesNotContain;
+                }
+                order = cell.Value.GetNumber().CompareTo(target);
+                operand = target.ToString(CultureInfo.CurrentCulture);
+            }
+            else
+            {
+                order = string.Compare(shown, operand, StringComparison.CurrentCultureIgnoreCase);
+            }
+            StringComparison ignoreCase = StringComparison.CurrentCultureIgnoreCase;
+            return conditionOperator switch
+            {
+                ExcelFilterCondition.Equal => order == 0,
+                ExcelFilterCondition.NotEqual => order != 0,
+                ExcelFilterCondition.Less => order < 0,
+                ExcelFilterCondition.LessOrEqual => order <= 0,
+                ExcelFilterCondition.Greater => order > 0,
+                ExcelFilterCondition.GreaterOrEqual => order >= 0,
+                ExcelFilterCondition.Contains => shown.Contains(operand, ignoreCase),
+                ExcelFilterCondition.DoesNotContain => !shown.Contains(operand, ignoreCase),
+                ExcelFilterCondition.BeginsWith => shown.StartsWith(operand, ignoreCase),
+                ExcelFilterCondition.DoesNotBeginWith => !shown.StartsWith(operand, ignoreCase),
+                ExcelFilterCondition.EndsWith => shown.EndsWith(operand, ignoreCase),
+                ExcelFilterCondition.DoesNotEndWith => !shown.EndsWith(operand, ignoreCase),
+                _ => true,
+            };
         }
     }
 

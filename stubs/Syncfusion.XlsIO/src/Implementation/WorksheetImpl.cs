@@ -609,7 +609,19 @@ namespace Syncfusion.XlsIO.Implementation
 
         internal static Syncfusion.Drawing.Color ToColor(XLColor color)
         {
+            if (color != null && color.ColorType == XLColorType.Theme && ThemeColors.TryGetValue(color.ThemeColor, out int rgb))
+            {
+                // A theme colour (such as the hyperlink colour a link sets) reads as the default Office theme's colour.
+                return Syncfusion.Drawing.Color.FromArgb(unchecked((int)0xFF000000) | rgb);
+            }
             return color != null && color.ColorType == XLColorType.Color ? Syncfusion.Drawing.Color.FromArgb(color.Color.ToArgb()) : Syncfusion.Drawing.Color.Empty;
         }
+
+        private static readonly Dictionary<XLThemeColor, int> ThemeColors = new Dictionary<XLThemeColor, int>
+        {
+            [XLThemeColor.Text1] = 0x000000, [XLThemeColor.Background1] = 0xFFFFFF, [XLThemeColor.Text2] = 0x44546A, [XLThemeColor.Background2] = 0xE7E6E6,
+            [XLThemeColor.Accent1] = 0x4472C4, [XLThemeColor.Accent2] = 0xED7D31, [XLThemeColor.Accent3] = 0xA5A5A5, [XLThemeColor.Accent4] = 0xFFC000,
+            [XLThemeColor.Accent5] = 0x5B9BD5, [XLThemeColor.Accent6] = 0x70AD47, [XLThemeColor.Hyperlink] = 0x0563C1, [XLThemeColor.FollowedHyperlink] = 0x954F72
+        };
     }
 }
