@@ -88,7 +88,7 @@
         var handle = part(s, 'e-autofill');
         if (handle) {
             var sel = selection(s);
-            var last = (s.options && s.options.allowAutofill !== false) && !s.fill ? SI.cell(s.element, SI.address(sel.r1, sel.c1)) : null;
+            var last = (s.options && s.options.allowAutofill !== false) && !s.fill && !SI.editing(s) ? SI.cell(s.element, SI.address(sel.r1, sel.c1)) : null;
             var panel = panelOf(s);
             if (last && String(s.range || '').trim().indexOf(' ') < 0) {
                 var p = panel.getBoundingClientRect(), r = last.getBoundingClientRect();
@@ -439,6 +439,9 @@
             if (td) { td.classList.toggle('e-row-resize', nearRowEdge(td, e.clientY)); }
         });
         root.addEventListener('contextmenu', function (e) { onContextMenu(s, e); });
+        // The fill handle hides while the cell editor is open.
+        root.addEventListener('focusin', function () { queueRefresh(s); });
+        root.addEventListener('focusout', function () { queueRefresh(s); });
         function sheetEvent(e) {
             if (SI.editing(s)) { return false; }
             var t = e.target;
