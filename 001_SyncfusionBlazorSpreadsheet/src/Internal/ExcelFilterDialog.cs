@@ -943,14 +943,14 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         }
 
         /// <summary>
-        /// Proceeds only when Parent.TriggerActionBegin returns false. It hides the dialog, opens a
+        /// Proceeds only when Parent.TriggerActionBegin allows it. It hides the dialog, opens a
         /// filter transaction, and either removes the column's filter when every value is checked
         /// or applies the checked values. It then recomputes hidden rows, refreshes the content,
         /// and reports completion.
         /// </summary>
         private async Task OnApplyFilterButtonClickAsync()
         {
-            if (!Parent.TriggerActionBegin("Filter"))
+            if (Parent.TriggerActionBegin("Filter"))
             {
                 await _excelDialog.HideAsync().ConfigureAwait(true);
                 Parent.FilterModule.ExcelDialog = true;

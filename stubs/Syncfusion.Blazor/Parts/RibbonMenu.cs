@@ -194,6 +194,12 @@ namespace Syncfusion.Blazor.Navigations
             });
         }
 
+        /// <summary>The same item, also when the owner rebuilt its item list (same text and id).</summary>
+        private static bool SameItem(TValue a, TValue b)
+        {
+            return EqualityComparer<TValue>.Default.Equals(a, b) || (a is MenuItem x && b is MenuItem y && x.Text == y.Text && x.Id == y.Id);
+        }
+
         private static List<TValue> SubItems(TValue item)
         {
             return (item as MenuItem)?.Items?.OfType<TValue>().ToList();
@@ -280,7 +286,7 @@ namespace Syncfusion.Blazor.Navigations
                 {
                     continue;
                 }
-                bool open = openPath.Count > level && EqualityComparer<TValue>.Default.Equals(openPath[level], current);
+                bool open = openPath.Count > level && SameItem(openPath[level], current);
                 builder.OpenElement(4, "li");
                 builder.SetKey(current);
                 builder.AddMultipleAttributes(5, WidgetHelpers.Without(menuItem?.HtmlAttributes, "class", "onclick"));

@@ -124,6 +124,25 @@ namespace Syncfusion.Blazor.DropDowns
         /// <summary>The position of the selected item in the DataSource.</summary>
         [Parameter]
         public int? Index { get; set; }
+
+        private int? appliedIndex;
+
+        /// <summary>A new Index selects the item at that position (once the field settings are known).</summary>
+        protected override void OnParametersSet()
+        {
+            base.OnParametersSet();
+            ApplyIndex();
+        }
+
+        private void ApplyIndex()
+        {
+            TItem item = Index is int index && index >= 0 ? Items.ElementAtOrDefault(index) : default;
+            if (Index != appliedIndex && item != null && (!string.IsNullOrEmpty(valueField) || item is TValue))
+            {
+                appliedIndex = Index;
+                Value = ValueOf(item);
+            }
+        }
     }
 
     /// <summary>The templates of a drop-down list.</summary>

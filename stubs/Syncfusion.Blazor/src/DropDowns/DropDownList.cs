@@ -208,6 +208,7 @@ namespace Syncfusion.Blazor.DropDowns
             {
                 textField = text;
                 valueField = value;
+                ApplyIndex();
                 InvokeAsync(StateHasChanged);
             }
         }

@@ -79,6 +79,17 @@ namespace Syncfusion.Blazor.Popups
         [Parameter]
         public bool AllowDragging { get; set; }
 
+        /// <summary>The element the dialog is shown over (the stand-in centres it in the window).</summary>
+        [Parameter]
+        public string Target { get; set; }
+
+        [Parameter]
+        public bool EnableRtl { get; set; }
+
+        /// <summary>Renders the content (hidden) before the dialog is first shown, so its child components exist.</summary>
+        [Parameter]
+        public bool AllowPrerender { get; set; }
+
         [Parameter]
         public string CssClass { get; set; }
 
@@ -171,14 +182,14 @@ namespace Syncfusion.Blazor.Popups
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            if (!Visible)
+            if (!Visible && !AllowPrerender)
             {
                 return;
             }
             string zIndex = ((int)ZIndex).ToString(System.Globalization.CultureInfo.InvariantCulture);
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", WidgetHelpers.Classes("e-dlg-container", IsModal ? "e-dlg-modal" : null));
-            builder.AddAttribute(2, "style", "position:fixed;inset:0;display:flex;align-items:center;justify-content:center;z-index:" + zIndex + (IsModal ? string.Empty : ";pointer-events:none"));
+            builder.AddAttribute(2, "style", "position:fixed;inset:0;display:flex;align-items:center;justify-content:center;z-index:" + zIndex + (IsModal ? string.Empty : ";pointer-events:none") + (Visible ? ";visibility:visible" : ";visibility:hidden"));
             if (IsModal)
             {
                 builder.OpenElement(3, "div");
