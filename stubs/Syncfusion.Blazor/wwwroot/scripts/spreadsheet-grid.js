@@ -22,7 +22,10 @@
         '.e-spreadsheet .e-fill-preview{border:1px dashed #555}',
         '.e-spreadsheet .e-autofill{position:absolute;width:7px;height:7px;box-sizing:border-box;background:#217346;border:1px solid #fff;cursor:crosshair;z-index:4;display:none}',
         '.e-spreadsheet .e-resize-guide{position:fixed;background:#217346;z-index:5;pointer-events:none}',
-        '.e-spreadsheet .e-sheet-content .e-dropdown-wrapper{z-index:4}'
+        '.e-spreadsheet .e-sheet-content .e-dropdown-wrapper{z-index:4}',
+        '.e-spreadsheet .formula-suggestions-container[aria-expanded="true"]{display:block!important;position:fixed!important;width:0!important;height:0;z-index:1100}',
+        '.e-spreadsheet .formula-suggestions-container .e-ddl-value,.e-spreadsheet .formula-suggestions-container .e-ddl-icon,.e-spreadsheet .formula-suggestions-container .e-ddl-backdrop{display:none}',
+        '.e-spreadsheet .formula-suggestions-container .e-list-item .e-formula-description{display:block;font-size:11px;color:#666;white-space:normal}'
     ].join('\n');
 
     function addStyles() {
@@ -45,7 +48,11 @@
 
     function sheetOf(s) { return (s.options && s.options.currentSheet) || {}; }
 
-    function sheetName(s) { return sheetOf(s).name || ''; }
+    // The active sheet tab shows the sheet's name.
+    function sheetName(s) {
+        var tab = s.element.querySelector('.e-sheet-tab [role="tab"][aria-selected="true"]');
+        return (tab && tab.textContent.trim()) || sheetOf(s).name || '';
+    }
 
     function selection(s) { return bounds(s.range) || bounds(s.active) || { r0: 1, c0: 1, r1: 1, c1: 1 }; }
 
@@ -398,11 +405,9 @@
         var root = s.element;
         addStyles();
         s.onMark = function () { queueRefresh(s); };
-        var panel = panelOf(s);
-        if (panel) { panel.addEventListener('scroll', function () { queueRefresh(s); placeFillMenu(s); }); }
-        var content = root.querySelector('.e-sheet');
-        if (content && window.MutationObserver) {
-            new MutationObserver(function () { queueRefresh(s); }).observe(content.querySelector('.e-sheet-content') || content, { childList: true, subtree: true, characterData: true });
+        root.addEventListener('scroll', function () { queueRefresh(s); }, true);
+        if (window.MutationObserver) {
+            new MutationObserver(function () { queueRefresh(s); }).observe(root, { childList: true, subtree: true, characterData: true });
         }
         root.addEventListener('mousedown', function (e) {
             if (e.target.classList.contains('e-autofill') && e.button === 0) { startFill(s, e); return; }
@@ -439,12 +444,24 @@
             if (td) { td.classList.toggle('e-row-resize', nearRowEdge(td, e.clientY)); }
         });
         root.addEventListener('contextmenu', function (e) { onContextMenu(s, e); });
+        // While a formula is typed the component filters its suggestions (SheetKeyDown).
+        var editor = SI.editorOf(s);
+        if (editor) {
+            editor.addEventListener('input', function () {
+                var text = editor.innerText.replace(/\n$/, '');
+                if (text.charAt(0) !== '=' && !s.formulaTyped) { return; }
+                s.formulaTyped = text.charAt(0) === '=';
+                s.dotnetRef.invokeMethodAsync('SheetKeyDown', s.active, s.range || s.active, text, '');
+            });
+        }
         // The fill handle hides while the cell editor is open.
         root.addEventListener('focusin', function () { queueRefresh(s); });
         root.addEventListener('focusout', function () { queueRefresh(s); });
-        function sheetEvent(e) {
+        // Keys and clipboard events while the sheet has the focus (a clipboard event's target is
+        // where the page's text selection lies, which may be outside the sheet).
+        function sheetEvent() {
             if (SI.editing(s)) { return false; }
-            var t = e.target;
+            var t = document.activeElement || root;
             if (t !== root && !(t.closest && t.closest('.e-sheet-panel'))) { return false; }
             return !(t.tagName === 'INPUT' || t.tagName === 'TEXTAREA' || t.isContentEditable);
         }
@@ -519,6 +536,18 @@
         highlightHeaders: function (dataId, sheetIndex, range) {
             var s = SI.get(dataId);
             if (s) { highlight(s, range); }
+        },
+        // The formula suggestions open under the cell editor.
+        positionFormulaSuggestions: function (dataId) {
+            var s = SI.get(dataId);
+            var list = s && s.element.querySelector('.formula-suggestions-container');
+            var editor = s && SI.editorOf(s);
+            if (!list || !editor) { return; }
+            requestAnimationFrame(function () {
+                var box = editor.getBoundingClientRect();
+                list.style.left = box.left + 'px';
+                list.style.top = box.bottom + 'px';
+            });
         },
         updateScroller: function (dataId, activeCell) { S.scrollToCell(dataId, activeCell); },
         // After undo/redo: the stored scroll position and selection come back.
