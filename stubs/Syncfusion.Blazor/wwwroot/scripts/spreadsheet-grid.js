@@ -2,10 +2,11 @@
  * Piece of the stand-in browser side of the spreadsheet (001), loaded by spreadsheet.js: grid.
  * Clipboard (Ctrl+C/X/V, the ribbon and context menu actions, the copy indicator, paste of text
  * or HTML tables copied outside the page), the fill handle at the selection's corner (drag to
- * fill a series or copies), column and row resizing by dragging a header's edge, selecting whole
- * rows and columns from their headers, the right click that tells the component where the context
- * menu opens, header highlighting and restoring the scroll position after undo/redo. Each sends
- * the component the JSInvokable calls it expects (SpreadsheetJSInteropAdaptor).
+ * fill a series or copies; Ctrl+D and Ctrl+R fill down and right), column and row resizing by
+ * dragging a header's edge, selecting whole rows and columns from their headers, the right click
+ * that tells the component where the context menu opens, header highlighting, formula suggestions
+ * while a formula is typed and restoring the scroll position after undo/redo. Each sends the
+ * component the JSInvokable calls it expects (SpreadsheetJSInteropAdaptor).
  */
 (function () {
     var SI = window.sfBlazor.SpreadsheetStandIn;
@@ -481,6 +482,20 @@
             paste(s, e.clipboardData.getData('text/plain'), e.clipboardData.getData('text/html'));
         });
         root.addEventListener('keydown', function (e) {
+            var key = e.key.toLowerCase();
+            if ((e.ctrlKey || e.metaKey) && (key === 'd' || key === 'r') && sheetEvent()) {
+                // Ctrl+D fills the selection down from its first row, Ctrl+R right from its first
+                // column (no fill options menu afterwards).
+                e.preventDefault();
+                var b = selection(s), down = key === 'd';
+                var src = down ? { r0: b.r0, c0: b.c0, r1: b.r0, c1: b.c1 } : { r0: b.r0, c0: b.c0, r1: b.r1, c1: b.c0 };
+                var fill = down ? { r0: b.r0 + 1, c0: b.c0, r1: b.r1, c1: b.c1 } : { r0: b.r0, c0: b.c0 + 1, r1: b.r1, c1: b.c1 };
+                if (fill.r0 > fill.r1 || fill.c0 > fill.c1) { return; }
+                var name = sheetName(s);
+                s.dotnetRef.invokeMethodAsync('UpdateCellCopyRange', 'Autofill', rangeText(b), name + '!' + rangeText(src), name + '!' + rangeText(fill),
+                    [src.r0, src.c0, src.r1, src.c1], [fill.r0, fill.c0, fill.r1, fill.c1], (s.options && s.options.activeSheet) || 0, down ? 'Down' : 'Right', true);
+                return;
+            }
             var t = e.target;
             if (e.key === 'Escape' && s.clip && !SI.editing(s) && !(t.tagName === 'INPUT' || t.tagName === 'TEXTAREA' || t.isContentEditable)) {
                 clearClip(s);
