@@ -574,6 +574,11 @@
             panel.scrollLeft = scrollLeft || 0;
             SI.markSelection(dataId, selectedRange, activeCell);
         },
+        // After undo/redo the keys go to the sheet again (unless a picture or chart is selected).
+        finalizeActiveElement: function (dataId, isOverlayActive) {
+            var s = SI.get(dataId);
+            if (s && !isOverlayActive && !SI.editing(s)) { s.element.focus({ preventScroll: true }); }
+        },
         // The sheet panel takes the room the formula bar leaves or needs.
         toggleFormulaBar: function (dataId) {
             requestAnimationFrame(function () { S.updateSheetPanelSize(dataId); });
