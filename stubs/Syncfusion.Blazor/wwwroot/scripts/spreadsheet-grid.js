@@ -3,10 +3,11 @@
  * Clipboard (Ctrl+C/X/V, the ribbon and context menu actions, the copy indicator, paste of text
  * or HTML tables copied outside the page), the fill handle at the selection's corner (drag to
  * fill a series or copies; Ctrl+D and Ctrl+R fill down and right), column and row resizing by
- * dragging a header's edge, selecting whole rows and columns from their headers, the right click
- * that tells the component where the context menu opens, header highlighting, formula suggestions
- * while a formula is typed and restoring the scroll position after undo/redo. Each sends the
- * component the JSInvokable calls it expects (SpreadsheetJSInteropAdaptor).
+ * dragging a header's edge, selecting a range by dragging over cells and whole rows and columns
+ * from their headers, the right click that tells the component where the context menu opens,
+ * header highlighting, formula suggestions while a formula is typed and restoring the scroll
+ * position after undo/redo. Each sends the component the JSInvokable calls it expects
+ * (SpreadsheetJSInteropAdaptor).
  */
 (function () {
     var SI = window.sfBlazor.SpreadsheetStandIn;
@@ -301,6 +302,26 @@
         wrapper.style.top = (r.bottom - c.top + 2) + 'px';
     }
 
+    // A press on a cell (selected by the main script) and a drag over others selects the range
+    // between them.
+    function dragSelect(s, anchor) {
+        var last = anchor;
+        function move(ev) {
+            var p = cellAt(ev.clientX, ev.clientY);
+            var target = p && SI.address(p.row, p.col);
+            if (!target || target === last) { return; }
+            last = target;
+            SI.markSelection(s.dataId, anchor + ':' + last, anchor);
+        }
+        function up() {
+            document.removeEventListener('mousemove', move);
+            document.removeEventListener('mouseup', up);
+            if (last !== anchor) { SI.selectCells(s, anchor, last); }
+        }
+        document.addEventListener('mousemove', move);
+        document.addEventListener('mouseup', up);
+    }
+
     // ---- Resize ----
 
     function guide(s, vertical, at) {
@@ -418,6 +439,8 @@
                 s.dotnetRef.invokeMethodAsync('UpdateAutofillUI', '');
             }
             if (e.button !== 0 || SI.editing(s)) { return; }
+            var td = e.target.closest('.e-sheet-content td.e-cell[data-uid]');
+            if (td && !e.shiftKey) { dragSelect(s, td.getAttribute('data-uid')); return; }
             var cursor = e.target.closest('.e-column-header .e-resize-cursor');
             if (cursor) {
                 var th = cursor.closest('th.e-header-cell');
