@@ -148,7 +148,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // The file arrives from the script in pieces described by data. GetAsChunk gathers
             // them into one byte array, which is wrapped in a MemoryStream for the workbook
             // opener.
-            MemoryStream bytes = new MemoryStream(await this._parent.FileHandlingController.GetAsChunk(data).ConfigureAwait(false));
+            MemoryStream bytes = new MemoryStream(await this._parent.FileHandlingController.GetAsChunk(data).ConfigureAwait(true));
 
             await _parent.FileHandlingController.OpenWorkBookByMemoryStream(bytes, false).ConfigureAwait(false);
         }

@@ -1,8 +1,8 @@
 /*
  * Piece of the stand-in browser side of the spreadsheet (001), loaded by spreadsheet.js: data.
  * The filter popup (placed under the clicked filter button, closed by a click outside it), focus
- * of its checkboxes and search box, and the filter buttons' look; the component filters, sorts,
- * finds and replaces on the server.
+ * of its checkboxes and search box, the filter buttons' look, and Ctrl+F / Ctrl+H for Find and
+ * Replace; the component filters, sorts, finds and replaces on the server.
  */
 (function () {
     var Spreadsheet = window.sfBlazor.Spreadsheet;
@@ -71,6 +71,14 @@
         s.element.addEventListener('mousedown', function (e) {
             if (e.target.closest && e.target.closest('td.e-cell .e-filter-btn')) { e.stopPropagation(); }
         }, true);
+        // Ctrl+F and Ctrl+H open the Find and Replace dialog (not while a cell is edited).
+        s.element.addEventListener('keydown', function (e) {
+            var key = e.key.toLowerCase();
+            if ((e.ctrlKey || e.metaKey) && !e.altKey && !e.shiftKey && (key === 'f' || key === 'h') && !standIn.editing(s) && !e.target.closest('.e-dialog')) {
+                e.preventDefault();
+                s.dotnetRef.invokeMethodAsync('FindAndReplaceDialogOpen');
+            }
+        });
     }
 
     var initialize = Spreadsheet.initialize;

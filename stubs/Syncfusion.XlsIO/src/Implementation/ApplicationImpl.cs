@@ -1,6 +1,7 @@
 // Stand-in: the application and workbook classes of Syncfusion.XlsIO (replace the vendor's
-// ApplicationImpl/WorkbookImpl). A workbook wraps a ClosedXML XLWorkbook: xlsx is written by
-// ClosedXML, CSV by a plain writer of the first worksheet's used range.
+// ApplicationImpl/WorkbookImpl). A workbook wraps a ClosedXML XLWorkbook: xlsx is read and written
+// by ClosedXML, CSV read by a plain parser into one sheet and written by a plain writer of the
+// first worksheet's used range.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -33,11 +34,97 @@ namespace Syncfusion.XlsIO.Implementation
             return book;
         }
 
+        /// <summary>Opens an xlsx workbook, or CSV text (any stream that is not a zip package) as one sheet.</summary>
         public IWorkbook Open(Stream stream)
         {
-            var book = new WorkbookImpl(this, new XLWorkbook(stream), DefaultVersion);
+            long start = stream.CanSeek ? stream.Position : 0;
+            int first = stream.ReadByte(), second = stream.ReadByte();
+            stream.Position = start;
+            bool isZip = first == 'P' && second == 'K';
+            var book = new WorkbookImpl(this, isZip ? new XLWorkbook(stream) : ReadCsv(stream), DefaultVersion) { m_isCSVFile = !isZip };
             workbooks.Add(book);
             return book;
+        }
+
+        /// <summary>
+        /// CSV text into a one-sheet workbook: fields split at commas (quoted fields may hold commas,
+        /// quotes and line breaks); a number becomes a number, a field starting with '=' a formula.
+        /// </summary>
+        private static XLWorkbook ReadCsv(Stream stream)
+        {
+            string text = new StreamReader(stream, Encoding.UTF8, true).ReadToEnd();
+            var workbook = new XLWorkbook();
+            var sheet = workbook.Worksheets.Add("Sheet1");
+            int row = 1, column = 1, i = 0;
+            var field = new StringBuilder();
+            bool quoted = false, wasQuoted = false;
+            void Put()
+            {
+                string value = field.ToString();
+                var cell = sheet.Cell(row, column);
+                if (!wasQuoted && value.StartsWith('=') && value.Length > 1)
+                {
+                    cell.FormulaA1 = value.Substring(1);
+                }
+                else if (!wasQuoted && double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double number))
+                {
+                    cell.Value = number;
+                }
+                else if (value.Length > 0)
+                {
+                    cell.Value = value;
+                }
+                field.Clear();
+                wasQuoted = false;
+            }
+            for (; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (quoted)
+                {
+                    if (c == '"' && i + 1 < text.Length && text[i + 1] == '"')
+                    {
+                        field.Append('"');
+                        i++;
+                    }
+                    else if (c == '"')
+                    {
+                        quoted = false;
+                    }
+                    else
+                    {
+                        field.Append(c);
+                    }
+                }
+                else if (c == '"')
+                {
+                    quoted = wasQuoted = true;
+                }
+                else if (c == ',')
+                {
+                    Put();
+                    column++;
+                }
+                else if (c == '\n' || c == '\r')
+                {
+                    Put();
+                    if (c == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
+                    {
+                        i++;
+                    }
+                    row++;
+                    column = 1;
+                }
+                else
+                {
+                    field.Append(c);
+                }
+            }
+            if (field.Length > 0 || column > 1)
+            {
+                Put();
+            }
+            return workbook;
         }
 
         internal void DisposeWorkbooks()
