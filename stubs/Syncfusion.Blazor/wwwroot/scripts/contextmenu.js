@@ -1,7 +1,7 @@
 /*
  * Stand-in browser side of the context menu (Parts/SpreadsheetWidgets.cs, SfContextMenu): a right
  * click inside the menu's target element asks the component to open at the pointer, and a press
- * outside the open menu asks it to close. The browser's own menu is kept from showing.
+ * outside the open menu or Escape asks it to close. The browser's own menu is kept from showing.
  */
 window.sfBlazor = window.sfBlazor || {};
 window.sfBlazor.ContextMenu = (function () {
@@ -9,8 +9,19 @@ window.sfBlazor.ContextMenu = (function () {
 
     function isOpen(wrapper) { return !!wrapper && wrapper.style.display !== 'none'; }
 
+    // Menus whose target left the page (the component went away) are dropped.
+    function live() {
+        menus = menus.filter(function (m) { return !!document.querySelector(m.target); });
+        return menus;
+    }
+
+    function closeOpen() {
+        var anyOpen = Array.prototype.some.call(document.querySelectorAll('.e-contextmenu-wrapper'), isOpen);
+        if (anyOpen) { live().forEach(function (menu) { menu.dotNetRef.invokeMethodAsync('CloseFromBrowserAsync'); }); }
+    }
+
     document.addEventListener('contextmenu', function (e) {
-        menus.forEach(function (menu) {
+        live().forEach(function (menu) {
             if (e.target.closest && e.target.closest(menu.target)) {
                 e.preventDefault();
                 menu.dotNetRef.invokeMethodAsync('OpenFromBrowserAsync', e.clientX, e.clientY);
@@ -19,14 +30,12 @@ window.sfBlazor.ContextMenu = (function () {
     });
 
     document.addEventListener('mousedown', function (e) {
-        menus.forEach(function (menu) {
-            var wrappers = document.querySelectorAll('.e-contextmenu-wrapper');
-            var inside = Array.prototype.some.call(wrappers, function (w) { return isOpen(w) && w.contains(e.target); });
-            var anyOpen = Array.prototype.some.call(wrappers, isOpen);
-            if (anyOpen && !inside && e.button === 0) {
-                menu.dotNetRef.invokeMethodAsync('CloseFromBrowserAsync');
-            }
-        });
+        var inside = Array.prototype.some.call(document.querySelectorAll('.e-contextmenu-wrapper'), function (w) { return isOpen(w) && w.contains(e.target); });
+        if (!inside && e.button === 0) { closeOpen(); }
+    }, true);
+
+    document.addEventListener('keydown', function (e) {
+        if (e.key === 'Escape') { closeOpen(); }
     }, true);
 
     return {
