@@ -366,7 +366,18 @@
         document.addEventListener('mouseup', up);
     }
 
-    function nearRowEdge(td, y) { return td.getBoundingClientRect().bottom - y <= 4; }
+    // The row whose bottom edge is at the pointer in a row header: this one, or the one above when
+    // the pointer is at the top of this one.
+    function rowEdge(header, y) {
+        if (!header || header.kind !== 'row') { return null; }
+        var box = header.el.getBoundingClientRect();
+        if (box.bottom - y <= 4) { return header; }
+        var above = header.el.parentElement.previousElementSibling;
+        if (y - box.top <= 2 && above && above.hasAttribute('aria-rowindex')) {
+            return { kind: 'row', index: parseInt(above.getAttribute('aria-rowindex'), 10), el: above.firstElementChild };
+        }
+        return null;
+    }
 
     // ---- Header selection and right click ----
 
@@ -449,8 +460,9 @@
                 return;
             }
             var header = headerOf(e.target);
-            if (header && header.kind === 'row' && nearRowEdge(header.el, e.clientY) && !(s.options && s.options.allowResizing === false)) {
-                startResize(s, e, 'row', header.index, header.el);
+            var edge = rowEdge(header, e.clientY);
+            if (edge && !(s.options && s.options.allowResizing === false)) {
+                startResize(s, e, 'row', edge.index, edge.el);
                 return;
             }
             if (header) {
@@ -463,9 +475,9 @@
         });
         root.addEventListener('mousemove', function (e) {
             var header = !s.resize && headerOf(e.target);
-            var td = header && header.kind === 'row' ? header.el : null;
+            var td = rowEdge(header, e.clientY) ? header.el : null;
             root.querySelectorAll('.e-row-resize').forEach(function (h) { if (h !== td) { h.classList.remove('e-row-resize'); } });
-            if (td) { td.classList.toggle('e-row-resize', nearRowEdge(td, e.clientY)); }
+            if (td) { td.classList.add('e-row-resize'); }
         });
         root.addEventListener('contextmenu', function (e) { onContextMenu(s, e); });
         // While a formula is typed the component filters its suggestions (SheetKeyDown).
