@@ -439,8 +439,17 @@
         addStyles();
         s.onMark = function () { queueRefresh(s); };
         root.addEventListener('scroll', function () { queueRefresh(s); }, true);
+        // After a re-render (virtual scrolling reuses cell elements for other rows) the selection
+        // marks go back onto the cells they belong to.
         if (window.MutationObserver) {
-            new MutationObserver(function () { queueRefresh(s); }).observe(root, { childList: true, subtree: true, characterData: true });
+            new MutationObserver(function () {
+                if (s.remarkQueued) { return; }
+                s.remarkQueued = true;
+                requestAnimationFrame(function () {
+                    s.remarkQueued = false;
+                    if (s.range) { SI.markSelection(s.dataId, s.range, s.active); } else { refresh(s); }
+                });
+            }).observe(root, { childList: true, subtree: true, characterData: true });
         }
         root.addEventListener('mousedown', function (e) {
             if (e.target.classList.contains('e-autofill') && e.button === 0) { startFill(s, e); return; }

@@ -68,7 +68,8 @@ window.sfBlazor = window.sfBlazor || {};
     function markSelection(dataId, range, activeCell) {
         var s = get(dataId);
         if (!s) { return; }
-        s.element.querySelectorAll('td.e-cell.e-selected').forEach(function (td) { td.classList.remove('e-selected'); td.style.outline = ''; });
+        // Cells re-rendered for other rows may keep a mark in their style without the class.
+        s.element.querySelectorAll('td.e-cell.e-selected, td.e-cell[style*="outline"]').forEach(function (td) { td.classList.remove('e-selected'); td.style.outline = ''; });
         (range || '').split(' ').forEach(function (part) {
             var ends = part.split(':');
             var a = parse(ends[0]), b = parse(ends[1] || ends[0]);
