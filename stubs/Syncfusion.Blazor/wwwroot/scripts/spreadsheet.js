@@ -31,7 +31,7 @@ window.sfBlazor = window.sfBlazor || {};
         '.e-spreadsheet .e-selectall{display:none}',
         '.e-spreadsheet .e-column-header{position:absolute;top:0;height:100%;overflow:hidden}',
         '.e-spreadsheet .e-main-panel{position:relative;flex:1 1 0;min-height:0;overflow:auto}',
-        '.e-spreadsheet .e-row-header{position:absolute;left:0;top:0;overflow:hidden;background:#f3f3f3;z-index:2}',
+        '.e-spreadsheet .e-row-header{position:absolute;left:0;top:0;overflow:visible;background:#f3f3f3;z-index:2}',
         '.e-spreadsheet .e-sheet-content{position:absolute;top:0}',
         '.e-spreadsheet .e-sheet-content>.e-virtualtrack{position:absolute;top:0;left:0;width:1px!important;visibility:hidden}',
         '.e-spreadsheet .e-header-panel .e-virtualtrack,.e-spreadsheet .e-scrollbar,.e-spreadsheet .e-file-input,.e-spreadsheet .e-hide{display:none!important}',
