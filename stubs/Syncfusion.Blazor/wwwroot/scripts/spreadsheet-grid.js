@@ -382,7 +382,9 @@
     // ---- Header selection and right click ----
 
     // Whole columns or rows from a header press (shift extends from the active header).
-    function selectHeaders(s, kind, from, to) {
+    // Only marks the rows or columns while a header drag goes on (tell false), then tells the
+    // component.
+    function selectHeaders(s, kind, from, to, tell) {
         var sheet = sheetOf(s);
         var rows = sheet.rowCount || 1000, cols = sheet.columnCount || 200;
         var b = kind === 'column' ? { r0: 1, c0: Math.min(from, to), r1: rows, c1: Math.max(from, to) }
@@ -391,7 +393,7 @@
         var range = rangeText(b);
         s.active = anchor;
         SI.markSelection(s.dataId, range, anchor);
-        s.dotnetRef.invokeMethodAsync('UpdateSelectedRange', range, kind === 'column' ? 'ColumnSelected' : 'RowSelected', b.r0 - 1, false);
+        if (tell !== false) { s.dotnetRef.invokeMethodAsync('UpdateSelectedRange', range, kind === 'column' ? 'ColumnSelected' : 'RowSelected', b.r0 - 1, false); }
     }
 
     function headerOf(target) {
@@ -478,8 +480,22 @@
                 e.preventDefault();
                 var active = SI.parse(s.active || 'A1');
                 var from = e.shiftKey && active ? (header.kind === 'column' ? active.col : active.row) : header.index;
-                selectHeaders(s, header.kind, from, header.index);
+                var to = header.index;
+                selectHeaders(s, header.kind, from, to, false);
                 root.focus();
+                // A drag over more headers of the same kind extends the selection.
+                var move = function (ev) {
+                    var el = document.elementFromPoint(ev.clientX, ev.clientY);
+                    var over = el && headerOf(el);
+                    if (over && over.kind === header.kind && over.index !== to) { to = over.index; selectHeaders(s, header.kind, from, to, false); }
+                };
+                var up = function () {
+                    document.removeEventListener('mousemove', move);
+                    document.removeEventListener('mouseup', up);
+                    selectHeaders(s, header.kind, from, to);
+                };
+                document.addEventListener('mousemove', move);
+                document.addEventListener('mouseup', up);
             }
         });
         root.addEventListener('mousemove', function (e) {
