@@ -94,7 +94,7 @@ namespace Syncfusion.XlsIO.Calculate
         public void RefreshRange(RangeInfo range)
         {
             // A circular reference stays uncomputed (its cells read 0), as in a spreadsheet.
-            try { sheet.WorkbookImpl.Book.RecalculateAllFormulas(); } catch (InvalidOperationException) { }
+            sheet.WorkbookImpl.Recalculate();
         }
     }
 }

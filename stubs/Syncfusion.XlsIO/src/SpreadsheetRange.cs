@@ -75,9 +75,9 @@ namespace Syncfusion.XlsIO.Implementation
                 {
                     return existing;
                 }
-                var created = new DataValidationImpl(this);
-                WorksheetImpl.dataValidations[AddressLocal] = created;
-                return created;
+                // A new validation joins the sheet once one of its settings is made, so reading a
+                // cell's validation (as each rendered cell does) adds nothing to the sheet.
+                return new DataValidationImpl(this, AddressLocal);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public string Formula
         {
-            get => FirstCell.HasFormula ? "=" + FirstCell.FormulaA1 : null;
+            get => FirstCell.HasFormula ? "=" + FirstCell.FormulaA1 : WorksheetImpl.WorkbookImpl.CircularFormula(FirstCell) is string circular ? "=" + circular : null;
             set
             {
                 foreach (var cell in XLRange.Cells(false))
@@ -112,6 +112,7 @@ namespace Syncfusion.XlsIO.Implementation
                         cell.FormulaA1 = value.StartsWith('=') ? value.Substring(1) : value;
                     }
                 }
+                WorksheetImpl.WorkbookImpl.SetAsideCircularFormulas();
             }
         }
 
@@ -119,7 +120,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public bool HasDateTime => FirstValue.IsDateTime || (FirstValue.IsNumber && InnerNumberFormat.GetFormatType(1) == ExcelFormatType.DateTime);
 
-        public bool HasFormula => FirstCell.HasFormula;
+        public bool HasFormula => FirstCell.HasFormula || WorksheetImpl.WorkbookImpl.CircularFormula(FirstCell) != null;
 
         public bool HasFormulaBoolValue => FirstCell.HasFormula && FirstValue.IsBoolean;
 
@@ -1201,30 +1202,42 @@ namespace Syncfusion.XlsIO.Implementation
     public class DataValidationImpl : IDataValidation
     {
         private readonly RangeImpl range;
+        private string pendingKey;
 
-        internal DataValidationImpl(RangeImpl range)
+        internal DataValidationImpl(RangeImpl range, string pendingKey = null)
         {
             this.range = range;
+            this.pendingKey = pendingKey;
             DataRange = range;
         }
 
-        public ExcelDataType AllowType { get; set; }
+        public ExcelDataType AllowType { get; set { field = value; Register(); } }
 
-        public ExcelDataValidationComparisonOperator CompareOperator { get; set; }
+        public ExcelDataValidationComparisonOperator CompareOperator { get; set { field = value; Register(); } }
 
-        public string FirstFormula { get; set; }
+        public string FirstFormula { get; set { field = value; Register(); } }
 
-        public string SecondFormula { get; set; }
+        public string SecondFormula { get; set { field = value; Register(); } }
 
-        public DateTime FirstDateTime { get; set; }
+        public DateTime FirstDateTime { get; set { field = value; Register(); } }
 
-        public DateTime SecondDateTime { get; set; }
+        public DateTime SecondDateTime { get; set { field = value; Register(); } }
 
-        public bool IsEmptyCellAllowed { get; set; } = true;
+        public bool IsEmptyCellAllowed { get; set { field = value; Register(); } } = true;
 
-        public bool IsSuppressDropDownArrow { get; set; }
+        public bool IsSuppressDropDownArrow { get; set { field = value; Register(); } }
 
-        public string[] ListOfValues { get; set; }
+        public string[] ListOfValues { get; set { field = value; Register(); } }
+
+        /// <summary>Adds a validation made by reading a cell's DataValidation to its sheet.</summary>
+        private void Register()
+        {
+            if (pendingKey != null)
+            {
+                range.WorksheetImpl.dataValidations[pendingKey] = this;
+                pendingKey = null;
+            }
+        }
 
         public IRange DataRange { get; set; }
 

@@ -301,7 +301,7 @@ namespace Syncfusion.XlsIO.Implementation
         public void Calculate()
         {
             // A circular reference stays uncomputed (its cells read 0), as in a spreadsheet.
-            try { WorkbookImpl.Book.RecalculateAllFormulas(); } catch (InvalidOperationException) { }
+            WorkbookImpl.Recalculate();
         }
 
         public IRanges CreateRangesCollection() => new RangesImpl(this);

@@ -190,7 +190,168 @@ namespace Syncfusion.XlsIO.Implementation
             {
                 sheet.BuildPivotTables();
             }
+            // The file keeps the formulas of a circular reference.
+            bool circular = RestoreCircularFormulas();
             Book.SaveAs(stream);
+            if (circular)
+            {
+                Recalculate();
+            }
+        }
+
+        /// <summary>
+        /// Formulas of the cells in a circular reference, by sheet and address. ClosedXML computes
+        /// no formula of a workbook while a cycle stands, so these are kept aside and their cells
+        /// hold 0 (as a spreadsheet shows them); the other formulas then compute.
+        /// </summary>
+        private readonly Dictionary<(IXLWorksheet, string), string> circularFormulas = new Dictionary<(IXLWorksheet, string), string>();
+
+        /// <summary>The kept formula of a cell in a circular reference, or null.</summary>
+        internal string CircularFormula(IXLCell cell) => circularFormulas.Count > 0 && circularFormulas.TryGetValue((cell.Worksheet, cell.Address.ToString()), out string formula) ? formula : null;
+
+        /// <summary>
+        /// Computes the workbook's formulas. The formulas in a circular reference are set aside
+        /// first: ClosedXML throws on a cycle and is left unable to compute the others.
+        /// </summary>
+        internal void Recalculate()
+        {
+            RestoreCircularFormulas();
+            SetAsideCircularFormulas();
+            try
+            {
+                Book.RecalculateAllFormulas();
+            }
+            catch (InvalidOperationException)
+            {
+                // A cycle through references the search below does not read (whole columns, names).
+            }
+        }
+
+        /// <summary>
+        /// Sets aside the formulas in a circular reference. Also run as a formula is put in a cell,
+        /// as ClosedXML computes any formula read before the next recalculation.
+        /// </summary>
+        internal void SetAsideCircularFormulas()
+        {
+            foreach (IXLCell cell in CircularCells())
+            {
+                circularFormulas[(cell.Worksheet, cell.Address.ToString())] = cell.FormulaA1;
+                cell.Value = 0;
+            }
+        }
+
+        private static readonly System.Text.RegularExpressions.Regex Reference = new System.Text.RegularExpressions.Regex(
+            @"(?<![\w.$])(?:(?:'((?:[^']|'')+)'|([A-Za-z_][\w.]*))!)?\$?([A-Za-z]{1,3})\$?(\d+)(?::\$?([A-Za-z]{1,3})\$?(\d+))?(?![\w(!])");
+
+        /// <summary>The formula cells that depend on themselves through the cell references of formulas.</summary>
+        private List<IXLCell> CircularCells()
+        {
+            var formulas = Book.Worksheets.SelectMany(sheet => sheet.CellsUsed(c => c.HasFormula)).ToList();
+            var index = formulas.ToDictionary(c => (c.Worksheet, c.Address.RowNumber, c.Address.ColumnNumber));
+            var edges = new Dictionary<IXLCell, List<IXLCell>>();
+            foreach (IXLCell cell in formulas)
+            {
+                var targets = new List<IXLCell>();
+                string formula = System.Text.RegularExpressions.Regex.Replace(cell.FormulaA1, "\"(?:[^\"]|\"\")*\"", "\"\"");
+                foreach (System.Text.RegularExpressions.Match m in Reference.Matches(formula))
+                {
+                    string sheetName = m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'", StringComparison.Ordinal) : m.Groups[2].Success ? m.Groups[2].Value : null;
+                    IXLWorksheet sheet = cell.Worksheet;
+                    if (sheetName != null && !Book.Worksheets.TryGetWorksheet(sheetName, out sheet))
+                    {
+                        continue;
+                    }
+                    int row1 = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture), column1 = XLHelper.GetColumnNumberFromLetter(m.Groups[3].Value);
+                    int row2 = m.Groups[6].Success ? int.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture) : row1;
+                    int column2 = m.Groups[5].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups[5].Value) : column1;
+                    (row1, row2) = (Math.Min(row1, row2), Math.Max(row1, row2));
+                    (column1, column2) = (Math.Min(column1, column2), Math.Max(column1, column2));
+                    if ((long)(row2 - row1 + 1) * (column2 - column1 + 1) <= formulas.Count)
+                    {
+                        for (int row = row1; row <= row2; row++)
+                        {
+                            for (int column = column1; column <= column2; column++)
+                            {
+                                if (index.TryGetValue((sheet, row, column), out IXLCell target))
+                                {
+                                    targets.Add(target);
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        targets.AddRange(formulas.Where(c => c.Worksheet == sheet && c.Address.RowNumber >= row1 && c.Address.RowNumber <= row2 && c.Address.ColumnNumber >= column1 && c.Address.ColumnNumber <= column2));
+                    }
+                }
+                edges[cell] = targets;
+            }
+
+            // Tarjan's strongly connected components: a cell is circular when its component has
+            // more than one cell or it refers to itself.
+            var circular = new List<IXLCell>();
+            var order = new Dictionary<IXLCell, int>();
+            var low = new Dictionary<IXLCell, int>();
+            var stack = new Stack<IXLCell>();
+            var onStack = new HashSet<IXLCell>();
+            void Visit(IXLCell cell)
+            {
+                order[cell] = low[cell] = order.Count;
+                stack.Push(cell);
+                onStack.Add(cell);
+                foreach (IXLCell target in edges[cell])
+                {
+                    if (!order.ContainsKey(target))
+                    {
+                        Visit(target);
+                        low[cell] = Math.Min(low[cell], low[target]);
+                    }
+                    else if (onStack.Contains(target))
+                    {
+                        low[cell] = Math.Min(low[cell], order[target]);
+                    }
+                }
+                if (low[cell] == order[cell])
+                {
+                    var component = new List<IXLCell>();
+                    IXLCell member;
+                    do
+                    {
+                        member = stack.Pop();
+                        onStack.Remove(member);
+                        component.Add(member);
+                    }
+                    while (member != cell);
+                    if (component.Count > 1 || edges[cell].Contains(cell))
+                    {
+                        circular.AddRange(component);
+                    }
+                }
+            }
+            foreach (IXLCell cell in formulas)
+            {
+                if (!order.ContainsKey(cell))
+                {
+                    Visit(cell);
+                }
+            }
+            return circular;
+        }
+
+        /// <summary>Puts the kept formulas back (a cell given another value since keeps it); true when there were any.</summary>
+        private bool RestoreCircularFormulas()
+        {
+            bool any = circularFormulas.Count > 0;
+            foreach (var pair in circularFormulas)
+            {
+                IXLCell cell = pair.Key.Item1.Cell(pair.Key.Item2);
+                if (!cell.HasFormula && cell.Value.IsNumber && cell.Value.GetNumber() == 0)
+                {
+                    cell.FormulaA1 = pair.Value;
+                }
+            }
+            circularFormulas.Clear();
+            return any;
         }
 
         public void SaveAs(Stream stream, string separator)

@@ -170,6 +170,7 @@ namespace Syncfusion.XlsIO.Implementation
                     {
                         cell.FormulaA1 = value.Substring(1);
                     }
+                    WorksheetImpl.WorkbookImpl.SetAsideCircularFormulas();
                     return;
                 }
                 XLCellValue parsed = Parse(value);
