@@ -29,10 +29,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             if (this.HasHandler(name))
             {
-                // Handlers run on the caller's thread. If a handler adds or removes handlers for
-                // the same name during this loop, List.ForEach throws InvalidOperationException.
-                // An exception from a handler also stops the handlers after it.
-                _eventList[name].ForEach((handler) => { handler.Invoke(args); });
+                // Handlers run on the caller's thread, over a snapshot: a handler may add or remove
+                // handlers for the same name (a chart rendered on insert subscribes its own). An
+                // exception from a handler stops the handlers after it.
+                _eventList[name].ToList().ForEach((handler) => { handler.Invoke(args); });
             }
         }
 

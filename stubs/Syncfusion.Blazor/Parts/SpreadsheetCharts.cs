@@ -158,10 +158,16 @@ namespace Syncfusion.Blazor.Charts
             return values;
         }
 
+        private string lastSignature;
+
         protected override void OnParametersSet()
         {
-            if (Chart != null)
+            // The chart redraws when the points or settings changed, not for a new list of the same
+            // points (which its parent builds on each render).
+            string signature = ChartSettingsBase.Signature(this);
+            if (Chart != null && (!ReferenceEquals(Chart.Series, this) || signature != lastSignature))
             {
+                lastSignature = signature;
                 Chart.Series = this;
                 Chart.SeriesChanged();
             }

@@ -445,16 +445,21 @@ namespace Syncfusion.XlsIO.Implementation
             set => picture.Name = value;
         }
 
+        // Left and Top are pixels from the sheet's top-left corner: a picture anchored at a cell adds
+        // the columns and rows before that cell to its offset. Setting them lets the picture float
+        // free at that place (ClosedXML takes pixel offsets only so).
         public int Left
         {
-            get => picture.Left;
-            set => picture.Left = value;
+            get => picture.Placement == XLPicturePlacement.FreeFloating ? picture.Left
+                : picture.Left + Enumerable.Range(1, picture.TopLeftCell.Address.ColumnNumber - 1).Sum(c => picture.Worksheet.Column(c).IsHidden ? 0 : (int)Math.Round((picture.Worksheet.Column(c).Width * 7) + 5));
+            set => picture.MoveTo(value, Top);
         }
 
         public int Top
         {
-            get => picture.Top;
-            set => picture.Top = value;
+            get => picture.Placement == XLPicturePlacement.FreeFloating ? picture.Top
+                : picture.Top + Enumerable.Range(1, picture.TopLeftCell.Address.RowNumber - 1).Sum(r => picture.Worksheet.Row(r).IsHidden ? 0 : (int)Math.Round(picture.Worksheet.Row(r).Height * 96 / 72));
+            set => picture.MoveTo(Left, value);
         }
 
         public Image Picture

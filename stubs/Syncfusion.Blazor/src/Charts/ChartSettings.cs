@@ -68,6 +68,14 @@ namespace Syncfusion.Blazor.Charts
                             text.Append(item).Append(',');
                         }
                         break;
+                    // A data source counts by its items, so a new list of the same points (a
+                    // parent that builds its list on each render) does not redraw the chart again.
+                    case IEnumerable items when property.Name == "DataSource":
+                        foreach (object item in items)
+                        {
+                            text.Append('#').Append(item == null ? 0 : RuntimeHelpers.GetHashCode(item)).Append(',');
+                        }
+                        break;
                     default:
                         text.Append('#').Append(RuntimeHelpers.GetHashCode(value));
                         break;
