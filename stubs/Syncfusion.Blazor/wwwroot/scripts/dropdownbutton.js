@@ -19,7 +19,12 @@ window.sfBlazor.DropDownButton = (function () {
             unbind(popupId);
             handlers[popupId] = function (e) {
                 var popup = document.getElementById(popupId);
-                var wrapper = popup && popup.parentElement;
+                if (!popup) {
+                    // The popup is gone (closed, or its button removed before it could unbind).
+                    unbind(popupId);
+                    return;
+                }
+                var wrapper = popup.parentElement;
                 if (wrapper && wrapper.contains(e.target)) {
                     return;
                 }

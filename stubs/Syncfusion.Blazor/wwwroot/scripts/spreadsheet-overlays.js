@@ -23,7 +23,7 @@
         '.e-spreadsheet .e-ss-overlay{position:absolute;z-index:1;box-sizing:border-box;background:#fff;cursor:move}',
         '.e-spreadsheet .e-ss-overlay.e-ss-chart{border:1px solid #d0d0d0}',
         '.e-spreadsheet .e-ss-overlay>img{display:block;width:100%;height:100%;pointer-events:none;user-select:none}',
-        '.e-spreadsheet .e-ss-overlay-layer{position:absolute;left:0;top:0;width:0;height:0;z-index:1}',
+        '.e-spreadsheet .e-ss-overlay-layer{position:absolute;left:0;top:0;width:0;height:0;z-index:2}',
         '.e-spreadsheet .e-ss-overlay-frame{position:absolute;z-index:2;box-sizing:border-box;border:1px solid #217346;pointer-events:none;display:none}',
         '.e-spreadsheet .e-ss-handle{position:absolute;width:8px;height:8px;margin:-5px 0 0 -5px;background:#fff;border:1px solid #217346;border-radius:50%;pointer-events:auto}',
         '.e-spreadsheet .e-chart-type-btn{display:inline-block;margin:1px;padding:2px 6px;font-size:12px}'
@@ -387,17 +387,23 @@
     };
 
     // Undo/redo of a picture: zero size without data removes it, else it is drawn at the
-    // recorded place (and drawn anew when it was removed).
+    // recorded place (and drawn anew when it was removed) and selected. The component is told the
+    // selection either way (it marks an overlay active while the sheet has pictures).
     S.updateImageUndoRedo = function (dataId, args) {
         var s = stateOf(dataId);
         if (!s || !args || !args.id) { return; }
         var el = find(s, args.id);
         if (!args.src && !args.width && !args.height) {
             if (el) { el.remove(); }
-            if (s.overlay.selected === args.id) { select(s, null); }
+            s.overlay.selected = null;
+            showFrame(s);
+            s.dotnetRef.invokeMethodAsync('CheckOverlayActive', false, '');
             return;
         }
-        if (el || typeof args.src === 'string') { drawImage(s, args); }
+        if (el || typeof args.src === 'string') {
+            drawImage(s, args);
+            select(s, args.id);
+        }
     };
 
     // Clipboard requests of the component for the selected picture (CopyImage, CutImage,
