@@ -408,7 +408,7 @@ namespace Syncfusion.XlsIO.Implementation
     {
         public bool Strikethrough
         {
-            get => font.Strikethrough;
+            get => Shown.Strikethrough;
             set => font.Strikethrough = value;
         }
     }

@@ -1,0 +1,130 @@
+using Bunit;
+using ClosedXML.Excel;
+using Microsoft.Extensions.DependencyInjection;
+using Syncfusion.Blazor;
+using Syncfusion.Blazor.Spreadsheet;
+using Syncfusion.XlsIO;
+using Microsoft.AspNetCore.Components.Web;
+
+namespace Components.Tests;
+
+/// <summary>Formatting from the spreadsheet ribbon: a click on the ribbon's markup reaches the workbook.</summary>
+public class SpreadsheetRibbonFormattingTests : BunitContext
+{
+    public SpreadsheetRibbonFormattingTests()
+    {
+        Services.AddSyncfusionBlazor();
+        Services.AddSingleton(new HttpClient());
+        JSInterop.Mode = JSRuntimeMode.Loose;
+        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
+    }
+
+    private static byte[] Workbook()
+    {
+        using var book = new XLWorkbook();
+        var sheet = book.AddWorksheet("Prices");
+        sheet.Cell("B2").Value = 120;
+        sheet.Cell("C2").Value = 0.45;
+        sheet.Cell("B3").Value = 45;
+        sheet.Cell("C3").Value = 2.1;
+        using var stream = new MemoryStream();
+        book.SaveAs(stream);
+        return stream.ToArray();
+    }
+
+    /// <summary>A small sheet (8 x 8) keeps each re-render of the grid quick.</summary>
+    private IRenderedComponent<SfSpreadsheet> RenderWithSelection(string range)
+    {
+        var spreadsheet = Render<SfSpreadsheet>(p => p
+            .Add(s => s.DataSource, Workbook())
+            .Add(s => s.RowCount, 8)
+            .Add(s => s.ColumnCount, 8)
+            .AddChildContent<SpreadsheetRibbon>());
+        spreadsheet.InvokeAsync(() => spreadsheet.Instance.SelectRangeAsync(range)).GetAwaiter().GetResult();
+        return spreadsheet;
+    }
+
+    private static IRange Cell(IRenderedComponent<SfSpreadsheet> spreadsheet, string address) => spreadsheet.Instance.WorkBook.Worksheets[0].Range[address];
+
+    /// <summary>
+    /// Clicks the first element of the selector (with the text, when given) once the renders queued
+    /// before it are done, and waits until the click is handled.
+    /// </summary>
+    private static async Task Click(IRenderedComponent<SfSpreadsheet> spreadsheet, string selector, string text = null)
+    {
+        await spreadsheet.InvokeAsync(() => { });
+        await spreadsheet.FindAll(selector).First(e => text == null || e.TextContent.Trim() == text).ClickAsync(new MouseEventArgs());
+    }
+
+    [Fact]
+    public async Task Font_and_fill_colour_palettes_colour_the_selected_cells_and_the_saved_file_keeps_them()
+    {
+        var spreadsheet = RenderWithSelection("B2:C3");
+
+        await Click(spreadsheet, "#fontcolor_container button[aria-label=dropdownbutton]");
+        await Click(spreadsheet, "#fontcolor_container .e-tile[title='#ff0000']");
+        await Click(spreadsheet, "#colorpicker_container button[aria-label=dropdownbutton]");
+        await Click(spreadsheet, "#colorpicker_container .e-tile[title='#ffff00']");
+
+        Assert.Equal(0xFF0000, Cell(spreadsheet, "C3").CellStyle.Font.RGBColor.ToArgb() & 0xFFFFFF);
+        Assert.Equal(0xFFFF00, Cell(spreadsheet, "B2").CellStyle.Color.ToArgb() & 0xFFFFFF);
+        Assert.Empty(spreadsheet.FindAll("#colorpicker_container .e-dropdown-popup"));
+        using var saved = await spreadsheet.InvokeAsync(() => spreadsheet.Instance.SaveAsStreamAsync());
+        using var reopened = new XLWorkbook(saved);
+        Assert.Equal(XLColor.Yellow.Color.ToArgb(), reopened.Worksheet("Prices").Cell("C3").Style.Fill.BackgroundColor.Color.ToArgb());
+    }
+
+    [Fact]
+    public async Task Border_menu_applies_all_borders_and_a_thick_outside_border_only_on_the_edges()
+    {
+        var spreadsheet = RenderWithSelection("B2:C3");
+        await Click(spreadsheet, "#borderpicker_container button.e-dropdown-btn");
+        await Click(spreadsheet, "#borderpicker_container li#AllBorders > div");
+        Assert.Equal(ExcelLineStyle.Thin, Cell(spreadsheet, "B2").CellStyle.Borders[ExcelBordersIndex.EdgeRight].LineStyle);
+
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.SelectRangeAsync("E2:F3"));
+        await Click(spreadsheet, "#borderpicker_container button.e-dropdown-btn");
+        await Click(spreadsheet, "#borderpicker_container li > div", "Border Style \u25B8");
+        await Click(spreadsheet, "#borderpicker_container li#LineStyleThick > div");
+        await Click(spreadsheet, "#borderpicker_container li#OutsideBorders > div");
+
+        Assert.Equal(ExcelLineStyle.Thick, Cell(spreadsheet, "F2").CellStyle.Borders[ExcelBordersIndex.EdgeRight].LineStyle);
+        Assert.Equal(ExcelLineStyle.Thick, Cell(spreadsheet, "E3").CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle);
+        Assert.Equal(ExcelLineStyle.None, Cell(spreadsheet, "E2").CellStyle.Borders[ExcelBordersIndex.EdgeRight].LineStyle);
+    }
+
+    [Fact]
+    public async Task Number_format_menu_formats_the_selection()
+    {
+        var spreadsheet = RenderWithSelection("B2:C3");
+
+        await Click(spreadsheet, "#numberFormatbutton_container button.e-dropdown-btn");
+        await Click(spreadsheet, "#numberFormatbutton_container li#Percentage > div");
+
+        Assert.Equal("45.00%", Cell(spreadsheet, "C2").DisplayText);
+        Assert.Equal("0.00%", Cell(spreadsheet, "C2").NumberFormat);
+    }
+
+    [Fact]
+    public async Task Alignment_group_buttons_wrap_merge_font_and_style_buttons_format_the_selection()
+    {
+        var spreadsheet = RenderWithSelection("E5:F6");
+
+        await Click(spreadsheet, "#horizontalAlignmentGroup_grpbtn1");
+        await Click(spreadsheet, "#verticalAlignmentGroup_grpbtn2");
+        await Click(spreadsheet, "#wraptextbutton");
+        await Click(spreadsheet, "#strikethroughbutton");
+        await Click(spreadsheet, "#fontFamilybutton");
+        await Click(spreadsheet, "#fontFamilybutton_container li", "Arial");
+        await Click(spreadsheet, "#mergecellbutton");
+        await Click(spreadsheet, "#mergecellbutton_container li");
+
+        IRange cell = Cell(spreadsheet, "F6");
+        Assert.Equal(ExcelHAlign.HAlignCenter, cell.CellStyle.HorizontalAlignment);
+        Assert.Equal(ExcelVAlign.VAlignTop, cell.CellStyle.VerticalAlignment);
+        Assert.True(cell.CellStyle.WrapText);
+        Assert.True(cell.CellStyle.Font.Strikethrough);
+        Assert.Equal("Arial", cell.CellStyle.Font.FontName);
+        Assert.True(Cell(spreadsheet, "E5").IsMerged);
+    }
+}
