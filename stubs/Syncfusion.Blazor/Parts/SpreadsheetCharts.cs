@@ -189,7 +189,7 @@ namespace Syncfusion.Blazor.Charts
         public string Width { get; set; }
 
         [Parameter]
-        public string MaximumLabelWidth { get; set; }
+        public double MaximumLabelWidth { get; set; }
     }
 
     /// <summary>Tooltip settings of an accumulation chart.</summary>
