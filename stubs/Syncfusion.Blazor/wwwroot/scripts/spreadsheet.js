@@ -372,7 +372,7 @@ window.sfBlazor = window.sfBlazor || {};
         updateClipboardValue: function (dataId, text) { if (navigator.clipboard && text) { navigator.clipboard.writeText(String(text)).catch(noop); } },
         clipboardImageActions: noop,
         clipboardChartActions: noop,
-        // Images and charts are rendered by the component; overlays need no browser work here.
+        // Pictures and charts: spreadsheet-overlays.js replaces these.
         imageInsert: noop,
         createImage: noop,
         removeImage: noop,
