@@ -3,6 +3,7 @@ using ClosedXML.Excel;
 using Microsoft.Extensions.DependencyInjection;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
+using Syncfusion.Blazor.Spreadsheet.Internal;
 using Syncfusion.XlsIO;
 
 namespace Components.Tests;
@@ -57,5 +58,100 @@ public class SpreadsheetFeatureTests : BunitContext
         await spreadsheet.InvokeAsync(() => s.HyperlinkController.RemoveHyperlink("B6"));
         Assert.Empty(sheet.Range["B6"].Hyperlinks);
         Assert.Equal("Site", sheet.Range["B6"].DisplayText);
+    }
+
+    [Fact]
+    public async Task Conditional_format_rules_style_the_cells_they_match_and_follow_edits_until_cleared()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+        string StyleOf(string address) => spreadsheet.Find($"td.e-cell[data-uid='{address}']").GetAttribute("style") ?? "";
+
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "10", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.Top10Items, PrimaryValue = "1", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.YellowFillWithDarkYellowText }));
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.AboveAverage, Range = "A2:A4", Format = new CellFormat { FontWeight = FontWeight.Bold } }));
+        spreadsheet.Render();
+
+        Assert.Equal(3, sheet.Range["A3"].ConditionalFormats.Count);
+        Assert.DoesNotContain("background", StyleOf("A2"));
+        Assert.Contains("#FFC7CE", StyleOf("A3"));
+        Assert.Contains("#FFEB9C", StyleOf("A4"));
+        Assert.Contains("bold", StyleOf("A4"));
+
+        await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!A2", 50));
+        spreadsheet.Render();
+        Assert.Contains("#FFEB9C", StyleOf("A2"));
+
+        await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync("A2:A4"));
+        spreadsheet.Render();
+        Assert.Equal(0, sheet.Range["A3"].ConditionalFormats.Count);
+        Assert.DoesNotContain("background", StyleOf("A3"));
+    }
+
+    /// <summary>Types <paramref name="text"/> into a cell and ends the edit as Enter does.</summary>
+    private static Task Type(IRenderedComponent<SfSpreadsheet> spreadsheet, string address, string text)
+    {
+        var s = spreadsheet.Instance;
+        var cell = s.WorkBook.Worksheets[s.ActiveSheet].Range[address];
+        s.GetActiveSheet().ActiveCell = address;
+        s.GetActiveSheet().SelectedRange = address + ":" + address;
+        return spreadsheet.InvokeAsync(async () =>
+        {
+            await s._jsAdaptor.StartEdit(true, cell.Row - 1, cell.Column - 1, false);
+            await s.EditController.UpdateCellAsync(default, text, isFormulaTextEdited: true);
+        });
+    }
+
+    [Fact]
+    public async Task A_list_validation_refuses_a_value_outside_its_list_and_takes_one_from_it()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+
+        await spreadsheet.InvokeAsync(() => s.AddDataValidationAsync(new ValidationRule { Range = "B2:B4", Type = ValidationType.List, ListSource = "Yes,No" }));
+        Assert.Equal(ExcelDataType.User, sheet.Range["B3"].DataValidation.AllowType);
+
+        await Type(spreadsheet, "B3", "Maybe");
+        Assert.True(s.EditController.IsInvalidValidationEdit);
+        Assert.Null(sheet.Range["B3"].Value2);
+
+        s.EditController.IsInvalidValidationEdit = false;
+        await Type(spreadsheet, "B3", "No");
+        Assert.Equal("No", sheet.Range["B3"].DisplayText);
+    }
+
+    [Fact]
+    public async Task A_defined_name_resolves_in_a_formula()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+
+        await spreadsheet.InvokeAsync(() => s.AddDefinedNameAsync("Quantities", "A2:A4"));
+        await Type(spreadsheet, "C1", "=SUM(Quantities)");
+
+        Assert.Equal("37", sheet.Range["C1"].DisplayText);
+    }
+
+    [Fact]
+    public async Task A_protected_sheet_refuses_edits_to_locked_cells_until_unprotected_with_its_password()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+
+        await spreadsheet.InvokeAsync(() => s.ProtectionController.ApplySheetProtection(new ProtectionSettings(), "secret", new List<UnlockedRange> { new UnlockedRange { Name = "Open", Value = "C1:C3" } }));
+        await Type(spreadsheet, "A2", "99");
+        await Type(spreadsheet, "C2", "7");
+        Assert.Equal("5", sheet.Range["A2"].DisplayText);
+        Assert.Equal("7", sheet.Range["C2"].DisplayText);
+
+        await Assert.ThrowsAsync<UnauthorizedAccessException>(() => spreadsheet.InvokeAsync(() => s.ProtectionController.RemoveSheetProtection("wrong")));
+        Assert.True(sheet.IsPasswordProtected);
+        await spreadsheet.InvokeAsync(() => s.ProtectionController.RemoveSheetProtection("secret"));
+        await Type(spreadsheet, "A2", "99");
+        Assert.Equal("99", sheet.Range["A2"].DisplayText);
     }
 }

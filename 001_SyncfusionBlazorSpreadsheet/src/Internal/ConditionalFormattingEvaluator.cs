@@ -498,15 +498,13 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // Returns 0 when the statistics are null or not valid, and real ranks start at 1.
             if (stats == null || !stats.IsValid) return 0;
 
-            // Count values strictly less than cellValue, then return 1-based position
-            int rank = 1;
-            // Because the values are sorted, the loop stops at the first value not less than the
-            // cell. For [5,5,8,9], the value 8 ranks 3 and the value 5 ranks 1, so tied values
+            // Count values strictly greater than cellValue, then return 1-based position from the
+            // top. For [5,5,8,9], the value 8 ranks 2 and the value 5 ranks 3, so tied values
             // share a rank.
+            int rank = 1;
             foreach (double v in stats.SortedValues)
             {
-                if (v < cellValue) rank++;
-                else break;
+                if (v > cellValue) rank++;
             }
 
             return rank;

@@ -81,14 +81,14 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         {
             // The bounds are inclusive. Any member declared between them that the switch in
             // MapHighlightCellsRule does not name falls into its Equal default.
-            return formatType >= ConditionalFormatType.GreaterThan && formatType <= ConditionalFormatType.DateOccur;
+            return formatType >= ConditionalFormatType.GreaterThan && formatType <= ConditionalFormatType.Unique;
         }
 
         private static bool IsTopBottomRule(ConditionalFormatType formatType)
         {
             // Covers the four rank types and the two average types; MapTopBottomRule splits them
             // onto the TopBottom and AboveBelowAverage kinds.
-            return formatType >= ConditionalFormatType.Top10Items && formatType <= ConditionalFormatType.BelowAverage;
+            return formatType >= ConditionalFormatType.Top10Items && formatType <= ConditionalFormatType.AboveAverage;
         }
 
         private static bool IsDataBarRule(ConditionalFormatType formatType)

@@ -12,7 +12,8 @@ namespace Syncfusion.XlsIO
 
     public enum ExcelAutoFillType { FillDefault, CopyCells, FillCopy, FillSeries, FillFormatting, FillWithoutFormatting }
 
-    public enum ExcelCFAverageType { Above, Below, AboveAverage, BelowAverage }
+    // The spreadsheet writes AboveAverage/BelowAverage and evaluates Above/Below: the same kinds.
+    public enum ExcelCFAverageType { Above, Below, AboveAverage = Above, BelowAverage = Below }
 
     public enum ExcelCFTopBottomType { Top, Bottom }
 

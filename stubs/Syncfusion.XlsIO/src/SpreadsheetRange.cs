@@ -64,7 +64,8 @@ namespace Syncfusion.XlsIO.Implementation
 
         public IRange[] Columns => Enumerable.Range(Column, LastColumn - Column + 1).Select(c => this[Row, c, LastRow, c]).ToArray();
 
-        public IConditionalFormats ConditionalFormats => WorksheetImpl.conditionalFormats.For(AddressLocal);
+        public IConditionalFormats ConditionalFormats => new RangeConditionalFormats(WorksheetImpl.conditionalFormats, AddressLocal,
+            formatAddress => formatAddress.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Any(area => XLRange.Intersects(XLRange.Worksheet.Range(area))));
 
         public IDataValidation DataValidation
         {
@@ -399,7 +400,7 @@ namespace Syncfusion.XlsIO.Implementation
     {
         public bool Locked
         {
-            get => Range.Style.Protection.Locked;
+            get => Range.FirstCell().Style.Protection.Locked;
             set => Range.Style.Protection.Locked = value;
         }
     }

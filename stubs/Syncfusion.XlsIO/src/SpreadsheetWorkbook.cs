@@ -756,6 +756,50 @@ namespace Syncfusion.XlsIO.Implementation.Collections
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
+
+    /// <summary>
+    /// The conditional formats a range sees: the rules of every format range that meets it (those
+    /// of exactly this range last), as a cell reads the rules it is formatted by. Adding goes to
+    /// this range's own collection; removing takes the rules off the format ranges that meet it.
+    /// </summary>
+    internal sealed class RangeConditionalFormats : IConditionalFormats
+    {
+        private readonly WorksheetConditionalFormats formats;
+        private readonly string address;
+        private readonly Func<string, bool> meets;
+
+        internal RangeConditionalFormats(WorksheetConditionalFormats formats, string address, Func<string, bool> meets)
+        {
+            this.formats = formats;
+            this.address = address;
+            this.meets = meets;
+        }
+
+        private List<ConditionalFormats> Met =>
+            formats.Items.Where(f => f.Count > 0 && meets(f.Address))
+                .OrderBy(f => string.Equals(f.Address, address, StringComparison.OrdinalIgnoreCase)).ToList();
+
+        private List<(ConditionalFormats Owner, ConditionalFormatImpl Rule)> Rules =>
+            Met.SelectMany(f => f.Items.Select(rule => (f, rule))).ToList();
+
+        public int Count => Rules.Count;
+
+        public IConditionalFormat this[int index] => Rules[index].Rule;
+
+        public IConditionalFormat AddCondition() => formats.For(address).AddCondition();
+
+        public void Remove() => Met.ForEach(f => f.Remove());
+
+        public void RemoveAt(int index)
+        {
+            var entry = Rules[index];
+            entry.Owner.Items.Remove(entry.Rule);
+        }
+
+        public IEnumerator<IConditionalFormat> GetEnumerator() => Rules.Select(r => (IConditionalFormat)r.Rule).ToList().GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
 }
 
 namespace Syncfusion.XlsIO.Parser.Biff_Records

@@ -27,6 +27,45 @@
         }, 100);
     };
 
+    // Icon-set icons (the vendor theme's icon font is absent): per set, the best icon first, as
+    // the cell's e-<set>-<n> class numbers them.
+    var G = '#63BE7B', Y = '#FFC000', O = '#F79646', R = '#F8696B', K = '#808080', B = '#4F81BD';
+    var ICONS = {
+        '3arrows': [['\u25B2', G], ['\u25BA', Y], ['\u25BC', R]],
+        '3arrowsgray': [['\u25B2', K], ['\u25BA', K], ['\u25BC', K]],
+        '3triangles': [['\u25B2', G], ['\u25AC', Y], ['\u25BC', R]],
+        '4arrows': [['\u25B2', G], ['\u25E5', Y], ['\u25E2', O], ['\u25BC', R]],
+        '4arrowsgray': [['\u25B2', K], ['\u25E5', K], ['\u25E2', K], ['\u25BC', K]],
+        '5arrows': [['\u25B2', G], ['\u25E5', G], ['\u25BA', Y], ['\u25E2', O], ['\u25BC', R]],
+        '5arrowsgray': [['\u25B2', K], ['\u25E5', K], ['\u25BA', K], ['\u25E2', K], ['\u25BC', K]],
+        '3trafficlights': [['\u25CF', G], ['\u25CF', Y], ['\u25CF', R]],
+        '3rafficlights2': [['\u25CF', G], ['\u25CF', Y], ['\u25CF', R]],
+        '4trafficlights': [['\u25CF', G], ['\u25CF', Y], ['\u25CF', R], ['\u25CF', '#000']],
+        '3signs': [['\u25CF', G], ['\u25B2', Y], ['\u25C6', R]],
+        '4redtoblack': [['\u25CF', R], ['\u25CF', '#F4B6B6'], ['\u25CF', K], ['\u25CF', '#000']],
+        '3symbols': [['\u2714', G], ['!', Y], ['\u2716', R]],
+        '3symbols2': [['\u2714', G], ['!', Y], ['\u2716', R]],
+        '3flags': [['\u2691', G], ['\u2691', Y], ['\u2691', R]],
+        '3stars': [['\u2605', Y], ['\u2BEA', Y], ['\u2606', Y]],
+        '4rating': [['\u2587', B], ['\u2585', B], ['\u2583', B], ['\u2581', B]],
+        '5rating': [['\u2587', B], ['\u2586', B], ['\u2584', B], ['\u2582', B], ['\u2581', B]],
+        '5quarters': [['\u25CF', K], ['\u25D5', K], ['\u25D1', K], ['\u25D4', K], ['\u25CB', K]],
+        '5boxes': [['\u25A0', B], ['\u25A9', B], ['\u25A6', B], ['\u25A4', B], ['\u25A1', B]]
+    };
+    (function addIconStyles() {
+        if (document.getElementById('e-spreadsheet-iconset-style')) { return; }
+        var rules = ['.e-spreadsheet .e-iconsetspan{float:left;width:14px;text-align:center;font-size:12px}'];
+        Object.keys(ICONS).forEach(function (set) {
+            ICONS[set].forEach(function (icon, i) {
+                rules.push('.e-spreadsheet .e-' + set + '-' + (i + 1) + '::before{content:"' + icon[0] + '";color:' + icon[1] + '}');
+            });
+        });
+        var style = document.createElement('style');
+        style.id = 'e-spreadsheet-iconset-style';
+        style.textContent = rules.join('\n');
+        document.head.appendChild(style);
+    })();
+
     S.openWindow = function (url, target) { window.open(url, target || '_blank', 'noopener'); };
 
     // The unlocked ranges of the protected active sheet ("A1:B3" addresses).
