@@ -127,4 +127,22 @@ public class SpreadsheetRibbonFormattingTests : BunitContext
         Assert.Equal("Arial", cell.CellStyle.Font.FontName);
         Assert.True(Cell(spreadsheet, "E5").IsMerged);
     }
+
+    [Fact]
+    public async Task Conditional_format_menu_adds_a_data_bar_and_a_colour_scale_to_the_selection()
+    {
+        var spreadsheet = RenderWithSelection("B2:B3");
+
+        await Click(spreadsheet, "#conditionalFormattingbutton_container button.e-dropdown-btn");
+        await Click(spreadsheet, "#conditionalFormattingbutton_container li#DataBars > div");
+        await Click(spreadsheet, "#conditionalFormattingbutton_container button#GreenDataBar");
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.SelectRangeAsync("C2:C3"));
+        await Click(spreadsheet, "#conditionalFormattingbutton_container button.e-dropdown-btn");
+        await Click(spreadsheet, "#conditionalFormattingbutton_container li#ColorScales > div");
+        await Click(spreadsheet, "#conditionalFormattingbutton_container button#GYRColorScale");
+
+        Assert.Equal(ExcelCFType.DataBar, Cell(spreadsheet, "B2:B3").ConditionalFormats[0].FormatType);
+        Assert.Equal(ExcelCFType.ColorScale, Cell(spreadsheet, "C2:C3").ConditionalFormats[0].FormatType);
+        Assert.Empty(spreadsheet.FindAll("#conditionalFormattingbutton_container .e-dropdown-popup"));
+    }
 }

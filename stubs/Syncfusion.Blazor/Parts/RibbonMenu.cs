@@ -2,11 +2,13 @@
 // members 007 ribbon's file menu calls: SfMenu<TValue>, MenuEvents<TValue>, MenuTemplates<TValue>,
 // MenuItem, MenuAnimationSettings, Orientation and the menu event args. Renders the items as a
 // list; an item with sub-items opens them on click (OnOpen cancellable, then Opened), a leaf
-// raises ItemSelected and closes open sub-menus (OnClose, Closed). Partial, so other parts'
-// helpers may add members.
+// raises ItemSelected and closes open sub-menus (OnClose, Closed), as does a press outside the
+// menu's element (through wwwroot/scripts/dropdownbutton.js). Partial, so other parts' helpers may
+// add members.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.JSInterop;
 using Syncfusion.Blazor.Internal;
 
 namespace Syncfusion.Blazor.Navigations
@@ -149,6 +151,12 @@ namespace Syncfusion.Blazor.Navigations
         private readonly HashSet<object> renderedItems = new HashSet<object>();
         private bool refreshQueued;
 
+        /// <summary>The id of the menu's element (a press outside it closes the open sub-menus).</summary>
+        private readonly string menuId = SfBaseUtils.GenerateID("menu");
+
+        /// <summary>Whether the browser listens for a press outside the menu.</summary>
+        private bool outsideClickBound;
+
         [Parameter]
         public List<TValue> Items { get; set; }
 
@@ -254,9 +262,24 @@ namespace Syncfusion.Blazor.Navigations
             }
         }
 
+        /// <summary>Called by the script on a press outside the menu while a sub-menu is open.</summary>
+        [JSInvokable]
+        public async Task ClosePopupOnOutsideClick()
+        {
+            outsideClickBound = false;
+            await CloseFromAsync(0).ConfigureAwait(true);
+        }
+
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             await base.OnAfterRenderAsync(firstRender).ConfigureAwait(true);
+            // A context menu closes itself on a press outside it (contextmenu.js).
+            bool listen = openPath.Count > 0 && this is not SfContextMenu<TValue>;
+            if (listen != outsideClickBound && !IsDisposed)
+            {
+                outsideClickBound = listen;
+                await InvokeMethod(listen ? "sfBlazor.DropDownButton.bindOutsideClick" : "sfBlazor.DropDownButton.unbindOutsideClick", menuId, DotnetObjectReference).ConfigureAwait(true);
+            }
             if (Events != null && Events.OnItemRender.HasDelegate)
             {
                 var shown = new List<TValue>(Items ?? new List<TValue>());
@@ -335,14 +358,15 @@ namespace Syncfusion.Blazor.Navigations
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "div");
-            builder.AddMultipleAttributes(1, WidgetHelpers.Without(HtmlAttributes, "class"));
-            builder.AddAttribute(2, "class", WidgetHelpers.Classes("e-control e-menu-wrapper e-lib", EnableRtl ? "e-rtl" : null, CssClass));
-            builder.OpenComponent<CascadingValue<SfMenu<TValue>>>(3);
-            builder.AddComponentParameter(4, "Value", this);
-            builder.AddComponentParameter(5, "IsFixed", true);
-            builder.AddComponentParameter(6, "ChildContent", ChildContent);
+            builder.AddAttribute(1, "id", menuId);
+            builder.AddMultipleAttributes(2, WidgetHelpers.Without(HtmlAttributes, "class"));
+            builder.AddAttribute(3, "class", WidgetHelpers.Classes("e-control e-menu-wrapper e-lib", EnableRtl ? "e-rtl" : null, CssClass));
+            builder.OpenComponent<CascadingValue<SfMenu<TValue>>>(4);
+            builder.AddComponentParameter(5, "Value", this);
+            builder.AddComponentParameter(6, "IsFixed", true);
+            builder.AddComponentParameter(7, "ChildContent", ChildContent);
             builder.CloseComponent();
-            builder.AddContent(7, inner => RenderList(inner, Items, 0));
+            builder.AddContent(8, inner => RenderList(inner, Items, 0));
             builder.CloseElement();
         }
     }
