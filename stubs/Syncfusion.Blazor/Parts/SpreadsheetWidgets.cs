@@ -53,7 +53,13 @@ namespace Syncfusion.Blazor.Lists
         {
             if (Parent != null)
             {
+                // The list rendered its items before the template registered: render them again.
+                bool first = Parent.ItemTemplate == null && Template != null;
                 Parent.ItemTemplate = Template;
+                if (first)
+                {
+                    Parent.Refresh();
+                }
             }
         }
     }
@@ -108,6 +114,8 @@ namespace Syncfusion.Blazor.Lists
 
         [Parameter(CaptureUnmatchedValues = true)]
         public Dictionary<string, object> HtmlAttributes { get; set; }
+
+        internal void Refresh() => InvokeAsync(StateHasChanged);
 
         private string TextOf(TValue item) => item?.GetType().GetProperty(FieldText ?? "Text")?.GetValue(item)?.ToString() ?? item?.ToString();
 

@@ -334,15 +334,24 @@ namespace Syncfusion.XlsIO.Implementation
             XLRange.CopyTo(target.XLRange.FirstCell());
         }
 
-        /// <summary>The formula cells of the worksheet whose formula names this cell, or null.</summary>
+        /// <summary>The formula cells of the worksheet whose formula names this cell, alone or inside a range (B3, B1:B5), or null.</summary>
         public IRange[] GetDependents()
         {
-            string address = FirstCell.Address.ToStringRelative();
-            var pattern = new Regex(@"(?<![A-Z0-9_])\$?" + Regex.Escape(FirstCell.Address.ColumnLetter) + @"\$?" + FirstCell.Address.RowNumber.ToString(CultureInfo.InvariantCulture) + @"(?![0-9])", RegexOptions.IgnoreCase);
-            var dependents = WorksheetImpl.Sheet.CellsUsed(XLCellsUsedOptions.Contents, c => c.HasFormula && pattern.IsMatch(c.FormulaA1))
+            int row = FirstCell.Address.RowNumber, column = FirstCell.Address.ColumnNumber;
+            bool names(string formula) => References.Matches(formula).Any(m =>
+            {
+                int r1 = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), c1 = XLHelper.GetColumnNumberFromLetter(m.Groups[1].Value.ToUpperInvariant());
+                int r2 = m.Groups[4].Success ? int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) : r1;
+                int c2 = m.Groups[3].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups[3].Value.ToUpperInvariant()) : c1;
+                return row >= Math.Min(r1, r2) && row <= Math.Max(r1, r2) && column >= Math.Min(c1, c2) && column <= Math.Max(c1, c2);
+            });
+            var dependents = WorksheetImpl.Sheet.CellsUsed(XLCellsUsedOptions.Contents, c => c.HasFormula && names(c.FormulaA1))
                 .Select(c => (IRange)new RangeImpl(WorksheetImpl, c.AsRange())).ToArray();
             return dependents.Length == 0 ? null : dependents;
         }
+
+        /// <summary>A cell reference or a range of two in a formula: column and row, then the range's end.</summary>
+        private static readonly Regex References = new Regex(@"(?<![A-Z0-9_])\$?([A-Z]{1,3})\$?([0-9]+)(?::\$?([A-Z]{1,3})\$?([0-9]+))?(?![0-9A-Z_(])", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public void MoveTo(IRange destination)
         {
@@ -1000,6 +1009,8 @@ namespace Syncfusion.XlsIO.Implementation
             {
                 Names.Add(name, ((RangeImpl)namedRange).XLRange);
             }
+            // Formulas naming it compute again (as after each change of a name below).
+            book.Recalculate();
             return new NameImpl(book, name, sheet?.Name);
         }
 
@@ -1008,6 +1019,7 @@ namespace Syncfusion.XlsIO.Implementation
             if (Names.Contains(name))
             {
                 Names.Delete(name);
+                book.Recalculate();
             }
         }
 
@@ -1059,6 +1071,7 @@ namespace Syncfusion.XlsIO.Implementation
                 {
                     Defined.SetRefersTo(target);
                 }
+                book.Recalculate();
             }
         }
     }

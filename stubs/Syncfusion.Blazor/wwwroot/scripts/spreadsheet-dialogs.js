@@ -54,7 +54,21 @@
     };
     (function addIconStyles() {
         if (document.getElementById('e-spreadsheet-iconset-style')) { return; }
-        var rules = ['.e-spreadsheet .e-iconsetspan{float:left;width:14px;text-align:center;font-size:12px}'];
+        var rules = ['.e-spreadsheet .e-iconsetspan{float:left;width:14px;text-align:center;font-size:12px}',
+            // The in-cell list of a list validation: its arrow at the right edge of the active cell.
+            '.e-spreadsheet td.e-cell:has(.e-validation-list){position:relative;overflow:visible}',
+            '.e-spreadsheet .e-validation-list{position:absolute;right:-18px;top:0;bottom:0;display:flex;align-items:center;z-index:4}',
+            '.e-spreadsheet .e-cell-validation-dropdown{width:16px!important;height:100%;background:#f3f3f3;border:1px solid #c8c8c8;box-sizing:border-box}',
+            '.e-spreadsheet .e-cell-validation-dropdown .e-ddl-value{display:none}',
+            '.e-spreadsheet .e-cell-validation-dropdown .e-ddl-icon{padding:0!important;width:100%;text-align:center;font-size:11px}',
+            // The Name Manager's list: a name, its range, and its edit and delete buttons.
+            '.e-spreadsheet-name-manager-list .e-list-parent{list-style:none;margin:0;padding:0}',
+            '.e-spreadsheet-name-manager-list .e-named-range{display:flex;justify-content:space-between;align-items:center;padding:2px 4px;border-bottom:1px solid #eee}',
+            '.e-spreadsheet-name-manager-list .e-list-item-header{font-weight:600;margin-right:10px}',
+            '.e-spreadsheet-name-manager-list .e-list-content{color:#555}',
+            '.e-spreadsheet-name-manager-list .e-btn-icon{border:none;background:transparent;cursor:pointer;padding:0 4px}',
+            '.e-spreadsheet-name-manager-list .e-edit::before{content:"\u270E"}',
+            '.e-spreadsheet-name-manager-list .e-trash::before{content:"\u2715"}'];
         Object.keys(ICONS).forEach(function (set) {
             ICONS[set].forEach(function (icon, i) {
                 rules.push('.e-spreadsheet .e-' + set + '-' + (i + 1) + '::before{content:"' + icon[0] + '";color:' + icon[1] + '}');
