@@ -146,6 +146,11 @@ window.sfBlazor = window.sfBlazor || {};
         var wasOpen = editing(s);
         placeEditor(s, editor, td);
         editor.textContent = text != null ? text : td.textContent;
+        var input = formulaInput(s);
+        if (input) {
+            if (s.barText == null) { s.barText = input.value; }
+            input.value = editor.textContent;
+        }
         editor.focus();
         placeCaretAtEnd(editor);
         setTimeout(function () { placeCaretAtEnd(editor); }, 0);
@@ -171,6 +176,124 @@ window.sfBlazor = window.sfBlazor || {};
         s.dotnetRef.invokeMethodAsync('VirtualRefresh', {
             axis: 'Y', virtualStartIndex: newStart, virtualEndIndex: first + visible + 10, translateY: (newStart - 1) * 20
         }, Math.round(panel.scrollTop));
+    }
+
+    // Rows and columns of the sheet (from the options the component sends).
+    function sheetSize(s) {
+        var sheet = (s.options && s.options.currentSheet) || {};
+        return { rows: sheet.rowCount || 1000, cols: sheet.columnCount || 200 };
+    }
+
+    function clamp(value, max) { return Math.max(1, Math.min(max, value)); }
+
+    function rowHeight(s) {
+        var tr = s.element.querySelector('.e-content-table tbody tr[aria-rowindex]');
+        return (tr && tr.getBoundingClientRect().height) || 20;
+    }
+
+    // The far end of the selection from the active cell.
+    function selectionEnd(s) {
+        var ends = String(s.range || '').trim().split(' ').pop().split(':');
+        if (ends.length === 2 && parse(ends[0]) && parse(ends[1])) { return ends[0] === s.active ? ends[1] : ends[0]; }
+        return s.active || 'A1';
+    }
+
+    // Brings a cell into view; a cell outside the rendered rows is scrolled to (the component
+    // then renders its rows).
+    function reveal(s, target) {
+        var td = cell(s.element, target);
+        var panel = s.element.querySelector('.e-main-panel');
+        if (td && td.scrollIntoView) {
+            td.scrollIntoView({ block: 'nearest', inline: 'nearest' });
+        } else if (panel && parse(target)) {
+            panel.scrollTop = Math.max(0, (parse(target).row - 1) * rowHeight(s) - panel.clientHeight / 2);
+        }
+    }
+
+    // Moves the active cell (one cell selected) and tells the component as a key navigation.
+    function moveActive(s, next) {
+        s.active = next;
+        markSelection(s.dataId, next + ':' + next, next);
+        s.dotnetRef.invokeMethodAsync('SheetKeyDown', next, next + ':' + next, '', '');
+        reveal(s, next);
+    }
+
+    function formulaInput(s) { return s.element.querySelector('.e-formula-bar-panel textarea.e-formula-bar'); }
+
+    // The formula bar shows what is typed in the cell editor; when the edit ends it gets back the
+    // text the component last gave it, which the component then replaces with the new active
+    // cell's content (it only sends a change).
+    function attachFormulaBar(s) {
+        var input = formulaInput(s);
+        var editor = editorOf(s);
+        if (!input || !editor) { return; }
+        editor.addEventListener('input', function () {
+            if (s.barText == null) { s.barText = input.value; }
+            input.value = editor.innerText.replace(/\n$/, '');
+        });
+        // Typing in the formula bar edits the active cell: Enter (or leaving the bar) writes the
+        // text to the cell through the component's formula bar update, Escape puts it back.
+        var bar = null;
+        function end(commit) {
+            var b = bar;
+            bar = null;
+            if (!b || !b.started) { return Promise.resolve(); }
+            var text = input.value;
+            if (!commit) { input.value = b.original; }
+            var p = parse(b.cell);
+            var done = commit ? s.dotnetRef.invokeMethodAsync('UpdateCell', text) : Promise.resolve();
+            return done.then(function () { return s.dotnetRef.invokeMethodAsync('StartEdit', false, p.row - 1, p.col - 1, false); })
+                .then(function () { return s.dotnetRef.invokeMethodAsync('SheetKeyDown', s.active, s.range || s.active, '', ''); });
+        }
+        input.addEventListener('focus', function () {
+            if (editing(s)) { return; }
+            bar = { original: input.value, cell: s.active || 'A1', started: false };
+        });
+        input.addEventListener('input', function () {
+            if (editing(s)) {
+                // An open cell editor takes the text too and ends the edit as its own keys do.
+                editor.textContent = input.value;
+                return;
+            }
+            if (!bar || bar.started) { return; }
+            bar.started = true;
+            var p = parse(bar.cell);
+            s.dotnetRef.invokeMethodAsync('StartEdit', true, p.row - 1, p.col - 1, false).then(function (started) {
+                if (!started && bar) { input.value = bar.original; bar = null; }
+            });
+        });
+        input.addEventListener('keydown', function (e) {
+            if ((e.key === 'Enter' && !e.altKey) || e.key === 'Escape') {
+                e.preventDefault();
+                if (editing(s)) {
+                    editor.textContent = input.value;
+                    editor.dispatchEvent(new KeyboardEvent('keydown', { key: e.key, code: e.key, bubbles: true }));
+                    return;
+                }
+                end(e.key === 'Enter');
+                s.element.focus();
+            }
+        });
+        input.addEventListener('blur', function () { end(true); });
+    }
+
+    // The name box takes a cell or range address (C4, A1:B3): Enter selects it. Names of named
+    // ranges are chosen through the component's own name box handling.
+    function attachNameBox(s) {
+        var box = s.element.querySelector('.e-formula-bar-panel input.e-combobox');
+        if (!box) { return; }
+        box.addEventListener('keydown', function (e) {
+            if (e.key !== 'Enter') { return; }
+            var m = /^\$?([A-Z]{1,3})\$?(\d+)(?::\$?([A-Z]{1,3})\$?(\d+))?$/i.exec(box.value.trim());
+            if (!m) { return; }
+            var size = sheetSize(s);
+            var from = parse(m[1] + m[2]), to = m[3] ? parse(m[3] + m[4]) : from;
+            if (from.row > size.rows || to.row > size.rows || from.col > size.cols || to.col > size.cols) { return; }
+            var first = address(from.row, from.col), last = address(to.row, to.col);
+            selectCells(s, first, last);
+            reveal(s, first);
+            s.element.focus({ preventScroll: true });
+        });
     }
 
     function attachSheetEvents(s) {
@@ -218,16 +341,43 @@ window.sfBlazor = window.sfBlazor || {};
             if (tag === 'INPUT' || tag === 'TEXTAREA' || tag === 'SELECT' || (e.target.isContentEditable)) { return; }
             if (!e.target.closest('.e-sheet-panel') && e.target !== root) { return; }
             var p = parse(s.active || 'A1');
+            var size = sheetSize(s);
             var moves = { ArrowUp: [-1, 0], ArrowDown: [1, 0], ArrowLeft: [0, -1], ArrowRight: [0, 1], Enter: [1, 0], Tab: [0, 1] };
-            if (moves[e.key] && !e.ctrlKey && !e.metaKey && !e.altKey) {
+            var ctrl = e.ctrlKey || e.metaKey;
+            if (moves[e.key] && e.shiftKey && e.key.indexOf('Arrow') === 0 && !ctrl && !e.altKey) {
+                // Shift+arrow moves the far end of the selection; the active cell stays.
+                e.preventDefault();
+                var end = parse(selectionEnd(s)), m = moves[e.key];
+                var to = address(clamp(end.row + m[0], size.rows), clamp(end.col + m[1], size.cols));
+                selectCells(s, s.active, to);
+                reveal(s, to);
+            } else if (moves[e.key] && !ctrl && !e.altKey) {
                 e.preventDefault();
                 var d = moves[e.key];
-                var next = address(Math.max(1, p.row + (e.shiftKey && e.key === 'Enter' ? -1 : d[0])), Math.max(1, p.col + (e.shiftKey && e.key === 'Tab' ? -1 : d[1])));
-                s.active = next;
-                markSelection(s.dataId, next + ':' + next, next);
-                s.dotnetRef.invokeMethodAsync('SheetKeyDown', next, next + ':' + next, '', '');
-                var td = cell(root, next);
-                if (td && td.scrollIntoView) { td.scrollIntoView({ block: 'nearest', inline: 'nearest' }); }
+                moveActive(s, address(clamp(p.row + (e.shiftKey && e.key === 'Enter' ? -1 : d[0]), size.rows), clamp(p.col + (e.shiftKey && e.key === 'Tab' ? -1 : d[1]), size.cols)));
+            } else if (ctrl && !e.altKey && e.key.toLowerCase() === 'a') {
+                // The whole sheet (the component clears the used range of a select-all).
+                e.preventDefault();
+                selectCells(s, 'A1', address(size.rows, size.cols));
+            } else if (ctrl && (e.key === 'Home' || e.key === 'End')) {
+                // Ctrl+Home goes to A1, Ctrl+End to the last cell of the used range.
+                e.preventDefault();
+                var o = s.options || {};
+                moveActive(s, e.key === 'Home' ? 'A1' : address(Math.max(1, o.usedRangeLastRow || 1), Math.max(1, o.usedRangeLastColumn || 1)));
+            } else if ((e.key === 'PageDown' || e.key === 'PageUp') && !ctrl && !e.altKey) {
+                // A page of rows (those the panel shows) down or up, the panel scrolled with it.
+                e.preventDefault();
+                var panel = root.querySelector('.e-main-panel');
+                var rows = Math.max(1, Math.floor((panel ? panel.clientHeight : 400) / rowHeight(s)) - 1);
+                var step = e.key === 'PageDown' ? rows : -rows;
+                if (panel) { panel.scrollTop = Math.max(0, panel.scrollTop + step * rowHeight(s)); }
+                moveActive(s, address(clamp(p.row + step, size.rows), p.col));
+            } else if ((e.key === 'Delete' || e.key === 'Backspace') && !ctrl && !e.altKey) {
+                // Clears the contents of the selected cells (the component's clear, undoable).
+                e.preventDefault();
+                if (s.options && s.options.allowEditing === false) { return; }
+                s.clearing = true;
+                s.dotnetRef.invokeMethodAsync('ClearRangeSelection', s.range || s.active);
             } else if (e.key === 'F2') {
                 // The component opens the editor from a cell's double click (with its formula).
                 e.preventDefault();
@@ -247,6 +397,8 @@ window.sfBlazor = window.sfBlazor || {};
             instances[dataId] = state;
             addStyles();
             attachSheetEvents(state);
+            attachFormulaBar(state);
+            attachNameBox(state);
             dotnetRef.invokeMethodAsync('SetHeightAndWidth', sizeArgs(element));
             var input = element.querySelector('#e-spreadsheet-open');
             if (input) {
@@ -329,6 +481,10 @@ window.sfBlazor = window.sfBlazor || {};
         getEditedValue: function (dataId, editor) { return [editor ? editor.innerText.replace(/\n$/, '') : '']; },
         exitEditMode: function (dataId, editor) {
             if (editor) { editor.textContent = ''; editor.style.display = 'none'; }
+            var s = get(dataId);
+            var input = s && formulaInput(s);
+            if (input && s.barText != null && document.activeElement !== input) { input.value = s.barText; }
+            if (s) { s.barText = null; }
         },
         isFormulaNotComplete: function () { return false; },
         getFormulaPosition: function (dataId) {
@@ -356,7 +512,17 @@ window.sfBlazor = window.sfBlazor || {};
         },
         updateHiddenRows: noop,
         updateRowHeights: noop,
-        resizeActiveCellHeight: noop,
+        // After the content is refreshed by an action (a clear, a format): the new options, and
+        // the formula bar shows the active cell's content again after the selection was cleared.
+        resizeActiveCellHeight: function (dataId, rowHeights, range, options) {
+            var s = get(dataId);
+            if (!s) { return; }
+            if (options) { s.options = options; }
+            if (s.clearing) {
+                s.clearing = false;
+                s.dotnetRef.invokeMethodAsync('SheetKeyDown', s.active, s.range || s.active, '', '');
+            }
+        },
         preventResizeAction: noop,
         toggleFormulaBar: noop,
         storeUnlockedRanges: noop,
