@@ -290,6 +290,8 @@ window.sfBlazor = window.sfBlazor || {};
             var from = parse(m[1] + m[2]), to = m[3] ? parse(m[3] + m[4]) : from;
             if (from.row > size.rows || to.row > size.rows || from.col > size.cols || to.col > size.cols) { return; }
             var first = address(from.row, from.col), last = address(to.row, to.col);
+            // The box shows the active cell, as after any other selection.
+            box.value = first;
             selectCells(s, first, last);
             reveal(s, first);
             s.element.focus({ preventScroll: true });
@@ -423,7 +425,8 @@ window.sfBlazor = window.sfBlazor || {};
                     dotnetRef.invokeMethodAsync('KeyActionHandler', key, true);
                 }
                 var fontStyles = { b: 'Bold', i: 'Italic', u: 'Underline', 5: 'Strikethrough' };
-                if ((e.ctrlKey || e.metaKey) && fontStyles[key] && !editing(state)) {
+                var typing = e.target.tagName === 'INPUT' || e.target.tagName === 'TEXTAREA';
+                if ((e.ctrlKey || e.metaKey) && fontStyles[key] && !editing(state) && !typing) {
                     e.preventDefault();
                     dotnetRef.invokeMethodAsync('UpdateFontStyle', fontStyles[key]);
                 }
