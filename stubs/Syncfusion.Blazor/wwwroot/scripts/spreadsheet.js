@@ -198,6 +198,14 @@ window.sfBlazor = window.sfBlazor || {};
         return s.active || 'A1';
     }
 
+    // Whether a cell lies in the selected range (of more than one cell).
+    function inSelection(s, target) {
+        var ends = String(s.range || '').trim().split(' ').pop().split(':');
+        var a = parse(ends[0]), b = parse(ends[1] || ends[0]), p = parse(target);
+        if (!a || !b || !p || (a.row === b.row && a.col === b.col)) { return false; }
+        return p.row >= Math.min(a.row, b.row) && p.row <= Math.max(a.row, b.row) && p.col >= Math.min(a.col, b.col) && p.col <= Math.max(a.col, b.col);
+    }
+
     // Brings a cell into view; a cell outside the rendered rows is scrolled to (the component
     // then renders its rows).
     function reveal(s, target) {
@@ -447,9 +455,17 @@ window.sfBlazor = window.sfBlazor || {};
             var s = get(dataId);
             if (s && isEditEnd && activeCell) {
                 window.sfBlazor.Spreadsheet.exitEditMode(dataId, editorOf(s));
-                activeCell = s.pendingSelect || activeCell;
+                var clicked = s.pendingSelect;
+                activeCell = clicked || activeCell;
                 s.pendingSelect = null;
-                if (activeCell !== s.active) { selectCells(s, activeCell, activeCell); }
+                if (activeCell !== s.active && !clicked && inSelection(s, activeCell)) {
+                    // Enter/Tab inside a selected range move the active cell within it.
+                    s.active = activeCell;
+                    markSelection(dataId, s.range, activeCell);
+                    s.dotnetRef.invokeMethodAsync('SheetKeyDown', activeCell, s.range, '', '');
+                } else if (activeCell !== s.active) {
+                    selectCells(s, activeCell, activeCell);
+                }
             }
             if (typeof element === 'string') { element = null; }
             var target = element || (s && cell(s.element, activeCell)) || (s && s.element);
