@@ -6,7 +6,9 @@
  * editor, marks the selection, and forwards undo/redo keys to the component's JSInvokable handlers.
  * The vendor theme stylesheet is absent too, so the script adds the few layout rules the sheet needs
  * (header, row header and cell tables side by side in the sheet panel) and forwards cell clicks,
- * arrow keys and typing (start of an edit) to the component.
+ * the sheet's keys (arrows, Shift+arrows, Ctrl+A, Ctrl+Home/End, PageUp/PageDown, Delete) and
+ * typing (start of an edit) to the component; the formula bar follows the cell editor and edits
+ * the active cell, and the name box selects an address typed into it.
  */
 window.sfBlazor = window.sfBlazor || {};
 (function () {
