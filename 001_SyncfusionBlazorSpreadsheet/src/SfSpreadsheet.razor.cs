@@ -2499,7 +2499,8 @@ namespace Syncfusion.Blazor.Spreadsheet
             }
 
             // Rebuilds each XlsIO autofilter's conditions from the filter state stored on the
-            // sheet model, then asks the browser to apply the filters again.
+            // sheet model, then asks the browser to apply the filters again and shows the rows the
+            // worksheet's filters now hide.
             IWorksheet sheet = this.ExcelLibrary.GetActiveWorksheet();
 
             // Filter values are collected from the stored columns before any autofilter changes.
@@ -2594,6 +2595,10 @@ namespace Syncfusion.Blazor.Spreadsheet
                 if (sheet.AutoFilters.Count > 0)
                 {
                     await this.InvokeMethod(Constants.APPLYFILTER, this.DataId, sheet.AutoFilters.FilterRange?.AddressLocal, this.GetActiveSheet().FilteredColumns, filterValues).ConfigureAwait(false);
+                    // The worksheet filtered its rows again as its filters were set above: the
+                    // sheet takes its hidden rows from it and redraws.
+                    await this.FilterModule.UpdateHiddenRowsFromFilterAsync().ConfigureAwait(false);
+                    this.EventAggregator.Notify("ContentStateChange", null);
                 }
             }
 
