@@ -16,6 +16,7 @@
         '.e-spreadsheet td.e-cell .e-filter-btn .e-filter-icon.e-filtered::before{content:"\\25BC";font-size:8px;color:#217346}',
         '.e-excelfilter .e-ftrchk{display:flex;align-items:center;gap:4px;padding:1px 4px;cursor:pointer;white-space:nowrap}',
         '.e-excelfilter .e-ftrchk.e-chkfocus{outline:1px dotted #217346}',
+        '.e-spreadsheet .e-excelfilter input.e-selectall{display:inline-block!important}',
         '.e-excelfilter .e-checkboxlist{max-height:180px;overflow:auto;border:1px solid #e0e0e0;margin-top:4px}',
         '.e-excelfilter .e-searchcontainer{padding-top:4px}',
         '.e-excelfilter .e-searchinput{width:100%;box-sizing:border-box}',
@@ -66,11 +67,8 @@
     }
 
     function attach(s) {
-        // A press on a filter button must not also select its cell (the component opens the popup
-        // from the button's click).
-        s.element.addEventListener('mousedown', function (e) {
-            if (e.target.closest && e.target.closest('td.e-cell .e-filter-btn')) { e.stopPropagation(); }
-        }, true);
+        // A press on a filter button selects its header cell (the popup's sort sorts by the active
+        // cell's column); the component opens the popup from the button's click.
         // Ctrl+F and Ctrl+H open the Find and Replace dialog (not while a cell is edited).
         s.element.addEventListener('keydown', function (e) {
             var key = e.key.toLowerCase();
