@@ -87,6 +87,21 @@
         return result;
     };
 
+    // An edit ends (Enter, Tab, a click elsewhere): the component takes the formula bar's text as
+    // a sheet mouse press brings it, which also gives the ribbon items back that editing turned
+    // off (Sort & Filter among them).
+    var focus = Spreadsheet.focus;
+    Spreadsheet.focus = function (dataId, element, activeCell, sheet, isArrowKey, isEditEnd) {
+        var result = focus.apply(this, arguments);
+        var s = standIn.get(dataId);
+        var bar = s && isEditEnd && s.element.querySelector('.e-formula-bar');
+        var p = activeCell && standIn.parse(String(activeCell).split(':')[0]);
+        if (bar && p && bar.value) {
+            s.dotnetRef.invokeMethodAsync('MouseDownHandler', 'Content', null, null, false, p.row - 1, bar.value);
+        }
+        return result;
+    };
+
     // The filter popup of a column is about to open: its position (below the column's filter button)
     // goes to the component, which then shows the popup.
     Spreadsheet.filterPopupRender = function (dataId, dialogId, uid) {
