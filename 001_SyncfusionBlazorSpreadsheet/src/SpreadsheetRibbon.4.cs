@@ -108,7 +108,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             // earlier state until they are set below.
             DisableAllRibbonButtons();
             // Allow editing operations if cell is unlocked and overlay is not active
-            if (_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(_parent.GetActiveSheet().SelectedRange) && !_parent.ImageController.IsOverlayActive)
+            if (_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(_parent.GetActiveSheet().SelectedRange, false) && !_parent.ImageController.IsOverlayActive)
             {
                 // Paste, insert function and clear come back only when both conditions hold, so an
                 // active image overlay keeps them off even when the selection would allow edits.
@@ -126,7 +126,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                 // rejected by the check. Count is 1 and the negated check is true, so the link
                 // button is disabled. When InsertHyperlinks is off, the button keeps the disabled
                 // state set by DisableAllRibbonButtons.
-                if (unlockedRanges.Count > 0 && !_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(_parent.GetActiveSheet().SelectedRange))
+                if (unlockedRanges.Count > 0 && !_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(_parent.GetActiveSheet().SelectedRange, false))
                 {
                     SetItemEnabled("linkbutton", false);
                 }
@@ -140,7 +140,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             if (CurrentProtectionSettings.Sort || CurrentProtectionSettings.Filter)
             {
                 // Sort and Filter
-                if (unlockedRanges.Count > 0 && !_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(_parent.GetActiveSheet().SelectedRange))
+                if (unlockedRanges.Count > 0 && !_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(_parent.GetActiveSheet().SelectedRange, false))
                 {
                     SetItemEnabled("Sortbutton", false);
                 }

@@ -966,7 +966,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                     var r = SpreadsheetUtils.RearrangingSelectedRange(rng);
                     // One range that allows the operation, together with the InsertHyperlinks
                     // permission, is enough to enable the button.
-                    if (_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(r) && CurrentProtectionSettings.InsertHyperlinks)
+                    if (_parent.ProtectionController.IsOperationAllowedOnProtectedsheet(r, false) && CurrentProtectionSettings.InsertHyperlinks)
                     {
                         canInsert = true;
                         break;

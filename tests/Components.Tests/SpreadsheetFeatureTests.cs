@@ -154,4 +154,21 @@ public class SpreadsheetFeatureTests : BunitContext
         await Type(spreadsheet, "A2", "99");
         Assert.Equal("99", sheet.Range["A2"].DisplayText);
     }
+
+    [Fact]
+    public async Task A_protected_workbook_keeps_its_sheets_until_unprotected_with_its_password()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+
+        Assert.True(await spreadsheet.InvokeAsync(() => s.ProtectionController.ApplyWorkbookProtection("book")));
+        await spreadsheet.InvokeAsync(() => s.InsertSheetAsync());
+        Assert.Equal(2, s.WorkBook.Worksheets.Count);
+
+        Assert.False(await spreadsheet.InvokeAsync(() => s.ProtectionController.RemoveWorkbookProtection("wrong")));
+        Assert.True(s.WorkBook.IsCellProtection);
+        Assert.True(await spreadsheet.InvokeAsync(() => s.ProtectionController.RemoveWorkbookProtection("book")));
+        await spreadsheet.InvokeAsync(() => s.InsertSheetAsync());
+        Assert.Equal(3, s.WorkBook.Worksheets.Count);
+    }
 }

@@ -107,10 +107,18 @@ namespace Syncfusion.XlsIO.Implementation
             isWindowProtection = isProtectWindow;
             isCellProtection = isProtectContent;
             var protection = Book.Protect(string.IsNullOrEmpty(password) ? null : password);
+            protectionPassword = password;
         }
+
+        // ClosedXML lifts a workbook's protection with any password; the one given here is checked.
+        private string protectionPassword;
 
         public void Unprotect(string password)
         {
+            if (!string.IsNullOrEmpty(protectionPassword) && !string.IsNullOrEmpty(password) && password != protectionPassword)
+            {
+                throw new ArgumentException("Invalid password");
+            }
             Book.Unprotect(string.IsNullOrEmpty(password) ? null : password);
             isWindowProtection = false;
             isCellProtection = false;

@@ -80,6 +80,28 @@
         document.head.appendChild(style);
     })();
 
+    // On a protected sheet a locked cell (data-editable="false") opens no editor: typing in it
+    // goes to the component as the double click it answers with the protection alert.
+    var initialize = S.initialize;
+    S.initialize = function (dataId, element) {
+        var result = initialize.apply(this, arguments);
+        var s = SI.get(dataId);
+        if (s && element) {
+            element.addEventListener('keydown', function (e) {
+                if (SI.editing(s) || e.key.length !== 1 || e.ctrlKey || e.metaKey || e.altKey) { return; }
+                var tag = e.target.tagName;
+                if (tag === 'INPUT' || tag === 'TEXTAREA' || e.target.isContentEditable) { return; }
+                var td = SI.cell(element, s.active);
+                if (td && td.getAttribute('data-editable') === 'false') {
+                    e.preventDefault();
+                    e.stopPropagation();
+                    td.dispatchEvent(new MouseEvent('dblclick', { bubbles: true }));
+                }
+            }, true);
+        }
+        return result;
+    };
+
     S.openWindow = function (url, target) { window.open(url, target || '_blank', 'noopener'); };
 
     // The unlocked ranges of the protected active sheet ("A1:B3" addresses).
