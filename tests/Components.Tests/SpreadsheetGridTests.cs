@@ -38,7 +38,7 @@ public class SpreadsheetGridTests : BunitContext
         return stream.ToArray();
     }
 
-    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
+    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 12).Add(s => s.ColumnCount, 6));
 
     private static JsonElement Info(string range) => JsonSerializer.SerializeToElement(new { range });
 

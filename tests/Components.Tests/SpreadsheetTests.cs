@@ -35,7 +35,7 @@ public class SpreadsheetTests : BunitContext
     [Fact]
     public void Opening_a_workbook_shows_its_values_computed_formulas_and_styles()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
+        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
 
         var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
         Assert.Equal("Prices", sheet.Name);
@@ -48,7 +48,7 @@ public class SpreadsheetTests : BunitContext
     [Fact]
     public async Task Editing_a_cell_recalculates_its_dependents_and_saving_keeps_the_edit()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
+        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
 
         await spreadsheet.InvokeAsync(() => spreadsheet.Instance.UpdateCellAsync("Prices!A2", 14));
         Assert.Equal("20", spreadsheet.Instance.WorkBook.Worksheets[0].Range["A4"].DisplayText);
@@ -62,7 +62,7 @@ public class SpreadsheetTests : BunitContext
     [Fact]
     public async Task A_formula_that_refers_to_its_own_cell_does_not_break_editing_or_rendering()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
+        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
         var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
         sheet.Range["B3"].Formula = "=B3*2";
 
