@@ -71,7 +71,6 @@ public class SpreadsheetFeatureTests : BunitContext
         await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "10", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
         await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.Top10Items, PrimaryValue = "1", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.YellowFillWithDarkYellowText }));
         await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.AboveAverage, Range = "A2:A4", Format = new CellFormat { FontWeight = FontWeight.Bold } }));
-        spreadsheet.Render();
 
         Assert.Equal(3, sheet.Range["A3"].ConditionalFormats.Count);
         Assert.DoesNotContain("background", StyleOf("A2"));
@@ -80,11 +79,9 @@ public class SpreadsheetFeatureTests : BunitContext
         Assert.Contains("bold", StyleOf("A4"));
 
         await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!A2", 50));
-        spreadsheet.Render();
         Assert.Contains("#FFEB9C", StyleOf("A2"));
 
         await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync("A2:A4"));
-        spreadsheet.Render();
         Assert.Equal(0, sheet.Range["A3"].ConditionalFormats.Count);
         Assert.DoesNotContain("background", StyleOf("A3"));
     }

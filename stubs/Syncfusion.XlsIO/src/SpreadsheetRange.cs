@@ -64,8 +64,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public IRange[] Columns => Enumerable.Range(Column, LastColumn - Column + 1).Select(c => this[Row, c, LastRow, c]).ToArray();
 
-        public IConditionalFormats ConditionalFormats => new RangeConditionalFormats(WorksheetImpl.conditionalFormats, AddressLocal,
-            formatAddress => formatAddress.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Any(area => XLRange.Intersects(XLRange.Worksheet.Range(area))));
+        public IConditionalFormats ConditionalFormats => new RangeConditionalFormats(WorksheetImpl.conditionalFormats, AddressLocal, Row, Column, LastRow, LastColumn);
 
         public IDataValidation DataValidation
         {

@@ -722,6 +722,21 @@ namespace Syncfusion.XlsIO.Implementation.Collections
 
         public string Address { get; internal set; }
 
+        /// <summary>The cell blocks of Address ("B2:B5 D2" gives two), 1-based.</summary>
+        internal List<(int Row, int Column, int LastRow, int LastColumn)> Areas => areas ??= Address.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries)
+            .Select(area => area.Substring(area.IndexOf('!') + 1).Replace("$", string.Empty, StringComparison.Ordinal).Split(':'))
+            .Select(ends => (First: XLAddressOf(ends[0]), Last: XLAddressOf(ends[ends.Length - 1])))
+            .Select(e => (Math.Min(e.First.Row, e.Last.Row), Math.Min(e.First.Column, e.Last.Column), Math.Max(e.First.Row, e.Last.Row), Math.Max(e.First.Column, e.Last.Column)))
+            .ToList();
+
+        private List<(int Row, int Column, int LastRow, int LastColumn)> areas;
+
+        private static (int Row, int Column) XLAddressOf(string cell)
+        {
+            int letters = cell.TakeWhile(char.IsLetter).Count();
+            return (int.Parse(cell.AsSpan(letters), NumberStyles.Integer, CultureInfo.InvariantCulture), XLHelper.GetColumnNumberFromLetter(cell.Substring(0, letters)));
+        }
+
         public int Count => Items.Count;
 
         public IConditionalFormat this[int index] => Items[index];
@@ -774,21 +789,23 @@ namespace Syncfusion.XlsIO.Implementation.Collections
     {
         private readonly WorksheetConditionalFormats formats;
         private readonly string address;
-        private readonly Func<string, bool> meets;
+        private readonly int row, column, lastRow, lastColumn;
 
-        internal RangeConditionalFormats(WorksheetConditionalFormats formats, string address, Func<string, bool> meets)
+        internal RangeConditionalFormats(WorksheetConditionalFormats formats, string address, int row, int column, int lastRow, int lastColumn)
         {
             this.formats = formats;
             this.address = address;
-            this.meets = meets;
+            (this.row, this.column, this.lastRow, this.lastColumn) = (row, column, lastRow, lastColumn);
         }
 
+        private bool Meets(ConditionalFormats format) => format.Areas.Any(a => a.Row <= lastRow && a.LastRow >= row && a.Column <= lastColumn && a.LastColumn >= column);
+
         private List<ConditionalFormats> Met =>
-            formats.Items.Where(f => f.Count > 0 && meets(f.Address))
+            formats.Items.Where(f => f.Count > 0 && Meets(f))
                 .OrderBy(f => string.Equals(f.Address, address, StringComparison.OrdinalIgnoreCase)).ToList();
 
         private List<(ConditionalFormats Owner, ConditionalFormatImpl Rule)> Rules =>
-            Met.SelectMany(f => f.Items.Select(rule => (f, rule))).ToList();
+            formats.Items.Count == 0 ? new List<(ConditionalFormats, ConditionalFormatImpl)>() : Met.SelectMany(f => f.Items.Select(rule => (f, rule))).ToList();
 
         public int Count => Rules.Count;
 
