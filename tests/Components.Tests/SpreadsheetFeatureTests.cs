@@ -34,7 +34,7 @@ public class SpreadsheetFeatureTests : BunitContext
         return stream.ToArray();
     }
 
-    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()));
+    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
 
     [Fact]
     public async Task A_link_is_stored_in_the_cell_and_a_sheet_link_jumps_to_its_cell()
