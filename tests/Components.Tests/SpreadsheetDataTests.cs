@@ -78,8 +78,8 @@ public class SpreadsheetDataTests : BunitContext
         // The script focuses the popup's search box once it shows (focusExcelInput).
         spreadsheet.Find(".e-excelfilter .e-searchinput").Focus();
         spreadsheet.WaitForAssertion(() => Assert.Contains("Books", spreadsheet.Find(".e-excelfilter .e-checkboxlist").TextContent));
-        spreadsheet.FindAll(".e-excelfilter .e-ftrchk").Single(row => row.TextContent.Trim() == "Books").Click();
-        spreadsheet.FindAll(".e-excelfilter button").Single(b => b.TextContent.Contains("Ok", StringComparison.OrdinalIgnoreCase)).Click();
+        await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(".e-excelfilter .e-ftrchk").Single(row => row.TextContent.Trim() == "Books").Click());
+        await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(".e-excelfilter button").Single(b => b.TextContent.Contains("Ok", StringComparison.OrdinalIgnoreCase)).Click());
         spreadsheet.WaitForAssertion(() => Assert.Equal("3", HiddenRows(s)));
 
         // Inks becomes Books: Reapply hides it too; Clear shows every row again.
@@ -105,14 +105,14 @@ public class SpreadsheetDataTests : BunitContext
         spreadsheet.Find(".e-find-dlg input[id^='replace-input']").Input("z");
         var button = (string text) => spreadsheet.FindAll(".e-find-dlg button").First(b => b.TextContent.Trim().StartsWith(text, StringComparison.Ordinal));
 
-        button("Find Next").Click();
+        await spreadsheet.InvokeAsync(() => button("Find Next").Click());
         spreadsheet.WaitForAssertion(() => Assert.Equal("A2", s.GetActiveSheet().ActiveCell));
-        button("Find Next").Click();
+        await spreadsheet.InvokeAsync(() => button("Find Next").Click());
         spreadsheet.WaitForAssertion(() => Assert.Equal("A3", s.GetActiveSheet().ActiveCell));
 
-        button("Replace").Click();
+        await spreadsheet.InvokeAsync(() => button("Replace").Click());
         spreadsheet.WaitForAssertion(() => Assert.Equal("Pens,Bookz,Folders,Inks", Column(s, 'A')));
-        button("Replace All").Click();
+        await spreadsheet.InvokeAsync(() => button("Replace All").Click());
         spreadsheet.WaitForAssertion(() => Assert.Equal("Penz,Bookz,Folderz,Inkz", Column(s, 'A')));
     }
 

@@ -48,12 +48,13 @@ public class SpreadsheetRibbonFormattingTests : BunitContext
 
     /// <summary>
     /// Clicks the first element of the selector (with the text, when given) once the renders queued
-    /// before it are done, and waits until the click is handled.
+    /// before it are done, finding and clicking it on the dispatcher so no render comes between,
+    /// and waits until the click is handled.
     /// </summary>
     private static async Task Click(IRenderedComponent<SfSpreadsheet> spreadsheet, string selector, string text = null)
     {
         await spreadsheet.InvokeAsync(() => { });
-        await spreadsheet.FindAll(selector).First(e => text == null || e.TextContent.Trim() == text).ClickAsync(new MouseEventArgs());
+        await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(selector).First(e => text == null || e.TextContent.Trim() == text).ClickAsync(new MouseEventArgs()));
     }
 
     [Fact]
