@@ -76,7 +76,7 @@ public class SpreadsheetDataTests : BunitContext
         await spreadsheet.InvokeAsync(() => s.FilterModule.FilterIconClickedAsync(column));
         await spreadsheet.InvokeAsync(() => js.GetFilterIconPosition("10", "20"));
         // The script focuses the popup's search box once it shows (focusExcelInput).
-        spreadsheet.Find(".e-excelfilter .e-searchinput").Focus();
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-excelfilter .e-searchinput").Focus());
         spreadsheet.WaitForAssertion(() => Assert.Contains("Books", spreadsheet.Find(".e-excelfilter .e-checkboxlist").TextContent));
         await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(".e-excelfilter .e-ftrchk").Single(row => row.TextContent.Trim() == "Books").Click());
         await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(".e-excelfilter button").Single(b => b.TextContent.Contains("Ok", StringComparison.OrdinalIgnoreCase)).Click());
@@ -101,8 +101,8 @@ public class SpreadsheetDataTests : BunitContext
         var spreadsheet = Open();
         var s = spreadsheet.Instance;
         await spreadsheet.InvokeAsync(() => s._jsAdaptor.FindAndReplaceDialogOpen());
-        spreadsheet.Find(".e-find-dlg input[id^='find-input']").Input("s");
-        spreadsheet.Find(".e-find-dlg input[id^='replace-input']").Input("z");
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-find-dlg input[id^='find-input']").Input("s"));
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-find-dlg input[id^='replace-input']").Input("z"));
         var button = (string text) => spreadsheet.FindAll(".e-find-dlg button").First(b => b.TextContent.Trim().StartsWith(text, StringComparison.Ordinal));
 
         await spreadsheet.InvokeAsync(() => button("Find Next").Click());
