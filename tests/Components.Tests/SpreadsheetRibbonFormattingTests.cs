@@ -127,6 +127,10 @@ public class SpreadsheetRibbonFormattingTests : BunitContext
         Assert.True(cell.CellStyle.Font.Strikethrough);
         Assert.Equal("Arial", cell.CellStyle.Font.FontName);
         Assert.True(Cell(spreadsheet, "E5").IsMerged);
+        // The ribbon shows the active cell's state.
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance._jsAdaptor.UpdateSelectedRange("E5:F6", "CellSelected", 0));
+        spreadsheet.WaitForAssertion(() => Assert.Contains("e-active", spreadsheet.Find("#strikethroughbutton").ClassName));
+        spreadsheet.WaitForAssertion(() => Assert.Contains("Arial", spreadsheet.Find("#fontFamilybutton").TextContent));
     }
 
     [Fact]
