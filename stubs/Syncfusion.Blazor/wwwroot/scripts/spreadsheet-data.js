@@ -24,14 +24,6 @@
         '.e-excelfilter .e-contextmenu-wrapper{position:static!important;box-shadow:none!important;border:none!important;border-bottom:1px solid #e0e0e0!important}'
     ].join('\n');
 
-    function addStyles() {
-        if (document.getElementById('e-spreadsheet-data-style')) { return; }
-        var style = document.createElement('style');
-        style.id = 'e-spreadsheet-data-style';
-        style.textContent = CSS;
-        document.head.appendChild(style);
-    }
-
     // The open filter popup: its spreadsheet and dialog id.
     var openPopup = null;
 
@@ -83,7 +75,7 @@
     Spreadsheet.initialize = function (dataId, element) {
         var result = initialize.apply(this, arguments);
         var s = standIn.get(dataId);
-        if (s && element) { addStyles(); attach(s); }
+        if (s && element) { standIn.addStyles('e-spreadsheet-data-style', CSS); attach(s); }
         return result;
     };
 

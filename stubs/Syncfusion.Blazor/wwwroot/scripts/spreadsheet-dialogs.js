@@ -74,10 +74,7 @@
                 rules.push('.e-spreadsheet .e-' + set + '-' + (i + 1) + '::before{content:"' + icon[0] + '";color:' + icon[1] + '}');
             });
         });
-        var style = document.createElement('style');
-        style.id = 'e-spreadsheet-iconset-style';
-        style.textContent = rules.join('\n');
-        document.head.appendChild(style);
+        SI.addStyles('e-spreadsheet-iconset-style', rules.join('\n'));
     })();
 
     // On a protected sheet a locked cell (data-editable="false") opens no editor: typing in it

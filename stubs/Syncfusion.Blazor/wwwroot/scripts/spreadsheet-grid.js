@@ -30,14 +30,6 @@
         '.e-spreadsheet .formula-suggestions-container .e-list-item .e-formula-description{display:block;font-size:11px;color:#666;white-space:normal}'
     ].join('\n');
 
-    function addStyles() {
-        if (document.getElementById('e-spreadsheet-grid-style')) { return; }
-        var style = document.createElement('style');
-        style.id = 'e-spreadsheet-grid-style';
-        style.textContent = CSS;
-        document.head.appendChild(style);
-    }
-
     // "B2:C4" (the last of several ranges; a sheet prefix is dropped) -> {r0, c0, r1, c1}
     function bounds(range) {
         var ends = String(range || '').trim().split(' ').pop().split('!').pop().split(':');
@@ -438,7 +430,7 @@
 
     function attach(s) {
         var root = s.element;
-        addStyles();
+        SI.addStyles('e-spreadsheet-grid-style', CSS);
         s.onMark = function () { queueRefresh(s); };
         root.addEventListener('scroll', function () { queueRefresh(s); }, true);
         // After a re-render (virtual scrolling reuses cell elements for other rows) the selection

@@ -31,14 +31,6 @@
     var CURSORS = { nw: 'nwse-resize', se: 'nwse-resize', ne: 'nesw-resize', sw: 'nesw-resize', n: 'ns-resize', s: 'ns-resize', e: 'ew-resize', w: 'ew-resize' };
     var HANDLE_AT = { nw: [0, 0], n: [50, 0], ne: [100, 0], e: [100, 50], se: [100, 100], s: [50, 100], sw: [0, 100], w: [0, 50] };
 
-    function addStyles() {
-        if (document.getElementById('e-spreadsheet-overlay-style')) { return; }
-        var style = document.createElement('style');
-        style.id = 'e-spreadsheet-overlay-style';
-        style.textContent = CSS;
-        document.head.appendChild(style);
-    }
-
     function content(s) { return s.element.querySelector('.e-sheet-content'); }
 
     function find(s, id) {
@@ -299,7 +291,7 @@
         if (!s) { return null; }
         if (!s.overlay) {
             s.overlay = { selected: null, clip: null, charts: {}, pictureCount: 0 };
-            addStyles();
+            X.addStyles('e-spreadsheet-overlay-style', CSS);
             bind(s);
         }
         return s;

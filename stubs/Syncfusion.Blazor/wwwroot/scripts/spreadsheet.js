@@ -46,11 +46,12 @@ window.sfBlazor = window.sfBlazor || {};
         '.e-spreadsheet .e-sheet-tab-panel{display:flex;align-items:center;border-top:1px solid #d0d0d0}'
     ].join('\n');
 
-    function addStyles() {
-        if (document.getElementById('e-spreadsheet-standin-style')) { return; }
+    // Adds a style element with the rules once, under its id (the script's pieces add theirs too).
+    function addStyles(id, rules) {
+        if (document.getElementById(id)) { return; }
         var style = document.createElement('style');
-        style.id = 'e-spreadsheet-standin-style';
-        style.textContent = CSS;
+        style.id = id;
+        style.textContent = rules;
         document.head.appendChild(style);
     }
 
@@ -407,7 +408,7 @@ window.sfBlazor = window.sfBlazor || {};
             if (!element) { return; }
             var state = { element: element, dotnetRef: dotnetRef, options: options, files: {}, dataId: dataId, active: 'A1' };
             instances[dataId] = state;
-            addStyles();
+            addStyles('e-spreadsheet-standin-style', CSS);
             attachSheetEvents(state);
             attachFormulaBar(state);
             attachNameBox(state);
@@ -596,7 +597,7 @@ window.sfBlazor = window.sfBlazor || {};
     // State and helpers the script's other pieces share.
     window.sfBlazor.SpreadsheetStandIn = {
         get: get, cell: cell, parse: parse, address: address, markSelection: markSelection, selectCells: selectCells,
-        editing: editing, editorOf: editorOf, openEditor: openEditor
+        editing: editing, editorOf: editorOf, openEditor: openEditor, addStyles: addStyles
     };
 })();
 
