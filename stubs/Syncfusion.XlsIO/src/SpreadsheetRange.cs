@@ -337,20 +337,12 @@ namespace Syncfusion.XlsIO.Implementation
         public IRange[] GetDependents()
         {
             int row = FirstCell.Address.RowNumber, column = FirstCell.Address.ColumnNumber;
-            bool names(string formula) => References.Matches(formula).Any(m =>
-            {
-                int r1 = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture), c1 = XLHelper.GetColumnNumberFromLetter(m.Groups[1].Value.ToUpperInvariant());
-                int r2 = m.Groups[4].Success ? int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture) : r1;
-                int c2 = m.Groups[3].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups[3].Value.ToUpperInvariant()) : c1;
-                return row >= Math.Min(r1, r2) && row <= Math.Max(r1, r2) && column >= Math.Min(c1, c2) && column <= Math.Max(c1, c2);
-            });
+            bool names(string formula) => WorkbookImpl.FormulaReferences(formula).Any(r =>
+                row >= r.Row1 && row <= r.Row2 && column >= r.Column1 && column <= r.Column2);
             var dependents = WorksheetImpl.Sheet.CellsUsed(XLCellsUsedOptions.Contents, c => c.HasFormula && names(c.FormulaA1))
                 .Select(c => (IRange)new RangeImpl(WorksheetImpl, c.AsRange())).ToArray();
             return dependents.Length == 0 ? null : dependents;
         }
-
-        /// <summary>A cell reference or a range of two in a formula: column and row, then the range's end.</summary>
-        private static readonly Regex References = new Regex(@"(?<![A-Z0-9_])\$?([A-Z]{1,3})\$?([0-9]+)(?::\$?([A-Z]{1,3})\$?([0-9]+))?(?![0-9A-Z_(])", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         public void MoveTo(IRange destination)
         {

@@ -243,6 +243,23 @@ namespace Syncfusion.XlsIO.Implementation
         private static readonly System.Text.RegularExpressions.Regex Reference = new System.Text.RegularExpressions.Regex(
             @"(?<![\w.$])(?:(?:'((?:[^']|'')+)'|([A-Za-z_][\w.]*))!)?\$?([A-Za-z]{1,3})\$?(\d+)(?::\$?([A-Za-z]{1,3})\$?(\d+))?(?![\w(!])");
 
+        /// <summary>
+        /// The cell references and ranges a formula names, text in quotes left out: the sheet name
+        /// when one is given (else null), then the first and last row and column in order.
+        /// </summary>
+        internal static IEnumerable<(string Sheet, int Row1, int Column1, int Row2, int Column2)> FormulaReferences(string formula)
+        {
+            formula = System.Text.RegularExpressions.Regex.Replace(formula, "\"(?:[^\"]|\"\")*\"", "\"\"");
+            foreach (System.Text.RegularExpressions.Match m in Reference.Matches(formula))
+            {
+                string sheetName = m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'", StringComparison.Ordinal) : m.Groups[2].Success ? m.Groups[2].Value : null;
+                int row1 = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture), column1 = XLHelper.GetColumnNumberFromLetter(m.Groups[3].Value.ToUpperInvariant());
+                int row2 = m.Groups[6].Success ? int.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture) : row1;
+                int column2 = m.Groups[5].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups[5].Value.ToUpperInvariant()) : column1;
+                yield return (sheetName, Math.Min(row1, row2), Math.Min(column1, column2), Math.Max(row1, row2), Math.Max(column1, column2));
+            }
+        }
+
         /// <summary>The formula cells that depend on themselves through the cell references of formulas.</summary>
         private List<IXLCell> CircularCells()
         {
@@ -252,20 +269,13 @@ namespace Syncfusion.XlsIO.Implementation
             foreach (IXLCell cell in formulas)
             {
                 var targets = new List<IXLCell>();
-                string formula = System.Text.RegularExpressions.Regex.Replace(cell.FormulaA1, "\"(?:[^\"]|\"\")*\"", "\"\"");
-                foreach (System.Text.RegularExpressions.Match m in Reference.Matches(formula))
+                foreach (var (sheetName, row1, column1, row2, column2) in FormulaReferences(cell.FormulaA1))
                 {
-                    string sheetName = m.Groups[1].Success ? m.Groups[1].Value.Replace("''", "'", StringComparison.Ordinal) : m.Groups[2].Success ? m.Groups[2].Value : null;
                     IXLWorksheet sheet = cell.Worksheet;
                     if (sheetName != null && !Book.Worksheets.TryGetWorksheet(sheetName, out sheet))
                     {
                         continue;
                     }
-                    int row1 = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture), column1 = XLHelper.GetColumnNumberFromLetter(m.Groups[3].Value);
-                    int row2 = m.Groups[6].Success ? int.Parse(m.Groups[6].Value, CultureInfo.InvariantCulture) : row1;
-                    int column2 = m.Groups[5].Success ? XLHelper.GetColumnNumberFromLetter(m.Groups[5].Value) : column1;
-                    (row1, row2) = (Math.Min(row1, row2), Math.Max(row1, row2));
-                    (column1, column2) = (Math.Min(column1, column2), Math.Max(column1, column2));
                     if ((long)(row2 - row1 + 1) * (column2 - column1 + 1) <= formulas.Count)
                     {
                         for (int row = row1; row <= row2; row++)
