@@ -85,7 +85,6 @@ public class ConnectionAndPositionTests : IClassFixture<TestBackend>, IDisposabl
         cut.WaitForAssertion(() => Assert.Contains(cut.FindAll("button"), b => b.TextContent.Trim() == "Disconnect"), TimeSpan.FromSeconds(10));
         Assert.Equal("COM100", configService.Load().Port);
         var combo = cut.FindComponent<SfMultiColumnComboBox<string, Connection_Control.PortInfo>>();
-        Assert.True(combo.Instance.AllowFiltering);
         var listWhileConnected = combo.Instance.DataSource;
 
         ClickButton(cut, "Disconnect");

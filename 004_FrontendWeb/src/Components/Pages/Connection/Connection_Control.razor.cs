@@ -197,7 +197,6 @@ namespace Frontend.Web.Components.Pages.Connection
 			builder.AddComponentParameter(14, "TextField", "Port");
 			builder.AddComponentParameter(15, "Placeholder", "Port");
 			builder.AddComponentParameter(16, "Disabled", portDisabled);
-			builder.AddComponentParameter(16, "AllowFiltering", true);
 			// The select event's arguments are ignored; any pick in the list enables the Connect
 			// button.
 			builder.AddComponentParameter(17, "OnValueSelect", EventCallback.Factory.Create<ValueSelectEventArgs<PortInfo>>(this, () => OnPortValueSelectHandler(true)));
