@@ -513,16 +513,6 @@ namespace Syncfusion.Blazor.CircularGauge
             }
         }
 
-        /// <summary>Moves a pointer to a value and redraws.</summary>
-        public Task SetPointerValueAsync(int axisIndex, int pointerIndex, double value)
-        {
-            if (axisIndex >= 0 && axisIndex < Axes.Count && pointerIndex >= 0 && pointerIndex < Axes[axisIndex].Pointers.Count)
-            {
-                Axes[axisIndex].Pointers[pointerIndex].Value = value;
-            }
-            return InvokeAsync(StateHasChanged);
-        }
-
         /// <summary>Redraws the gauge.</summary>
         public Task RefreshAsync() => InvokeAsync(StateHasChanged);
 

@@ -62,12 +62,6 @@ namespace Syncfusion.Blazor.Data
             return this;
         }
 
-        public Query RequiresCount()
-        {
-            Queries.IsCountRequired = true;
-            return this;
-        }
-
         public Query Clone()
         {
             return new Query

@@ -64,9 +64,6 @@ namespace Syncfusion.Blazor.Grids
         public bool AllowGrouping { get; set; }
 
         [Parameter]
-        public bool EnableHover { get; set; } = true;
-
-        [Parameter]
         public GridLine GridLines { get; set; } = GridLine.Default;
 
         [Parameter]
@@ -202,21 +199,12 @@ namespace Syncfusion.Blazor.Grids
             return InvokeAsync(StateHasChanged);
         }
 
-        public Task ClearSelectionAsync()
-        {
-            SelectedRowIndex = -1;
-            return InvokeAsync(StateHasChanged);
-        }
-
         /// <summary>Redraws the grid from its data source.</summary>
         public Task Refresh()
         {
             dataBoundPending = true;
             return InvokeAsync(StateHasChanged);
         }
-
-        /// <summary>Moves to page <paramref name="page"/> (1-based).</summary>
-        public Task GoToPageAsync(int page) => ChangePage(page);
 
         private async Task SelectAsync(int index, MouseEventArgs mouse)
         {

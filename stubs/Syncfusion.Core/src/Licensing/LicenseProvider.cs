@@ -6,7 +6,6 @@ namespace Syncfusion.Licensing
     public enum Platform
     {
         Blazor,
-        FileFormats,
     }
 
     public static class SyncfusionLicenseProvider
@@ -20,8 +19,5 @@ namespace Syncfusion.Licensing
             message = UnlicensedMessage;
             return false;
         }
-
-        /// <summary>Always false: this stand-in holds no key and validates none.</summary>
-        public static bool ValidateLicense(Platform platform) => ValidateLicense(platform, out _);
     }
 }
