@@ -19,7 +19,7 @@ var builder = WebApplication.CreateBuilder(args);
 builder.WebHost.UseStaticWebAssets();
 
 // The application's own settings file; the data folder named there also takes the log files.
-var configService = new ConfigService(builder.Configuration["ConfigFile"] is { Length: > 0 } configFile ? configFile : ConfigService.DefaultFilePath);
+var configService = new ConfigService(ConfigService.DefaultFilePath);
 GlobalDiagnosticsContext.Set("OutputFolder", configService.Load().OutputFolder);
 GlobalsShared.DataRootFolder = configService.Load().OutputFolder;
 builder.Logging.ClearProviders();
