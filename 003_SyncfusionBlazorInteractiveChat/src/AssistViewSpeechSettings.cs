@@ -1,10 +1,10 @@
 /*
  * Declares the speech settings children. AssistViewSpeechToText and InlineAIAssistSpeechToText
- * switch on the dictation button of the assist view and of the inline assistant, carry the
- * recognition options and the events the components relay, and keep the last listening state
- * and transcript the components report back. AssistViewTextToSpeech carries the voice options of
- * the read-aloud response action. Each registers with its cascaded component on first
- * initialization.
+ * (one base, SpeechToTextSettings, told apart by their parent) switch on the dictation button of
+ * the assist view and of the inline assistant, carry the recognition options and the events the
+ * components relay, and keep the last listening state and transcript the components report back.
+ * AssistViewTextToSpeech carries the voice options of the read-aloud response action. Each
+ * registers with its cascaded component on first initialization.
  */
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
@@ -13,15 +13,15 @@ using Syncfusion.Blazor.Inputs;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// Speech-to-text settings of the assist view's footer.
+    /// Speech-to-text settings of a footer, shared by the assist view's and the inline assistant's.
     /// </summary>
-    public class AssistViewSpeechToText : SfOwningComponentBase
+    public abstract class SpeechToTextSettings<TParent> : SfOwningComponentBase where TParent : class
     {
         /// <summary>
-        /// Gets or sets the cascaded SfAIAssistView parent component.
+        /// Gets or sets the cascaded parent component.
         /// </summary>
         [CascadingParameter]
-        internal SfAIAssistView? Parent { get; set; }
+        internal TParent? Parent { get; set; }
 
         /// <summary>
         /// Gets or sets whether the footer shows the dictation button.
@@ -48,14 +48,14 @@ namespace Syncfusion.Blazor.InteractiveChat
         public string CssClass { get; set; } = string.Empty;
 
         /// <summary>
-        /// Gets or sets the listening state; the assist view updates it as recognition starts and
+        /// Gets or sets the listening state; the parent updates it as recognition starts and
         /// stops.
         /// </summary>
         [Parameter]
         public SpeechToTextState ListeningState { get; set; }
 
         /// <summary>
-        /// Gets the last transcript piece the assist view received.
+        /// Gets the last transcript piece the parent received.
         /// </summary>
         public string Transcript { get; private set; } = string.Empty;
 
@@ -70,15 +70,6 @@ namespace Syncfusion.Blazor.InteractiveChat
 
         [Parameter]
         public EventCallback<TranscriptChangeEventArgs> TranscriptChanged { get; set; }
-
-        /// <summary>
-        /// Registers the settings with the parent.
-        /// </summary>
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            Parent?.UpdateSpeechToTextSettings(this);
-        }
 
         internal void UpdateListeningState(SpeechToTextState state)
         {
@@ -101,6 +92,21 @@ namespace Syncfusion.Blazor.InteractiveChat
             {
                 Parent = null;
             }
+        }
+    }
+
+    /// <summary>
+    /// Speech-to-text settings of the assist view's footer.
+    /// </summary>
+    public class AssistViewSpeechToText : SpeechToTextSettings<SfAIAssistView>
+    {
+        /// <summary>
+        /// Registers the settings with the parent.
+        /// </summary>
+        protected override async Task OnInitializedAsync()
+        {
+            await base.OnInitializedAsync();
+            Parent?.UpdateSpeechToTextSettings(this);
         }
     }
 
@@ -160,46 +166,8 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// <summary>
     /// Speech-to-text settings of the inline assistant's footer.
     /// </summary>
-    public class InlineAIAssistSpeechToText : SfOwningComponentBase
+    public class InlineAIAssistSpeechToText : SpeechToTextSettings<SfInlineAIAssist>
     {
-        /// <summary>
-        /// Gets or sets the cascaded SfInlineAIAssist parent component.
-        /// </summary>
-        [CascadingParameter]
-        internal SfInlineAIAssist? Parent { get; set; }
-
-        [Parameter]
-        public bool Enable { get; set; }
-
-        [Parameter]
-        public string Language { get; set; } = string.Empty;
-
-        [Parameter]
-        public bool AllowInterimResults { get; set; } = true;
-
-        [Parameter]
-        public string CssClass { get; set; } = string.Empty;
-
-        [Parameter]
-        public SpeechToTextState ListeningState { get; set; }
-
-        /// <summary>
-        /// Gets the last transcript piece the inline assistant received.
-        /// </summary>
-        public string Transcript { get; private set; } = string.Empty;
-
-        [Parameter]
-        public EventCallback<SpeechRecognitionStartedEventArgs> RecognitionStart { get; set; }
-
-        [Parameter]
-        public EventCallback<SpeechRecognitionStoppedEventArgs> RecognitionStop { get; set; }
-
-        [Parameter]
-        public EventCallback<SpeechRecognitionErrorEventArgs> RecognitionError { get; set; }
-
-        [Parameter]
-        public EventCallback<TranscriptChangeEventArgs> TranscriptChanged { get; set; }
-
         /// <summary>
         /// Registers the settings with the parent.
         /// </summary>
@@ -207,29 +175,6 @@ namespace Syncfusion.Blazor.InteractiveChat
         {
             await base.OnInitializedAsync();
             Parent?.UpdateSpeechToTextSettings(this);
-        }
-
-        internal void UpdateListeningState(SpeechToTextState state)
-        {
-            ListeningState = state;
-        }
-
-        internal void UpdateTranscript(string transcript)
-        {
-            Transcript = transcript;
-        }
-
-        /// <summary>
-        /// Clears the parent reference after base disposal.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                Parent = null;
-            }
         }
     }
 }
