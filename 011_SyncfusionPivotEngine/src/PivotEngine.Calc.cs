@@ -1,6 +1,7 @@
 /*
  * Builds the engine's inputs for calculated fields and for the raw data source. Calculated field
- * settings are copied into the calculatedFields lookup. OnCalcOperation then registers a new or
+ * settings are copied into the calculatedFields lookup, each field is added to Fields and its
+ * formula's Type(Field) tokens to calculatedFormulas. OnCalcOperation then registers a new or
  * edited calculated field, rescales the header counts and rebuilds the engine.
  * GetCalculatedFieldValue substitutes aggregated numbers into a field's formula text and evaluates
  * it. UpdateCalcExpressionInfo creates or drops the cached regexes used on formula text.
@@ -42,6 +43,19 @@ namespace Syncfusion.Pivot.Engine
                     HierarchyUniqueName = this.DataSourceSettings.CalculatedFieldSettings[index].HierarchyUniqueName,
                     ActualFormula = this.DataSourceSettings.CalculatedFieldSettings[index].Formula
                 });
+
+                // The field joins Fields, so the field list gives it an entry at its own position.
+                // Each Type(Field) token over a known field, quotes included, is recorded with its
+                // aggregate type and the field's position: "Sum(Amount)"/"Sum(Units)" gives Sum
+                // over Amount and Sum over Units, and each token is later replaced by its number.
+                string name = this.DataSourceSettings.CalculatedFieldSettings[index].Name;
+                if (!this.Fields.Contains(name))
+                {
+                    this.Fields.Add(name);
+                }
+                this.calculatedFormulas[name] = Regex.Matches(this.DataSourceSettings.CalculatedFieldSettings[index].Formula, "\"?(\\w+)\\(([^()\"]+)\\)\"?")
+                    .Where(match => this.Fields.Contains(match.Groups[2].Value))
+                    .Select(match => new CalculatedFormulas { Formula = match.Value, Type = match.Groups[1].Value, Index = this.Fields.IndexOf(match.Groups[2].Value) }).ToList();
             }
         }
 

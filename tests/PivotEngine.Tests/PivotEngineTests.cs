@@ -15,6 +15,8 @@ public class Sale
     public int Year { get; set; }
 
     public double Amount { get; set; }
+
+    public int Units { get; set; }
 }
 
 /// <summary>
@@ -25,11 +27,11 @@ public class PivotEngineTests
 {
     private static List<Sale> Sales() => new List<Sale>
     {
-        new Sale { Country = "France", Product = "Bike", Year = 2023, Amount = 100 },
-        new Sale { Country = "France", Product = "Car", Year = 2024, Amount = 50 },
-        new Sale { Country = "Germany", Product = "Bike", Year = 2023, Amount = 30 },
-        new Sale { Country = "Germany", Product = "Car", Year = 2023, Amount = 20 },
-        new Sale { Country = "Germany", Product = "Car", Year = 2024, Amount = 5 },
+        new Sale { Country = "France", Product = "Bike", Year = 2023, Amount = 100, Units = 4 },
+        new Sale { Country = "France", Product = "Car", Year = 2024, Amount = 50, Units = 1 },
+        new Sale { Country = "Germany", Product = "Bike", Year = 2023, Amount = 30, Units = 3 },
+        new Sale { Country = "Germany", Product = "Car", Year = 2023, Amount = 20, Units = 2 },
+        new Sale { Country = "Germany", Product = "Car", Year = 2024, Amount = 5, Units = 1 },
     };
 
     private static DataOptions Report(SummaryTypes type = SummaryTypes.Sum) => new DataOptions
@@ -71,6 +73,21 @@ public class PivotEngineTests
             "Germany: 50, 5, 55",
             "Grand Total: 150, 55, 205",
         }, Rows(engine));
+    }
+
+    [Fact]
+    public async Task CalculatedField_ComputesItsFormulaOverEachCellsValues()
+    {
+        var options = Report();
+        options.Rows.RemoveAt(1);
+        options.Values[0] = new FieldOptions { Name = "PerUnit" };
+        options.CalculatedFieldSettings.Add(new CalculatedFieldSettings { Name = "PerUnit", Formula = "\"Sum(Amount)\"/\"Sum(Units)\"" });
+        options.FormatSettings.Add(new FormatSettings { Name = "PerUnit", Format = "N2" });
+
+        var engine = await Render(options);
+
+        // Amount over Units: France 100/4, 50/1, 150/5; Germany 50/5, 5/1, 55/6; all 150/9, 55/2, 205/11.
+        Assert.Equal(new[] { "France: 25.00, 50.00, 30.00", "Germany: 10.00, 5.00, 9.17", "Grand Total: 16.67, 27.50, 18.64" }, Rows(engine).Skip(1));
     }
 
     [Theory]
@@ -194,6 +211,7 @@ public class PivotEngineTests
     public async Task ExportAsPivot_WritesTheDataSheetAndAPivotTable()
     {
         var options = Report();
+        options.Values.Add(new FieldOptions { Name = "Units", Type = SummaryTypes.Max });
         var engine = await Render(options);
         var properties = new EngineProperties { Data = engine.Data, FieldList = engine.FieldList, Locale = engine.Locale };
         var request = new FetchData { DataSourceSettings = options, InternalProperties = new CustomProperties { GridSettings = new GridSettings() } };
@@ -204,8 +222,8 @@ public class PivotEngineTests
         Assert.Equal(new[] { "PivotTable", "PivotData" }, book.Worksheets.Select(sheet => sheet.Name));
         var pivot = book.Worksheet("PivotTable").PivotTables.Single();
         Assert.Equal(new[] { "Country", "Product" }, pivot.RowLabels.Select(field => field.SourceName));
-        Assert.Equal("Year", pivot.ColumnLabels.Single().SourceName);
-        Assert.Equal(XLPivotSummary.Sum, pivot.Values.Single().SummaryFormula);
+        Assert.Equal(new[] { "Year", XLConstants.PivotTable.ValuesSentinalLabel }, pivot.ColumnLabels.Select(field => field.SourceName));
+        Assert.Equal(new[] { XLPivotSummary.Sum, XLPivotSummary.Maximum }, pivot.Values.Select(value => value.SummaryFormula));
         Assert.Equal(100, book.Worksheet("PivotData").Cell(2, 4).GetDouble());
     }
 }

@@ -6,7 +6,9 @@
 // tooltips. What ClosedXML cannot write stays a plain record and is not saved: calculated fields,
 // caption/value/date filters, field drag options, the field-list flag, auto-format, a data field
 // over a column that is also a row, column or page field, and the pivot charts (a chart keeps its
-// settings but no chart is drawn).
+// settings but no chart is drawn). ClosedXML lays out no pivot values: the spreadsheet program
+// fills the table when it opens the file (the cache refreshes on load), so the pivot table's
+// sheet holds no cells, and a CSV saved from it is empty.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -190,6 +192,12 @@ namespace Syncfusion.XlsIO.Implementation.PivotTables
                     added.SetSort(field.SortType == PivotFieldSortType.Ascending ? XLPivotSortType.Ascending : XLPivotSortType.Descending);
                 }
             }
+            if (dataFields.Count > 1)
+            {
+                // With more than one data field, the values header goes on the rows or the columns;
+                // it is placed before the values, since ClosedXML puts it on the columns itself at the second value.
+                (ShowDataFieldInRow ? built.RowLabels : built.ColumnLabels).Add(XLConstants.PivotTable.ValuesSentinalLabel);
+            }
             foreach (var dataField in dataFields)
             {
                 if (axisOrder.Contains(dataField.Field) && dataField.Field.Axis != PivotAxisTypes.None)
@@ -203,11 +211,6 @@ namespace Syncfusion.XlsIO.Implementation.PivotTables
                 {
                     value.NumberFormat.SetFormat(format);
                 }
-            }
-            if (dataFields.Count > 1)
-            {
-                // With more than one data field, the values header goes on the rows or the columns.
-                (ShowDataFieldInRow ? built.RowLabels : built.ColumnLabels).Add(XLConstants.PivotTable.ValuesSentinalLabel);
             }
         }
 
