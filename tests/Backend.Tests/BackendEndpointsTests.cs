@@ -5,6 +5,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Shared.Code;
 using Shared.Dtos;
 using Shared.Enums;
 using Shared.Models;
@@ -42,10 +43,9 @@ public class BackendEndpointsTests : IClassFixture<BackendFactory>
     [Fact]
     public async Task General_VersionAndReset()
     {
-        Assert.False(string.IsNullOrEmpty(await client.GetFromJsonAsync<string>("general/version")));
+        Assert.Equal(BusinessLogicLayer.Version.BusinessLogicLayerVersion, await client.GetFromJsonAsync<string>("general/version"));
         string clientId = await ConnectEmulatorAsync();
-        var reset = await client.GetAsync($"general/resetsoftware/{clientId}");
-        Assert.Equal(HttpStatusCode.OK, reset.StatusCode);
+        Assert.True(await client.GetFromJsonAsync<bool>($"general/resetsoftware/{clientId}"));
     }
 
     [Fact]
@@ -91,10 +91,13 @@ public class BackendEndpointsTests : IClassFixture<BackendFactory>
     public async Task AutoCalibration_StepAndParameters()
     {
         string clientId = await ConnectEmulatorAsync();
-        var step = await client.GetFromJsonAsync<AutoCalibrationDto>($"autocalibration/finejitter/{clientId}");
-        Assert.NotNull(step);
-        var offsets = await client.GetFromJsonAsync<List<ParameterDto>>($"autocalibration/offsetparameterslist/{clientId}");
-        Assert.NotEmpty(offsets!);
+        Assert.Equal(new AutoCalibrationDto(true, ""), await client.GetFromJsonAsync<AutoCalibrationDto>($"autocalibration/finejitter/{clientId}"));
+        // The emulated encoder's offsets before calibration, then after it.
+        foreach (var expected in new[] { EmulationGeneratedData.ReadOffsetsBeforeCalibration(), EmulationGeneratedData.ReadOffsetsAfterCalibration() })
+        {
+            var offsets = await client.GetFromJsonAsync<List<ParameterDto>>($"autocalibration/offsetparameterslist/{clientId}");
+            Assert.Equal(expected.Select(p => new ParameterDto(p.Name!, p.Value)), offsets!);
+        }
     }
 
     [Fact]
@@ -110,11 +113,11 @@ public class BackendEndpointsTests : IClassFixture<BackendFactory>
     }
 
     [Fact]
-    public async Task Filters_BuiltInAndFromFile()
+    public async Task Filters_AdditionalFiltersComeFromTheFile()
     {
         var filters = await client.GetFromJsonAsync<FiltersDto>("filters/getall");
-        Assert.Contains(filters!.BuiltIn, f => f.Id == "default");
-        Assert.NotEmpty(filters.Additional);
+        string file = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "AdditionalFilters.json"));
+        Assert.Equal(JsonSerializer.Deserialize<FilterDto[]>(file, JsonSerializerOptions.Web), filters!.Additional);
     }
 
     [Fact]

@@ -165,14 +165,28 @@ public class ConnectionAndPositionTests : IClassFixture<TestBackend>, IDisposabl
     [Fact]
     public async Task SignalAmplitude_AFailedReadIsLogged_AndTheCardKeepsRunning()
     {
-        var handler = new FailingHandler();
-        AddServices(() => new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1:5100/") });
-        var cut = ctx.Render<Position_SignalAmplitude>(p => p.Add(c => c.ClientID, "c1"));
+        AddServices(() => new HttpClient(new FailingHandler()) { BaseAddress = new Uri("http://127.0.0.1:5100/") });
+        string clientId = Guid.NewGuid().ToString("N");
+        var log = new StringWriter();
+        var console = Console.Out;
+        Console.SetOut(TextWriter.Synchronized(log));
+        try
+        {
+            var cut = ctx.Render<Position_SignalAmplitude>(p => p.Add(c => c.ClientID, clientId));
+            var events = ctx.Services.GetRequiredService<EventNotification>();
 
-        await cut.InvokeAsync(() => ctx.Services.GetRequiredService<EventNotification>().NotifyOn_GetSignalAmplitude("c1"));
-
-        cut.WaitForAssertion(() => Assert.Contains(handler.Paths, p => p.StartsWith("/position/signalamplitude/c1")), TimeSpan.FromSeconds(10));
-        Assert.Contains("Signal", cut.Markup);
+            // A read the back end answers with 500 is logged, and the next trigger reads again.
+            string line = $"{clientId}: GetSignalAmplitude error: Response status code does not indicate success: 500";
+            for (int reads = 1; reads <= 2; reads++)
+            {
+                await cut.InvokeAsync(() => events.NotifyOn_GetSignalAmplitude(clientId));
+                cut.WaitForAssertion(() => Assert.Equal(reads, log.ToString().Split(line).Length - 1), TimeSpan.FromSeconds(10));
+            }
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
     }
 
     public void Dispose()
@@ -184,13 +198,8 @@ public class ConnectionAndPositionTests : IClassFixture<TestBackend>, IDisposabl
     /// <summary>A back end that answers 500 to everything, as it does while operational mode starts.</summary>
     private sealed class FailingHandler : HttpMessageHandler
     {
-        public List<string> Paths { get; } = new();
-
-        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            lock (Paths) Paths.Add(request.RequestUri!.AbsolutePath);
-            return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
-        }
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+            Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
     }
 
     /// <summary>Passes every request on to the back end and keeps its path.</summary>

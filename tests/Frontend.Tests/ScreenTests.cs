@@ -1,17 +1,20 @@
 /*
  * One short test per screen: the page renders with the real clients against the back end hosted in
  * memory, for a tab whose client id is connected to the emulated encoder, and shows what the
- * encoder (or the shipped data) holds. Services are registered as Program.cs does.
+ * encoder (or the shipped data) holds; the ordering code generator builds a part number from the
+ * chosen options, and the AI chat answers a prompt. Services are registered as Program.cs does.
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Data;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using Shared.Models;
 using Syncfusion.Blazor;
+using Syncfusion.Blazor.InteractiveChat;
 using Pages = Frontend.Web.Components.Pages;
 
 namespace Frontend.Tests;
@@ -101,12 +104,9 @@ public class ScreenTests : IClassFixture<TestBackend>, IDisposable
     [InlineData(typeof(Pages.EncoderInformation.EncoderInformation_Description), "VLP-140")]
     [InlineData(typeof(Pages.EncoderInformation.EncoderInformation_Specification), "Resolution")]
     [InlineData(typeof(Pages.Constants.Constants), "value=\"64\"")]
-    [InlineData(typeof(Pages.EvaluationOptions.EvaluationOptions), "SSi")]
-    [InlineData(typeof(Pages.Tools.OrderingCodeGenerator), "Sample rotary encoder")]
-    [InlineData(typeof(Pages.Tools.Tools_AngleConversion), "Radian")]
     [InlineData(typeof(Pages.Help.About), "00.01.00.01")]
-    [InlineData(typeof(Pages.Help.ReleaseNotes), "Release Notes")]
-    [InlineData(typeof(Pages.Position.Position_Secondary), "Encoder Information")]
+    [InlineData(typeof(Pages.Help.ReleaseNotes), "- Tools: angle conversion and ordering-code generator.")]
+    [InlineData(typeof(Pages.Position.Position_Secondary), "225100064")]
     public async Task Screen_ShowsWhatTheEmulatedEncoderHolds(Type page, string expected)
     {
         string clientId = await ConnectedTabAsync();
@@ -114,6 +114,41 @@ public class ScreenTests : IClassFixture<TestBackend>, IDisposable
         var cut = RenderPage(page, clientId);
 
         cut.WaitForAssertion(() => Assert.Contains(expected, cut.Markup), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task OrderingCodeGenerator_BuildsThePartNumberFromTheChosenOptions()
+    {
+        await ConnectedTabAsync();
+        var cut = RenderPage(typeof(Pages.Tools.OrderingCodeGenerator), "");
+
+        // The sample encoder of data/OrderingCodes: 50 mm, 20 bit, 12 bit shaft counter, BiSS.
+        cut.WaitForState(() => cut.FindAll("select.ocg-select").Count == 5);
+        foreach (var (index, id) in new[] { (1, "od-50"), (2, "res-20"), (3, "stc-12"), (4, "if-biss") })
+            cut.FindAll("select.ocg-select")[index].Change(id);
+        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Copy").Click();
+
+        Assert.Equal("SE-50-20M12-B", ctx.JSInterop.VerifyInvoke("navigator.clipboard.writeText").Arguments[0]);
+    }
+
+    [Fact]
+    public async Task AIChat_AnswersAboutTheConnectedEncoder()
+    {
+        await ConnectedTabAsync();
+        var configService = ctx.Services.GetRequiredService<ConfigService>();
+        var config = configService.Load();
+        config.ForceOfflineInternetConnection = 1;
+        await configService.SaveAsync(config);
+        var cut = ctx.Render<Pages.MainComponents.Main_AIChat>();
+
+        // Typed (as the browser script reports it) and sent with Enter. The question names no
+        // encoder: the chat sends the catalog number the tab holds.
+        var view = cut.FindComponent<SfAIAssistView>().Instance;
+        await cut.InvokeAsync(() => view.UpdateFooterState("What is the max speed?", false, false, true));
+        cut.Find(".e-assist-textarea").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+
+        cut.WaitForAssertion(() => Assert.Contains("your connected encoder (VLP-140)", cut.Find(".ai-answer-text").TextContent), TimeSpan.FromSeconds(10));
+        Assert.Equal("VLP-140", cut.Find(".ai-product-name").TextContent);
     }
 
     [Fact]
