@@ -1,6 +1,7 @@
 /*
- * Declares the items of the assist view's toolbars. AssistViewToolbarItem is a header toolbar
- * item; PromptToolbarItem and ResponseToolbarItem derive from it and go to the prompt and response
+ * Declares the items of the assist view's toolbars. ChatToolbarItemBase holds what they share
+ * with the inline assistant's InlineToolbarItem. AssistViewToolbarItem is a header toolbar item;
+ * PromptToolbarItem and ResponseToolbarItem derive from it and go to the prompt and response
  * toolbars; AssistViewFooterToolbarItem adds an alignment and HTML attributes for the footer. Each
  * registers once, on first initialization, with the cascaded SfAIAssistView. The assist view
  * also makes items with new() and fills them through the Update methods: from a tooltip and an
@@ -15,15 +16,16 @@ using Syncfusion.Blazor.Navigations;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// One toolbar item of the assist view.
+    /// What a toolbar item of the assist view and of the inline assistant share: its options,
+    /// registration with the cascaded parent, and filling it as a built-in button or as a copy.
     /// </summary>
-    public class AssistViewToolbarItem : SfOwningComponentBase
+    public abstract class ChatToolbarItemBase<TParent> : SfOwningComponentBase where TParent : class
     {
         /// <summary>
-        /// Gets or sets the cascaded SfAIAssistView the item registers with.
+        /// Gets or sets the cascaded parent the item registers with.
         /// </summary>
         [CascadingParameter]
-        internal SfAIAssistView? BaseParent { get; set; }
+        internal TParent? BaseParent { get; set; }
 
         /// <summary>
         /// Gets or sets the text of the item.
@@ -80,7 +82,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         public RenderFragment? Template { get; set; }
 
         /// <summary>
-        /// Registers the item once; without a cascaded SfAIAssistView nothing happens.
+        /// Registers the item once; without a cascaded parent nothing happens.
         /// </summary>
         protected override async Task OnInitializedAsync()
         {
@@ -91,26 +93,23 @@ namespace Syncfusion.Blazor.InteractiveChat
             }
         }
 
-        /// <summary>
-        /// Adds the item to the header toolbar items; derived items go to their own toolbars.
-        /// </summary>
-        internal virtual Task RegisterWithParent(SfAIAssistView parent) => parent.UpdateAssistToolbarItemViewTemplate(this);
+        internal abstract Task RegisterWithParent(TParent parent);
 
         /// <summary>
-        /// Sets the tooltip and icon of a built-in button; an empty tooltip lets the view show its
+        /// Sets the tooltip and icon of a built-in button; an empty tooltip lets the parent show its
         /// default text.
         /// </summary>
-        internal void UpdateAssistViewToolbar(string tooltip, string iconCss)
+        protected void UpdateButton(string tooltip, string iconCss)
         {
             Tooltip = tooltip;
             IconCss = iconCss;
         }
 
         /// <summary>
-        /// Copies a clicked toolbar item, or else another item of the assist view, into this item.
-        /// A non-null iconCss replaces the copied icon.
+        /// Copies a clicked toolbar item, or else another item, into this item. A non-null iconCss
+        /// replaces the copied icon.
         /// </summary>
-        internal void UpdateAssistViewToolbar(ToolbarItem item, AssistViewToolbarItem source = null, string iconCss = null)
+        protected void CopyFrom(ToolbarItem item, ChatToolbarItemBase<TParent> source, string iconCss)
         {
             if (item != null)
             {
@@ -146,7 +145,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// <summary>
         /// Sets either the visibility (isVisibility true) or the disabled state (false) to value.
         /// </summary>
-        internal void UpdateAssistViewToolbarVisiblity(bool isVisibility, bool value)
+        protected void UpdateVisibility(bool isVisibility, bool value)
         {
             if (isVisibility)
             {
@@ -170,6 +169,23 @@ namespace Syncfusion.Blazor.InteractiveChat
                 BaseParent = null;
             }
         }
+    }
+
+    /// <summary>
+    /// One toolbar item of the assist view.
+    /// </summary>
+    public class AssistViewToolbarItem : ChatToolbarItemBase<SfAIAssistView>
+    {
+        /// <summary>
+        /// Adds the item to the header toolbar items; derived items go to their own toolbars.
+        /// </summary>
+        internal override Task RegisterWithParent(SfAIAssistView parent) => parent.UpdateAssistToolbarItemViewTemplate(this);
+
+        internal void UpdateAssistViewToolbar(string tooltip, string iconCss) => UpdateButton(tooltip, iconCss);
+
+        internal void UpdateAssistViewToolbar(ToolbarItem item, AssistViewToolbarItem source = null, string iconCss = null) => CopyFrom(item, source, iconCss);
+
+        internal void UpdateAssistViewToolbarVisiblity(bool isVisibility, bool value) => UpdateVisibility(isVisibility, value);
     }
 
     /// <summary>

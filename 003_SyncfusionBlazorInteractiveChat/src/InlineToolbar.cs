@@ -85,143 +85,41 @@ namespace Syncfusion.Blazor.InteractiveChat
     }
 
     /// <summary>
-    /// One item of the inline assistant's footer toolbar.
+    /// One item of the inline assistant's footer toolbar; the built-in send and dictation buttons are
+    /// recognised by its icon class.
     /// </summary>
-    public class InlineToolbarItem : SfOwningComponentBase
+    public class InlineToolbarItem : ChatToolbarItemBase<SfInlineAIAssist>
     {
-        /// <summary>
-        /// Gets or sets the cascaded SfInlineAIAssist the item registers with.
-        /// </summary>
-        [CascadingParameter]
-        internal SfInlineAIAssist? BaseParent { get; set; }
-
-        [Parameter]
-        public string Text { get; set; } = string.Empty;
-
-        /// <summary>
-        /// Gets or sets the icon class of the item; the built-in send and dictation buttons are
-        /// recognised by it.
-        /// </summary>
-        [Parameter]
-        public string IconCss { get; set; } = string.Empty;
-
-        [Parameter]
-        public ItemType Type { get; set; }
-
         [Parameter]
         public ItemAlign Align { get; set; } = ItemAlign.Right;
 
         [Parameter]
-        public bool Visible { get; set; } = true;
-
-        [Parameter]
-        public bool Disabled { get; set; }
-
-        [Parameter]
-        public string Tooltip { get; set; } = string.Empty;
-
-        [Parameter]
-        public int TabIndex { get; set; } = -1;
-
-        [Parameter]
-        public string CssClass { get; set; } = string.Empty;
-
-        [Parameter]
         public Dictionary<string, object> HtmlAttributes { get; set; }
 
-        [Parameter]
-        public RenderFragment? Template { get; set; }
+        internal override Task RegisterWithParent(SfInlineAIAssist parent) => parent.UpdateFooterToolbarItems(this);
+
+        internal void UpdateFooterToolbar(string tooltip, string iconCss) => UpdateButton(tooltip, iconCss);
 
         /// <summary>
-        /// Registers the item once; without a cascaded SfInlineAIAssist nothing happens.
-        /// </summary>
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            if (BaseParent != null)
-            {
-                await BaseParent.UpdateFooterToolbarItems(this);
-            }
-        }
-
-        /// <summary>
-        /// Sets the tooltip and icon of a built-in button; an empty tooltip lets the assistant show
-        /// its default text.
-        /// </summary>
-        internal void UpdateFooterToolbar(string tooltip, string iconCss)
-        {
-            Tooltip = tooltip;
-            IconCss = iconCss;
-        }
-
-        /// <summary>
-        /// Copies a clicked toolbar item, or else another item, into this item. A non-null iconCss
-        /// replaces the copied icon.
+        /// Copies a clicked toolbar item, or else another item, into this item, with its alignment
+        /// and HTML attributes. A non-null iconCss replaces the copied icon.
         /// </summary>
         internal void UpdateFooterToolbar(ToolbarItem item, InlineToolbarItem source = null, string iconCss = null)
         {
+            CopyFrom(item, source, iconCss);
             if (item != null)
             {
-                Text = item.Text;
-                IconCss = item.PrefixIcon;
-                Type = item.Type;
                 Align = item.Align;
-                Visible = item.Visible;
-                Disabled = item.Disabled;
-                Tooltip = item.TooltipText;
-                TabIndex = item.TabIndex;
-                CssClass = item.CssClass;
                 HtmlAttributes = item.HtmlAttributes;
-                Template = item.Template;
             }
             else if (source != null)
             {
-                Text = source.Text;
-                IconCss = source.IconCss;
-                Type = source.Type;
                 Align = source.Align;
-                Visible = source.Visible;
-                Disabled = source.Disabled;
-                Tooltip = source.Tooltip;
-                TabIndex = source.TabIndex;
-                CssClass = source.CssClass;
                 HtmlAttributes = source.HtmlAttributes;
-                Template = source.Template;
-            }
-
-            if (iconCss != null)
-            {
-                IconCss = iconCss;
             }
         }
 
-        /// <summary>
-        /// Sets either the visibility (isVisibility true) or the disabled state (false) to value.
-        /// </summary>
-        internal void UpdateFooterToolbarVisiblity(bool isVisibility, bool value)
-        {
-            if (isVisibility)
-            {
-                Visible = value;
-            }
-            else
-            {
-                Disabled = value;
-            }
-        }
-
-        /// <summary>
-        /// Clears the parent reference after base disposal.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                BaseParent = null;
-            }
-        }
+        internal void UpdateFooterToolbarVisiblity(bool isVisibility, bool value) => UpdateVisibility(isVisibility, value);
     }
 
     /// <summary>
