@@ -1,64 +1,68 @@
 using BusinessLogicLayer.Encoders;
+using Communication.Quadro;
+using DeviceStandIn;
+using Shared.Code;
 using Shared.Enums;
 using static BusinessLogicLayer.Encoders.QuadroNcpCommand;
 
 namespace BackendLibs.Tests;
 
 /// <summary>
-/// The real Quadro driver over an in-memory encoder: framing, checksums and the parameter jobs.
+/// The real Quadro driver on the device stand-in's Quadro encoder, handed each frame in memory:
+/// framing, checksums and the parameter jobs. A test may change a reply before the driver reads it.
 /// </summary>
-public class QuadroDriverTests
+public class QuadroDriverTests : IEncoderPacketTransport
 {
-    private static (Quadro_NCP ncp, FakeQuadroEncoder encoder) Connect()
+    private readonly QuadroEncoderSimulator encoder = new();
+    private readonly List<byte[]> received = new();
+    private Func<byte[], byte[]> change = reply => reply;
+    private readonly Quadro_NCP ncp = new();
+
+    public QuadroDriverTests()
     {
-        var encoder = new FakeQuadroEncoder();
-        encoder.Parameters[0x45] = 3;                          // firmware revision
-        encoder.Parameters[0x46] = 0x564C50;                   // "VLP"
-        encoder.Parameters[0x47] = 0x313430;                   // "140"
-        encoder.Parameters[0x48] = 0x5348;                     // "SH"
-        encoder.Parameters[0x50] = 21296;                      // "S0"
-        encoder.Parameters[0x22] = 0x32323531;                 // "2251"
-        encoder.Parameters[0x23] = 0x30303036;                 // "0006"
-        var ncp = new Quadro_NCP();
-        ncp.SetEncoderPacketTransport(encoder);
-        Assert.True(ncp.Connect("fake"));
-        return (ncp, encoder);
+        ncp.SetEncoderPacketTransport(this);
+        Assert.True(ncp.Connect("stand-in"));
+    }
+
+    public int PassToEncoder(byte[] tx, int txLength, byte[] rx, int readTimeoutMs = 1200, int maxBytesToRead = 1024)
+    {
+        received.Add(tx[..txLength]);
+        byte[] reply = change(encoder.Handle(tx[..txLength]));
+        reply.CopyTo(rx, 0);
+        return reply.Length;
     }
 
     [Fact]
     public void ConnectsAndReadsIdentity()
     {
-        var (ncp, encoder) = Connect();
         // The NCP mode entry frame: B0 13 58 37 25 mode checksum.
-        Assert.Contains(encoder.Received, f => f.Length == 7 && f[1] == 0x13 && f[2] == 0x58 && f[5] == (byte)ProtocolMode.Ncp);
+        Assert.Contains(received, f => f.Length == 7 && f[1] == 0x13 && f[2] == 0x58 && f[5] == (byte)ProtocolMode.Ncp);
         Assert.True(ncp.IsCommunicationEstablished());
-        Assert.Equal("4.5.3", ncp.GetFwVersionAsStr());
-        Assert.Equal("VLP-140-SH-S0", ncp.GetCatlogNumber());
-        Assert.Equal("22510006", ncp.GetSerialNumber());
-        Assert.Equal("fake", ncp.Disconnect());
+        // Firmware 5, revision 2; the catalogue and serial words as the stand-in packs them.
+        Assert.Equal("5.2", ncp.GetFwVersionAsStr());
+        Assert.Equal("VLP-170-SH-S0-SIM", ncp.GetCatlogNumber());
+        Assert.Equal("SIM00001", ncp.GetSerialNumber());
+        Assert.Equal("stand-in", ncp.Disconnect());
     }
 
     [Fact]
     public void ReadsPositionAndSignals()
     {
-        var (ncp, encoder) = Connect();
-        encoder.Position = 131072;
         Assert.True(ncp.GetPositionAndCounts(out double degrees, out int counts, 19, PositionUnit.Degree));
-        Assert.Equal((131072, 90.0), (counts, degrees));
+        Assert.Equal(counts * 360.0 / (1 << 19), degrees, 6);
+        // The stand-in's 350 mV circle (4874 counts) around its built-in offsets of 40 and -25.
         Assert.True(ncp.GetSinCos(out int sin, out int cos));
-        Assert.Equal((3000, -4000), (sin, cos));
+        Assert.InRange(Math.Sqrt(Math.Pow(sin - 40, 2) + Math.Pow(cos + 25, 2)), 4873, 4876);
 
         // A reply with a wrong checksum is refused.
-        encoder.CorruptChecksums = true;
+        change = reply => [.. reply[..^1], (byte)(reply[^1] ^ 0xFF)];
         Assert.False(ncp.GetSinCos(out _, out _));
     }
 
     [Fact]
     public void WritesAndReadsParameters()
     {
-        var (ncp, encoder) = Connect();
         Assert.True(ncp.WriteParameter((byte)ParameterId.MidSineOffset, -123));
-        Assert.Equal(-123, encoder.Parameters[0x28]);
         Assert.Equal(-123, ncp.GetMediumSineOffset());
         Assert.True(ncp.SetFineCosineOffset(77));
         Assert.Equal(77, ncp.ReadParameter((byte)ParameterId.PositionCosineOffset));
@@ -70,17 +74,16 @@ public class QuadroDriverTests
     [Fact]
     public void ErrorFlagsAndCalibrationStepStatus()
     {
-        var (ncp, encoder) = Connect();
-        encoder.ErrorFlags = 0x000120;
+        change = reply => reply[1] == 0x0E ? Utilities.AppendChecksum([0xB0, 0x0E, 0x00, 0x01, 0x20]) : reply;
         Assert.True(ncp.ReadErrorFlags(out ErrorBits flags));
         Assert.Equal(ErrorBits.Ncp | ErrorBits.Flrl, flags);
 
-        // The encoder reports Working twice, then Finished; the step byte is the 006 value.
-        encoder.StepStatuses = new Queue<byte>(new byte[] { (byte)AutoCalibrationStatusEnums.Working, (byte)AutoCalibrationStatusEnums.Working, (byte)AutoCalibrationStatusEnums.Finished });
+        // The stand-in finishes each step at once; the step byte is the 006 value.
         Assert.True(ncp.RunCalibrationStep(AutoCalibrationStateEnums.FineJitterTest).Result);
-        Assert.Equal((byte)AutoCalibrationStateEnums.FineJitterTest, encoder.Received.Last(f => f[1] == 0x15)[7]);
+        Assert.Equal((byte)AutoCalibrationStateEnums.FineJitterTest, received.Last(f => f[1] == 0x15)[7]);
 
-        encoder.StepStatuses = new Queue<byte>(new byte[] { (byte)AutoCalibrationStatusEnums.FailedJitter });
+        // A step the encoder reports failed: the status byte (before the checksum) is changed.
+        change = reply => reply[1] == 0x15 ? Utilities.AppendChecksum([.. reply[..^2], (byte)AutoCalibrationStatusEnums.FailedJitter]) : reply;
         var failed = ncp.RunCalibrationStep(AutoCalibrationStateEnums.MediumJitterTest);
         Assert.Equal((false, "FailedJitter"), (failed.Result, failed.Error));
     }
