@@ -1,8 +1,9 @@
 /*
  * Declares the toolbars of SfAIAssistView and their items: the header toolbar (AssistViewToolbar),
  * the toolbars under each prompt and each response (PromptToolbar, ResponseToolbar) and the
- * footer toolbar beside the prompt editor (AssistViewFooterToolbar). A toolbar cascades itself to
- * its items and registers with the cascaded assist view; each item registers once, on first
+ * footer toolbar beside the prompt editor (AssistViewFooterToolbar); their base, ChatToolbarBase,
+ * also serves the inline assistant's InlineToolbar. A toolbar cascades itself to its items and
+ * registers with the cascaded assist view; each item registers once, on first
  * initialization, in the list its kind belongs to. The assist view also creates items with new()
  * for its built-in buttons and for click arguments, and fills them through the internal Update
  * methods below.
@@ -17,19 +18,20 @@ using Syncfusion.Blazor.Navigations;
 namespace Syncfusion.Blazor.InteractiveChat
 {
     /// <summary>
-    /// What the assist view's toolbars share: the cascaded assist view, the items declared inside
-    /// the tag, registration with the assist view on first initialization (without a cascaded
-    /// SfAIAssistView nothing happens, though the items still render), and the cascade of the
-    /// toolbar to its items under its own type.
+    /// What the toolbars of the assist view and of the inline assistant share: the cascaded parent,
+    /// the items declared inside the tag, registration with the parent on first initialization
+    /// (without a cascaded parent nothing happens, though the items still render), and the cascade
+    /// of the toolbar to its items under its own type.
     /// </summary>
-    public abstract class AssistViewToolbarBase<TToolbar> : SfOwningComponentBase
-        where TToolbar : AssistViewToolbarBase<TToolbar>
+    public abstract class ChatToolbarBase<TToolbar, TParent> : SfOwningComponentBase
+        where TToolbar : ChatToolbarBase<TToolbar, TParent>
+        where TParent : class
     {
         /// <summary>
-        /// Gets or sets the cascaded SfAIAssistView parent component.
+        /// Gets or sets the cascaded parent component.
         /// </summary>
         [CascadingParameter]
-        internal SfAIAssistView? Parent { get; set; }
+        internal TParent? Parent { get; set; }
 
         /// <summary>
         /// Gets or sets the toolbar items declared inside the tag.
@@ -38,7 +40,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         [Parameter]
         public RenderFragment ChildContent { get; set; }
 
-        internal abstract Task RegisterAsync(SfAIAssistView parent);
+        internal abstract Task RegisterAsync(TParent parent);
 
         protected override async Task OnInitializedAsync()
         {
@@ -78,7 +80,7 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// <summary>
     /// The header toolbar of the assist view; its items are shown after the view tabs.
     /// </summary>
-    public class AssistViewToolbar : AssistViewToolbarBase<AssistViewToolbar>
+    public class AssistViewToolbar : ChatToolbarBase<AssistViewToolbar, SfAIAssistView>
     {
         /// <summary>
         /// Gets or sets the event raised when one of the toolbar's items is clicked.
@@ -93,7 +95,7 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// The toolbar shown under each prompt; a width other than auto or an ItemClicked handler shows
     /// it even without items.
     /// </summary>
-    public class PromptToolbar : AssistViewToolbarBase<PromptToolbar>
+    public class PromptToolbar : ChatToolbarBase<PromptToolbar, SfAIAssistView>
     {
         /// <summary>
         /// Gets or sets the width of the toolbar.
@@ -114,7 +116,7 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// The toolbar shown under each response; a width other than auto or an ItemClicked handler
     /// shows it even without items.
     /// </summary>
-    public class ResponseToolbar : AssistViewToolbarBase<ResponseToolbar>
+    public class ResponseToolbar : ChatToolbarBase<ResponseToolbar, SfAIAssistView>
     {
         /// <summary>
         /// Gets or sets the width of the toolbar.
@@ -135,7 +137,7 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// The footer toolbar beside the prompt editor; its items replace or join the built-in attach,
     /// speech, clear and send buttons.
     /// </summary>
-    public class AssistViewFooterToolbar : AssistViewToolbarBase<AssistViewFooterToolbar>
+    public class AssistViewFooterToolbar : ChatToolbarBase<AssistViewFooterToolbar, SfAIAssistView>
     {
         /// <summary>
         /// Gets or sets where the toolbar sits relative to the prompt editor.

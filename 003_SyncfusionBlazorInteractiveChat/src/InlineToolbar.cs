@@ -7,10 +7,8 @@
  * click arguments, and fills them through the internal Update methods.
  */
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Components.Rendering;
 using Syncfusion.Blazor.Navigations;
 
 namespace Syncfusion.Blazor.InteractiveChat
@@ -18,21 +16,8 @@ namespace Syncfusion.Blazor.InteractiveChat
     /// <summary>
     /// The footer toolbar of the inline assistant.
     /// </summary>
-    public class InlineToolbar : SfOwningComponentBase
+    public class InlineToolbar : ChatToolbarBase<InlineToolbar, SfInlineAIAssist>
     {
-        /// <summary>
-        /// Gets or sets the cascaded SfInlineAIAssist parent component.
-        /// </summary>
-        [CascadingParameter]
-        internal SfInlineAIAssist? Parent { get; set; }
-
-        /// <summary>
-        /// Gets or sets the toolbar items declared inside the tag.
-        /// </summary>
-        [EditorBrowsable(EditorBrowsableState.Never)]
-        [Parameter]
-        public RenderFragment ChildContent { get; set; }
-
         /// <summary>
         /// Gets or sets where the toolbar sits relative to the editor.
         /// </summary>
@@ -46,42 +31,7 @@ namespace Syncfusion.Blazor.InteractiveChat
         [Parameter]
         public EventCallback<ToolbarItemClickEventArgs> ItemClick { get; set; }
 
-        /// <summary>
-        /// Registers the toolbar with the parent.
-        /// </summary>
-        protected override async Task OnInitializedAsync()
-        {
-            await base.OnInitializedAsync();
-            if (Parent != null)
-            {
-                await Parent.UpdateFooterToolbar(this);
-            }
-        }
-
-        /// <summary>
-        /// Clears the parent and child content references after base disposal.
-        /// </summary>
-        protected override void Dispose(bool disposing)
-        {
-            base.Dispose(disposing);
-
-            if (disposing)
-            {
-                Parent = null;
-                ChildContent = null;
-            }
-        }
-
-        /// <summary>
-        /// Cascades this toolbar to the items declared inside it.
-        /// </summary>
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
-        {
-            builder.OpenComponent<CascadingValue<InlineToolbar>>(0);
-            builder.AddAttribute(1, "Value", this);
-            builder.AddAttribute(2, "ChildContent", (RenderFragment)(childBuilder => childBuilder.AddContent(3, ChildContent)));
-            builder.CloseComponent();
-        }
+        internal override Task RegisterAsync(SfInlineAIAssist parent) => parent.UpdateFooterToolbar(this);
     }
 
     /// <summary>
