@@ -1239,7 +1239,7 @@ namespace Syncfusion.Blazor.Chart3D
             if (needLayoutUpdate)
             {
                 needLayoutUpdate = false;
-                await Task.Delay(10).ConfigureAwait(false);
+                await Task.Delay(10).ConfigureAwait(true);
                 this.Renderer?.Container?.Chart3D?.DelayChart3DLayoutChange();
             }
             else if (refreshRange && this.Renderer?.XAxisRenderer != null && this.Renderer.YAxisRenderer != null)

@@ -976,9 +976,10 @@ namespace Syncfusion.Blazor.Chart3D
         internal bool IsTouch { get; set; }
 
         /// <summary>
-        /// Gates legend clicks for mouse input in OnChart3DMouseDown.
+        /// Gates legend clicks for mouse input in OnChart3DMouseDown; a touch press on the legend
+        /// clears it, so the mouse press that follows the touch does not click a second time.
         /// </summary>
-        private bool isLegendClick { get; set; }
+        private bool isLegendClick { get; set; } = true;
 
         /// <summary>
         /// Snapshot of the selection module's selected indexes, taken in PerformChart3DSelection so
@@ -1306,8 +1307,8 @@ namespace Syncfusion.Blazor.Chart3D
                 Chart3DLegendRenderer?.Click3D(args, false);
             }
 
-            // For mouse input the click only happens once a previous press has set isLegendClick;
-            // the first press sets it below, and every later mouse press clicks the legend.
+            // Mouse presses click the legend unless a touch press has just cleared isLegendClick;
+            // that skipped press sets it again below.
             if (!IsTouch && isLegendClick)
             {
                 Chart3DLegendRenderer?.Click3D(args, false);
@@ -3089,7 +3090,7 @@ namespace Syncfusion.Blazor.Chart3D
                 this.InitiChart3DAxis();
                 this.Chart3DSeriesRendererContainer?.InitSeriesRendererFields();
                 this.ProcessChart3DData();
-                await this.GetChart3DOtherLanguageCharSize(updateDataSource).ConfigureAwait(false);
+                await this.GetChart3DOtherLanguageCharSize(updateDataSource).ConfigureAwait(true);
                 // Marks the chart as refreshed before redrawing, which lets GetChart3DPoints
                 // ignore errors from series that are updating their data source.
                 isRefreshed = true;
@@ -3100,18 +3101,17 @@ namespace Syncfusion.Blazor.Chart3D
 
         internal async void ProcessOnChart3DLayoutChange()
         {
-            // The flag is raised before the throttle check; a call dropped by the 10 ms window
-            // leaves it raised until a later call completes, and mouse input is ignored meanwhile.
-            isLayoutChange = true;
             if (!IsDisposed && IsRendered)
             {
-                // Requests within 10 ms of the previous one are dropped; an accepted request waits
-                // 10 ms and then prerenders, refreshes, updates templates and re-sends interaction
-                // data.
+                // Requests within 10 ms of the previous one are dropped; an accepted request raises
+                // the flag (mouse input is ignored meanwhile), waits 10 ms on the renderer's
+                // dispatcher and then prerenders, refreshes, updates templates and re-sends
+                // interaction data.
                 if (previousRequestTime == DateTime.MinValue || (DateTime.Now - previousRequestTime).TotalMilliseconds > 10)
                 {
+                    isLayoutChange = true;
                     previousRequestTime = DateTime.Now;
-                    await Task.Delay(10).ConfigureAwait(false);
+                    await Task.Delay(10).ConfigureAwait(true);
                     this.Prerender();
                     this.RefreshChart();
                     UpdateChart3DDatalabelTemplate();
@@ -3155,15 +3155,15 @@ namespace Syncfusion.Blazor.Chart3D
         // created for checking whether the Layout Changes run in each and every few milliseconds(i.e not thresold time)
         internal async void DelayChart3DLayoutChange()
         {
-            isLayoutChange = true;
             if (!IsDisposed)
             {
                 // Drops calls within 100 ms of the previous request; an accepted call waits 100
                 // ms, redraws without sending data and then sends interaction data itself.
                 if (this.previousRequestTime == DateTime.MinValue || (DateTime.Now - this.previousRequestTime).TotalMilliseconds > 100)
                 {
+                    isLayoutChange = true;
                     this.previousRequestTime = DateTime.Now;
-                    await Task.Delay(100).ConfigureAwait(false);
+                    await Task.Delay(100).ConfigureAwait(true);
                     this.OnChart3DLayoutChange();
                     this.SetChart3DUserIntaeractionBase();
                     isLayoutChange = false;

@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.Chart3D;
 using Syncfusion.Blazor.Chart3D.Internal;
@@ -22,10 +23,11 @@ public class Chart3DTests : BunitContext
         SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
     }
 
-    private IRenderedComponent<SfChart3D> RenderChart(Chart3DSeriesType type, bool twoSeries = false, bool legend = false)
+    private IRenderedComponent<SfChart3D> RenderChart(Chart3DSeriesType type, bool twoSeries = false, bool legend = false, Action<ComponentParameterCollectionBuilder<SfChart3D>>? events = null)
     {
         var chart = Render<SfChart3D>(p =>
         {
+            events?.Invoke(p);
             p.Add(c => c.ID, "c3d").Add(c => c.Width, "600px").Add(c => c.Height, "400px")
              .AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "PrimaryXAxis").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Category));
             if (legend)
@@ -111,6 +113,72 @@ public class Chart3DTests : BunitContext
         Assert.Equal(new[] { "Jan", "Feb", "Mar" }, x.VisibleLabels.Select(l => l.Text));
         Assert.Equal(-0.5, x.VisibleRange.Start);
         Assert.Equal(2.5, x.VisibleRange.End);
+    }
+
+    [Fact]
+    public void A_layout_change_asked_for_by_a_re_render_lays_the_axes_out_on_the_renderers_dispatcher()
+    {
+        var onDispatcher = new List<bool>();
+        var chart = RenderChart(Chart3DSeriesType.Column, events: p => p.Add(c => c.AxisRangeRendered, _ => onDispatcher.Add(Renderer.Dispatcher.CheckAccess())));
+        onDispatcher.Clear();
+
+        // What each settings component asks for when the page around the chart renders again.
+        chart.InvokeAsync(() => chart.Instance.ProcessOnChart3DLayoutChange());
+
+        chart.WaitForAssertion(() => Assert.NotEmpty(onDispatcher), TimeSpan.FromSeconds(5));
+        Assert.All(onDispatcher, Assert.True);
+    }
+
+    [Fact]
+    public void The_first_press_on_a_legend_item_hides_its_series()
+    {
+        var chart = RenderChart(Chart3DSeriesType.Column, twoSeries: true, legend: true);
+        var bounds = chart.Instance.Chart3DLegendRenderer.LegendBounds;
+
+        chart.InvokeAsync(() => chart.Instance.OnChart3DMouseDown(new Chart3DInternalMouseEventArgs
+        {
+            Target = "c3d_chart_legend_text_1", Type = "mousedown", PointerType = "mouse", MouseX = bounds.X + bounds.Width / 2, MouseY = bounds.Y + bounds.Height / 2,
+        }));
+
+        Assert.False(chart.Instance.Chart3DSeriesRendererContainer.Elements.Cast<Chart3DSeries>().Last().Visible);
+    }
+
+    [Fact]
+    public async Task A_point_click_after_a_dropped_layout_request_still_raises_PointClick()
+    {
+        var clicked = new List<double>();
+        var chart = RenderChart(Chart3DSeriesType.Column, events: p => p.Add(c => c.PointClick, e => clicked.Add(e.Point.YValue)));
+
+        await chart.InvokeAsync(() => chart.Instance.ProcessOnChart3DLayoutChange());
+        await Task.Delay(50);
+        // Within 100 ms of the request above, so this one is dropped.
+        await chart.InvokeAsync(() => chart.Instance.DelayChart3DLayoutChange());
+        await chart.InvokeAsync(() => chart.Instance.OnChart3DMouseClick(new Chart3DInternalMouseEventArgs { Target = "c3d-svg-0-region-series-0-point-1", Type = "click", PointerType = "mouse" }));
+
+        Assert.Equal(new double[] { 30 }, clicked);
+    }
+
+    [Fact]
+    public async Task Export_completed_gets_the_blob_url_the_browser_sends_back_or_the_files_base64_content()
+    {
+        var exported = new List<Chart3DExportedEventArgs>();
+        var chart = RenderChart(Chart3DSeriesType.Column, events: p => p.Add(c => c.ExportCompleted, exported.Add));
+        JSInterop.Setup<string>("sfBlazor.SvgExport.export", _ => true).SetResult("blob:http://host/7");
+        JSInterop.Setup<IJSStreamReference>("sfBlazor.SvgExport.bytes", i => (string)i.Arguments[0]! == "blob:http://host/7").SetResult(new FileStreamReference(new byte[] { 1, 2, 250 }));
+
+        await chart.InvokeAsync(() => chart.Instance.ExportAsync(ExportType.PNG, "chart.png"));
+        await chart.InvokeAsync(() => chart.Instance.ExportAsync(ExportType.PNG, "chart.png", isBase64: true));
+
+        chart.WaitForAssertion(() => Assert.Equal(2, exported.Count));
+        Assert.Equal("blob:http://host/7", exported[0].BlobUrl);
+        Assert.Equal("AQL6", exported[1].Base64);
+    }
+
+    private sealed class FileStreamReference(byte[] bytes) : IJSStreamReference
+    {
+        public long Length => bytes.Length;
+        public ValueTask<Stream> OpenReadStreamAsync(long maxAllowedSize = 512000, CancellationToken cancellationToken = default) => ValueTask.FromResult<Stream>(new MemoryStream(bytes));
+        public ValueTask DisposeAsync() => ValueTask.CompletedTask;
     }
 
     [Fact]
