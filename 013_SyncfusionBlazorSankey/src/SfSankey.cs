@@ -1209,6 +1209,9 @@ namespace Syncfusion.Blazor.Sankey
                 fileName = "SankeyChart";
             }
             SvgPrintExport printExport = new SvgPrintExport(JSRuntime);
+            // The reveal clip is dropped first, so an export during the animation shows the whole
+            // diagram.
+            await RemoveClipPathsAsync();
             // Exports the svg whose id SvgId builds. A null result becomes an empty string before
             // it is handed to the completion event.
             var blobUrl = await Task.Run(() => printExport.Export(type, fileName, SvgId(), orientation, allowDownload)) ?? string.Empty;

@@ -84,5 +84,19 @@ public class SankeyTests : BunitContext
         Assert.All(new[] { "Coal", "Gas", "Power", "Homes" }, name => Assert.Contains(name, texts));
     }
 
+    [Fact]
+    public async Task An_export_during_the_reveal_animation_drops_the_reveal_clip_before_the_picture_is_taken()
+    {
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, Links()));
+        chart.WaitForAssertion(() => Assert.Contains("url(#flow_revealClip)", chart.Markup));
+
+        await chart.InvokeAsync(() => chart.Instance.ExportAsync(SankeyExportType.PNG, "flow.png"));
+
+        var calls = JSInterop.Invocations.ToList();
+        int removal = calls.FindIndex(i => i.Identifier == "sfBlazor.Sankey.removeClipPathsFromGroups");
+        Assert.InRange(removal, 0, calls.FindIndex(i => i.Identifier == "sfBlazor.SvgExport.export") - 1);
+        Assert.Equal("flow", calls[removal].Arguments[0]);
+    }
+
     private static double Number(string? text) => double.Parse(text!, CultureInfo.InvariantCulture);
 }

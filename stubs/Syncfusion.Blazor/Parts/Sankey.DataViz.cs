@@ -1,7 +1,8 @@
 // Stand-in: the DataVizCommon drawing options and the SVG print/export helper that the sankey
 // diagram (013) uses, written from its callers. Options are plain holders of SVG attribute values;
 // SvgPrintExport prints or exports an SVG element through wwwroot/scripts/svgexport.js and raises
-// the component's ExportCompleted event.
+// the component's ExportCompleted event; the browser sends back a blob: URL of the file, and the
+// file itself only when its base64 content is asked for (as a stream, past the message limit).
 using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Syncfusion.Blazor.Internal;
@@ -89,8 +90,9 @@ namespace Syncfusion.Blazor.DataVizCommon
         }
 
         /// <summary>
-        /// Exports the SVG with the given id; returns the data URL of the file, which the browser
-        /// also downloads when <paramref name="allowDownload"/> is set.
+        /// Exports the SVG with the given id; returns a blob: URL of the file, which the browser
+        /// also downloads when <paramref name="allowDownload"/> is set (a file name without an
+        /// extension gets the type's).
         /// </summary>
         public Task<string> Export(Enum type, string fileName, string svgId, Enum orientation = null, bool allowDownload = true)
         {
@@ -99,10 +101,10 @@ namespace Syncfusion.Blazor.DataVizCommon
         }
 
         /// <summary>
-        /// Raises the component's ExportCompleted event with the exported file, as a data URL or
-        /// as its base64 content.
+        /// Raises the component's ExportCompleted event with the exported file's blob: URL, or
+        /// with its base64 content, which is read from the browser first.
         /// </summary>
-        public static void TriggerOnExportCompleted(object component, string dataUrl, bool isBase64)
+        public static async Task TriggerOnExportCompleted(object component, string blobUrl, bool isBase64)
         {
             var property = component?.GetType().GetProperty("ExportCompleted", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             if (property?.GetValue(component) is not Delegate handler)
@@ -111,9 +113,26 @@ namespace Syncfusion.Blazor.DataVizCommon
             }
             Type argsType = handler.GetType().GetGenericArguments().FirstOrDefault();
             object args = argsType == null ? null : Activator.CreateInstance(argsType);
-            int comma = (dataUrl ?? string.Empty).IndexOf(',', StringComparison.Ordinal);
-            argsType?.GetProperty(isBase64 ? "Base64" : "BlobUrl")?.SetValue(args, isBase64 && comma >= 0 ? dataUrl.Substring(comma + 1) : dataUrl);
+            string value = isBase64 && component is SfBaseComponent owner ? await ReadBase64(owner.JSRuntime, blobUrl) : blobUrl;
+            argsType?.GetProperty(isBase64 ? "Base64" : "BlobUrl")?.SetValue(args, value);
             handler.DynamicInvoke(args);
+        }
+
+        /// <summary>
+        /// The base64 content of an exported file, read from its blob: URL as a stream (not held to
+        /// the circuit's message size).
+        /// </summary>
+        internal static async Task<string> ReadBase64(IJSRuntime jsRuntime, string blobUrl)
+        {
+            if (string.IsNullOrEmpty(blobUrl))
+            {
+                return blobUrl;
+            }
+            await using IJSStreamReference file = await jsRuntime.InvokeAsync<IJSStreamReference>("sfBlazor.SvgExport.bytes", blobUrl);
+            await using Stream stream = await file.OpenReadStreamAsync(100_000_000);
+            using MemoryStream bytes = new MemoryStream();
+            await stream.CopyToAsync(bytes);
+            return Convert.ToBase64String(bytes.ToArray());
         }
     }
 }

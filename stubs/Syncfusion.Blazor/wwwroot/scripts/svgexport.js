@@ -1,6 +1,7 @@
 /*
  * Stand-in browser side of SvgPrintExport: prints an SVG element, or exports it as SVG, PNG,
- * JPEG or a one-page PDF holding the JPEG picture, and downloads the file when asked.
+ * JPEG or a one-page PDF holding the JPEG picture, and downloads the file when asked. The export
+ * returns only a blob: URL of the file; bytes hands the file's content to the server as a stream.
  */
 window.sfBlazor = window.sfBlazor || {};
 window.sfBlazor.SvgExport = {
@@ -18,18 +19,19 @@ window.sfBlazor.SvgExport = {
         if (!svg) { return Promise.resolve(''); }
         var markup = new XMLSerializer().serializeToString(svg);
         var svgUrl = 'data:image/svg+xml;charset=utf-8,' + encodeURIComponent(markup);
-        var done = function (url, extension) {
+        var done = function (blob, extension) {
+            var url = URL.createObjectURL(blob);
             if (allowDownload) {
                 var link = document.createElement('a');
                 link.href = url;
-                link.download = fileName + '.' + extension;
+                link.download = /\.[A-Za-z0-9]+$/.test(fileName) ? fileName : fileName + '.' + extension;
                 document.body.appendChild(link);
                 link.click();
                 link.remove();
             }
             return url;
         };
-        if (type === 'SVG') { return Promise.resolve(done(svgUrl, 'svg')); }
+        if (type === 'SVG') { return Promise.resolve(done(new Blob([markup], { type: 'image/svg+xml' }), 'svg')); }
         return new Promise(function (resolve) {
             var image = new Image();
             var box = svg.getBoundingClientRect();
@@ -40,13 +42,17 @@ window.sfBlazor.SvgExport = {
                 context.fillStyle = '#ffffff';
                 context.fillRect(0, 0, canvas.width, canvas.height);
                 context.drawImage(image, 0, 0);
-                if (type === 'PNG') { resolve(done(canvas.toDataURL('image/png'), 'png')); return; }
+                if (type === 'PNG') { canvas.toBlob(function (blob) { resolve(done(blob, 'png')); }, 'image/png'); return; }
+                if (type === 'JPEG') { canvas.toBlob(function (blob) { resolve(done(blob, 'jpeg')); }, 'image/jpeg', 0.95); return; }
                 var jpeg = canvas.toDataURL('image/jpeg', 0.95);
-                if (type === 'JPEG') { resolve(done(jpeg, 'jpeg')); return; }
-                resolve(done(window.sfBlazor.SvgExport.pdf(atob(jpeg.split(',')[1]), canvas.width, canvas.height, orientation), 'pdf'));
+                fetch(window.sfBlazor.SvgExport.pdf(atob(jpeg.split(',')[1]), canvas.width, canvas.height, orientation))
+                    .then(function (response) { return response.blob(); }).then(function (blob) { resolve(done(blob, 'pdf')); });
             };
             image.src = svgUrl;
         });
+    },
+    bytes: function (url) {
+        return fetch(url).then(function (response) { return response.arrayBuffer(); }).then(function (buffer) { return new Uint8Array(buffer); });
     },
     // A one-page PDF (A4) with the JPEG picture scaled into the page.
     pdf: function (jpegBytes, width, height, orientation) {
