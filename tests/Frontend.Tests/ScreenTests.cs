@@ -125,8 +125,8 @@ public class ScreenTests : IClassFixture<TestBackend>, IDisposable
         // The sample encoder of data/OrderingCodes: 50 mm, 20 bit, 12 bit shaft counter, BiSS.
         cut.WaitForState(() => cut.FindAll("select.ocg-select").Count == 5);
         foreach (var (index, id) in new[] { (1, "od-50"), (2, "res-20"), (3, "stc-12"), (4, "if-biss") })
-            cut.FindAll("select.ocg-select")[index].Change(id);
-        cut.FindAll("button").Single(b => b.TextContent.Trim() == "Copy").Click();
+            await cut.FindAll("select.ocg-select")[index].ChangeAsync(new ChangeEventArgs { Value = id });
+        await cut.FindAll("button").Single(b => b.TextContent.Trim() == "Copy").ClickAsync(new MouseEventArgs());
 
         Assert.Equal("SE-50-20M12-B", ctx.JSInterop.VerifyInvoke("navigator.clipboard.writeText").Arguments[0]);
     }
