@@ -1,25 +1,15 @@
+using System.IO.Compression;
 using Bunit;
 using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
 
 namespace Components.Tests;
 
-public class SpreadsheetTests : BunitContext
+public class SpreadsheetTests : SpreadsheetTestContext
 {
-    public SpreadsheetTests()
+    /// <summary>A workbook of its own: two numbers, their sum as a formula, a bold red-filled heading; twice the sum on Notes.</summary>
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
-    /// <summary>A workbook of its own: two numbers, their sum as a formula, a bold red-filled heading.</summary>
-    private static byte[] Workbook()
-    {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("A1").Value = "Item";
         sheet.Cell("A1").Style.Font.Bold = true;
@@ -27,15 +17,13 @@ public class SpreadsheetTests : BunitContext
         sheet.Cell("A2").Value = 4;
         sheet.Cell("A3").Value = 6;
         sheet.Cell("A4").FormulaA1 = "SUM(A2:A3)";
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+        book.AddWorksheet("Notes").Cell("B3").FormulaA1 = "Prices!A4*2";
+    });
 
     [Fact]
     public void Opening_a_workbook_shows_its_values_computed_formulas_and_styles()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
+        var spreadsheet = Open(Workbook());
 
         var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
         Assert.Equal("Prices", sheet.Name);
@@ -48,7 +36,7 @@ public class SpreadsheetTests : BunitContext
     [Fact]
     public async Task Editing_a_cell_recalculates_its_dependents_and_saving_keeps_the_edit()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
+        var spreadsheet = Open(Workbook());
 
         await spreadsheet.InvokeAsync(() => spreadsheet.Instance.UpdateCellAsync("Prices!A2", 14));
         Assert.Equal("20", spreadsheet.Instance.WorkBook.Worksheets[0].Range["A4"].DisplayText);
@@ -62,7 +50,7 @@ public class SpreadsheetTests : BunitContext
     [Fact]
     public async Task A_formula_that_refers_to_its_own_cell_does_not_break_editing_or_rendering()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
+        var spreadsheet = Open(Workbook());
         var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
         sheet.Range["B3"].Formula = "=B3*2";
 
@@ -75,13 +63,28 @@ public class SpreadsheetTests : BunitContext
     }
 
     [Fact]
-    public void The_ribbon_renders_its_tabs_inside_the_spreadsheet()
+    public async Task Formulas_of_an_opened_workbook_compute_over_their_stored_results_and_follow_their_inputs()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p
-            .Add(s => s.DataSource, Workbook())
-            .AddChildContent<SpreadsheetRibbon>());
+        // As a spreadsheet program saves them: each formula with its last result (stale here, 99; empty on Notes).
+        using var file = new MemoryStream();
+        file.Write(Workbook());
+        using (var zip = new ZipArchive(file, ZipArchiveMode.Update, leaveOpen: true))
+        {
+            foreach (var (part, result) in new[] { ("sheet1", "99"), ("sheet2", "") })
+            {
+                var entry = zip.GetEntry($"xl/worksheets/{part}.xml")!;
+                string xml;
+                using (var reader = new StreamReader(entry.Open())) xml = reader.ReadToEnd();
+                entry.Delete();
+                using var writer = new StreamWriter(zip.CreateEntry(entry.FullName).Open());
+                writer.Write(xml.Replace("</x:f>", $"</x:f><x:v>{result}</x:v>"));
+            }
+        }
+        var spreadsheet = Open(file.ToArray());
+        var s = spreadsheet.Instance;
+        Assert.Equal(("10", "20"), (Text(s, "A4"), s.WorkBook.Worksheets[1].Range["B3"].DisplayText));
 
-        Assert.Contains("Home", spreadsheet.Markup);
-        Assert.Contains("Formulas", spreadsheet.Markup);
+        await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!A3", 16));
+        Assert.Equal(("20", "40"), (Text(s, "A4"), s.WorkBook.Worksheets[1].Range["B3"].DisplayText));
     }
 }

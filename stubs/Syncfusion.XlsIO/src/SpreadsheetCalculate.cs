@@ -50,6 +50,8 @@ namespace Syncfusion.XlsIO.Calculate
 
         private readonly WorksheetImpl sheet;
 
+        private bool useFormulaValues;
+
         internal CalcEngine(WorksheetImpl sheet)
         {
             this.sheet = sheet;
@@ -71,7 +73,23 @@ namespace Syncfusion.XlsIO.Calculate
 
         public bool UseDependencies { get; set; } = true;
 
-        public bool UseFormulaValues { get; set; }
+        /// <summary>
+        /// Whether formulas give the values computed from their inputs rather than the results a
+        /// file stored with them: switching it on computes the workbook's formulas, after which
+        /// they follow their inputs.
+        /// </summary>
+        public bool UseFormulaValues
+        {
+            get => useFormulaValues;
+            set
+            {
+                if (value && !useFormulaValues)
+                {
+                    sheet.WorkbookImpl.Recalculate();
+                }
+                useFormulaValues = value;
+            }
+        }
 
         /// <summary>Cached formula information; kept empty, as ClosedXML keeps its own.</summary>
         public Hashtable FormulaInfoTable { get; } = new Hashtable();
