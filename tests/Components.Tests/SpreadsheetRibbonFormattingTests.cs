@@ -150,4 +150,36 @@ public class SpreadsheetRibbonFormattingTests : BunitContext
         Assert.Equal(ExcelCFType.ColorScale, Cell(spreadsheet, "C2:C3").ConditionalFormats[0].FormatType);
         Assert.Empty(spreadsheet.FindAll("#conditionalFormattingbutton_container .e-dropdown-popup"));
     }
+
+    [Fact]
+    public async Task Number_format_conditional_format_clear_and_sort_come_back_when_an_edit_ends_with_Enter()
+    {
+        var spreadsheet = RenderWithSelection("B2:B2");
+        string[] buttons = { "#numberFormatbutton_container button", "#conditionalFormattingbutton_container button", "#clearbutton", "#Sortbutton" };
+        var disabled = () => buttons.Select(b => spreadsheet.Find(b).HasAttribute("disabled")).ToArray();
+
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance._jsAdaptor.StartEdit(true, 1, 1));
+        await spreadsheet.InvokeAsync(() => Assert.All(disabled(), Assert.True));
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find("div.e-spreadsheet-edit").KeyDownAsync(new KeyboardEventArgs { Key = "Enter" }));
+
+        await spreadsheet.InvokeAsync(() => Assert.All(disabled(), Assert.False));
+    }
+
+    [Fact]
+    public async Task Wrap_text_makes_the_row_as_tall_as_the_lines_of_the_text_in_its_column()
+    {
+        var spreadsheet = RenderWithSelection("A5:A5");
+        var sheet = spreadsheet.Instance.WorkBook.Worksheets[0];
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.UpdateCellAsync("Prices!A5", "Pens, pencils and markers"));
+        int oneLine = sheet.GetRowHeightInPixels(5);
+
+        await Click(spreadsheet, "#wraptextbutton");
+
+        // Three or four lines in the column's 64 pixels, and the row shows at that height.
+        int height = sheet.GetRowHeightInPixels(5);
+        Assert.InRange(height, 3 * oneLine, 4.5 * oneLine);
+        var cell = spreadsheet.Find("td.e-cell[data-uid='A5']");
+        Assert.Contains("e-wraptext", cell.ClassName);
+        Assert.Equal($"height: {height}px;", cell.ParentElement!.GetAttribute("style"));
+    }
 }

@@ -795,6 +795,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // Runs for keys that ended the edit and for an Escape that closed the editor;
                 // while IsEdit is still true, keystrokes are left to the editor.
                 await HandlePostEditNavigation(e, pressedKeyCombination, editorDiv).ConfigureAwait(false);
+                // The edit has ended (a rejected value keeps it open): the ribbon and footer take
+                // back their states, as when the script ends an edit through StartEdit.
+                if (!IsEdit)
+                {
+                    RibbonAndFooterStatechange(true);
+                }
             }
         }
 

@@ -303,7 +303,31 @@ namespace Syncfusion.XlsIO.Implementation
         public void AutofitRow(int rowIndex)
         {
             customHeightRows.Remove(rowIndex);
-            Sheet.Row(rowIndex).AdjustToContents();
+            IXLRow row = Sheet.Row(rowIndex);
+            row.AdjustToContents();
+            // ClosedXML breaks a text at its line breaks only; a wrapped text also breaks at a
+            // space where the line outgrows its column (less the cell's padding).
+            var engine = ClosedXML.Graphics.DefaultGraphicEngine.Instance.Value;
+            foreach (IXLCell cell in row.CellsUsed(c => c.Style.Alignment.WrapText))
+            {
+                double width = GetColumnWidthInPixels(cell.Address.ColumnNumber) - 6;
+                int lines = 0;
+                foreach (string paragraph in cell.GetFormattedString().Split('\n'))
+                {
+                    string line = null;
+                    lines++;
+                    foreach (string word in paragraph.Split(' '))
+                    {
+                        line = line == null ? word : line + " " + word;
+                        if (line != word && engine.GetTextWidth(line, cell.Style.Font, 96) > width)
+                        {
+                            lines++;
+                            line = word;
+                        }
+                    }
+                }
+                row.Height = Math.Max(row.Height, lines * engine.GetTextHeight(cell.Style.Font, 72));
+            }
         }
 
         public void Calculate()

@@ -41,6 +41,7 @@ window.sfBlazor = window.sfBlazor || {};
         '.e-spreadsheet .e-table td,.e-spreadsheet .e-table th{box-sizing:border-box;padding:0 3px;border-right:1px solid #e0e0e0;border-bottom:1px solid #e0e0e0;overflow:hidden;white-space:nowrap;font-size:14px;line-height:18px;vertical-align:bottom;font-weight:normal}',
         '.e-spreadsheet .e-table .e-header-cell{text-align:center;vertical-align:middle;font-size:12px;color:#333;background:#f3f3f3;border-color:#d0d0d0;position:relative}',
         '.e-spreadsheet .e-table td.e-right-align{text-align:right}',
+        '.e-spreadsheet .e-table td.e-wraptext{white-space:normal;overflow-wrap:break-word}',
         '.e-spreadsheet .e-table td.e-selected{background-image:linear-gradient(rgba(33,115,70,.12),rgba(33,115,70,.12))}',
         '.e-spreadsheet .e-spreadsheet-edit{display:none;box-sizing:border-box;padding:0 3px;font-size:14px;line-height:18px;white-space:pre;outline:2px solid #217346;outline-offset:-2px}',
         '.e-spreadsheet .e-sheet-tab-panel{display:flex;align-items:center;border-top:1px solid #d0d0d0}'
