@@ -1,28 +1,17 @@
 using System.Text;
 using Bunit;
 using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
 using Syncfusion.Blazor.Spreadsheet.Internal;
 
 namespace Components.Tests;
 
 /// <summary>Sort, filter, find and replace, open and save, through the calls the ribbon, dialogs and browser script make.</summary>
-public class SpreadsheetDataTests : BunitContext
+public class SpreadsheetDataTests : SpreadsheetTestContext
 {
-    public SpreadsheetDataTests()
-    {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
     /// <summary>Items with quantities (Pens 5, Books 12, Folders 20, Inks 8) and a total formula per row.</summary>
-    private static byte[] Workbook()
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("A1").Value = "Item";
         sheet.Cell("B1").Value = "Quantity";
@@ -35,13 +24,9 @@ public class SpreadsheetDataTests : BunitContext
             sheet.Cell(i + 2, 2).Value = quantities[i];
             sheet.Cell(i + 2, 3).FormulaA1 = "B" + (i + 2) + "*2";
         }
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+    });
 
-    // A small sheet: the test renderer rebuilds the whole markup on each render.
-    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 12).Add(s => s.ColumnCount, 6));
+    private IRenderedComponent<SfSpreadsheet> Open() => Open(Workbook(), 12, 6);
 
     private static string Column(SfSpreadsheet s, char column) =>
         string.Join(",", Enumerable.Range(2, 4).Select(row => s.WorkBook.Worksheets[0].Range[column + row.ToString()].DisplayText));

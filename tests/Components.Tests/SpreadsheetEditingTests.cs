@@ -1,40 +1,23 @@
 using Bunit;
-using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
 
 namespace Components.Tests;
 
 /// <summary>The formula bar, the name box and the sheet's keys, through the calls the browser script makes.</summary>
-public class SpreadsheetEditingTests : BunitContext
+public class SpreadsheetEditingTests : SpreadsheetTestContext
 {
-    public SpreadsheetEditingTests()
-    {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
     /// <summary>Prices: Item in A1, quantities 5 and 12 in B2:B3 and their sum (over B1:B3) in B4.</summary>
-    private static byte[] Workbook()
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("A1").Value = "Item";
         sheet.Cell("A2").Value = "Pens";
         sheet.Cell("B2").Value = 5;
         sheet.Cell("B3").Value = 12;
         sheet.Cell("B4").FormulaA1 = "SUM(B1:B3)";
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+    });
 
-    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
-
-    private static string Text(SfSpreadsheet s, string address) => s.WorkBook.Worksheets[0].Range[address].DisplayText;
+    private IRenderedComponent<SfSpreadsheet> Open() => Open(Workbook());
 
     private static string Shown(IRenderedComponent<SfSpreadsheet> spreadsheet, string address) => spreadsheet.Find($"td.e-cell[data-uid='{address}']").TextContent;
 

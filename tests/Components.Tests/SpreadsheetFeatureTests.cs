@@ -1,7 +1,4 @@
 using Bunit;
-using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
 using Syncfusion.Blazor.Spreadsheet.Internal;
 using Syncfusion.XlsIO;
@@ -9,32 +6,20 @@ using Syncfusion.XlsIO;
 namespace Components.Tests;
 
 /// <summary>Conditional formats, data validation, hyperlinks, names and protection, through the calls the spreadsheet's dialogs make.</summary>
-public class SpreadsheetFeatureTests : BunitContext
+public class SpreadsheetFeatureTests : SpreadsheetTestContext
 {
-    public SpreadsheetFeatureTests()
-    {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
     /// <summary>Two sheets: Prices with quantities 5, 12, 20 in A2:A4, and Summary.</summary>
-    private static byte[] Workbook()
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("A1").Value = "Quantity";
         sheet.Cell("A2").Value = 5;
         sheet.Cell("A3").Value = 12;
         sheet.Cell("A4").Value = 20;
         book.AddWorksheet("Summary");
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+    });
 
-    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
+    private IRenderedComponent<SfSpreadsheet> Open() => Open(Workbook());
 
     [Fact]
     public async Task A_link_is_stored_in_the_cell_and_a_sheet_link_jumps_to_its_cell()

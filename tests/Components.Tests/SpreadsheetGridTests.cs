@@ -1,8 +1,5 @@
 using System.Text.Json;
 using Bunit;
-using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Navigations;
 using Syncfusion.Blazor.Spreadsheet;
 using Syncfusion.Blazor.Spreadsheet.Internal;
@@ -10,20 +7,11 @@ using Syncfusion.Blazor.Spreadsheet.Internal;
 namespace Components.Tests;
 
 /// <summary>Clipboard, autofill, resize and the context menu, through the calls the browser script makes.</summary>
-public class SpreadsheetGridTests : BunitContext
+public class SpreadsheetGridTests : SpreadsheetTestContext
 {
-    public SpreadsheetGridTests()
-    {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
     /// <summary>Prices: names in A2:A4, quantities 5, 12, 20 in B2:B4, and a Summary sheet.</summary>
-    private static byte[] Workbook()
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("A1").Value = "Item";
         sheet.Cell("A2").Value = "Pens";
@@ -33,16 +21,11 @@ public class SpreadsheetGridTests : BunitContext
         sheet.Cell("B3").Value = 12;
         sheet.Cell("B4").Value = 20;
         book.AddWorksheet("Summary");
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+    });
 
-    private IRenderedComponent<SfSpreadsheet> Open() => Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 12).Add(s => s.ColumnCount, 6));
+    private IRenderedComponent<SfSpreadsheet> Open() => Open(Workbook(), 12, 6);
 
     private static JsonElement Info(string range) => JsonSerializer.SerializeToElement(new { range });
-
-    private static string Text(SfSpreadsheet s, string address) => s.WorkBook.Worksheets[0].Range[address].DisplayText;
 
     [Fact]
     public async Task Copy_and_cut_paste_move_cells_outside_text_pastes_as_a_table_and_undo_takes_a_paste_back()

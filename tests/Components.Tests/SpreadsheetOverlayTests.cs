@@ -1,28 +1,17 @@
 using Bunit;
 using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
 
 namespace Components.Tests;
 
 /// <summary>Pictures and charts of the spreadsheet, through the calls its browser side makes.</summary>
-public class SpreadsheetOverlayTests : BunitContext
+public class SpreadsheetOverlayTests : SpreadsheetTestContext
 {
     // A 1x1 PNG, as the browser sends a chosen picture (base64).
     private const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8DwHwAFBQIAX8jx0gAAAABJRU5ErkJggg==";
 
-    public SpreadsheetOverlayTests()
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
-    private static byte[] Workbook()
-    {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("A1").Value = "Item";
         sheet.Cell("B1").Value = "Quantity";
@@ -30,15 +19,12 @@ public class SpreadsheetOverlayTests : BunitContext
         sheet.Cell("B2").Value = 120;
         sheet.Cell("A3").Value = "Folders";
         sheet.Cell("B3").Value = 30;
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+    });
 
     [Fact]
     public async Task An_inserted_picture_lands_in_the_workbook_moves_undoes_and_is_saved()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
+        var spreadsheet = Open(Workbook());
         var instance = spreadsheet.Instance;
 
         await spreadsheet.InvokeAsync(async () =>
@@ -72,7 +58,7 @@ public class SpreadsheetOverlayTests : BunitContext
     [Fact]
     public async Task An_inserted_chart_keeps_its_range_follows_its_cells_and_undoes()
     {
-        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 4));
+        var spreadsheet = Open(Workbook());
         var instance = spreadsheet.Instance;
 
         await spreadsheet.InvokeAsync(() => instance._jsAdaptor.InsertChart("Column", "A1:B3", null, "Material", false));

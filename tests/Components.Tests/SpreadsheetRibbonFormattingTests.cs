@@ -1,7 +1,5 @@
 using Bunit;
 using ClosedXML.Excel;
-using Microsoft.Extensions.DependencyInjection;
-using Syncfusion.Blazor;
 using Syncfusion.Blazor.Spreadsheet;
 using Syncfusion.XlsIO;
 using Microsoft.AspNetCore.Components.Web;
@@ -9,28 +7,16 @@ using Microsoft.AspNetCore.Components.Web;
 namespace Components.Tests;
 
 /// <summary>Formatting from the spreadsheet ribbon: a click on the ribbon's markup reaches the workbook.</summary>
-public class SpreadsheetRibbonFormattingTests : BunitContext
+public class SpreadsheetRibbonFormattingTests : SpreadsheetTestContext
 {
-    public SpreadsheetRibbonFormattingTests()
+    private static byte[] Workbook() => Xlsx(book =>
     {
-        Services.AddSyncfusionBlazor();
-        Services.AddSingleton(new HttpClient());
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
-    }
-
-    private static byte[] Workbook()
-    {
-        using var book = new XLWorkbook();
         var sheet = book.AddWorksheet("Prices");
         sheet.Cell("B2").Value = 120;
         sheet.Cell("C2").Value = 0.45;
         sheet.Cell("B3").Value = 45;
         sheet.Cell("C3").Value = 2.1;
-        using var stream = new MemoryStream();
-        book.SaveAs(stream);
-        return stream.ToArray();
-    }
+    });
 
     /// <summary>A small sheet (8 x 8) keeps each re-render of the grid quick.</summary>
     private IRenderedComponent<SfSpreadsheet> RenderWithSelection(string range)
