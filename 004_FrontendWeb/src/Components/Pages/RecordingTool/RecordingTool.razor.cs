@@ -1251,7 +1251,8 @@ public partial class RecordingTool : IDisposable
             return;
         }
 
-        await AddLiveSampleAsync(value.Data.CurrentTime, value.Data.Value, value.Data.Counts);
+        // Raised on the poll timer's pool thread; the chart's list is edited on the renderer's thread.
+        await InvokeAsync(() => AddLiveSampleAsync(value.Data.CurrentTime, value.Data.Value, value.Data.Counts));
     }
 
     /// <summary>
