@@ -153,6 +153,8 @@ public class Chart3DTests : BunitContext
         await Task.Delay(50);
         // Within 100 ms of the request above, so this one is dropped.
         await chart.InvokeAsync(() => chart.Instance.DelayChart3DLayoutChange());
+        // Past every layout wait, however the requests above were timed.
+        await Task.Delay(500);
         await chart.InvokeAsync(() => chart.Instance.OnChart3DMouseClick(new Chart3DInternalMouseEventArgs { Target = "c3d-svg-0-region-series-0-point-1", Type = "click", PointerType = "mouse" }));
 
         Assert.Equal(new double[] { 30 }, clicked);
