@@ -1,5 +1,6 @@
 using Bunit;
 using ClosedXML.Excel;
+using Syncfusion.Blazor.Ribbon;
 using Syncfusion.Blazor.Spreadsheet;
 using Syncfusion.XlsIO;
 using Microsoft.AspNetCore.Components.Web;
@@ -141,6 +142,9 @@ public class SpreadsheetRibbonFormattingTests : SpreadsheetTestContext
     public async Task Number_format_conditional_format_clear_and_sort_come_back_when_an_edit_ends_with_Enter()
     {
         var spreadsheet = RenderWithSelection("B2:B2");
+        // The ribbon loads in steps after its first render; only then does it find items by ID and set their states.
+        var ribbon = spreadsheet.FindComponent<SfRibbon>().Instance;
+        await spreadsheet.WaitForStateAsync(() => !ribbon.IsLoading, TimeSpan.FromSeconds(10));
         string[] buttons = { "#numberFormatbutton_container button", "#conditionalFormattingbutton_container button", "#clearbutton", "#Sortbutton" };
         var disabled = () => buttons.Select(b => spreadsheet.Find(b).HasAttribute("disabled")).ToArray();
 
