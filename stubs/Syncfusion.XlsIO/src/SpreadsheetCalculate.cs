@@ -75,15 +75,15 @@ namespace Syncfusion.XlsIO.Calculate
 
         /// <summary>
         /// Whether formulas give the values computed from their inputs rather than the results a
-        /// file stored with them: switching it on computes the workbook's formulas, after which
-        /// they follow their inputs.
+        /// file stored with them: switching it on for the workbook's first sheet computes the
+        /// workbook's formulas, after which they follow their inputs.
         /// </summary>
         public bool UseFormulaValues
         {
             get => useFormulaValues;
             set
             {
-                if (value && !useFormulaValues)
+                if (value && !useFormulaValues && !sheet.WorkbookImpl.Worksheets.Any(other => other.CalcEngine?.UseFormulaValues == true))
                 {
                     sheet.WorkbookImpl.Recalculate();
                 }

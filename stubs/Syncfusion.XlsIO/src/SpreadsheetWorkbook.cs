@@ -747,19 +747,9 @@ namespace Syncfusion.XlsIO.Implementation.Collections
         public string Address { get; internal set; }
 
         /// <summary>The cell blocks of Address ("B2:B5 D2" gives two), 1-based.</summary>
-        internal List<(int Row, int Column, int LastRow, int LastColumn)> Areas => areas ??= Address.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries)
-            .Select(area => area.Substring(area.IndexOf('!') + 1).Replace("$", string.Empty, StringComparison.Ordinal).Split(':'))
-            .Select(ends => (First: XLAddressOf(ends[0]), Last: XLAddressOf(ends[ends.Length - 1])))
-            .Select(e => (Math.Min(e.First.Row, e.Last.Row), Math.Min(e.First.Column, e.Last.Column), Math.Max(e.First.Row, e.Last.Row), Math.Max(e.First.Column, e.Last.Column)))
-            .ToList();
+        internal List<(string Sheet, int Row1, int Column1, int Row2, int Column2)> Areas => areas ??= WorkbookImpl.FormulaReferences(Address).ToList();
 
-        private List<(int Row, int Column, int LastRow, int LastColumn)> areas;
-
-        private static (int Row, int Column) XLAddressOf(string cell)
-        {
-            int letters = cell.TakeWhile(char.IsLetter).Count();
-            return (int.Parse(cell.AsSpan(letters), NumberStyles.Integer, CultureInfo.InvariantCulture), XLHelper.GetColumnNumberFromLetter(cell.Substring(0, letters)));
-        }
+        private List<(string Sheet, int Row1, int Column1, int Row2, int Column2)> areas;
 
         public int Count => Items.Count;
 
@@ -822,7 +812,7 @@ namespace Syncfusion.XlsIO.Implementation.Collections
             (this.row, this.column, this.lastRow, this.lastColumn) = (row, column, lastRow, lastColumn);
         }
 
-        private bool Meets(ConditionalFormats format) => format.Areas.Any(a => a.Row <= lastRow && a.LastRow >= row && a.Column <= lastColumn && a.LastColumn >= column);
+        private bool Meets(ConditionalFormats format) => format.Areas.Any(a => a.Row1 <= lastRow && a.Row2 >= row && a.Column1 <= lastColumn && a.Column2 >= column);
 
         private List<ConditionalFormats> Met =>
             formats.Items.Where(f => f.Count > 0 && Meets(f))
