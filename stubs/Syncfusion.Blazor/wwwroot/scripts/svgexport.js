@@ -45,8 +45,7 @@ window.sfBlazor.SvgExport = {
                 if (type === 'PNG') { canvas.toBlob(function (blob) { resolve(done(blob, 'png')); }, 'image/png'); return; }
                 if (type === 'JPEG') { canvas.toBlob(function (blob) { resolve(done(blob, 'jpeg')); }, 'image/jpeg', 0.95); return; }
                 var jpeg = canvas.toDataURL('image/jpeg', 0.95);
-                fetch(window.sfBlazor.SvgExport.pdf(atob(jpeg.split(',')[1]), canvas.width, canvas.height, orientation))
-                    .then(function (response) { return response.blob(); }).then(function (blob) { resolve(done(blob, 'pdf')); });
+                resolve(done(window.sfBlazor.SvgExport.pdf(atob(jpeg.split(',')[1]), canvas.width, canvas.height, orientation), 'pdf'));
             };
             image.src = svgUrl;
         });
@@ -54,7 +53,7 @@ window.sfBlazor.SvgExport = {
     bytes: function (url) {
         return fetch(url).then(function (response) { return response.arrayBuffer(); }).then(function (buffer) { return new Uint8Array(buffer); });
     },
-    // A one-page PDF (A4) with the JPEG picture scaled into the page.
+    // A one-page PDF (A4) with the JPEG picture scaled into the page, as a Blob.
     pdf: function (jpegBytes, width, height, orientation) {
         var pageW = orientation === 'landscape' ? 842 : 595, pageH = orientation === 'landscape' ? 595 : 842;
         var scale = Math.min((pageW - 40) / width, (pageH - 40) / height);
@@ -73,6 +72,6 @@ window.sfBlazor.SvgExport = {
         out += 'xref\n0 ' + (objects.length + 1) + '\n0000000000 65535 f \n';
         offsets.forEach(function (o) { out += ('0000000000' + o).slice(-10) + ' 00000 n \n'; });
         out += 'trailer\n<< /Size ' + (objects.length + 1) + ' /Root 1 0 R >>\nstartxref\n' + xref + '\n%%EOF';
-        return 'data:application/pdf;base64,' + btoa(out);
+        return new Blob([Uint8Array.from(out, function (c) { return c.charCodeAt(0); })], { type: 'application/pdf' });
     }
 };
