@@ -201,7 +201,7 @@ namespace Syncfusion.Pivot.Engine
                                 }
                                 // The callbacks receive k and l, the matrix position shifted by
                                 // headerRows, not the sheet coordinates.
-                                this.ApplyCellStyle(copycell, pivotCell, fieldObj, formats, rexExpression, locale, isCSVExport, noFormattedTextFound, exportEvents, k, l, ref maxLevel, hasCustomText);
+                                this.ApplyCellStyle(copycell, pivotCell, fieldObj, engineProp.FieldList, formats, rexExpression, locale, isCSVExport, noFormattedTextFound, exportEvents, k, l, ref maxLevel, hasCustomText);
                             }
                         }
                         else
@@ -292,7 +292,7 @@ namespace Syncfusion.Pivot.Engine
         /// hasCustomText is a copy, so changes made here do not reach the caller; maxLevel is
         /// passed by ref so the deepest row level builds up across all cells.
         /// </summary>
-        private void ApplyCellStyle(IRange currentCell, AxisSet pivotCell, Dictionary<string, FormatSettings> formatFields, char[] formats, Regex rexExpression, Dictionary<string, string> locale, bool isCSVExport, bool noFormattedTextFound, PivotViewEvents exportEvents, int rowCnt, int colCnt, ref int maxLevel, bool hasCustomText)
+        private void ApplyCellStyle(IRange currentCell, AxisSet pivotCell, Dictionary<string, FormatSettings> formatFields, Dictionary<string, Field> fieldList, char[] formats, Regex rexExpression, Dictionary<string, string> locale, bool isCSVExport, bool noFormattedTextFound, PivotViewEvents exportEvents, int rowCnt, int colCnt, ref int maxLevel, bool hasCustomText)
         {
             if (this.isStyleIncluded)
             {
@@ -341,6 +341,13 @@ namespace Syncfusion.Pivot.Engine
             {
                 var actualText = pivotCell.ActualText as string;
                 var hasFormat = formatFields.TryGetValue(actualText, out FormatSettings format);
+                // A percentage summary without a format of its own shows as "P" (two decimals) in
+                // the grid.
+                if (!hasFormat && fieldList?.TryGetValue(actualText, out Field field) == true && field.AggregateType?.StartsWith("PercentageOf", StringComparison.Ordinal) == true)
+                {
+                    hasFormat = true;
+                    format = new FormatSettings { Format = "P2" };
+                }
                 // A zero value that has both a format and text is checked by formatting 0 with
                 // that format: if the result matches the shown text, the number is kept so Excel
                 // formats it; otherwise the shown text is written as is.

@@ -99,13 +99,14 @@ namespace Syncfusion.Pivot.Engine
                 }
                 else
                 {
-                    // With values on the column axis, one subtotal row copies the parent header,
-                    // with " Total" added to its text and Type set to "sum".
+                    // With values on the column axis, one subtotal row copies the parent header
+                    // without its children, with " Total" added to its text and Type set to "sum".
                     List<AxisSet> data1 = new List<AxisSet>();
                     AxisSet key = PivotUtils.FrameHeaderWithKeys(reformAxis[dataCount], true);
                     key.FormattedText = key.FormattedText + " Total";
                     key.IsDrilled = false;
                     key.HasChild = false;
+                    key.Members = new List<AxisSet>();
                     key.IsSum = true;
                     key.Type = "sum";
                     data1.Add(key);

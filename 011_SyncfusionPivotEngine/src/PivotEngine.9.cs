@@ -200,12 +200,12 @@ namespace Syncfusion.Pivot.Engine
                                 {
                                     //Convert date to month,quarter and year format
                                     string actualCaption = string.IsNullOrEmpty(actualField.Caption) ? actualField.Name : actualField.Caption;
-                                    // When Locale has text for the part, the caption becomes that
-                                    // text, a space and the field caption in parentheses; for
-                                    // example, Years with Order Date gives "Years (Order Date)".
+                                    // The caption becomes the Locale text for the part (or the
+                                    // part's name), a space and the field caption in parentheses;
+                                    // for example, Years with Order Date gives "Years (Order Date)".
                                     // The StartsWith check keeps a caption that already carries
                                     // the prefix from being wrapped twice.
-                                    string group = Locale[groupFields[groupKeys[groupIndex]]] == null ? groupFields[groupKeys[groupIndex]] : Locale[groupFields[groupKeys[groupIndex]]] + " (";
+                                    string group = (Locale.GetValueOrDefault(groupFields[groupKeys[groupIndex]]) ?? groupFields[groupKeys[groupIndex]]) + " (";
                                     actualCaption = actualCaption.StartsWith(group, StringComparison.Ordinal) ? actualCaption : group + actualCaption + ")";
                                     fields.Insert(innerIndex, CreateNewField(actualField, groupKeys[groupIndex], actualCaption));
                                     Field field;
@@ -330,21 +330,19 @@ namespace Syncfusion.Pivot.Engine
         private string FrameFieldCaption(Dictionary<string, string> groupFields, GroupSettings groupInfo, string key)
         {
             string fieldCaption = string.IsNullOrEmpty(groupInfo.Caption) ? groupInfo.Name : groupInfo.Caption;
-            var title = Locale[groupFields[key]] == null ? groupFields[key] : Locale[groupFields[key]] + " (";
+            var title = (Locale.GetValueOrDefault(groupFields[key]) ?? groupFields[key]) + " (";
             return fieldCaption.StartsWith(title, StringComparison.Ordinal) ? fieldCaption : title + fieldCaption + ")";
         }
 
         /// <summary>
         /// Walks CastData in stored order and rewrites each row's numeric value into a label for a
-        /// RangeInterval-wide range capped at maximumLength. With an interval of 5, a cap of 100
-        /// and a first value of 10, values 10 to 14 become "10-14". A later 15 opens "15-19". A 25,
-        /// or a value below the current minimum, keeps its original value, so ranges only advance
-        /// through consecutive values in row order.
+        /// RangeInterval-wide range capped at maximumLength. Ranges count from StartingAt, or from
+        /// the first (smallest) value without it: with an interval of 5, a cap of 100 and a start
+        /// of 10, values 10 to 14 become "10-14" and 27 becomes "25-29".
         /// </summary>
         private void SetRangeValue(GroupSettings numberGroup, int maximumLength)
         {
             int? actualMinimum = null;
-            int? actualMaximum = null;
             // Registering the field in GroupedFields is what makes GetIndexedHeaders caption its
             // empty members with the GroupOutOfRange text.
             PivotUtils.AddOrUpdateItem(this.GroupedFields, numberGroup.Name, numberGroup.Name);
@@ -358,33 +356,12 @@ namespace Syncfusion.Pivot.Engine
                     // Convert.ToInt32 rounds fractional values to the nearest even integer and
                     // throws for text that is not numeric.
                     int value = Convert.ToInt32(cellValue, System.Globalization.CultureInfo.InvariantCulture);
-                    // maxValue is only used to set the first range; after that, actualMaximum is
-                    // only clamped to maximumLength.
-                    int? maxValue = value + numberGroup.RangeInterval - 1 > maximumLength ? maximumLength : value + numberGroup.RangeInterval - 1;
-                    actualMinimum = actualMinimum == null ? value : actualMinimum;
-                    actualMaximum = actualMaximum == null ? maxValue : (actualMaximum > maximumLength ? maximumLength : actualMaximum);
-                    if (value >= actualMinimum && value <= actualMaximum)
-                    {
-                        // A range of width one, or one clamped down to a single number, is
-                        // labelled with the number alone, such as "7".
-                        if (actualMinimum == actualMaximum)
-                        {
-                            SetHeaderValue(data, numberGroup.Name, numberIndex, PivotUtils.ConvertToString(actualMinimum), true);
-                        }
-                        else
-                        {
-                            SetHeaderValue(data, numberGroup.Name, numberIndex, actualMinimum + "-" + actualMaximum, true);
-                        }
-                    }
-                    else if (value > actualMaximum && value == actualMaximum + 1)
-                    {
-                        // A value exactly one past the current maximum opens the next range,
-                        // starting at that value with the same interval and cap.
-                        actualMinimum = value;
-                        //T913310 - Handle the grouping as per the Interval Value
-                        actualMaximum = actualMinimum + numberGroup.RangeInterval - 1 > maximumLength ? maximumLength : actualMinimum + numberGroup.RangeInterval - 1;
-                        SetHeaderValue(data, numberGroup.Name, numberIndex, actualMinimum == actualMaximum ? PivotUtils.ConvertToString(actualMinimum) : actualMinimum + "-" + actualMaximum, true);
-                    }
+                    actualMinimum = actualMinimum ?? (string.IsNullOrEmpty(numberGroup.StartingAt) ? value : int.Parse(numberGroup.StartingAt, System.Globalization.CultureInfo.InvariantCulture));
+                    int start = value - ((value - actualMinimum.Value) % numberGroup.RangeInterval);
+                    int end = Math.Min(start + numberGroup.RangeInterval - 1, maximumLength);
+                    // A range of width one, or one clamped down to a single number, is labelled
+                    // with the number alone, such as "7".
+                    SetHeaderValue(data, numberGroup.Name, numberIndex, start == end ? PivotUtils.ConvertToString(start) : start + "-" + end, true);
                 }
             }
         }

@@ -250,8 +250,9 @@ namespace Syncfusion.Pivot.Engine
         /// <summary>
         /// Allocates AggregateValueMatrix with one lazily created row per PivotValues row. It then
         /// registers each grid cell of an advanced value field in pivotIndex under the key
-        /// "row,column". Once the type routines have run, any key still left is reset. Without
-        /// advanced values the matrix is set to null.
+        /// "row,column". Once the type routines have run, any key still left is reset, and every
+        /// such cell's Value becomes the figure it shows. Without advanced values the matrix is
+        /// set to null.
         /// </summary>
         private void PerformAdvancedAggregation(Matrix<AxisSet> rowheads, Matrix<AxisSet> colheads, Matrix<Matrix<AxisSet>> data, List<FieldOptions> values)
         {
@@ -313,7 +314,17 @@ namespace Syncfusion.Pivot.Engine
                     }
 
                     this.AggregateValueMatrix[indexObject1][indexObject2] = 0;
+                    this.advancedCellValues[dataItem] = 0;
                 }
+
+                // The cells take the figures they show only now, as the routines above read the
+                // raw sums of their base and total cells.
+                foreach (KeyValuePair<AxisSet, double> cell in this.advancedCellValues)
+                {
+                    cell.Key.Value = cell.Value;
+                }
+
+                this.advancedCellValues.Clear();
             }
             else
             {
@@ -457,7 +468,7 @@ namespace Syncfusion.Pivot.Engine
         {
             for (int i = columnHeaders.Count() - 1; i > -1; i--)
             {
-                if (this.aggregateHeaderInfo.Values.IndexOf((string)columnHeaders[i][columnIndex[0]].ActualText) == -1)
+                if (this.aggregateHeaderInfo.Values.IndexOf(columnHeaders[i][columnIndex[0]].ActualText as string) == -1)
                 {
                     activeColumn = columnHeaders[i];
                     break;
@@ -580,6 +591,8 @@ namespace Syncfusion.Pivot.Engine
 #pragma warning restore CA1304 // Specify CultureInfo
                     this.AggregateValueMatrix[indexObject1][indexObject2] = (double)(differenceFrom ?? 0);
                 }
+
+                this.advancedCellValues[data[indexObject1][indexObject2]] = this.AggregateValueMatrix[indexObject1][indexObject2];
             }
         }
 
@@ -651,6 +664,7 @@ namespace Syncfusion.Pivot.Engine
                 }
 
                 this.AggregateValueMatrix[indexObject1][indexObject2] = (double)(differenceFrom ?? 0);
+                this.advancedCellValues[data[indexObject1][indexObject2]] = this.AggregateValueMatrix[indexObject1][indexObject2];
             }
         }
         #endregion

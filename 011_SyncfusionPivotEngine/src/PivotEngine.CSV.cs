@@ -197,31 +197,12 @@ namespace Syncfusion.Pivot.Engine
 
                         SetHeaderValue(data, groupInfo.Name, index, headerValue, true);
 
-                        // With a range interval, gaps between ascending values are filled with
-                        // copied rows so that every integer between them appears once.
+                        // With a range interval, the largest value is kept as the end of the last
+                        // range.
                         if (groupInfo.RangeInterval > 0 && headerValue != null)
                         {
                             if ((int?)headerValue > maximumLength || !maximumLength.HasValue)
                             {
-                                if (maximumLength.HasValue)
-                                {
-                                    // Example: maximumLength 3 and value 6 insert copies of the
-                                    // first row holding 4 and 5 at position j. Each insert
-                                    // advances j and n, so j points at the current row again and
-                                    // the loop bound covers the added rows.
-                                    for (int k = maximumLength.Value + 1; k < (int)headerValue; k++)
-                                    {
-                                        //Insert Cloning data
-                                        var fieldData = GetCloneData(CastData[0], index);
-
-                                        SetHeaderValue(fieldData, groupInfo.Name, index, k, true);
-                                        CastData.Insert(j, fieldData);
-                                        j++;
-                                        n++;
-                                    }
-                                }
-                                // Only a value above the running maximum moves it, so equal or
-                                // smaller values insert nothing.
                                 maximumLength = (int?)headerValue;
                             }
                         }
@@ -331,19 +312,19 @@ namespace Syncfusion.Pivot.Engine
 
                     return null;
                 // (Month + 2) / 3 is integer division, so months 1 to 3 give 1 and month 5 gives 7
-                // / 3 = 2. The quarter is appended to the locale's Quarters text, and without that
-                // entry only the word Quarter is returned.
+                // / 3 = 2. The quarter is appended to the locale's Quarters text, or to "Quarter "
+                // without that entry; QuarterYear adds the locale's Of text (or "of") and the year.
                 case DateGroup.Quarters:
                     if (!canSet)
                     {
-                        return Locale.GetValueOrDefault("Quarters") != null ? Locale.GetValueOrDefault("Quarters") + (int)Math.Ceiling(decimal.Parse(((sourceDate.Month + 2) / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) : "Quarter";
+                        return (Locale.GetValueOrDefault("Quarters") ?? "Quarter ") + (int)Math.Ceiling(decimal.Parse(((sourceDate.Month + 2) / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture));
                     }
 
                     return null;
                 case DateGroup.QuarterYear:
                     if (!canSet)
                     {
-                        return Locale.GetValueOrDefault("Quarters") != null ? Locale.GetValueOrDefault("Quarters") + (int)Math.Ceiling(decimal.Parse((sourceDate.Month / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) + " " + Locale.GetValueOrDefault("Of") != null ? Locale.GetValueOrDefault("Of") + " " + sourceDate.Year : "of" : "Quarter";
+                        return (Locale.GetValueOrDefault("Quarters") ?? "Quarter ") + (int)Math.Ceiling(decimal.Parse(((sourceDate.Month + 2) / 3).ToString(), NumberStyles.Any, CultureInfo.InvariantCulture)) + " " + (Locale.GetValueOrDefault("Of") ?? "of") + " " + sourceDate.Year;
                     }
 
                     return null;

@@ -88,6 +88,12 @@ namespace Syncfusion.Pivot.Engine
         private AggregateHeader aggregateHeaderInfo;
 
         /// <summary>
+        /// The figure each advanced value cell shows, kept until every base and total has been
+        /// read and then written to the cell's Value, so that an export writes what the grid shows.
+        /// </summary>
+        private readonly Dictionary<AxisSet, double> advancedCellValues = new Dictionary<AxisSet, double>();
+
+        /// <summary>
         /// Headers a value filter keeps.
         /// </summary>
         private List<AxisSet> valueFilteredHeaders;

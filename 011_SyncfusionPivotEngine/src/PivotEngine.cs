@@ -39,7 +39,7 @@ namespace Syncfusion.Pivot.Engine
                 // aggregate headers match cells of 10, 20 and 5, those cells show 10, 30 and 35.
                 for (var m = 0; m < rowheads.Count(); m++)
                 {
-                    if (rowheads[m] != null)
+                    if (rowheads[m] != null && data[m + valueCount] != null)
                     {
                         // With lifted double? addition, sum becomes null as soon as a null Value
                         // is added and stays null for the rest of the row; the matrix then records
@@ -69,6 +69,7 @@ namespace Syncfusion.Pivot.Engine
                                         }
 
                                         AggregateValueMatrix[m + valueCount][o] = sum == null ? 0 : (double)sum;
+                                        advancedCellValues[data[m + valueCount][o]] = AggregateValueMatrix[m + valueCount][o];
                                     }
                                     // pivotIndex keys have the form "row,column", so this drops
                                     // the entry of the cell just handled.
@@ -112,6 +113,7 @@ namespace Syncfusion.Pivot.Engine
                                 }
 
                                 AggregateValueMatrix[i + valueCount][columnIndex[k]] = sum == null ? 0 : (double)sum;
+                                advancedCellValues[data[i + valueCount][columnIndex[k]]] = AggregateValueMatrix[i + valueCount][columnIndex[k]];
                             }
                             pivotIndex.Remove((i + valueCount).ToString() + "," + columnIndex[k].ToString());
                             break;

@@ -17,6 +17,8 @@ public class Sale
     public double Amount { get; set; }
 
     public int Units { get; set; }
+
+    public DateTime Date { get; set; }
 }
 
 /// <summary>
@@ -41,11 +43,48 @@ public class PivotEngineTests
         Values = { new FieldOptions { Name = "Amount", Type = type } },
     };
 
-    private static async Task<PivotEngine<Sale>> Render(DataOptions options)
+    /// <summary>20 rows: 4 countries x 3 products, a date in every quarter of 2023 and 2024.</summary>
+    private static List<Sale> YearSales() => new[]
     {
-        var engine = new PivotEngine<Sale> { Data = Sales() };
-        await engine.RenderEngine(options);
+        ("France", "Bike", "2023-01-15", 100, 4), ("France", "Car", "2023-05-10", 250, 2), ("France", "Van", "2023-08-20", 300, 3),
+        ("Germany", "Bike", "2023-02-11", 120, 5), ("Germany", "Car", "2023-11-05", 400, 4),
+        ("Italy", "Bike", "2023-04-03", 90, 3), ("Italy", "Van", "2023-09-14", 210, 2),
+        ("Spain", "Car", "2023-03-22", 330, 3), ("Spain", "Van", "2023-07-08", 150, 1), ("Spain", "Bike", "2023-12-01", 60, 2),
+        ("France", "Bike", "2024-02-19", 110, 5), ("France", "Van", "2024-10-07", 280, 2),
+        ("Germany", "Bike", "2024-06-25", 130, 6), ("Germany", "Car", "2024-03-30", 420, 4), ("Germany", "Van", "2024-09-09", 260, 3),
+        ("Italy", "Car", "2024-05-16", 310, 3), ("Italy", "Bike", "2024-12-12", 80, 2), ("Italy", "Van", "2024-11-21", 230, 2),
+        ("Spain", "Car", "2024-01-27", 350, 4), ("Spain", "Van", "2024-08-03", 170, 2),
+    }.Select(r => new Sale { Country = r.Item1, Product = r.Item2, Date = DateTime.Parse(r.Item3, CultureInfo.InvariantCulture), Year = int.Parse(r.Item3[..4], CultureInfo.InvariantCulture), Amount = r.Item4, Units = r.Item5 }).ToList();
+
+    /// <summary>Renders as the view does, which flags its group settings as new.</summary>
+    private static async Task<PivotEngine<Sale>> Render(DataOptions options, List<Sale> data = null, CustomProperties properties = null)
+    {
+        var engine = new PivotEngine<Sale> { Data = data ?? Sales(), IsGroupingUpdated = options.GroupSettings.Count > 0 };
+        await engine.RenderEngine(options, properties);
         return engine;
+    }
+
+    /// <summary>Rows Country, columns Year, values Amount with the given summary type.</summary>
+    private static DataOptions YearReport(SummaryTypes type) => new DataOptions
+    {
+        Rows = { new FieldOptions { Name = "Country" } },
+        Columns = { new FieldOptions { Name = "Year" } },
+        Values = { new FieldOptions { Name = "Amount", Type = type, BaseField = "Year", BaseItem = "2023" } },
+    };
+
+    private static XLWorkbook Export(PivotEngine<Sale> engine)
+    {
+        int valueColumns = engine.PivotValues[0].Count() - 1;
+        var properties = new EngineProperties
+        {
+            Data = engine.Data,
+            FieldList = engine.FieldList,
+            FormatFields = engine.FormatFields,
+            Locale = engine.Locale,
+            PivotValues = engine.PivotValues,
+            PivotCount = new PivotCount { ColumnCount = valueColumns, ColumnHeadersCount = valueColumns },
+        };
+        return new XLWorkbook(((FileStreamResult)new ExcelExport().ExportToExcel("Excel", properties)).FileStream);
     }
 
     /// <summary>Each matrix row as "header: cell, cell, ...", the cells' formatted texts.</summary>
@@ -225,5 +264,121 @@ public class PivotEngineTests
         Assert.Equal(new[] { "Year", XLConstants.PivotTable.ValuesSentinalLabel }, pivot.ColumnLabels.Select(field => field.SourceName));
         Assert.Equal(new[] { XLPivotSummary.Sum, XLPivotSummary.Maximum }, pivot.Values.Select(value => value.SummaryFormula));
         Assert.Equal(100, book.Worksheet("PivotData").Cell(2, 4).GetDouble());
+    }
+
+    [Fact]
+    public async Task DifferenceFrom_WorksOnANumericInnermostColumnField()
+    {
+        var engine = await Render(YearReport(SummaryTypes.DifferenceFrom), YearSales());
+
+        // 2024 less 2023: France 390 - 650, Germany 810 - 520, Italy 620 - 300, Spain 520 - 540, all 2340 - 2010.
+        Assert.Equal(new[] { "France: , -260, ", "Germany: , 290, ", "Italy: , 320, ", "Spain: , -20, ", "Grand Total: , 330, " }, Rows(engine).Skip(1));
+    }
+
+    [Fact]
+    public async Task RunningTotals_WithValuesOnRowsAndTwoValueFields_RunAcrossTheYears()
+    {
+        var options = YearReport(SummaryTypes.RunningTotals);
+        options.Values.Add(new FieldOptions { Name = "Units" });
+        options.ValueAxis = "row";
+
+        var engine = await Render(options, YearSales());
+
+        // France 650 then 650 + 390; its Units stay 9 and 7; all 2010 then 2010 + 2340.
+        Assert.Equal(new[] { "France: , , ", "Amount: 650, 1040, 1040", "Units: 9, 7, 16" }, Rows(engine).Skip(1).Take(3));
+        Assert.Equal("Amount: 2010, 4350, 4350", Rows(engine)[^2]);
+    }
+
+    [Fact]
+    public async Task BottomSubTotals_FollowEachParentsChildrenOnce()
+    {
+        var options = YearReport(SummaryTypes.Sum);
+        options.Rows.Add(new FieldOptions { Name = "Product" });
+        options.ExpandAll = true;
+        options.SubTotalsPosition = SubTotalsPosition.Bottom;
+
+        var rows = Rows(await Render(options, YearSales()));
+
+        Assert.Equal(new[] { "France: , , ", "Bike: 100, 110, 210", "Car: 250, , 250", "Van: 300, 280, 580", "France Total: 650, 390, 1040", "Germany: , , " }, rows.Skip(1).Take(6));
+        Assert.Equal(22, rows.Count);
+    }
+
+    [Fact]
+    public async Task DateGrouping_WithoutLocaleStrings_GivesYearsAndQuarters()
+    {
+        var options = new DataOptions
+        {
+            Rows = { new FieldOptions { Name = "Date" } },
+            Values = { new FieldOptions { Name = "Amount" } },
+            GroupSettings = { new GroupSettings { Name = "Date", Type = GroupType.Date, GroupInterval = new List<DateGroup> { DateGroup.Years, DateGroup.Quarters } } },
+            ExpandAll = true,
+        };
+
+        var engine = await Render(options, YearSales());
+
+        Assert.Equal(new[]
+        {
+            "2023: 2010", "Quarter 1: 550", "Quarter 2: 340", "Quarter 3: 660", "Quarter 4: 460",
+            "2024: 2340", "Quarter 1: 880", "Quarter 2: 440", "Quarter 3: 430", "Quarter 4: 590", "Grand Total: 4350",
+        }, Rows(engine).Skip(1));
+    }
+
+    [Fact]
+    public async Task QuarterYearGrouping_NamesEachQuarterWithItsYear()
+    {
+        var options = new DataOptions
+        {
+            Rows = { new FieldOptions { Name = "Date" } },
+            Values = { new FieldOptions { Name = "Amount" } },
+            GroupSettings = { new GroupSettings { Name = "Date", Type = GroupType.Date, GroupInterval = new List<DateGroup> { DateGroup.QuarterYear } } },
+        };
+
+        var engine = await Render(options, YearSales(), new CustomProperties { Locale = "{\"QuarterYear\":\"Quarter and year\",\"Quarters\":\"Qtr\",\"Of\":\"of\"}" });
+
+        // Jan 15, Feb 11 and Mar 22 2023: 100 + 120 + 330; Jan 27, Feb 19 and Mar 30 2024: 350 + 110 + 420.
+        Assert.Contains("Qtr1 of 2023: 550", Rows(engine));
+        Assert.Contains("Qtr1 of 2024: 880", Rows(engine));
+        Assert.Equal(10, Rows(engine).Count);
+    }
+
+    [Fact]
+    public async Task NumberGrouping_CountsEachRowOnceInRangesFromStartingAt()
+    {
+        var options = new DataOptions
+        {
+            Rows = { new FieldOptions { Name = "Amount" } },
+            Values = { new FieldOptions { Name = "Units" } },
+            GroupSettings = { new GroupSettings { Name = "Amount", Type = GroupType.Number, RangeInterval = 100, StartingAt = "0" } },
+        };
+
+        var engine = await Render(options, YearSales());
+
+        // Units of the amounts 60, 80, 90 | 100 ... 170 | 210 ... 280 | 300 ... 350 | 400, 420.
+        Assert.Equal(new[] { "0-99: 7", "100-199: 23", "200-299: 11", "300-399: 13", "400-420: 8", "Grand Total: 62" }, Rows(engine).Skip(1));
+    }
+
+    [Fact]
+    public async Task ExportToExcel_WritesTheCalculatedPercentageAsAPercentage()
+    {
+        var engine = await Render(YearReport(SummaryTypes.PercentageOfParentColumnTotal), YearSales());
+
+        using var book = Export(engine);
+
+        // France 2023: 650 of its 1040, shown in the grid as 62.50 %.
+        Assert.Equal(0.625, book.Worksheet(1).Cell(2, 2).GetDouble());
+        Assert.Equal("62.50%", book.Worksheet(1).Cell(2, 2).GetFormattedString());
+    }
+
+    [Fact]
+    public async Task CurrencyFormat_UsesTheFormatSettingsCurrency()
+    {
+        var options = YearReport(SummaryTypes.Sum);
+        options.FormatSettings.Add(new FormatSettings { Name = "Amount", Format = "C2", Currency = "EUR" });
+
+        var engine = await Render(options, YearSales());
+
+        Assert.Equal("France: €650.00, €390.00, €1,040.00", Rows(engine)[1]);
+        using var book = Export(engine);
+        Assert.Equal("\"€\"#,##0.00", book.Worksheet(1).Cell(2, 2).Style.NumberFormat.Format);
     }
 }
