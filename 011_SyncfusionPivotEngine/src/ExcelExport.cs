@@ -341,19 +341,18 @@ namespace Syncfusion.Pivot.Engine
             {
                 var actualText = pivotCell.ActualText as string;
                 var hasFormat = formatFields.TryGetValue(actualText, out FormatSettings format);
-                // A percentage summary without a format of its own shows as "P" (two decimals) in
-                // the grid.
+                // A percentage summary without a format of its own shows as "P" in the grid.
                 if (!hasFormat && fieldList?.TryGetValue(actualText, out Field field) == true && field.AggregateType?.StartsWith("PercentageOf", StringComparison.Ordinal) == true)
                 {
                     hasFormat = true;
-                    format = new FormatSettings { Format = "P2" };
+                    format = new FormatSettings { Format = "P" };
                 }
                 // A zero value that has both a format and text is checked by formatting 0 with
                 // that format: if the result matches the shown text, the number is kept so Excel
                 // formats it; otherwise the shown text is written as is.
                 if (pivotCell.Value == 0 && pivotCell.Value != null && hasFormat && !noFormattedTextFound && !isCSVExport)
                 {
-                    if (Intl.GetNumericFormat(Convert.ToDouble(pivotCell.Value, CultureInfo.InvariantCulture), format.Format) == pivotCell.FormattedText)
+                    if (Intl.GetNumericFormat(Convert.ToDouble(pivotCell.Value, CultureInfo.InvariantCulture), format.Format, format) == pivotCell.FormattedText)
                     {
                         hasCustomText = false;
                         currentCell.Value = (PivotUtils.ConvertToString(pivotCell.Value));
@@ -373,10 +372,10 @@ namespace Syncfusion.Pivot.Engine
                 }
                 // The number format is applied only to cells that still hold a plain number. For
                 // example, "#,##0.00" contains no N/P/C letter and is used as is, while "N2" is
-                // converted using the culture from Intl.GetCulture(null).
+                // converted using the culture from Intl.GetFormatCulture.
                 if (hasFormat && !hasCustomText)
                 {
-                    (currentCell.CellStyle).NumberFormat = format.Format.IndexOfAny(formats) == -1 ? format.Format : PivotUtils.GetNumberFormat(format.Format, currentCell, Intl.GetCulture(null), rexExpression);
+                    (currentCell.CellStyle).NumberFormat = format.Format.IndexOfAny(formats) == -1 ? format.Format : PivotUtils.GetNumberFormat(format.Format, currentCell, Intl.GetFormatCulture(format), rexExpression);
                 }
                 // Value cells are right-aligned, not bold, and wrapped.
                 if (this.isStyleIncluded)

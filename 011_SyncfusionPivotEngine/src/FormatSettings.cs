@@ -108,9 +108,10 @@ namespace Syncfusion.Pivot.Engine
         public FormatType Type { get; set; }
 
         /// <summary>
-        /// Gets or sets a value indicating whether use grouping.
+        /// Gets or sets a value indicating whether use grouping (on by default; off drops the
+        /// group separators).
         /// </summary>
         [JsonPropertyName("useGrouping")]
-        public bool UseGrouping { get; set; }
+        public bool UseGrouping { get; set; } = true;
     }
 }

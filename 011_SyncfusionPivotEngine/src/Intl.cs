@@ -1,9 +1,12 @@
 /*
  * Number and date formatting for display texts: .NET format strings ("N2", "P", "C0",
- * "#,##0.00", "dd/MM/yyyy"...) applied with the current culture or a named one.
+ * "#,##0.00", "dd/MM/yyyy"...) applied with the current culture or a named one; a field's format
+ * settings give the currency, grouping and fraction digits.
  */
 using System;
+using System.Collections.Concurrent;
 using System.Globalization;
+using System.Linq;
 
 namespace Syncfusion.Pivot.Engine
 {
@@ -32,10 +35,45 @@ namespace Syncfusion.Pivot.Engine
         }
 
         /// <summary>
-        /// The number in the given format with the current culture; no format gives the plain
-        /// number. NaN gives "NaN" and no number an empty text.
+        /// Currency symbols by ISO code ("EUR" gives "€"), from the first culture of that currency.
         /// </summary>
-        public static string GetNumericFormat(double? value, string format)
+        private static readonly ConcurrentDictionary<string, string> CurrencySymbols = new ConcurrentDictionary<string, string>();
+
+        /// <summary>
+        /// The current culture with the settings' currency (an ISO code, shown by its symbol),
+        /// without group separators when UseGrouping is off, and with the fraction digits as the
+        /// decimals of N, C and P formats that give none; no settings give the current culture.
+        /// </summary>
+        public static CultureInfo GetFormatCulture(FormatSettings settings)
+        {
+            CultureInfo culture = GetCulture();
+            if (settings == null)
+            {
+                return culture;
+            }
+            culture = (CultureInfo)culture.Clone();
+            NumberFormatInfo number = culture.NumberFormat;
+            if (!string.IsNullOrEmpty(settings.Currency))
+            {
+                number.CurrencySymbol = CurrencySymbols.GetOrAdd(settings.Currency, code => CultureInfo.GetCultures(CultureTypes.SpecificCultures).Select(item => new RegionInfo(item.Name)).FirstOrDefault(region => region.ISOCurrencySymbol == code)?.CurrencySymbol ?? code);
+            }
+            if (!settings.UseGrouping)
+            {
+                number.NumberGroupSeparator = number.CurrencyGroupSeparator = number.PercentGroupSeparator = string.Empty;
+            }
+            if (settings.MinimumFractionDigits > 0 || settings.MaximumFractionDigits > 0)
+            {
+                number.NumberDecimalDigits = number.CurrencyDecimalDigits = number.PercentDecimalDigits = Math.Max(settings.MinimumFractionDigits, settings.MaximumFractionDigits);
+            }
+            return culture;
+        }
+
+        /// <summary>
+        /// The number in the given format with the current culture, as the settings adjust it (see
+        /// GetFormatCulture); no format gives the plain number. NaN gives "NaN" and no number an
+        /// empty text.
+        /// </summary>
+        public static string GetNumericFormat(double? value, string format, FormatSettings settings = null)
         {
             if (!value.HasValue)
             {
@@ -45,7 +83,7 @@ namespace Syncfusion.Pivot.Engine
             {
                 return "NaN";
             }
-            return string.IsNullOrEmpty(format) ? value.Value.ToString(GetCulture()) : value.Value.ToString(format, GetCulture());
+            return string.IsNullOrEmpty(format) ? value.Value.ToString(GetCulture()) : value.Value.ToString(format, GetFormatCulture(settings));
         }
 
         /// <summary>

@@ -474,16 +474,16 @@ namespace Syncfusion.Pivot.Engine
                         // formatted as NaN.
                         if (double.TryParse(strVal, NumberStyles.Any, CultureInfo.InvariantCulture, out double result))
                         {
-                            actualMemberObj.FormattedText = Intl.GetNumericFormat(result, format.Format);
+                            actualMemberObj.FormattedText = Intl.GetNumericFormat(result, format.Format, format);
                         }
                         else
                         {
-                            actualMemberObj.FormattedText = Intl.GetNumericFormat(double.NaN, format.Format);
+                            actualMemberObj.FormattedText = Intl.GetNumericFormat(double.NaN, format.Format, format);
                         }
                     }
                     else
                     {
-                        actualMemberObj.FormattedText = val != null ? Intl.GetNumericFormat(Convert.ToDouble(val, CultureInfo.InvariantCulture), format.Format) : null;
+                        actualMemberObj.FormattedText = val != null ? Intl.GetNumericFormat(Convert.ToDouble(val, CultureInfo.InvariantCulture), format.Format, format) : null;
                     }
                     actualMemberObj.ActualText = val;
                     if (isCustomField)

@@ -587,7 +587,7 @@ namespace Syncfusion.Pivot.Engine
 #pragma warning disable CA1304 // Specify CultureInfo
                     // The percentage uses the field's format from FormatFields when one is set,
                     // otherwise the "P" format. Zero shows the empty-cell text.
-                    data[indexObject1][indexObject2].FormattedText = (differenceFrom == 0) ? this.DataSourceSettings.EmptyCellsTextContent ?? string.Empty : Intl.GetNumericFormat(differenceFrom, this.FormatFields.TryGetValue(selectedHeader.Value, out FormatSettings format) ? format.Format : "P");
+                    data[indexObject1][indexObject2].FormattedText = (differenceFrom == 0) ? this.DataSourceSettings.EmptyCellsTextContent ?? string.Empty : Intl.GetNumericFormat(differenceFrom, this.FormatFields.TryGetValue(selectedHeader.Value, out FormatSettings format) ? format.Format : "P", format);
 #pragma warning restore CA1304 // Specify CultureInfo
                     this.AggregateValueMatrix[indexObject1][indexObject2] = (double)(differenceFrom ?? 0);
                 }
@@ -657,7 +657,7 @@ namespace Syncfusion.Pivot.Engine
                 var differenceFrom = data[indexObject1][indexObject2].Value / (selectedHeader.Axis == "row" ? (selectedRowValues.Count() == 0 && activeValues != null ? this.GetAggregatedValue(activeValues.Index, colheads[indexObject2 - 1].IndexObject, this.FieldList[selectedHeader.Value].Index, selectedHeader.Type.ToString(), this.FieldList[selectedHeader.Value].Type) : selectedRowValues[indexObject2].Value) : (selectedColumnValues.Count() == 0 && activeValue != null ? this.GetAggregatedValue(GetSelectedRow((string)data[indexObject1][indexObject2].RowHeaders, rowheads.List).Index, activeValue.IndexObject, this.FieldList[selectedHeader.Value].Index, selectedHeader.Type.ToString(), this.FieldList[selectedHeader.Value].Type) : selectedColumnValues[indexObject1].Value));
                 // 0 / 0 yields NaN, which is stored as 0 and then shown as the empty-cell text.
                 differenceFrom = double.IsNaN((double)differenceFrom) ? 0 : differenceFrom;
-                data[indexObject1][indexObject2].FormattedText = (differenceFrom == 0) ? this.DataSourceSettings.EmptyCellsTextContent ?? string.Empty : Intl.GetNumericFormat(differenceFrom, this.FormatFields.TryGetValue(selectedHeader.Value, out FormatSettings format) ? format.Format : "P");
+                data[indexObject1][indexObject2].FormattedText = (differenceFrom == 0) ? this.DataSourceSettings.EmptyCellsTextContent ?? string.Empty : Intl.GetNumericFormat(differenceFrom, this.FormatFields.TryGetValue(selectedHeader.Value, out FormatSettings format) ? format.Format : "P", format);
                 if (this.AggregateValueMatrix[indexObject1] == null)
                 {
                     this.AggregateValueMatrix[indexObject1] = new double[this.PivotValues[0].Count()];

@@ -266,7 +266,7 @@ namespace Syncfusion.Pivot.Engine
             foreach (FormatSettings item in dataSourceSettings.FormatSettings)
             {
                 // Date-time formats are used as given, while other formats are converted by
-                // PivotUtils.GetNumberFormat using the culture from Intl.GetCulture.
+                // PivotUtils.GetNumberFormat using the culture from Intl.GetFormatCulture.
                 if (item.Type == FormatType.DateTime)
                 {
                     pivotTable.Fields[item.Name].NumberFormat = item.Format;
@@ -274,7 +274,7 @@ namespace Syncfusion.Pivot.Engine
                 else
                 {
                     var numericRegex = new Regex(@"\D+", RegexOptions.Compiled);
-                    pivotTable.Fields[item.Name].NumberFormat = PivotUtils.GetNumberFormat(item.Format, null, Intl.GetCulture(), numericRegex);
+                    pivotTable.Fields[item.Name].NumberFormat = PivotUtils.GetNumberFormat(item.Format, null, Intl.GetFormatCulture(item), numericRegex);
                 }
             }
             foreach (Filter item in dataSourceSettings.FilterSettings)

@@ -381,10 +381,11 @@ namespace Syncfusion.Pivot.Engine
 
         /// <summary>
         /// A number format of the engine ("N2", "P1", "C0", "N"...) as an Excel number format
-        /// code: N gives "#,##0" with the decimals, P the same as a percentage and C the same
-        /// after the culture's currency symbol. The digits are what rexExpression (non-digits)
-        /// leaves; without digits N and C take two decimals and P none. Any other code is returned
-        /// unchanged. The cell is not read; it may be null.
+        /// code: N gives "#,##0" ("0" when the culture has no group separator) with the decimals,
+        /// P "0" with the decimals as a percentage and C the number after the culture's currency
+        /// symbol. The digits are what rexExpression (non-digits) leaves; without digits the
+        /// culture's decimal digits for the code are taken. Any other code is returned unchanged.
+        /// The cell is not read; it may be null.
         /// </summary>
         public static string GetNumberFormat(string format, IRange cell, CultureInfo culture, Regex rexExpression)
         {
@@ -398,14 +399,15 @@ namespace Syncfusion.Pivot.Engine
                 return format;
             }
             string digits = rexExpression != null ? rexExpression.Replace(format, string.Empty) : Regex.Replace(format, @"\D+", string.Empty);
-            int decimals = digits.Length > 0 ? int.Parse(digits, CultureInfo.InvariantCulture) : (code == 'P' ? 0 : 2);
-            string number = decimals > 0 ? "#,##0." + new string('0', decimals) : "#,##0";
+            NumberFormatInfo info = (culture ?? CultureInfo.CurrentCulture).NumberFormat;
+            int decimals = digits.Length > 0 ? int.Parse(digits, CultureInfo.InvariantCulture) : (code == 'P' ? info.PercentDecimalDigits : code == 'C' ? info.CurrencyDecimalDigits : info.NumberDecimalDigits);
+            string number = (info.NumberGroupSeparator.Length > 0 ? "#,##0" : "0") + (decimals > 0 ? "." + new string('0', decimals) : string.Empty);
             switch (code)
             {
                 case 'P':
                     return (decimals > 0 ? "0." + new string('0', decimals) : "0") + "%";
                 case 'C':
-                    string symbol = (culture ?? CultureInfo.CurrentCulture).NumberFormat.CurrencySymbol;
+                    string symbol = info.CurrencySymbol;
                     return "\"" + symbol + "\"" + number;
                 default:
                     return number;
