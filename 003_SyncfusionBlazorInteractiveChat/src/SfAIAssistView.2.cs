@@ -548,8 +548,8 @@ namespace Syncfusion.Blazor.InteractiveChat
             UploadedFiles.Clear();
             isRegenerating = false;
             regeneratingPromptIndex = -1;
-            ToggleSendIcon();
             isStreaming = false;
+            ToggleSendIcon();
             providedSuggestions = null;
             if (ResponseStopped.HasDelegate)
             {
@@ -837,6 +837,9 @@ namespace Syncfusion.Blazor.InteractiveChat
             // Trigger the prompt requested event
             if (PromptRequested.HasDelegate)
             {
+                // A stop belongs to the request it was pressed on, so this one starts unstopped.
+                int requestNumber = ++promptRequestCount;
+                shouldStopResponse = false;
                 // isLoaded blocks GenerateContent, and shouldRestrictValueUpdate blocks
                 // UpdateToolbarItems, until the cleanup at the end of this method.
                 isLoaded = true;
@@ -870,6 +873,12 @@ namespace Syncfusion.Blazor.InteractiveChat
                 // The handler may fill Response, Blocks and PromptSuggestions, or set Cancel.
                 // Everything below reads these values after the handler completes.
                 await this.PromptRequested.InvokeAsync(eventArgs).ConfigureAwait(true);
+                // A newer request started while the handler ran (after a stop, which has already
+                // reset the state): this one's answer is dropped and the newer one's state kept.
+                if (requestNumber != promptRequestCount)
+                {
+                    return;
+                }
 
                 await ScrollToBottomAsync().ConfigureAwait(true);
 
@@ -1073,12 +1082,12 @@ namespace Syncfusion.Blazor.InteractiveChat
                     }
                     ActiveView = value;
                     await ActiveViewChanged.InvokeAsync(ActiveView).ConfigureAwait(true);
-                    // Textarea events are bound only when moving back to view 0 and unbound only
-                    // when leaving it, so switching between two non-zero views makes no client
-                    // call.
+                    // Textarea events are bound only when moving back to view 0 (once its editor
+                    // has rendered again) and unbound only when leaving it, so switching between
+                    // two non-zero views makes no client call.
                     if (prevActiveView != 0 && ActiveView == 0)
                     {
-                        await base.InvokeMethod("sfBlazor.AIAssistView.bindTextAreaEvent", new object[] { dataId }).ConfigureAwait(true);
+                        bindTextAreaAfterRender = true;
                     }
                     else if (prevActiveView == 0 && ActiveView != 0)
                     {

@@ -132,6 +132,11 @@ namespace Syncfusion.Blazor.InteractiveChat
         private bool shouldStopResponse { get; set; }
 
         /// <summary>
+        /// Counts the requests FindPrompt has started, so a request knows when a newer one followed it.
+        /// </summary>
+        private int promptRequestCount { get; set; }
+
+        /// <summary>
         /// Controls whether the value assigned to the Prompt property should be update
         /// </summary>
         private bool shouldRestrictValueUpdate { get; set; }
@@ -170,6 +175,11 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// Tracks which view is active.
         /// </summary>
         private int prevActiveView { get; set; }
+
+        /// <summary>
+        /// Set when the chat view comes back: its editor is bound after the next render.
+        /// </summary>
+        private bool bindTextAreaAfterRender { get; set; }
 
         /// <summary>
         /// Controls whether the scroll to bottom behavior is enabled.
@@ -474,6 +484,12 @@ namespace Syncfusion.Blazor.InteractiveChat
                     UpdateSendButtonToolbarItem();
                     InitializeResponseHistory();
                     await RefreshView().ConfigureAwait(true);
+                }
+
+                if (bindTextAreaAfterRender)
+                {
+                    bindTextAreaAfterRender = false;
+                    await InvokeMethod("sfBlazor.AIAssistView.bindTextAreaEvent", new object[] { dataId }).ConfigureAwait(true);
                 }
 
                 // Runs after every render, not only the first. When the prompt list has changed

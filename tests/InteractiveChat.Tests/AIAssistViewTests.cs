@@ -3,11 +3,15 @@
  * (reported by the browser script through UpdateFooterState) and sent with Enter raises
  * PromptRequested, and the handler's Markdown response is shown as HTML; an empty prompt is not
  * sent; a second view declared in AssistViews gets its own header tab, which shows its content
- * when clicked. The browser
+ * when clicked, and the chat editor is bound again only once the chat view is back on screen.
+ * Stop turns the button back to Send at once, drops what the stopped handler still hands in (in
+ * pieces or as its answer) and leaves the next prompt its own answer; an attachment over the size
+ * limit shows the size failure and leaves sending to the typed text. The browser
  * side is absent (bunit's loose JS interop), as the component's interop calls allow.
  */
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Web;
 using Syncfusion.Blazor;
 using Syncfusion.Blazor.InteractiveChat;
@@ -52,6 +56,25 @@ namespace InteractiveChat.Tests
             cut.InvokeAsync(() => cut.Instance.UpdateFooterState(text, false, false, true)).Wait();
         }
 
+        private IRenderedComponent<SfAIAssistView> RenderChat(Func<AssistViewPromptRequestedEventArgs, Task> onPrompt)
+        {
+            return Render<SfAIAssistView>(parameters => parameters
+                .Add(p => p.ID, "chat")
+                .Add(p => p.ShowHeader, false)
+                .Add(p => p.PromptRequested, onPrompt));
+        }
+
+        private static void Send(IRenderedComponent<SfAIAssistView> cut, string text)
+        {
+            Type(cut, text);
+            cut.Find(".e-assist-textarea").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+        }
+
+        private static void ClickStop(IRenderedComponent<SfAIAssistView> cut)
+        {
+            cut.WaitForElement(".e-assist-stop").ParentElement!.Click();
+        }
+
         [Fact]
         public void TypedPromptIsSentOnEnterAndTheMarkdownResponseShowsAsHtml()
         {
@@ -83,13 +106,11 @@ namespace InteractiveChat.Tests
             Assert.Empty(cut.FindAll(".e-prompt-container"));
         }
 
-        [Fact]
-        public void SecondViewGetsAHeaderTabThatShowsItsContent()
+        private IRenderedComponent<SfAIAssistView> RenderWithNotesView(Action<int> activeViewChanged)
         {
-            int activeView = -1;
-            var cut = Render<SfAIAssistView>(parameters => parameters
+            return Render<SfAIAssistView>(parameters => parameters
                 .Add(p => p.ID, "chat")
-                .Add(p => p.ActiveViewChanged, (int view) => activeView = view)
+                .Add(p => p.ActiveViewChanged, activeViewChanged)
                 .Add(p => p.ChildContent, (RenderFragment)(views =>
                 {
                     views.OpenComponent<AssistViews>(0);
@@ -105,6 +126,13 @@ namespace InteractiveChat.Tests
                     }));
                     views.CloseComponent();
                 })));
+        }
+
+        [Fact]
+        public void SecondViewGetsAHeaderTabThatShowsItsContent()
+        {
+            int activeView = -1;
+            var cut = RenderWithNotesView(view => activeView = view);
 
             var tabs = cut.FindAll(".e-view-header .e-toolbar-item");
             Assert.Equal(new[] { "Chat", "Notes" }, tabs.Select(tab => tab.TextContent.Trim()));
@@ -115,6 +143,94 @@ namespace InteractiveChat.Tests
             Assert.Equal(1, activeView);
             Assert.Equal("Saved notes", cut.Find(".e-custom-view .notes").TextContent);
             Assert.Empty(cut.FindAll(".e-assist-textarea"));
+        }
+
+        [Fact]
+        public void ChatEditorIsBoundOnceTheChatViewIsBackOnScreen()
+        {
+            var cut = RenderWithNotesView(_ => { });
+            bool? editorOnScreenWhenBound = null;
+            JSInterop.SetupVoid("sfBlazor.AIAssistView.bindTextAreaEvent", _ =>
+            {
+                editorOnScreenWhenBound = cut.FindAll(".e-assist-textarea").Count > 0;
+                return true;
+            });
+
+            cut.Find(".e-custom-view-header button").Click();
+            cut.Find(".e-assist-view-header button").Click();
+
+            cut.WaitForAssertion(() => Assert.True(editorOnScreenWhenBound));
+        }
+
+        [Fact]
+        public void StopShowsSendAtOnceAndHaltsAnAnswerHandedInPieces()
+        {
+            var release = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            bool done = false;
+            IRenderedComponent<SfAIAssistView> cut = null!;
+            cut = RenderChat(async args =>
+            {
+                await cut.Instance.UpdateResponseAsync("First piece.");
+                await release.Task;
+                await cut.Instance.UpdateResponseAsync("First piece. Second piece.");
+                done = true;
+            });
+
+            Send(cut, "Explain the encoder");
+            cut.WaitForAssertion(() => Assert.Equal("First piece.", cut.Find(".e-response").TextContent.Trim()));
+            ClickStop(cut);
+
+            Assert.Empty(cut.FindAll(".e-assist-stop"));
+            Assert.NotEmpty(cut.FindAll(".e-assist-send"));
+            release.SetResult();
+            cut.WaitForAssertion(() => Assert.True(done));
+            Assert.Equal("First piece.", cut.Find(".e-response").TextContent.Trim());
+        }
+
+        [Fact]
+        public void StoppedPromptGetsNoAnswerAndTheNextPromptGetsItsOwn()
+        {
+            var release = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            bool slowDone = false;
+            var cut = RenderChat(async args =>
+            {
+                if (args.Prompt == "slow A")
+                {
+                    await release.Task;
+                    args.Response = "Answer A";
+                    slowDone = true;
+                    return;
+                }
+                args.Response = "Answer B";
+            });
+
+            Send(cut, "slow A");
+            ClickStop(cut);
+            Send(cut, "quick B");
+            cut.WaitForAssertion(() => Assert.Contains("Answer B", cut.Markup));
+            release.SetResult();
+            cut.WaitForAssertion(() => Assert.True(slowDone));
+
+            Assert.True(string.IsNullOrEmpty(cut.Instance.Prompts[0].Response));
+            Assert.Contains("Answer B", cut.Instance.Prompts[1].Response);
+        }
+
+        [Fact]
+        public void AttachmentOverTheSizeLimitShowsTheSizeFailureAndSendingFollowsTheText()
+        {
+            var cut = Render<SfAIAssistView>(parameters => parameters
+                .Add(p => p.ID, "chat")
+                .Add(p => p.AttachmentSettings, new AssistViewAttachmentSettings { Enable = true, SaveUrl = "api/upload" })
+                .Add(p => p.PromptRequested, (AssistViewPromptRequestedEventArgs _) => { }));
+
+            // The part holds the selection while it shows the failure, so the upload runs beside the checks.
+            var upload = Task.Run(() => cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[2_500_000], "scan.bin")));
+            cut.WaitForElement(".e-upload-failure-alert .e-size-failure");
+            upload.Wait();
+            Type(cut, "Summarize the scan");
+
+            Assert.Equal("scan.bin", cut.Find(".e-attachment-file-name").TextContent);
+            Assert.NotEmpty(cut.FindAll(".e-assist-send.enabled"));
         }
     }
 }

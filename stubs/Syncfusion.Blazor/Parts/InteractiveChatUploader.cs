@@ -3,7 +3,8 @@
 // UploaderEvents, FileInfo, SaveFormat and the selection, upload and removal event arguments. The
 // uploader is a file input: chosen files raise FileSelected and ValueChange; with a SaveUrl each
 // is posted (multipart, under the uploader's name) after BeforeUpload, reporting Progressing and
-// then Success or OnFailure; RemoveAsync raises OnRemove and, with a RemoveUrl, posts the file
+// then Success or OnFailure (a file over MaxFileSize is not posted: it fails with the localized
+// "Uploader_InvalidMaxFileSize" status it was chosen with); RemoveAsync raises OnRemove and, with a RemoveUrl, posts the file
 // name there. Partial, so other parts' helpers may add members.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -183,6 +184,9 @@ namespace Syncfusion.Blazor.Inputs
         [Inject]
         private NavigationManager Navigation { get; set; }
 
+        [Inject]
+        private ISyncfusionStringLocalizer Localizer { get; set; }
+
         [Parameter]
         public string ID { get; set; }
 
@@ -255,7 +259,7 @@ namespace Syncfusion.Blazor.Inputs
                     Name = file.Name,
                     Size = file.Size,
                     MimeContentType = file.ContentType,
-                    Status = file.Size > MaxFileSize ? "File size is too large" : "Ready to upload",
+                    Status = file.Size > MaxFileSize ? Localizer.GetText("Uploader_InvalidMaxFileSize") : "Ready to upload",
                 }, file));
             }
             var selected = new SelectedEventArgs { FilesData = chosen.Select(c => c.Info).ToList() };
@@ -275,8 +279,13 @@ namespace Syncfusion.Blazor.Inputs
             {
                 return;
             }
-            foreach (var (info, file) in chosen.Where(c => c.Info.Size <= MaxFileSize))
+            foreach (var (info, file) in chosen)
             {
+                if (info.Size > MaxFileSize)
+                {
+                    await SfBaseUtils.InvokeEvent(Events?.OnFailure ?? default, new FailureEventArgs { File = info, Operation = "upload", StatusText = info.Status }).ConfigureAwait(true);
+                    continue;
+                }
                 await UploadAsync(info, file).ConfigureAwait(true);
             }
         }
