@@ -934,20 +934,20 @@ namespace Syncfusion.Blazor.InteractiveChat
 
                 await this.InvokeAsync(async () =>
                 {
-                    await UpdateResponseAsync(responseBuilder.ToString()).ConfigureAwait(true);
+                    await UpdateResponseAsync(responseBuilder.ToString(), false).ConfigureAwait(true);
                     return;
                 }).ConfigureAwait(true);
                 await Task.Delay(10).ConfigureAwait(true);
             }
 
+            // The whole answer is the final update, which shows the response actions.
+            await UpdateResponseAsync(response).ConfigureAwait(true);
             this.startStreaming = false;
 
             if (ResponseMode == ResponseDisplayMode.Inline)
             {
                 await HideTypingIndicatorAsync();
             }
-
-            await ShowResponseActionPopup().ConfigureAwait(true);
             return;
         }
 
@@ -1170,6 +1170,7 @@ namespace Syncfusion.Blazor.InteractiveChat
                 await InvokeMethod("sfBlazor.InlineAIAssist.emptyFooterValue", dataId).ConfigureAwait(true);
             }
             this.isInlinePopupOpen = false;
+            await HideMentionPopupsAsync();
             // Stop speech recognition if active when popup closes
             if (speechToTextRef != null)
             {

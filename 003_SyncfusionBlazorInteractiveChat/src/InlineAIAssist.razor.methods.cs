@@ -56,11 +56,19 @@ namespace Syncfusion.Blazor.InteractiveChat
 			else
 			{
 				this.currentResponse = htmlResponse;
-				// Handle streaming mode specifically
+				// Handle streaming mode specifically: a whole answer is streamed word by word, an answer
+				// handed in pieces (isFinalUpdate false) is shown piece by piece as it comes
 				if (EnableStreaming && htmlResponse != null && !this.startStreaming)
 				{
-					await StreamResponse(htmlResponse).ConfigureAwait(true);
-					return; // Exit early: streaming handles its own render traversal inside the loop.
+					if (!isFinalUpdate)
+					{
+						this.startStreaming = true;
+					}
+					else
+					{
+						await StreamResponse(htmlResponse).ConfigureAwait(true);
+						return; // Exit early: streaming handles its own render traversal inside the loop.
+					}
 				}
 			}
 
@@ -91,7 +99,7 @@ namespace Syncfusion.Blazor.InteractiveChat
 
 			await RefreshView();
 
-			if (isFinalUpdate && !EnableStreaming)
+			if (isFinalUpdate)
 			{
 				await ShowResponseActionPopup();
 			}

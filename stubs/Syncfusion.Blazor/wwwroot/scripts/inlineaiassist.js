@@ -75,13 +75,16 @@ window.sfBlazor.InlineAIAssist = (function () {
                 inst.onKeyDown = function (e) {
                     if (e.key === 'Enter' && !e.shiftKey) {
                         e.preventDefault();
-                    } else if (e.key === 'Escape') {
-                        window.sfBlazor.InlineAIAssist.hidePopup(inst.dataId);
                     }
                 };
                 inst.textArea.addEventListener('input', inst.onInput);
                 inst.textArea.addEventListener('keydown', inst.onKeyDown);
             }
+            inst.onEscape = function (e) {
+                // Escape closes the popup wherever the focus is within it (editor, toolbar, lists).
+                if (e.key === 'Escape') { window.sfBlazor.InlineAIAssist.hidePopup(inst.dataId); }
+            };
+            if (inst.element) { inst.element.addEventListener('keydown', inst.onEscape); }
             inst.onOutside = function (e) {
                 // A click outside the popup (and outside any of its mention popups) closes it.
                 if (!isOpen(inst) || inst.element.contains(e.target) || (e.target.closest && e.target.closest('.e-popup, .e-mention'))) { return; }
@@ -189,6 +192,7 @@ window.sfBlazor.InlineAIAssist = (function () {
                 inst.textArea.removeEventListener('input', inst.onInput);
                 inst.textArea.removeEventListener('keydown', inst.onKeyDown);
             }
+            if (inst.element) { inst.element.removeEventListener('keydown', inst.onEscape); }
             document.removeEventListener('mousedown', inst.onOutside);
             delete instances[dataId];
         }
