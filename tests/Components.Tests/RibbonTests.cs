@@ -156,4 +156,23 @@ public class RibbonTests : BunitContext
         ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "lost" }, "nowhere"));
         Assert.Null(ribbonInstance.GetItem("lost"));
     }
+
+    [Fact]
+    public void The_layout_callback_collapses_a_group_into_a_drop_down_and_expands_it_again()
+    {
+        var ribbon = RenderRibbon();
+        const string collapse = """[{"groupId":"clipboard","itemId":"","value":true,"isItem":false}]""";
+
+        ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(collapse)).GetAwaiter().GetResult();
+
+        ribbon.WaitForAssertion(() => Assert.Empty(ribbon.FindAll("#clipboard_col")), Wait);
+        ribbon.Find("#clipboard_overflow_dropdown").Click();
+        ribbon.Find("button#copy").Click();
+        Assert.Equal(new[] { "copy" }, clicks);
+
+        ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(collapse.Replace("true", "false"))).GetAwaiter().GetResult();
+
+        ribbon.WaitForAssertion(() => Assert.Empty(ribbon.FindAll("#clipboard_overflow_dropdown")), Wait);
+        Assert.Equal(2, ribbon.FindAll("#clipboard_col .e-ribbon-item").Count);
+    }
 }

@@ -4,8 +4,12 @@
  * elements Blazor adds later), keeps the props the component sends, shows and hides the
  * backstage and gallery popups, closes overflow drop-downs on a click outside them (through the
  * component's UpdateDropdownPopupClosingState), closes the file menu on Escape and shows key tips
- * over their elements (a typed key tip clicks its element). The ribbon is laid out by CSS (flex,
- * wrapping), so the layout pass measures nothing; the base layout ships with 007 as
+ * over their elements (a typed key tip clicks its element). The layout pass (refreshLayout, and
+ * on a window resize) measures the active tab's groups against the ribbon's width and, through
+ * the component's ToggleOverflowDropdownsInBulk, one call a step: in the classic layout collapses
+ * collapsible groups from the last one while too wide and expands the first collapsed one while
+ * its width fits again; in the simplified layout moves items from the end into the overflow
+ * popup and brings the last moved back the same way. The base layout ships with 007 as
  * styles/ribbon.css and is linked on the first initialize.
  */
 window.sfBlazor = window.sfBlazor || {};
@@ -41,7 +45,7 @@ window.sfBlazor.Ribbon = (function () {
     }
 
     function instance(dataId) {
-        return instances[dataId] || (instances[dataId] = { props: {}, listeners: [] });
+        return instances[dataId] || (instances[dataId] = { props: {}, listeners: [], widths: {}, moved: {} });
     }
 
     function listen(inst, key, type, handler) {
@@ -78,12 +82,152 @@ window.sfBlazor.Ribbon = (function () {
         return list;
     }
 
+    function wait(ms) {
+        return new Promise(function (resolve) { setTimeout(resolve, ms); });
+    }
+
+    // The active tab's content: its groups, the gap between them, and by how much they are wider
+    // than the ribbon (negative: the room left).
+    function measure(inst) {
+        var tab = inst.props.tab;
+        var content = tab && tab.id && document.getElementById(tab.id + '_content');
+        if (!content || !content.getClientRects().length) {
+            return null;
+        }
+        var style = getComputedStyle(content);
+        var gap = parseFloat(style.columnGap) || 0;
+        var groups = Array.prototype.filter.call(content.children, function (g) {
+            return g.classList.contains('e-ribbon-group') && g.getClientRects().length;
+        });
+        var width = groups.reduce(function (sum, g) { return sum + Math.max(g.getBoundingClientRect().width, g.scrollWidth); }, 0);
+        var room = content.clientWidth - parseFloat(style.paddingLeft) - parseFloat(style.paddingRight);
+        return { tabId: tab.id, content: content, groups: groups, gap: gap, excess: width + gap * Math.max(groups.length - 1, 0) - room };
+    }
+
+    // The next step each way: shrink (collapse a group / move an item out) or grow (the reverse,
+    // with the width it will take back). Each returns the bulk entry and the widths it changes.
+    function classicStep(inst, m, grow) {
+        var collapsible = (inst.props.tab.groups || []).filter(function (g) { return g.isCollapsible; });
+        var isCollapsed = function (g) { return !!document.getElementById(g.id + '_overflow_container'); };
+        if (!grow) {
+            var last = collapsible.filter(function (g) { return !isCollapsed(g) && document.getElementById(g.id); }).pop();
+            if (!last) {
+                return null;
+            }
+            var element = document.getElementById(last.id);
+            return { id: last.id, width: Math.max(element.getBoundingClientRect().width, element.scrollWidth), entry: { groupId: last.id, itemId: '', value: true, isItem: false } };
+        }
+        var first = collapsible.filter(function (g) { return isCollapsed(g) && inst.widths[g.id]; })[0];
+        if (!first) {
+            return null;
+        }
+        return { id: first.id, width: inst.widths[first.id] - document.getElementById(first.id).getBoundingClientRect().width, entry: { groupId: first.id, itemId: '', value: false, isItem: false } };
+    }
+
+    function simplifiedStep(inst, m, grow) {
+        var moved = inst.moved[m.tabId] || (inst.moved[m.tabId] = []);
+        if (!grow) {
+            var items = [];
+            m.groups.forEach(function (g) {
+                g.querySelectorAll('.e-ribbon-item').forEach(function (el) {
+                    if (!el.closest('.e-dropdown-popup') && /_container$/.test(el.id) && el.getClientRects().length) {
+                        items.push({ element: el, groupId: g.id });
+                    }
+                });
+            });
+            var last = items.pop();
+            if (!last) {
+                return null;
+            }
+            var id = last.element.id.replace(/_container$/, '');
+            var gap = parseFloat(getComputedStyle(last.element.parentElement).columnGap) || 0;
+            return { id: id, groupId: last.groupId, width: last.element.getBoundingClientRect().width + gap, entry: { groupId: last.groupId, itemId: id, value: true, isItem: true } };
+        }
+        var top = moved[moved.length - 1];
+        return top ? { id: top.id, width: top.width, entry: { groupId: top.groupId, itemId: top.id, value: false, isItem: true } } : null;
+    }
+
+    function toggle(inst, entries) {
+        return inst.dotNetRef.invokeMethodAsync('ToggleOverflowDropdownsInBulk', JSON.stringify(entries)).then(function () { return wait(30); });
+    }
+
+    // One layout pass: shrinks step by step while too wide, or else grows while the next step's
+    // width fits (a grow that still overflows is undone, and the pass ends).
+    function layoutPass(inst) {
+        if (inst.busy) {
+            inst.again = true;
+            return Promise.resolve();
+        }
+        inst.busy = true;
+        var simplified = inst.props.activeLayout === 'Simplified';
+        if (inst.layout !== inst.props.activeLayout) {
+            // A layout switch puts every moved item back in place.
+            inst.layout = inst.props.activeLayout;
+            inst.moved = {};
+        }
+        var step = simplified ? simplifiedStep : classicStep;
+        var mode = null;
+        var run = function () {
+            var m = inst.dotNetRef && measure(inst);
+            if (!m) {
+                return Promise.resolve();
+            }
+            if (simplified) {
+                // Groups the classic layout collapsed are expanded in the simplified one.
+                var collapsed = (inst.props.tab.groups || []).filter(function (g) { return inst.widths[g.id] && document.getElementById(g.id + '_overflow_container'); });
+                if (collapsed.length) {
+                    return toggle(inst, collapsed.map(function (g) { return { groupId: g.id, itemId: '', value: false, isItem: false }; })).then(run);
+                }
+            }
+            var moved = simplified && (inst.moved[m.tabId] || (inst.moved[m.tabId] = []));
+            if (m.excess > 0.5) {
+                // After a grow, too wide means it did not fit after all: it is undone and the
+                // pass ends.
+                var undo = mode === 'grow';
+                var shrink = step(inst, m, false);
+                if (!shrink) {
+                    return Promise.resolve();
+                }
+                mode = 'shrink';
+                if (simplified) {
+                    moved.push({ id: shrink.id, groupId: shrink.groupId, width: shrink.width });
+                } else {
+                    inst.widths[shrink.id] = shrink.width;
+                }
+                return toggle(inst, [shrink.entry]).then(undo ? null : run);
+            }
+            var grow = mode !== 'shrink' && step(inst, m, true);
+            if (!grow || m.excess + grow.width > 0.5) {
+                return Promise.resolve();
+            }
+            mode = 'grow';
+            if (simplified) {
+                moved.pop();
+            }
+            return toggle(inst, [grow.entry]).then(run);
+        };
+        return run().catch(function () { }).then(function () {
+            inst.busy = false;
+            if (inst.again) {
+                inst.again = false;
+                return layoutPass(inst);
+            }
+        });
+    }
+
     return {
         initialize: function (options) {
             linkStyles();
             var inst = instance(options.dataId);
             inst.element = options.element;
             inst.dotNetRef = options.dotNetRef;
+            if (!inst.onResize) {
+                inst.onResize = function () {
+                    clearTimeout(inst.resizeTimer);
+                    inst.resizeTimer = setTimeout(function () { layoutPass(inst); }, 100);
+                };
+                window.addEventListener('resize', inst.onResize);
+            }
             if (inst.element && window.MutationObserver) {
                 var root = inst.element;
                 applyStyles(root);
@@ -113,8 +257,7 @@ window.sfBlazor.Ribbon = (function () {
         },
 
         refreshLayout: function (options) {
-            // CSS lays the ribbon out; nothing is measured or moved here.
-            instance(options.dataId);
+            layoutPass(instance(options.dataId));
         },
 
         showHideKeyTips: function (options) {
@@ -276,6 +419,8 @@ window.sfBlazor.Ribbon = (function () {
                 return;
             }
             removeKeyTips(inst);
+            window.removeEventListener('resize', inst.onResize);
+            clearTimeout(inst.resizeTimer);
             if (inst.observer) {
                 inst.observer.disconnect();
             }
