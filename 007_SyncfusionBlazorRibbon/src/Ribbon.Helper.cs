@@ -330,7 +330,8 @@ namespace Syncfusion.Blazor.Ribbon
         public async Task<bool> GalleryPopupDocumentClickHandler(MouseEventArgs args, string itemId)
         {
             // Returns the PopupClosing handler's Cancel value to the script. It is false when the
-            // item or the handler is missing.
+            // item or the handler is missing. Unless cancelled, the script closes the popup, and
+            // the gallery is told so.
             var item = GetItem(itemId);
             if (item == null)
             {
@@ -344,8 +345,12 @@ namespace Syncfusion.Blazor.Ribbon
                     Cancel = false
                 };
                 await popupClosing.InvokeAsync(popupEventArgs).ConfigureAwait(true);
-                return popupEventArgs.Cancel;
+                if (popupEventArgs.Cancel)
+                {
+                    return true;
+                }
             }
+            OnGalleryPopupCloseFromDocumentClick?.Invoke(itemId);
             return false;
         }
         /// <summary>

@@ -558,6 +558,10 @@ namespace Syncfusion.Blazor.Ribbon
         /// Disposal sets it to null.
         /// </summary>
         internal event Action OnBackstageCloseFromDocumentClick;
+        /// <summary>
+        /// Raised with a gallery item's ID when a document click has closed that gallery's popup.
+        /// </summary>
+        internal event Action<string> OnGalleryPopupCloseFromDocumentClick;
     /// <summary>
     /// Generated per instance in OnInitializedAsync and sent with every script call, so the script
     /// can find the state it keeps for this ribbon.
@@ -800,6 +804,13 @@ namespace Syncfusion.Blazor.Ribbon
                 };
 
                 await TabSelecting.InvokeAsync(eventArgs).ConfigureAwait(true);
+                args.Cancel = eventArgs.Cancel;
+                // A cancelled change keeps the current tab, so the skeleton its mousedown put up
+                // goes again.
+                if (args.Cancel)
+                {
+                    IsLoading = false;
+                }
             }
         }
         /// <summary>
@@ -1114,8 +1125,9 @@ namespace Syncfusion.Blazor.Ribbon
             {
                 if (!string.IsNullOrEmpty(tab.KeyTip))
                 {
+                    // The tip targets the tab's header, e.g. tab "home" gives "home_header".
                     AddKeyTip(tabIndex, new KeyTipDataType
-                    { Id = tab.ID, KeyTip = tab.KeyTip, Type = "tab" }, "tab");
+                    { Id = tab.ID + "_header", KeyTip = tab.KeyTip, Type = "tab" }, "tab");
                 }
 
                 // A tab's groups are walked even when the tab itself has no keytip, so item
@@ -2102,6 +2114,7 @@ namespace Syncfusion.Blazor.Ribbon
                 }
                 ribbonContent = null;
                 OnBackstageCloseFromDocumentClick = null;
+                OnGalleryPopupCloseFromDocumentClick = null;
                 overallOverflowDdbRefs.Clear();
                 groupOverflowDdbRefs.Clear();
                 Tabs.Clear();

@@ -54,9 +54,9 @@ public class RibbonTests : BunitContext
     private static RenderFragment Tab(string id, string header, params RenderFragment[] groups) =>
         Node<RibbonTab>(Node<RibbonGroups>(Many(groups)), ("ID", id), ("HeaderText", header));
 
-    private IRenderedComponent<SfRibbon> RenderRibbon(Action<ComponentParameterCollectionBuilder<SfRibbon>>? parameters = null)
+    private IRenderedComponent<SfRibbon> RenderRibbon(Action<ComponentParameterCollectionBuilder<SfRibbon>>? parameters = null, RenderFragment? tabs = null)
     {
-        RenderFragment tree = Node<RibbonTabs>(Many(
+        RenderFragment tree = Node<RibbonTabs>(tabs ?? Many(
             Tab("home", "Home", Group("clipboard", "Clipboard", Button("paste", "Paste"), Button("copy", "Copy"))),
             Tab("insert", "Insert", Group("tables", "Tables", Button("table", "Table")))));
         var ribbon = Render<SfRibbon>(p =>
@@ -174,5 +174,44 @@ public class RibbonTests : BunitContext
 
         ribbon.WaitForAssertion(() => Assert.Empty(ribbon.FindAll("#clipboard_overflow_dropdown")), Wait);
         Assert.Equal(2, ribbon.FindAll("#clipboard_col .e-ribbon-item").Count);
+    }
+
+    [Fact]
+    public void A_tab_selection_cancelled_in_TabSelecting_keeps_the_current_tab()
+    {
+        var events = new List<string>();
+        var ribbon = RenderRibbon(p => p
+            .Add(r => r.TabSelecting, args => { events.Add("selecting"); args.Cancel = true; })
+            .Add(r => r.TabSelected, args => events.Add("selected")));
+
+        ribbon.Find("#insert_header").MouseDown();
+        ribbon.InvokeAsync(() => ribbon.Find("#e-item-insert").Click()).GetAwaiter().GetResult();
+
+        Assert.Equal(new[] { "selecting" }, events);
+        Assert.Empty(ribbon.FindAll(".e-ribbon-overlay"));
+        Assert.Equal(0, ribbon.Instance.SelectedTab);
+        Assert.NotEmpty(ribbon.FindAll("#clipboard"));
+        Assert.Empty(ribbon.FindAll("#tables"));
+    }
+
+    [Fact]
+    public void A_click_outside_the_gallery_popup_raises_PopupClosing_and_its_button_then_opens_it_again()
+    {
+        var events = new List<string>();
+        var gallery = Node<RibbonItem>(
+            Node<RibbonGallerySettings>(null,
+                ("Groups", new List<GalleryGroup> { new() { Items = new() { new() { Content = "Normal" }, new() { Content = "Title" } } } }),
+                ("PopupOpening", EventCallback.Factory.Create<GalleryPopupOpenEventArgs>(this, () => events.Add("opening"))),
+                ("PopupClosing", EventCallback.Factory.Create<GalleryPopupCloseEventArgs>(this, () => events.Add("closing")))),
+            ("ID", "gallery"), ("Type", RibbonItemType.Gallery));
+        var ribbon = RenderRibbon(tabs: Tab("home", "Home", Group("styles", "Styles", gallery)));
+        ribbon.Find("#gallery_popupButton").Click();
+
+        bool cancel = ribbon.InvokeAsync(() => ribbon.Instance.GalleryPopupDocumentClickHandler(new MouseEventArgs(), "gallery")).GetAwaiter().GetResult();
+
+        Assert.False(cancel);
+        ribbon.WaitForAssertion(() => Assert.DoesNotContain("e-gallery-button-active", ribbon.Find("#gallery_popupButton").ClassName), Wait);
+        ribbon.Find("#gallery_popupButton").Click();
+        Assert.Equal(new[] { "opening", "closing", "opening" }, events);
     }
 }

@@ -5,6 +5,7 @@
  * settings to the script to build the popup. Each click on the expand button raises a cancellable
  * opening or closing event chosen by isPopupVisible. Unless that event is cancelled, it asks the
  * script to toggle the popup and flips the flag, which also drives the button's active class.
+ * A click outside that closes the popup (through the ribbon's document click handler) clears it.
  */
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -56,11 +57,34 @@ namespace Syncfusion.Blazor.Ribbon.Internal
 
             if (firstRender)
             {
+                if (BaseParent != null)
+                {
+                    BaseParent.OnGalleryPopupCloseFromDocumentClick += PopupClosedFromDocumentClick;
+                }
                 // The popup is built once, 300 ms after the first render; later renders never
                 // rebuild it.
                 await Task.Delay(300).ConfigureAwait(true);
 
                 await CreateGalleryPopup().ConfigureAwait(true);
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing && BaseParent != null)
+            {
+                BaseParent.OnGalleryPopupCloseFromDocumentClick -= PopupClosedFromDocumentClick;
+            }
+        }
+
+        void PopupClosedFromDocumentClick(string itemId)
+        {
+            // The script has hidden this gallery's popup, so the next button click opens it again.
+            if (itemId == this.RibbonItem?.ID && isPopupVisible)
+            {
+                isPopupVisible = false;
+                StateHasChanged();
             }
         }
 

@@ -3,8 +3,10 @@
  * through JS interop. It applies the ribbon's data-sf-style attributes as inline styles (also for
  * elements Blazor adds later), keeps the props the component sends, shows and hides the
  * backstage and gallery popups, closes overflow drop-downs on a click outside them (through the
- * component's UpdateDropdownPopupClosingState), closes the file menu on Escape and shows key tips
- * over their elements (a typed key tip clicks its element). The layout pass (refreshLayout, and
+ * component's UpdateDropdownPopupClosingState) and a gallery popup (through its
+ * GalleryPopupDocumentClickHandler), closes the file menu on Escape and shows key tips over their
+ * elements on screen: every tab's, the selected tab's others, the backstage items' once the
+ * backstage has opened (a typed key tip clicks its element). The layout pass (refreshLayout, and
  * on a window resize) measures the active tab's groups against the ribbon's width and, through
  * the component's ToggleOverflowDropdownsInBulk, one call a step: in the classic layout collapses
  * collapsible groups from the last one while too wide and expands the first collapsed one while
@@ -75,11 +77,62 @@ window.sfBlazor.Ribbon = (function () {
         var list = [];
         var direct = props.directKeyTips || {};
         Object.keys(direct).forEach(function (k) { list = list.concat(direct[k] || []); });
-        var byTab = (props.tabIndexBasedKeyTips || {})[props.selectedTab];
+        // Every tab's own tip, so any tab can be chosen; the other tips of the selected tab only.
+        var tabs = props.tabIndexBasedKeyTips || {};
+        Object.keys(tabs).forEach(function (i) { list = list.concat(tabs[i].tab || []); });
+        var byTab = tabs[props.selectedTab];
         if (byTab) {
-            ['tab', 'group', 'item', 'launcher'].forEach(function (k) { list = list.concat(byTab[k] || []); });
+            ['group', 'item', 'launcher'].forEach(function (k) { list = list.concat(byTab[k] || []); });
         }
-        return list;
+        // Only tips of elements on screen; while the backstage is open, only those inside it.
+        var backstage = inst.element && document.getElementById(inst.element.id + '_backstagepopup');
+        var open = backstage && backstage.style.display !== 'none' ? backstage : null;
+        return list.filter(function (t) {
+            var el = t.keyTip && document.getElementById(t.id);
+            return el && el.getClientRects().length && (!open || open.contains(el));
+        });
+    }
+
+    function showKeyTips(inst) {
+        var tips = keyTipsOf(inst);
+        tips.forEach(function (t) {
+            var target = document.getElementById(t.id);
+            var rect = target.getBoundingClientRect();
+            var tip = document.createElement('div');
+            tip.className = 'e-ribbon-keytip';
+            tip.textContent = t.keyTip;
+            tip.style.cssText = 'position:fixed;z-index:2000;padding:0 4px;font-size:11px;background:#333;color:#fff;border-radius:3px;' +
+                'left:' + (rect.left + rect.width / 2 - 6) + 'px;top:' + (rect.bottom - 8) + 'px';
+            document.body.appendChild(tip);
+            inst.keyTipElements.push(tip);
+        });
+        var typed = '';
+        listen(inst, 'keytips', 'keydown', function (e) {
+            if (e.key === 'Escape') {
+                removeKeyTips(inst);
+                return;
+            }
+            if (e.key.length !== 1) {
+                return;
+            }
+            typed += e.key.toUpperCase();
+            var match = tips.filter(function (t) { return t.keyTip.toUpperCase() === typed; })[0];
+            var partial = tips.some(function (t) { return t.keyTip.toUpperCase().indexOf(typed) === 0; });
+            if (match) {
+                e.preventDefault();
+                removeKeyTips(inst);
+                // The backstage's own items get their tips once it has opened.
+                inst.backstageKeyTips = match.type === 'backstage';
+                var el = document.getElementById(match.id);
+                // A control wrapped in a span (a combo box) opens through its drop-down icon.
+                var clickable = el && (el.matches('button, [role=button], input') ? el : el.querySelector('button, input, .e-input-group-icon')) || el;
+                if (clickable) {
+                    clickable.click();
+                }
+            } else if (!partial) {
+                removeKeyTips(inst);
+            }
+        });
     }
 
     function wait(ms) {
@@ -266,42 +319,7 @@ window.sfBlazor.Ribbon = (function () {
             if (!options.showKeytip || inst.props.enableKeyTips === false) {
                 return;
             }
-            var tips = keyTipsOf(inst).filter(function (t) { return t.keyTip && document.getElementById(t.id); });
-            tips.forEach(function (t) {
-                var target = document.getElementById(t.id);
-                var rect = target.getBoundingClientRect();
-                var tip = document.createElement('div');
-                tip.className = 'e-ribbon-keytip';
-                tip.textContent = t.keyTip;
-                tip.style.cssText = 'position:fixed;z-index:2000;padding:0 4px;font-size:11px;background:#333;color:#fff;border-radius:3px;' +
-                    'left:' + (rect.left + rect.width / 2 - 6) + 'px;top:' + (rect.bottom - 8) + 'px';
-                document.body.appendChild(tip);
-                inst.keyTipElements.push(tip);
-            });
-            var typed = '';
-            listen(inst, 'keytips', 'keydown', function (e) {
-                if (e.key === 'Escape') {
-                    removeKeyTips(inst);
-                    return;
-                }
-                if (e.key.length !== 1) {
-                    return;
-                }
-                typed += e.key.toUpperCase();
-                var match = tips.filter(function (t) { return t.keyTip.toUpperCase() === typed; })[0];
-                var partial = tips.some(function (t) { return t.keyTip.toUpperCase().indexOf(typed) === 0; });
-                if (match) {
-                    e.preventDefault();
-                    removeKeyTips(inst);
-                    var el = document.getElementById(match.id);
-                    var clickable = el && (el.matches('button, [role=button], input') ? el : el.querySelector('button, input')) || el;
-                    if (clickable) {
-                        clickable.click();
-                    }
-                } else if (!partial) {
-                    removeKeyTips(inst);
-                }
-            });
+            showKeyTips(inst);
         },
 
         createBackstagePopup: function (options) {
@@ -334,6 +352,10 @@ window.sfBlazor.Ribbon = (function () {
                 unlisten(inst, 'backstage');
                 return;
             }
+            if (inst.backstageKeyTips) {
+                inst.backstageKeyTips = false;
+                showKeyTips(inst);
+            }
             var button = document.getElementById(options.ID + '_backstage');
             listen(inst, 'backstage', 'mousedown', function (e) {
                 if (popup.contains(e.target) || (button && button.contains(e.target))) {
@@ -364,10 +386,37 @@ window.sfBlazor.Ribbon = (function () {
         },
 
         showHideGalleryPopup: function (options) {
+            var inst = instance(options.dataId);
+            var key = 'gallery:' + options.itemId;
             var popup = document.getElementById(options.itemId + '_popupContainer');
-            if (popup) {
-                popup.style.display = popup.style.display === 'none' ? 'block' : 'none';
+            if (!popup) {
+                return;
             }
+            var show = popup.style.display === 'none';
+            popup.style.display = show ? 'block' : 'none';
+            if (!show) {
+                unlisten(inst, key);
+                return;
+            }
+            // A press outside the popup and its button raises the gallery's PopupClosing through
+            // the component; unless that is cancelled, the popup closes.
+            var button = document.getElementById(options.itemId + '_popupButton');
+            var onPress = function (e) {
+                if (popup.contains(e.target) || (button && button.contains(e.target))) {
+                    return;
+                }
+                unlisten(inst, key);
+                var args = { type: e.type, detail: e.detail, button: e.button, buttons: e.buttons, clientX: e.clientX, clientY: e.clientY, screenX: e.screenX, screenY: e.screenY,
+                    ctrlKey: e.ctrlKey, shiftKey: e.shiftKey, altKey: e.altKey, metaKey: e.metaKey };
+                inst.dotNetRef.invokeMethodAsync('GalleryPopupDocumentClickHandler', args, options.itemId).then(function (cancel) {
+                    if (cancel) {
+                        listen(inst, key, 'mousedown', onPress);
+                    } else {
+                        popup.style.display = 'none';
+                    }
+                });
+            };
+            listen(inst, key, 'mousedown', onPress);
         },
 
         switchGalleryItems: function (options) {
