@@ -54,9 +54,9 @@ public class RibbonTests : BunitContext
     private static RenderFragment Tab(string id, string header, params RenderFragment[] groups) =>
         Node<RibbonTab>(Node<RibbonGroups>(Many(groups)), ("ID", id), ("HeaderText", header));
 
-    private IRenderedComponent<SfRibbon> RenderRibbon(Action<ComponentParameterCollectionBuilder<SfRibbon>>? parameters = null)
+    private IRenderedComponent<SfRibbon> RenderRibbon(Action<ComponentParameterCollectionBuilder<SfRibbon>>? parameters = null, RenderFragment? tabs = null)
     {
-        RenderFragment tree = Node<RibbonTabs>(Many(
+        RenderFragment tree = Node<RibbonTabs>(tabs ?? Many(
             Tab("home", "Home", Group("clipboard", "Clipboard", Button("paste", "Paste"), Button("copy", "Copy"))),
             Tab("insert", "Insert", Group("tables", "Tables", Button("table", "Table")))));
         var ribbon = Render<SfRibbon>(p =>
@@ -155,5 +155,63 @@ public class RibbonTests : BunitContext
         // An unknown collection is ignored.
         ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "lost" }, "nowhere"));
         Assert.Null(ribbonInstance.GetItem("lost"));
+    }
+
+    [Fact]
+    public void The_layout_callback_collapses_a_group_into_a_drop_down_and_expands_it_again()
+    {
+        var ribbon = RenderRibbon();
+        const string collapse = """[{"groupId":"clipboard","itemId":"","value":true,"isItem":false}]""";
+
+        ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(collapse)).GetAwaiter().GetResult();
+
+        ribbon.WaitForAssertion(() => Assert.Empty(ribbon.FindAll("#clipboard_col")), Wait);
+        ribbon.Find("#clipboard_overflow_dropdown").Click();
+        ribbon.Find("button#copy").Click();
+        Assert.Equal(new[] { "copy" }, clicks);
+
+        ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(collapse.Replace("true", "false"))).GetAwaiter().GetResult();
+
+        ribbon.WaitForAssertion(() => Assert.Empty(ribbon.FindAll("#clipboard_overflow_dropdown")), Wait);
+        Assert.Equal(2, ribbon.FindAll("#clipboard_col .e-ribbon-item").Count);
+    }
+
+    [Fact]
+    public void A_tab_selection_cancelled_in_TabSelecting_keeps_the_current_tab()
+    {
+        var events = new List<string>();
+        var ribbon = RenderRibbon(p => p
+            .Add(r => r.TabSelecting, args => { events.Add("selecting"); args.Cancel = true; })
+            .Add(r => r.TabSelected, args => events.Add("selected")));
+
+        ribbon.Find("#insert_header").MouseDown();
+        ribbon.InvokeAsync(() => ribbon.Find("#e-item-insert").Click()).GetAwaiter().GetResult();
+
+        Assert.Equal(new[] { "selecting" }, events);
+        Assert.Empty(ribbon.FindAll(".e-ribbon-overlay"));
+        Assert.Equal(0, ribbon.Instance.SelectedTab);
+        Assert.NotEmpty(ribbon.FindAll("#clipboard"));
+        Assert.Empty(ribbon.FindAll("#tables"));
+    }
+
+    [Fact]
+    public void A_click_outside_the_gallery_popup_raises_PopupClosing_and_its_button_then_opens_it_again()
+    {
+        var events = new List<string>();
+        var gallery = Node<RibbonItem>(
+            Node<RibbonGallerySettings>(null,
+                ("Groups", new List<GalleryGroup> { new() { Items = new() { new() { Content = "Normal" }, new() { Content = "Title" } } } }),
+                ("PopupOpening", EventCallback.Factory.Create<GalleryPopupOpenEventArgs>(this, () => events.Add("opening"))),
+                ("PopupClosing", EventCallback.Factory.Create<GalleryPopupCloseEventArgs>(this, () => events.Add("closing")))),
+            ("ID", "gallery"), ("Type", RibbonItemType.Gallery));
+        var ribbon = RenderRibbon(tabs: Tab("home", "Home", Group("styles", "Styles", gallery)));
+        ribbon.Find("#gallery_popupButton").Click();
+
+        bool cancel = ribbon.InvokeAsync(() => ribbon.Instance.GalleryPopupDocumentClickHandler(new MouseEventArgs(), "gallery")).GetAwaiter().GetResult();
+
+        Assert.False(cancel);
+        ribbon.WaitForAssertion(() => Assert.DoesNotContain("e-gallery-button-active", ribbon.Find("#gallery_popupButton").ClassName), Wait);
+        ribbon.Find("#gallery_popupButton").Click();
+        Assert.Equal(new[] { "opening", "closing", "opening" }, events);
     }
 }
