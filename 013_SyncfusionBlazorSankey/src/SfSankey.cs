@@ -571,8 +571,8 @@ namespace Syncfusion.Blazor.Sankey
         private SankeyDataNode _lastHitNode = null;
 
         /// <summary>
-        /// Link reported by the latest LinkEnter. ProcessLinkMouseLeave raises LinkLeave for it and
-        /// then clears it.
+        /// Link reported by the latest LinkEnter. RaiseLinkLeave raises LinkLeave for it and then
+        /// clears it.
         /// </summary>
         private SankeyDataLink _lastHoveredLink = null;
 
@@ -851,12 +851,12 @@ namespace Syncfusion.Blazor.Sankey
             {
                 await base.OnAfterRenderAsync(firstRender);
                 // Nothing runs here until a size is known. After that, every render rebuilds the
-                // tooltip helper, raises Created and schedules another removal of the reveal clip
-                // paths.
+                // tooltip helper and schedules another removal of the reveal clip paths; the first
+                // render, which has sized and laid out the chart, raises Created.
                 if (_isSizeSet)
                 {
                     InitializeTooltipHelper();
-                    Created?.Invoke();
+                    if (firstRender) Created?.Invoke();
                     await ScheduleRemoveClipPaths();
                 }
             }
@@ -972,6 +972,9 @@ namespace Syncfusion.Blazor.Sankey
             _linkPathOptionsList.Clear();
             _textOptionsList.Clear();
             _gradientInfoDictionary.Clear();
+            _legendShapePathOptions.Clear();
+            _legendTextOptions.Clear();
+            _legendTitleTextOption = null;
         }
 
         /// <summary>
@@ -1434,6 +1437,9 @@ namespace Syncfusion.Blazor.Sankey
         /// <param name="args">The mouse event args containing coordinates.</param>
         private void ProcessChartMouseMove(SankeyMouseEventArgs args)
         {
+            // A node or link the pointer is no longer over is left first, whatever it moved onto.
+            if (targetType != TargetType.Node) RaiseNodeLeave();
+            if (targetType != TargetType.Link) RaiseLinkLeave();
             switch (targetType)
             {
                 // Null parts of the cached hit are replaced by empty objects, so the handlers
@@ -1508,10 +1514,10 @@ namespace Syncfusion.Blazor.Sankey
                 _tooltipHelper.UpdateTooltipOnMouseMove(x, y, (null, null), currentLinkInfo);
             }
 
-            // LinkEnter fires once for each new link under the pointer. _lastHoveredLink changes
-            // only when a LinkEnter handler exists, and ProcessLinkMouseLeave uses it to raise
-            // LinkLeave.
-            if (LinkEnter != null)
+            // LinkEnter fires once for each new link under the pointer, after LinkLeave for the
+            // link it moved from. _lastHoveredLink changes only when a LinkEnter or LinkLeave
+            // handler exists, and RaiseLinkLeave uses it to raise LinkLeave.
+            if (LinkEnter != null || LinkLeave != null)
             {
                 if (linkInfo != null || nodeInfo != null)
                 {
@@ -1520,8 +1526,9 @@ namespace Syncfusion.Blazor.Sankey
                     var currentLink = GetLinkDataByIds(currentLinkInfo.linkInfo.LinkId!, currentLinkInfo.nodeInfo.NodeId!);
                     if (currentLink != null && currentLink != _lastHoveredLink)
                     {
+                        RaiseLinkLeave();
                         var enterArgs = new SankeyLinkEventArgs { Link = currentLink };
-                        LinkEnter(enterArgs);
+                        LinkEnter?.Invoke(enterArgs);
                         _lastHoveredLink = currentLink;
                     }
                 }
@@ -1583,6 +1590,8 @@ namespace Syncfusion.Blazor.Sankey
             {
                 UnhighlightAllLegendItems();
             }
+            RaiseNodeLeave();
+            RaiseLinkLeave();
             ResetNodesAndLinksHighlight();
         }
 
@@ -1623,19 +1632,31 @@ namespace Syncfusion.Blazor.Sankey
         }
 
         /// <summary>
+        /// Raises NodeLeave for the node last entered and forgets it.
+        /// </summary>
+        private void RaiseNodeLeave()
+        {
+            if (_lastHitNode != null) NodeLeave?.Invoke(new SankeyNodeEventArgs { Node = _lastHitNode });
+            _lastHitNode = null;
+        }
+
+        /// <summary>
+        /// Raises LinkLeave for the link last entered and forgets it; the tooltip is left to the
+        /// caller.
+        /// </summary>
+        private void RaiseLinkLeave()
+        {
+            if (_lastHoveredLink != null) LinkLeave?.Invoke(new SankeyLinkEventArgs { Link = _lastHoveredLink });
+            _lastHoveredLink = null;
+        }
+
+        /// <summary>
         /// Handles link mouse leave events.
         /// </summary>
         private void ProcessLinkMouseLeave()
         {
             // Fire link leave event
-            if (LinkLeave != null && _lastHoveredLink != null)
-            {
-                // The stored link is cleared only after LinkLeave has been raised, so a handler is
-                // told about each hovered link once.
-                var leaveEventArgs = new SankeyLinkEventArgs { Link = _lastHoveredLink };
-                LinkLeave(leaveEventArgs);
-                _lastHoveredLink = null;
-            }
+            RaiseLinkLeave();
             // Clearing the cached link keeps later moves from using it after the pointer has left.
             if (currentLinkInfo.linkInfo != null && currentLinkInfo.nodeInfo != null)
             {

@@ -98,5 +98,77 @@ public class SankeyTests : BunitContext
         Assert.Equal("flow", calls[removal].Arguments[0]);
     }
 
+    [Fact]
+    public void NodeLeave_and_LinkLeave_fire_on_every_leave_onto_a_link_another_link_or_off_the_chart()
+    {
+        var log = new List<string>();
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, Links())
+            .Add(s => s.NodeEnter, e => log.Add("enter " + e.Node.Id)).Add(s => s.NodeLeave, e => log.Add("leave " + e.Node.Id))
+            .Add(s => s.LinkEnter, e => log.Add("enter " + e.Link.SourceId + ">" + e.Link.TargetId)).Add(s => s.LinkLeave, e => log.Add("leave " + e.Link.SourceId + ">" + e.Link.TargetId)));
+        chart.WaitForAssertion(() => Assert.Equal(4, chart.FindAll("rect[aria-label^='Node:']").Count));
+
+        MoveOver(chart, "rect[aria-label='Node: Coal']");
+        MoveOver(chart, "path[aria-label^='Link: Coal 30 to Power']");
+        MoveOver(chart, "path[aria-label^='Link: Gas 15 to Power']");
+        chart.InvokeAsync(() => chart.Instance.OnChartMouseLeave(new SankeyMouseEventArgs { Type = "mouseleave", Target = "" }));
+
+        Assert.Equal(new[] { "enter Coal", "leave Coal", "enter Coal>Power", "leave Coal>Power", "enter Gas>Power", "leave Gas>Power" }, log);
+    }
+
+    [Fact]
+    public void A_chart_whose_ID_has_underscores_finds_its_nodes_and_links_under_the_pointer()
+    {
+        var log = new List<string>();
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "my_energy_flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, Links())
+            .Add(s => s.NodeEnter, e => log.Add(e.Node.Id)).Add(s => s.LinkEnter, e => log.Add(e.Link.SourceId + ">" + e.Link.TargetId)));
+        chart.WaitForAssertion(() => Assert.Equal(4, chart.FindAll("rect[aria-label^='Node:']").Count));
+
+        MoveOver(chart, "rect[aria-label='Node: Gas']");
+        MoveOver(chart, "path[aria-label^='Link: Power 40 to Homes']");
+
+        Assert.Equal(new[] { "Gas", "Power>Homes" }, log);
+    }
+
+    [Fact]
+    public void Hiding_the_legend_at_run_time_removes_its_drawing()
+    {
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, Links())
+            .Add(s => s.ChildContent, b => { b.OpenComponent<SankeyLegendSettings>(0); b.AddAttribute(1, "Title", "Sources"); b.CloseComponent(); }));
+        chart.WaitForAssertion(() => Assert.Equal(4, chart.FindAll("path[id^='legend_shape_']").Count));
+
+        chart.FindComponent<SankeyLegendSettings>().Render(p => p.Add(l => l.Visible, false));
+
+        chart.WaitForAssertion(() => Assert.Empty(chart.FindAll("path[id^='legend_shape_']")));
+        Assert.DoesNotContain("Sources", chart.Find("#flow_legend_collection").TextContent);
+    }
+
+    [Fact]
+    public void Created_fires_once_however_often_the_chart_renders_again()
+    {
+        int created = 0;
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, Links())
+            .Add(s => s.Created, () => created++));
+        chart.WaitForAssertion(() => Assert.Equal(4, chart.FindAll("rect[aria-label^='Node:']").Count));
+
+        MoveOver(chart, "rect[aria-label='Node: Coal']");
+        MoveOver(chart, "rect[aria-label='Node: Gas']");
+
+        Assert.Equal(1, created);
+    }
+
+    // Moves the pointer to the middle of an element, as the script reports it: position and the element under the pointer.
+    private static void MoveOver(IRenderedComponent<SfSankey> chart, string selector)
+    {
+        var element = chart.Find(selector);
+        double At(string name) => element.HasAttribute(name) ? Number(element.GetAttribute(name)) : 0;
+        chart.InvokeAsync(() => chart.Instance.OnChartMouseMove(new SankeyMouseEventArgs
+        {
+            Type = "mousemove",
+            MouseX = At("x") + At("width") / 2,
+            MouseY = At("y") + At("height") / 2,
+            Target = element.Id!,
+        }));
+    }
+
     private static double Number(string? text) => double.Parse(text!, CultureInfo.InvariantCulture);
 }

@@ -69,10 +69,9 @@ namespace Syncfusion.Blazor.Sankey.Internal
             {
                 if (x >= rect.X && x <= rect.X + rect.Width && y >= rect.Y && y <= rect.Y + rect.Height)
                 {
-                    // The id must split into exactly three parts whose second and third parts are
-                    // integers, e.g. "x_2_5" gives level 2 and node 5; ids with more underscores
-                    // do not match.
-                    string[] splitId = rect.Id!.Split(SankeyConstants.UNDERSCORE);
+                    // After the chart ID the id must split into exactly three parts whose second and
+                    // third parts are integers, e.g. "my_chart_2_5" gives "_2_5", level 2 and node 5.
+                    string[] splitId = rect.Id!.Substring(this._sankeyChart!.ID.Length).Split(SankeyConstants.UNDERSCORE);
                     if (splitId.Length == 3 && int.TryParse(splitId[1], out int levelIndex) && int.TryParse(splitId[2], out int id))
                     {
                         return this._nodeRenderer.GetLevelNodeInfo(levelIndex, id);
@@ -89,9 +88,9 @@ namespace Syncfusion.Blazor.Sankey.Internal
 
         internal (LinkInfo? linkInfo, NodeInfo? nodeInfo) FindHitLink(string linkId)
         {
-            string[] splitted = linkId.Split(SankeyConstants.UNDERSCORE);
-            // Only ids with exactly six underscore-separated parts whose numeric parts parse are
-            // resolved; anything else yields two nulls.
+            string[] splitted = linkId.StartsWith(this._sankeyChart!.ID, StringComparison.Ordinal) ? linkId.Substring(this._sankeyChart.ID.Length).Split(SankeyConstants.UNDERSCORE) : [];
+            // Only ids of this chart with exactly six underscore-separated parts after the chart
+            // ID whose numeric parts parse are resolved; anything else yields two nulls.
             if (splitted.Length == 6 && int.TryParse(splitted[1], out int sourceLevel) && int.TryParse(splitted[2], out int sourceIndex) && int.TryParse(splitted[3], out int linkIndex) && int.TryParse(splitted[1], out int targetLevel) && int.TryParse(splitted[2], out int targetIndex))
             {
                 return (this._nodeRenderer.GetLinkInfo(sourceLevel, sourceIndex, linkIndex), this._nodeRenderer.GetNodeInfo(targetLevel, targetIndex));
