@@ -957,11 +957,17 @@ namespace Syncfusion.Blazor.Chart3D
                 // instance.
                 var query = Query != null ? Query.Clone() : new Query();
                 var result = ((await this.GenerateAndExecuteQuery(query).ConfigureAwait(false))!) as IEnumerable<object>;
-                // Only a non-empty result replaces dataSource. When DataManager is null,
-                // GenerateAndExecuteQuery returns an empty list, so the previous data is kept.
+                // Only a non-empty result is used. When DataManager is null,
+                // GenerateAndExecuteQuery returns an empty list, so the previous data is kept. An
+                // observable collection stays the data source, so a reload reads its changes.
                 if (result!.Count() > 0)
                 {
-                    this.dataSource = result;
+                    if (!IsINotifyImplements(this.dataSource!))
+                    {
+                        this.dataSource = result;
+                    }
+
+                    return result;
                 }
             }
 
@@ -1157,9 +1163,9 @@ namespace Syncfusion.Blazor.Chart3D
 
         internal void DataCollectionChanged(object? source, NotifyCollectionChangedEventArgs e)
         {
-            // Collection changes are forwarded only while the container's IsChart3DFirstRender is
-            // false.
-            if (this.Container != null && !Container.IsChart3DFirstRender)
+            // Collection changes are forwarded once the container's first layout has run
+            // (IsChart3DFirstRender); before that the first layout reads the data anyway.
+            if (this.Container != null && Container.IsChart3DFirstRender)
             {
                  this.RefreshSeries();
             }
@@ -1197,6 +1203,8 @@ namespace Syncfusion.Blazor.Chart3D
                 // After the data reload, the user-interaction setup is applied again, but only
                 // once the chart's script has loaded.
                 await this.Renderer.UpdateSeriesData(false).ConfigureAwait(false);
+                // The 3-D scene is drawn as a whole, so the chart redraws with the new points.
+                await InvokeAsync(() => this.Container?.OnChart3DLayoutChange()).ConfigureAwait(false);
                 if (this.Container != null && this.Container.IsScriptLoaded)
                 {
                     this.Container.SetChart3DUserIntaeractionBase();

@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Bunit;
@@ -23,7 +24,7 @@ public class Chart3DTests : BunitContext
         SetRendererInfo(new Microsoft.AspNetCore.Components.RendererInfo("Server", isInteractive: true));
     }
 
-    private IRenderedComponent<SfChart3D> RenderChart(Chart3DSeriesType type, bool twoSeries = false, bool legend = false, Action<ComponentParameterCollectionBuilder<SfChart3D>>? events = null)
+    private IRenderedComponent<SfChart3D> RenderChart(Chart3DSeriesType type, bool twoSeries = false, bool legend = false, Action<ComponentParameterCollectionBuilder<SfChart3D>>? events = null, Chart3DLegendMode legendMode = Chart3DLegendMode.Series, IEnumerable<object>? data = null)
     {
         var chart = Render<SfChart3D>(p =>
         {
@@ -32,12 +33,12 @@ public class Chart3DTests : BunitContext
              .AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "PrimaryXAxis").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Category));
             if (legend)
             {
-                p.AddChildContent<Chart3DLegendSettings>(l => l.Add(x => x.Visible, true));
+                p.AddChildContent<Chart3DLegendSettings>(l => l.Add(x => x.Visible, true).Add(x => x.Mode, legendMode));
             }
             p.AddChildContent<Chart3DSeriesCollection>(s => s.AddChildContent(builder =>
             {
                 builder.OpenComponent<Chart3DSeries>(0);
-                builder.AddAttribute(1, "DataSource", Sales);
+                builder.AddAttribute(1, "DataSource", data ?? Sales);
                 builder.AddAttribute(2, "XName", "Month");
                 builder.AddAttribute(3, "YName", "Amount");
                 builder.AddAttribute(4, "Name", "Amount");
@@ -144,6 +145,71 @@ public class Chart3DTests : BunitContext
     }
 
     [Fact]
+    public void A_point_mode_legend_label_hides_its_own_point_and_the_other_columns_stay_where_PointClick_finds_them()
+    {
+        var events = new List<string>();
+        var chart = RenderChart(Chart3DSeriesType.Column, legend: true, legendMode: Chart3DLegendMode.Point, events: p => p
+            .Add(c => c.LegendClick, e => events.Add("legend " + e.LegendText)).Add(c => c.PointClick, e => events.Add("point " + e.PointIndex + " " + e.Point.YValue)));
+        var bounds = chart.Instance.Chart3DLegendRenderer.LegendBounds;
+
+        chart.InvokeAsync(() => chart.Instance.OnChart3DMouseDown(new Chart3DInternalMouseEventArgs
+        {
+            Target = "c3d_chart_legend_text_1", Type = "mousedown", PointerType = "mouse", MouseX = bounds.X + bounds.Width / 2, MouseY = bounds.Y + bounds.Height / 2,
+        }));
+        chart.WaitForAssertion(() => Assert.DoesNotContain("region-series-0-point-1", chart.Markup));
+        chart.InvokeAsync(() => chart.Instance.OnChart3DMouseClick(new Chart3DInternalMouseEventArgs { Target = "c3d-svg-0-region-series-0-point-2", Type = "click", PointerType = "mouse" }));
+
+        Assert.Contains("region-series-0-point-0", chart.Markup);
+        Assert.Contains("region-series-0-point-2", chart.Markup);
+        Assert.Equal(new[] { "legend Feb", "point 2 20" }, events);
+    }
+
+    [Fact]
+    public void Every_legend_page_shows_series_and_the_page_counter_follows_the_page()
+    {
+        var chart = Render<SfChart3D>(p => p.Add(c => c.ID, "c3d").Add(c => c.Width, "420px").Add(c => c.Height, "300px")
+            .AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "PrimaryXAxis").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Category))
+            .AddChildContent<Chart3DLegendSettings>(l => l.Add(x => x.Visible, true))
+            .AddChildContent<Chart3DSeriesCollection>(s => s.AddChildContent(builder =>
+            {
+                for (int i = 0; i < 12; i++)
+                {
+                    builder.OpenComponent<Chart3DSeries>(0);
+                    builder.AddAttribute(1, "DataSource", Sales);
+                    builder.AddAttribute(2, "XName", "Month");
+                    builder.AddAttribute(3, "YName", "Amount");
+                    builder.AddAttribute(4, "Name", "Series " + i);
+                    builder.CloseComponent();
+                }
+            })));
+        chart.WaitForState(() => chart.Markup.Contains("c3d_chart_legend_pagenumber"), TimeSpan.FromSeconds(5));
+        var rows = chart.FindAll("text[id^='c3d_chart_legend_text_']").Select(t => Number(t.GetAttribute("y"))).Distinct().ToList();
+        int pages = int.Parse(chart.Find("#c3d_chart_legend_pagenumber").TextContent.Split('/')[1], CultureInfo.InvariantCulture);
+
+        for (int page = 2; page <= pages; page++)
+        {
+            chart.InvokeAsync(() => chart.Instance.OnChart3DMouseDown(new Chart3DInternalMouseEventArgs { Target = "c3d_chart_legend_pagedown", Type = "mousedown", PointerType = "mouse" }));
+            chart.WaitForAssertion(() => Assert.Equal(page + "/" + pages, chart.Find("#c3d_chart_legend_pagenumber").TextContent));
+        }
+
+        // The last page is scrolled by no more than the rows reach, so it shows at least its first row.
+        string transform = (string)JSInterop.Invocations["sfBlazor.Chart3D.set3DAttribute"].Last().Arguments[2]!;
+        Assert.InRange(-Number(Regex.Match(transform, "translate\\(0,(-?[0-9.]+)\\)").Groups[1].Value), 1, rows.Max() - rows.Min());
+    }
+
+    [Fact]
+    public void An_item_added_to_an_observable_collection_after_the_first_draw_is_drawn_at_once()
+    {
+        var data = new ObservableCollection<object>(Sales);
+        var chart = RenderChart(Chart3DSeriesType.Column, data: data);
+
+        chart.InvokeAsync(() => data.Add(new Sale("Apr", 25, 0)));
+
+        chart.WaitForAssertion(() => Assert.Contains("region-series-0-point-3", chart.Markup), TimeSpan.FromSeconds(5));
+        Assert.Contains(">Apr</text>", chart.Markup);
+    }
+
+    [Fact]
     public async Task A_point_click_after_a_dropped_layout_request_still_raises_PointClick()
     {
         var clicked = new List<double>();
@@ -175,6 +241,8 @@ public class Chart3DTests : BunitContext
         Assert.Equal("blob:http://host/7", exported[0].BlobUrl);
         Assert.Equal("AQL6", exported[1].Base64);
     }
+
+    private static double Number(string? text) => double.Parse(text!, CultureInfo.InvariantCulture);
 
     private sealed class FileStreamReference(byte[] bytes) : IJSStreamReference
     {

@@ -261,24 +261,17 @@ namespace Syncfusion.Blazor.Chart3D.Internal
 
         public static Chart3DRangeValues GetDoubleRange(double start, double end) => new Chart3DRangeValues(start, end);
 
+        /// <summary>
+        /// The points a series renderer walks, hidden ones included: the drawers skip a point whose
+        /// Visible is false, and the lists read beside it (YData, ChartPoints, stacked values) and
+        /// the element ids use its index in Points.
+        /// </summary>
         public static List<Chart3DPoint> GetVisible3DPoints(List<Chart3DPoint> points)
         {
-            var visible = new List<Chart3DPoint>();
-            if (points == null)
-            {
-                return visible;
-            }
-            foreach (Chart3DPoint point in points)
-            {
-                if (point.Visible)
-                {
-                    visible.Add(point);
-                }
-            }
-            return visible;
+            return points == null ? new List<Chart3DPoint>() : new List<Chart3DPoint>(points);
         }
 
-        /// <summary>The smallest distance between two x values of the visible series (1 when there are none).</summary>
+        /// <summary>The smallest distance between two x values of the visible series, hidden points included, so hiding a point does not widen the columns (1 when there are none).</summary>
         public static double Get3DMinPointsDelta(Chart3DAxis axis, List<Chart3DSeriesRenderer> seriesRenderers)
         {
             double minDelta = double.MaxValue;
@@ -288,7 +281,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 {
                     continue;
                 }
-                var xValues = renderer.Points.Where(p => p.Visible && !double.IsNaN(p.XValue)).Select(p => p.XValue).Distinct().OrderBy(x => x).ToList();
+                var xValues = renderer.Points.Where(p => !double.IsNaN(p.XValue)).Select(p => p.XValue).Distinct().OrderBy(x => x).ToList();
                 for (int i = 1; i < xValues.Count; i++)
                 {
                     minDelta = Math.Min(minDelta, xValues[i] - xValues[i - 1]);
@@ -432,7 +425,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
         /// <summary>The colour of a face lit from the top or front (slightly darker).</summary>
         public static string ApplyZLight(string color) => Shade(color, 0.9);
 
-        /// <summary>The legend symbol for a series type or legend shape at a location.</summary>
+        /// <summary>The legend symbol for a series type or legend shape, or a paging arrow, at a location.</summary>
         public static SymbolOptions CalculateShapes(Chart3DEventLocation location, Size size, string shape, string url, PathOptions option)
         {
             double x = location.X;
@@ -448,10 +441,18 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                     symbol.EllipseOption = new EllipseOptions { Id = option.Id, Cx = x, Cy = y, Rx = w, Ry = h, Fill = option.Fill, Stroke = option.Stroke, StrokeWidth = option.StrokeWidth, Opacity = option.Opacity };
                     break;
                 case "Triangle":
+                case "UpArrow":
                     option.Direction = "M " + F(x - w) + " " + F(y + h) + " L " + F(x) + " " + F(y - h) + " L " + F(x + w) + " " + F(y + h) + " Z";
                     break;
                 case "InvertedTriangle":
+                case "DownArrow":
                     option.Direction = "M " + F(x - w) + " " + F(y - h) + " L " + F(x) + " " + F(y + h) + " L " + F(x + w) + " " + F(y - h) + " Z";
+                    break;
+                case "LeftArrow":
+                    option.Direction = "M " + F(x + w) + " " + F(y - h) + " L " + F(x - w) + " " + F(y) + " L " + F(x + w) + " " + F(y + h) + " Z";
+                    break;
+                case "RightArrow":
+                    option.Direction = "M " + F(x - w) + " " + F(y - h) + " L " + F(x + w) + " " + F(y) + " L " + F(x - w) + " " + F(y + h) + " Z";
                     break;
                 case "Diamond":
                     option.Direction = "M " + F(x - w) + " " + F(y) + " L " + F(x) + " " + F(y - h) + " L " + F(x + w) + " " + F(y) + " L " + F(x) + " " + F(y + h) + " Z";

@@ -470,12 +470,14 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                             (Legend?.ShapeWidth ?? default(double)) + option1.TextSize.Width + ItemPadding / 2,
                             Chart3D.Chart3DLegendRenderer.textHeight,
                             (int)option1.SeriesIndex));
-                        List<SymbolOptions> symbol = CalculateLegendOptions(option1, (int)option1.SeriesIndex);
+                        // The item's index is the series index in Series mode and the point index
+                        // otherwise; the shape, text and group ids all end with it.
+                        int index = Legend?.Mode == Chart3DLegendMode.Series ? (int)option1.SeriesIndex : (int)option1.PointIndex;
+                        List<SymbolOptions> symbol = CalculateLegendOptions(option1, index);
                         // Text colour falls back from the legend text style to the theme's legend
-                        // label colour and then to an empty string. The stored Index is the series
-                        // index in Series mode and the point index otherwise, and RenderLegend
-                        // turns it into element ids.
-                        LegendOptions.Add(new LegendSymbols { FirstSymbol = symbol[0], SecondSymbol = symbol[1], TextOption = CalculateText(option1, (int)option1.SeriesIndex, Legend?.TextStyle.Color ?? ThemeStyle?.LegendLabel ?? string.Empty), Index = Legend?.Mode == Chart3DLegendMode.Series ? (int)option1.SeriesIndex : (int)option1.PointIndex });
+                        // label colour and then to an empty string. RenderLegend turns the stored
+                        // Index into element ids.
+                        LegendOptions.Add(new LegendSymbols { FirstSymbol = symbol[0], SecondSymbol = symbol[1], TextOption = CalculateText(option1, index, Legend?.TextStyle.Color ?? ThemeStyle?.LegendLabel ?? string.Empty), Index = index });
                         previousOption = option1;
                     }
                     j++;

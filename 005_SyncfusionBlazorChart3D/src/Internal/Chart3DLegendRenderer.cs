@@ -449,8 +449,6 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 // row plus a top title.
                 legendWidth = MaxItemHeight + legendPadding + legendPadding + (titlePosition == Chart3DLegendTitlePosition.Top ? titleHeight : 0);
             }
-            // The row count counted above becomes the number of pages.
-            this.TotalPageCount = columnCount;
             if (!IsPaging && !IsVertical)
             {
                 // A side title widens an unpaged horizontal legend by its width plus five pixels
@@ -467,6 +465,9 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             {
                 SetBounds(0, 0, LegendSettings);
             }
+            // A page shows the rows that fit its clip window, one row fewer than RowCountPerPage
+            // and at least one, so 4 rows at 2 a page make 2 pages.
+            this.TotalPageCount = Math.Ceiling(columnCount / Math.Max(1, RowCountPerPage - 1));
             GetLocation(legendBounds, availableSize!, LegendSettings?.Margin, Chart3D?.Chart3DMargin, LegendSettings?.Border, LegendSettings?.Location);
         }
         /// <summary>
@@ -570,7 +571,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             // The index is used directly into the visible series list, so it must lie within that
             // list.
             Chart3DSeriesRenderer? seriesRenderer = this.Chart3D?.Chart3DVisibleSeriesRenderers[seriesIndex];
-            Chart3DLegendOption? legendOption = LegendCollection.Find(x => x.SeriesIndex == seriesIndex)!;
+            Chart3DLegendOption? legendOption = LegendCollection.Find(x => Legend?.Mode == Chart3DLegendMode.Series ? x.SeriesIndex == seriesIndex : x.PointIndex == index)!;
             Chart3DLegendClickEventArgs eventArgs = new Chart3DLegendClickEventArgs
             (
                 "LegendClick",

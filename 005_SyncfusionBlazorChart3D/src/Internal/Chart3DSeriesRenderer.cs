@@ -1585,6 +1585,8 @@ namespace Syncfusion.Blazor.Chart3D.Internal
         /// <returns>Returns after the renderer rendered.</returns>
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
+            // Every render reopens the data refresh that RefreshSeries closes while it reloads.
+            IsSeriesRender = true;
             if (!firstRender)
             {
                 // After later renders, a legend click makes the series container refresh its data

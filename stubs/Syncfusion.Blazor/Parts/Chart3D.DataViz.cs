@@ -1,8 +1,9 @@
 // Stand-in: the DataVizCommon drawing types, enums, small chart helper types and helper components
 // that the 3-D chart (005) uses and the rest of this stand-in lacks (replace the vendor's
 // DataVizCommon and Common.Enums pieces), written from their callers in 005. SvgRendering writes
-// plain SVG elements into a RenderTreeBuilder and keeps the lists of what it drew; the tooltip
-// components render a plain absolutely positioned div.
+// plain SVG elements into a RenderTreeBuilder and keeps the lists of what it drew (a text's content
+// is a small component that SvgText.ChangeText redraws); the tooltip components render a plain
+// absolutely positioned div.
 using System.Globalization;
 using System.Reflection;
 using Microsoft.AspNetCore.Components;
@@ -570,9 +571,17 @@ namespace Syncfusion.Blazor.DataVizCommon
                     builder.CloseElement();
                 }
             }
+            else if (options.TextCollection != null && options.TextCollection.Count == 1)
+            {
+                builder.AddContent(5, options.TextCollection[0]);
+            }
             else
             {
-                builder.AddContent(5, options.TextCollection != null && options.TextCollection.Count == 1 ? options.TextCollection[0] : options.Text);
+                // The text is drawn by a small component, so ChangeText redraws it on its own.
+                builder.OpenComponent<SvgTextContent>(6);
+                builder.AddAttribute(7, nameof(SvgTextContent.Text), text);
+                builder.AddAttribute(8, nameof(SvgTextContent.Options), options);
+                builder.CloseComponent();
             }
             builder.CloseElement();
         }
@@ -598,6 +607,35 @@ namespace Syncfusion.Blazor.DataVizCommon
         {
             builder.OpenElement(0, "clipPath");
             builder.AddAttribute(1, "id", id);
+        }
+    }
+
+    /// <summary>
+    /// The content of a text element that RenderText wrote. ChangeText keeps the new text in the
+    /// element's options (a later redraw of the owner shows it too) and redraws this content.
+    /// </summary>
+    internal sealed class SvgTextContent : ComponentBase
+    {
+        [Parameter]
+        public SvgText Text { get; set; }
+
+        [Parameter]
+        public TextOptions Options { get; set; }
+
+        protected override void OnParametersSet()
+        {
+            SvgText text = Text;
+            TextOptions options = Options;
+            text.Changed = () =>
+            {
+                options.Text = text.Text;
+                InvokeAsync(StateHasChanged);
+            };
+        }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            builder.AddContent(0, Options.Text);
         }
     }
 

@@ -78,15 +78,21 @@ window.sfBlazor = window.sfBlazor || {};
         div.style.color = state.dark ? '#333232' : '#DBDBDB';
         div.style.left = x + 'px';
         div.style.top = y + 'px';
+        if (options.tooltipEventCalled) {
+            // With a TooltipRendering handler the tooltip waits for its answer (set3DTooltipArgsData),
+            // which a cancelled event never sends; moves over the same point keep what it left.
+            if (state.lastTip !== hit.series + '_' + hit.point) {
+                state.lastTip = hit.series + '_' + hit.point;
+                div.style.display = 'none';
+                state.dotnetRef.invokeMethodAsync('Chart3DTooltipEventTriggered', {
+                    data: { pointX: point.x, pointY: point.y, pointIndex: hit.point, pointText: point.text || '', seriesIndex: hit.series, seriesName: info.name, x: point.x, y: point.y },
+                    headerText: info.name, text: text
+                });
+            }
+            return;
+        }
         div.textContent = info.name + ': ' + text;
         div.style.display = 'block';
-        if (options.tooltipEventCalled && state.lastTip !== hit.series + '_' + hit.point) {
-            state.lastTip = hit.series + '_' + hit.point;
-            state.dotnetRef.invokeMethodAsync('Chart3DTooltipEventTriggered', {
-                data: { pointX: point.x, pointY: point.y, pointIndex: hit.point, pointText: point.text || '', seriesIndex: hit.series, seriesName: info.name, x: point.x, y: point.y },
-                headerText: info.name, text: text
-            });
-        }
     }
 
     function hideTooltip(state) {
@@ -292,8 +298,9 @@ window.sfBlazor = window.sfBlazor || {};
         },
         set3DTooltipArgsData: function (dataId, headerText, text) {
             var state = charts[dataId];
-            if (state && state.tooltip && state.tooltip.style.display !== 'none') {
+            if (state && state.tooltip && state.lastTip) {
                 state.tooltip.textContent = (headerText ? headerText + ': ' : '') + (text || '');
+                state.tooltip.style.display = 'block';
             }
         },
         get3DDatalabelTemplateSize: function (ids) {
