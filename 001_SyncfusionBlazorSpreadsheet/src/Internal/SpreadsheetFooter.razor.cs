@@ -1151,6 +1151,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     Parent.ActiveSheet = Parent.Spreadsheets.Count - 1;
                 }
 
+                _activeSheetTab = Parent.ActiveSheet;
+
                 // IDs are renumbered "0", "1", ... to match positions again. GoToSheet looks tabs
                 // up by these IDs.
                 for (int index = 0; index < _sheetTabs.Count; index++)

@@ -131,8 +131,21 @@ namespace Syncfusion.Blazor.Navigations
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
             builder.AddContent(0, ChildContent);
-            Parent?.RenderHeaders(builder);
+            // The strip is a component of its own, so it draws after the items above have taken
+            // this render's parameters (a new header, class or visibility).
+            builder.OpenComponent<TabHeaderStrip>(1);
+            builder.AddComponentParameter(2, "Tab", Parent);
+            builder.CloseComponent();
         }
+    }
+
+    /// <summary>The header strip of a tab, drawn where TabItems stands.</summary>
+    internal sealed class TabHeaderStrip : ComponentBase
+    {
+        [Parameter]
+        public SfTab Tab { get; set; }
+
+        protected override void BuildRenderTree(RenderTreeBuilder builder) => Tab?.RenderHeaders(builder);
     }
 
     /// <summary>One tab: its header and its content.</summary>
@@ -275,6 +288,13 @@ namespace Syncfusion.Blazor.Navigations
                     hiddenIndexes.Remove(index);
                 }
                 StateHasChanged();
+                if (hide && index == SelectedItem)
+                {
+                    // The selection moves to the nearest visible tab, the next one first.
+                    int next = Enumerable.Range(0, items.Count).Where(i => i > index).Concat(Enumerable.Range(0, Math.Min(index, items.Count)).Reverse())
+                        .FirstOrDefault(i => !hiddenIndexes.Contains(i) && items[i].Visible, -1);
+                    return next >= 0 ? SelectAsync(next) : Task.CompletedTask;
+                }
             }
             return Task.CompletedTask;
         }

@@ -1,0 +1,76 @@
+using Bunit;
+using Microsoft.AspNetCore.Components.Web;
+using Syncfusion.Blazor.Spreadsheet;
+
+namespace Components.Tests;
+
+/// <summary>Sheet tabs, manual calculation, gridlines and the name box, through the footer, ribbon and script calls the spreadsheet makes.</summary>
+public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
+{
+    private static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);
+
+    /// <summary>Prices: quantities in B2:B5, unit prices in C2:C5, D2 = B2*C2; and a Summary sheet.</summary>
+    private static byte[] Workbook() => Xlsx(book =>
+    {
+        var sheet = book.AddWorksheet("Prices");
+        double[] quantities = { 120, 45, 30, 60 };
+        for (int row = 2; row <= 5; row++)
+        {
+            sheet.Cell(row, 2).Value = quantities[row - 2];
+            sheet.Cell(row, 3).Value = 0.45;
+        }
+        sheet.Cell("D2").FormulaA1 = "B2*C2";
+        book.AddWorksheet("Summary").Cell("A1").Value = "Totals";
+    });
+
+    /// <summary>The tab headers in order, the selected one marked with a star.</summary>
+    private static string[] Tabs(IRenderedComponent<SfSpreadsheet> spreadsheet) =>
+        spreadsheet.FindAll(".e-sheet-tab .e-toolbar-item:not(.e-hidden)").Select(tab => (tab.ClassList.Contains("e-active") ? "*" : "") + tab.TextContent.Trim()).ToArray();
+
+    private static Task Footer(IRenderedComponent<SfSpreadsheet> spreadsheet, string action) =>
+        spreadsheet.InvokeAsync(() => spreadsheet.Instance.EventAggregator.Notify("FooterComponentUpdate", action));
+
+    [Fact]
+    public async Task Tabs_read_the_opened_workbooks_sheets_and_follow_a_move()
+    {
+        var spreadsheet = Open(Workbook());
+        spreadsheet.Render(p => p.Add(s => s.DataSource, Xlsx(book =>
+        {
+            book.AddWorksheet("Fruit");
+            book.AddWorksheet("Notes");
+        })));
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "*Fruit", "Notes" }, Tabs(spreadsheet)), Wait);
+
+        // Move Right on the context menu.
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.InsertModule.MoveSheet(1));
+
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "Notes", "*Fruit" }, Tabs(spreadsheet)), Wait);
+    }
+
+    [Fact]
+    public async Task Deleting_the_selected_last_tab_selects_the_one_left_and_the_next_sheet_action_works()
+    {
+        var spreadsheet = Open(Workbook());
+        await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(".e-sheet-tab .e-toolbar-item")[1].ClickAsync(new MouseEventArgs()));
+        Assert.Equal(1, spreadsheet.Instance.ActiveSheet);
+
+        // Ok in the delete dialog, then Duplicate on the context menu.
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.PopupController.HandleValidationAction("Delete", null));
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "*Prices" }, Tabs(spreadsheet)), Wait);
+        await Footer(spreadsheet, "Duplicate");
+
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "Prices", "*Prices (2)" }, Tabs(spreadsheet)), Wait);
+    }
+
+    [Fact]
+    public async Task Hiding_the_selected_sheet_selects_and_shows_the_next_visible_one()
+    {
+        var spreadsheet = Open(Workbook());
+
+        await Footer(spreadsheet, "Hide");
+
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "*Summary" }, Tabs(spreadsheet)), Wait);
+        Assert.Equal(1, spreadsheet.Instance.ActiveSheet);
+        spreadsheet.WaitForAssertion(() => Assert.Equal("Totals", spreadsheet.Find("td.e-cell[data-uid='A1']").TextContent.Trim()), Wait);
+    }
+}
