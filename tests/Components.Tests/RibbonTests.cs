@@ -156,4 +156,26 @@ public class RibbonTests : BunitContext
         ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "lost" }, "nowhere"));
         Assert.Null(ribbonInstance.GetItem("lost"));
     }
+
+    [Fact]
+    public void Hiding_the_selected_contextual_tab_selects_another_tab_and_shows_its_groups()
+    {
+        RenderFragment Tree(bool formatVisible) => Many(
+            Node<RibbonTabs>(Many(
+                Tab("home", "Home", Group("clipboard", "Clipboard", Button("paste", "Paste"))),
+                Tab("insert", "Insert", Group("tables", "Tables", Button("table", "Table"))))),
+            Node<RibbonContextualTabs>(Node<RibbonContextualTab>(
+                Node<RibbonTabs>(Tab("format", "Format", Group("arrange", "Arrange", Button("forward", "Forward")))), ("Visible", formatVisible))));
+        var ribbon = Render<SfRibbon>(p => p.Add(r => r.ID, "rb").AddChildContent(Tree(true)));
+        ribbon.WaitForState(() => !ribbon.Instance.IsLoading, Wait);
+        ribbon.InvokeAsync(() => ribbon.Find("#e-item-format").Click()).GetAwaiter().GetResult();
+        ribbon.WaitForAssertion(() => Assert.NotNull(ribbon.Find("#arrange")), Wait);
+
+        ribbon.Render(p => p.AddChildContent(Tree(false)));
+
+        ribbon.WaitForAssertion(() => Assert.Equal("Insert", ribbon.Find(".e-toolbar-item.e-active").TextContent.Trim()), Wait);
+        Assert.Equal(1, ribbon.Instance.SelectedTab);
+        ribbon.WaitForAssertion(() => Assert.NotNull(ribbon.Find("#tables")), Wait);
+        Assert.Empty(ribbon.FindAll("#arrange"));
+    }
 }
