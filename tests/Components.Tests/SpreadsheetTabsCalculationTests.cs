@@ -73,4 +73,64 @@ public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
         Assert.Equal(1, spreadsheet.Instance.ActiveSheet);
         spreadsheet.WaitForAssertion(() => Assert.Equal("Totals", spreadsheet.Find("td.e-cell[data-uid='A1']").TextContent.Trim()), Wait);
     }
+
+    /// <summary>The spreadsheet with its ribbon, on the ribbon's tab of the given ID.</summary>
+    private IRenderedComponent<SfSpreadsheet> OpenWithRibbon(string tabId)
+    {
+        var spreadsheet = Render<SfSpreadsheet>(p => p.Add(s => s.DataSource, Workbook()).Add(s => s.RowCount, 8).Add(s => s.ColumnCount, 8).AddChildContent<SpreadsheetRibbon>());
+        spreadsheet.WaitForAssertion(() => Assert.NotEmpty(spreadsheet.FindAll("#e-item-" + tabId)), Wait);
+        Click(spreadsheet, "#e-item-" + tabId).GetAwaiter().GetResult();
+        return spreadsheet;
+    }
+
+    /// <summary>Clicks the first element of the selector (with the text, when given) once it is there and the renders queued before are done.</summary>
+    private static async Task Click(IRenderedComponent<SfSpreadsheet> spreadsheet, string selector, string text = null)
+    {
+        spreadsheet.WaitForAssertion(() => Assert.Contains(spreadsheet.FindAll(selector), e => text == null || e.TextContent.Trim() == text), Wait);
+        await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(selector).First(e => text == null || e.TextContent.Trim() == text).ClickAsync(new MouseEventArgs()));
+    }
+
+    /// <summary>Types the text into the cell of the Prices sheet, as the cell editor does.</summary>
+    private static Task Type(IRenderedComponent<SfSpreadsheet> spreadsheet, string address, string text)
+    {
+        var s = spreadsheet.Instance;
+        var cell = s.WorkBook.Worksheets[0].Range[address];
+        s.GetActiveSheet().ActiveCell = address;
+        s.GetActiveSheet().SelectedRange = address + ":" + address;
+        return spreadsheet.InvokeAsync(async () =>
+        {
+            await s._jsAdaptor.StartEdit(true, cell.Row - 1, cell.Column - 1, false);
+            await s.EditController.UpdateCellAsync(default, text, isFormulaTextEdited: true);
+        });
+    }
+
+    private static string Shown(IRenderedComponent<SfSpreadsheet> spreadsheet, string address) =>
+        spreadsheet.Find($"td.e-cell[data-uid='{address}']").TextContent.Trim();
+
+    [Fact]
+    public async Task Manual_calculation_keeps_formula_results_until_Calculate_Sheet()
+    {
+        var spreadsheet = OpenWithRibbon("formulas");
+        await Click(spreadsheet, "#calculationoption_container button");
+        await Click(spreadsheet, "#calculationoption_container li", "Manual");
+
+        await Type(spreadsheet, "B2", "200");
+        Assert.Equal("54", spreadsheet.Instance.WorkBook.Worksheets[0].Range["D2"].DisplayText);
+
+        await Click(spreadsheet, "button#calculatesheet");
+        spreadsheet.WaitForAssertion(() => Assert.Equal("90", Shown(spreadsheet, "D2")), Wait);
+    }
+
+    [Fact]
+    public async Task View_Gridlines_marks_the_sheet_content_to_hide_the_lines_and_keeps_cell_borders()
+    {
+        var spreadsheet = OpenWithRibbon("view");
+        spreadsheet.Instance.WorkBook.Worksheets[0].Range["B2"].CellStyle.Borders[Syncfusion.XlsIO.ExcelBordersIndex.EdgeBottom].LineStyle = Syncfusion.XlsIO.ExcelLineStyle.Thin;
+
+        await Click(spreadsheet, "button#gridlinesButton");
+
+        spreadsheet.WaitForAssertion(() => Assert.Contains("e-hide-gridlines", spreadsheet.Find(".e-sheet-content").ClassName), Wait);
+        Assert.False(spreadsheet.Instance.WorkBook.Worksheets[0].IsGridLinesVisible);
+        Assert.Contains("border-bottom", spreadsheet.Find("td.e-cell[data-uid='B2']").GetAttribute("style"));
+    }
 }

@@ -384,14 +384,37 @@ namespace Syncfusion.XlsIO.Implementation
         /// <summary>A cell's value; a formula in a circular reference, which ClosedXML leaves blank or cannot compute, gives 0 as a spreadsheet shows it.</summary>
         internal static XLCellValue ValueOf(IXLCell cell)
         {
+            if (Kept(cell))
+            {
+                return cell.CachedValue;
+            }
             try { return cell.HasFormula && cell.Value.IsBlank ? 0 : cell.Value; } catch (InvalidOperationException) { return 0; }
         }
 
         /// <summary>A cell's formatted text; a formula in a circular reference gives "0".</summary>
         internal static string Formatted(IXLCell cell)
         {
+            if (Kept(cell))
+            {
+                // ClosedXML formats only a cell's current value: a cell of its own, styled alike, formats the kept one.
+                lock (KeptFormatter)
+                {
+                    KeptFormatter.Style = cell.Style;
+                    KeptFormatter.Value = cell.CachedValue;
+                    return KeptFormatter.GetFormattedString();
+                }
+            }
             try { return cell.HasFormula && cell.Value.IsBlank ? "0" : cell.GetFormattedString(); } catch (InvalidOperationException) { return "0"; }
         }
+
+        private static readonly IXLCell KeptFormatter = new XLWorkbook().AddWorksheet().Cell(1, 1);
+
+        /// <summary>
+        /// Whether a formula keeps its last result instead of being computed on reading: in manual
+        /// calculation, until the workbook is calculated (a formula never computed yet is computed).
+        /// </summary>
+        private static bool Kept(IXLCell cell) =>
+            cell.HasFormula && cell.Worksheet.Workbook.CalculateMode == XLCalculateMode.Manual && cell.NeedsRecalculation && !cell.CachedValue.IsBlank;
 
         private static string FormatValue(XLCellValue value) => value.IsNumber ? value.GetNumber().ToString(CultureInfo.InvariantCulture) : ToObject(value)?.ToString() ?? string.Empty;
     }

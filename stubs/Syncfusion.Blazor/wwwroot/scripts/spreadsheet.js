@@ -44,6 +44,7 @@ window.sfBlazor = window.sfBlazor || {};
         '.e-spreadsheet .e-table td.e-wraptext{white-space:normal;overflow-wrap:break-word}',
         '.e-spreadsheet .e-table td.e-selected{background-image:linear-gradient(rgba(33,115,70,.12),rgba(33,115,70,.12))}',
         '.e-spreadsheet .e-spreadsheet-edit{display:none;box-sizing:border-box;padding:0 3px;font-size:14px;line-height:18px;white-space:pre;outline:2px solid #217346;outline-offset:-2px}',
+        '.e-spreadsheet .e-sheet-content.e-hide-gridlines td.e-cell{border-color:transparent}',
         '.e-spreadsheet .e-sheet-tab-panel{display:flex;align-items:center;border-top:1px solid #d0d0d0}',
         '.e-spreadsheet .e-add-sheet-tab .e-plus::before{content:"+";font-size:16px;line-height:14px}',
         '.e-spreadsheet .e-sheets-list .e-btn-icon.e-icons:not(.e-caret)::before{content:"\\2630"}'
