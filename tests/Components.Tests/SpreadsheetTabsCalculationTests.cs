@@ -133,4 +133,20 @@ public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
         Assert.False(spreadsheet.Instance.WorkBook.Worksheets[0].IsGridLinesVisible);
         Assert.Contains("border-bottom", spreadsheet.Find("td.e-cell[data-uid='B2']").GetAttribute("style"));
     }
+
+    [Fact]
+    public async Task A_new_name_from_the_name_box_names_the_selection_and_an_invalid_one_is_refused()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s.SelectRangeAsync("B2:B5"));
+
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.CreateNamedRange("Qty", "B2:B5", "Workbook"));
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.CreateNamedRange("1abc", "B2:B5", "Workbook"));
+        await Type(spreadsheet, "H2", "=SUM(Qty)");
+
+        Assert.Equal("255", s.WorkBook.Worksheets[0].Range["H2"].DisplayText);
+        Assert.Contains("Qty", s.NameBoxItems);
+        Assert.Equal(new[] { "Qty" }, s.NamedRanges.Select(n => n.Name));
+    }
 }

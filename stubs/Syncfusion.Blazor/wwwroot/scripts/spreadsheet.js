@@ -8,7 +8,8 @@
  * (header, row header and cell tables side by side in the sheet panel) and forwards cell clicks,
  * the sheet's keys (arrows, Shift+arrows, Ctrl+A, Ctrl+Home/End, PageUp/PageDown, Delete) and
  * typing (start of an edit) to the component; the formula bar follows the cell editor and edits
- * the active cell, and the name box selects an address typed into it.
+ * the active cell, and the name box selects an address typed into it (other new text names the
+ * selection).
  */
 window.sfBlazor = window.sfBlazor || {};
 (function () {
@@ -293,14 +294,22 @@ window.sfBlazor = window.sfBlazor || {};
     }
 
     // The name box takes a cell or range address (C4, A1:B3): Enter selects it. Names of named
-    // ranges are chosen through the component's own name box handling.
+    // ranges are chosen through the component's own name box handling; any other text names the
+    // current selection (the component checks the name and the range).
     function attachNameBox(s) {
         var box = s.element.querySelector('.e-formula-bar-panel input.e-combobox');
         if (!box) { return; }
         box.addEventListener('keydown', function (e) {
             if (e.key !== 'Enter') { return; }
-            var m = /^\$?([A-Z]{1,3})\$?(\d+)(?::\$?([A-Z]{1,3})\$?(\d+))?$/i.exec(box.value.trim());
-            if (!m) { return; }
+            var text = box.value.trim();
+            var m = /^\$?([A-Z]{1,3})\$?(\d+)(?::\$?([A-Z]{1,3})\$?(\d+))?$/i.exec(text);
+            if (!m) {
+                var names = Array.prototype.map.call(box.list ? box.list.options : [], function (o) { return o.value.toLowerCase(); });
+                if (text && names.indexOf(text.toLowerCase()) < 0) {
+                    s.dotnetRef.invokeMethodAsync('CreateNamedRange', text, s.range || s.active, 'Workbook');
+                }
+                return;
+            }
             var size = sheetSize(s);
             var from = parse(m[1] + m[2]), to = m[3] ? parse(m[3] + m[4]) : from;
             if (from.row > size.rows || to.row > size.rows || from.col > size.cols || to.col > size.cols) { return; }
