@@ -158,7 +158,7 @@ public class RibbonTests : BunitContext
     }
 
     [Fact]
-    public void Hiding_the_selected_contextual_tab_selects_another_tab_and_shows_its_groups()
+    public async Task Hiding_the_selected_contextual_tab_selects_another_tab_and_shows_its_groups()
     {
         RenderFragment Tree(bool formatVisible) => Many(
             Node<RibbonTabs>(Many(
@@ -168,7 +168,7 @@ public class RibbonTests : BunitContext
                 Node<RibbonTabs>(Tab("format", "Format", Group("arrange", "Arrange", Button("forward", "Forward")))), ("Visible", formatVisible))));
         var ribbon = Render<SfRibbon>(p => p.Add(r => r.ID, "rb").AddChildContent(Tree(true)));
         ribbon.WaitForState(() => !ribbon.Instance.IsLoading, Wait);
-        ribbon.InvokeAsync(() => ribbon.Find("#e-item-format").Click()).GetAwaiter().GetResult();
+        await ribbon.InvokeAsync(() => ribbon.Find("#e-item-format").Click());
         ribbon.WaitForAssertion(() => Assert.NotNull(ribbon.Find("#arrange")), Wait);
 
         ribbon.Render(p => p.AddChildContent(Tree(false)));
