@@ -29,12 +29,12 @@ namespace Syncfusion.XlsIO.Implementation
 
         public event SubstituteFontEventHandler SubstituteFont;
 
-        /// <summary>Encrypted workbooks cannot be read by ClosedXML: opening one with a password fails as a wrong password does.</summary>
+        /// <summary>Opens a workbook, an encrypted one with its password; any failure (a wrong password too) is an UnauthorizedAccessException.</summary>
         public IWorkbook Open(Stream stream, ExcelParseOptions options, bool isReadOnly, string password)
         {
             try
             {
-                return Open(stream);
+                return Open(stream, password);
             }
             catch (Exception ex) when (ex is not OutOfMemoryException)
             {
@@ -87,7 +87,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public INames Names => names ??= new NamesImpl(this, null);
 
-        /// <summary>Encrypting workbooks is not supported; the password is kept but not applied on save.</summary>
+        /// <summary>The password that a workbook saved as xlsx is encrypted with (none when empty).</summary>
         public string PasswordToOpen { get; set; }
 
         /// <summary>The default font of the workbook at index 0.</summary>

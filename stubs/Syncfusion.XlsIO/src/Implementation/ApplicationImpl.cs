@@ -1,7 +1,8 @@
 // Stand-in: the application and workbook classes of Syncfusion.XlsIO (replace the vendor's
 // ApplicationImpl/WorkbookImpl). A workbook wraps a ClosedXML XLWorkbook: xlsx is read and written
-// by ClosedXML, CSV read by a plain parser into one sheet and written by a plain writer of the
-// first worksheet's used range.
+// by ClosedXML (inside NPOI's encrypted container when it has a password to open), .xls through
+// NPOI's HSSF workbook, CSV read by a plain parser into one sheet and written by a plain writer of
+// the first worksheet's used range.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,6 +11,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using ClosedXML.Excel;
+using NPOI.HSSF.UserModel;
+using NPOI.POIFS.FileSystem;
 using Syncfusion.XlsIO.Implementation.PivotTables;
 
 namespace Syncfusion.XlsIO.Implementation
@@ -34,14 +37,31 @@ namespace Syncfusion.XlsIO.Implementation
             return book;
         }
 
-        /// <summary>Opens an xlsx workbook, or CSV text (any stream that is not a zip package) as one sheet.</summary>
-        public IWorkbook Open(Stream stream)
+        /// <summary>
+        /// Opens an xlsx workbook, an .xls workbook or an encrypted xlsx (both compound files; the
+        /// encrypted one throws an ArgumentException without its password), or CSV text (any other
+        /// stream) as one sheet.
+        /// </summary>
+        public IWorkbook Open(Stream stream) => Open(stream, (string)null);
+
+        private IWorkbook Open(Stream stream, string password)
         {
             long start = stream.CanSeek ? stream.Position : 0;
             int first = stream.ReadByte(), second = stream.ReadByte();
             stream.Position = start;
-            bool isZip = first == 'P' && second == 'K';
-            var book = new WorkbookImpl(this, isZip ? new XLWorkbook(stream) : ReadCsv(stream), DefaultVersion) { m_isCSVFile = !isZip };
+            bool isZip = first == 'P' && second == 'K', isCompound = first == 0xD0 && second == 0xCF;
+            XLWorkbook opened;
+            if (isCompound)
+            {
+                // NPOI closes the stream it reads; the caller may read it again (with a password).
+                var container = new POIFSFileSystem(POIFSFileSystem.CreateNonClosingInputStream(stream));
+                opened = EncryptedPackage.IsEncrypted(container) ? new XLWorkbook(new MemoryStream(EncryptedPackage.Read(container, password))) : XlsFile.Read(new HSSFWorkbook(container));
+            }
+            else
+            {
+                opened = isZip ? new XLWorkbook(stream) : ReadCsv(stream);
+            }
+            var book = new WorkbookImpl(this, opened, DefaultVersion) { m_isCSVFile = !isZip && !isCompound, PasswordToOpen = password };
             workbooks.Add(book);
             return book;
         }
@@ -192,7 +212,21 @@ namespace Syncfusion.XlsIO.Implementation
             }
             // The file keeps the formulas of a circular reference.
             bool circular = RestoreCircularFormulas();
-            Book.SaveAs(stream);
+            if (Version == ExcelVersion.Excel97to2003)
+            {
+                XlsFile.Write(Book, stream);
+            }
+            else if (!string.IsNullOrEmpty(PasswordToOpen))
+            {
+                // A password to open encrypts the package.
+                var package = new MemoryStream();
+                Book.SaveAs(package);
+                EncryptedPackage.Write(package.ToArray(), PasswordToOpen, stream);
+            }
+            else
+            {
+                Book.SaveAs(stream);
+            }
             if (circular)
             {
                 Recalculate();

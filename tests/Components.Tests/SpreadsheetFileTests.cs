@@ -1,0 +1,92 @@
+using Bunit;
+using Microsoft.AspNetCore.Components.Web;
+using NPOI.HSSF.UserModel;
+using Syncfusion.Blazor.Spreadsheet;
+using Syncfusion.Blazor.Spreadsheet.Internal;
+
+namespace Components.Tests;
+
+/// <summary>The file formats of File > Save As and File > Open: 97-2003 workbooks and workbooks encrypted with a password.</summary>
+public class SpreadsheetFileTests : SpreadsheetTestContext
+{
+    /// <summary>Items with quantities and a total formula per row.</summary>
+    private static byte[] Workbook() => Xlsx(book =>
+    {
+        var sheet = book.AddWorksheet("Prices");
+        sheet.Cell("A1").Value = "Item";
+        sheet.Cell("B1").Value = "Quantity";
+        sheet.Cell("A2").Value = "Pens";
+        sheet.Cell("B2").Value = 5;
+        sheet.Cell("C2").FormulaA1 = "B2*2";
+    });
+
+    /// <summary>The name and bytes of each file the page downloaded.</summary>
+    private List<(string Name, byte[] Bytes)> Downloads() =>
+        JSInterop.Invocations["sfBlazor.Spreadsheet.exportSave"].Select(i => ((string)i.Arguments[0]!, Convert.FromBase64String((string)i.Arguments[1]!))).ToList();
+
+    [Fact]
+    public async Task Saving_as_excel_97_2003_writes_an_xls_workbook_with_the_values_formulas_and_bold_cells()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!B2", 50));
+        await spreadsheet.InvokeAsync(() => s.CellFormatAsync(new CellFormat { FontWeight = FontWeight.Bold }, "A1:B1"));
+
+        await spreadsheet.InvokeAsync(() => s.PopupController.SaveFile("book", SaveType.Xls));
+
+        var (name, bytes) = Downloads().Single();
+        var xls = new HSSFWorkbook(new MemoryStream(bytes));
+        var row = xls.GetSheet("Prices").GetRow(1);
+        Assert.Equal(("book.xls", 50.0, "B2*2", 100.0), (name, row.GetCell(1).NumericCellValue, row.GetCell(2).CellFormula, row.GetCell(2).NumericCellValue));
+        Assert.True(xls.GetSheet("Prices").GetRow(0).GetCell(1).CellStyle.GetFont(xls).IsBold);
+    }
+
+    [Fact]
+    public async Task Opening_an_xls_workbook_shows_its_sheets_values_computed_formulas_and_formats()
+    {
+        var xls = new HSSFWorkbook();
+        var sheet = xls.CreateSheet("Stock");
+        var bold = xls.CreateCellStyle();
+        var font = xls.CreateFont();
+        font.IsBold = true;
+        bold.SetFont(font);
+        sheet.CreateRow(0).CreateCell(0).SetCellValue("Pens");
+        sheet.GetRow(0).GetCell(0).CellStyle = bold;
+        sheet.GetRow(0).CreateCell(1).SetCellValue(7);
+        sheet.CreateRow(1).CreateCell(1).SetCellFormula("B1*3");
+        xls.CreateSheet("Notes");
+        var file = new MemoryStream();
+        xls.Write(file, true);
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+
+        await spreadsheet.InvokeAsync(() => s.OpenAsync(new MemoryStream(file.ToArray())));
+
+        Assert.Equal(new[] { "Stock", "Notes" }, s.WorkBook.Worksheets.Select(w => w.Name));
+        Assert.Equal(("Pens", "21", "=B1*3", true), (Text(s, "A1"), Text(s, "B2"), s.WorkBook.Worksheets[0].Range["B2"].Formula, s.WorkBook.Worksheets[0].Range["A1"].CellStyle.Font.Bold));
+    }
+
+    [Fact]
+    public async Task A_workbook_protected_with_a_password_is_saved_encrypted_and_opens_only_with_that_password()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        Assert.True(await spreadsheet.InvokeAsync(() => s.ProtectionController.ApplyWorkbookProtection("secret")));
+        await spreadsheet.InvokeAsync(() => s.PopupController.SaveFile("locked", SaveType.Xlsx));
+        byte[] saved = Downloads().Single().Bytes;
+        Assert.Equal(new byte[] { 0xD0, 0xCF }, saved.Take(2));
+        await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!A2", "Edited"));
+        JSInterop.Setup<byte[]>("sfBlazor.Spreadsheet.getBytes", _ => true).SetResult(saved);
+
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.LoadDocumentFromClientSide(new FileSizeInfo { Id = "file1", Size = saved.Length, ChunkSize = 1 }, "locked.xlsx"));
+        // The dialog asks for the password of the file being opened.
+        spreadsheet.WaitForAssertion(() => Assert.StartsWith("locked.xlsx ", spreadsheet.Find("label[for=workbook-unprotection-password]").TextContent));
+        spreadsheet.Find("#workbook-unprotection-password").Change("wrong");
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-unprotectworkbook-dlg .e-primary").ClickAsync(new MouseEventArgs()));
+        spreadsheet.WaitForAssertion(() => Assert.NotEmpty(spreadsheet.FindAll(".e-protection-error-message")));
+        spreadsheet.Find("#workbook-unprotection-password").Change("secret");
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-unprotectworkbook-dlg .e-primary").ClickAsync(new MouseEventArgs()));
+
+        spreadsheet.WaitForAssertion(() => Assert.Equal(("Pens", "10"), (Text(s, "A2"), Text(s, "C2"))));
+    }
+}
