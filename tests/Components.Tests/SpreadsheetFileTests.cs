@@ -1,4 +1,5 @@
 using Bunit;
+using ClosedXML.Excel;
 using Microsoft.AspNetCore.Components.Web;
 using NPOI.HSSF.UserModel;
 using Syncfusion.Blazor.Spreadsheet;
@@ -6,7 +7,7 @@ using Syncfusion.Blazor.Spreadsheet.Internal;
 
 namespace Components.Tests;
 
-/// <summary>The file formats of File > Save As and File > Open: 97-2003 workbooks and workbooks encrypted with a password.</summary>
+/// <summary>What File > Save As writes and File > Open reads: 97-2003 workbooks, workbooks encrypted with a password, conditional formats and data validations.</summary>
 public class SpreadsheetFileTests : SpreadsheetTestContext
 {
     /// <summary>Items with quantities and a total formula per row.</summary>
@@ -88,5 +89,54 @@ public class SpreadsheetFileTests : SpreadsheetTestContext
         await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-unprotectworkbook-dlg .e-primary").ClickAsync(new MouseEventArgs()));
 
         spreadsheet.WaitForAssertion(() => Assert.Equal(("Pens", "10"), (Text(s, "A2"), Text(s, "C2"))));
+    }
+
+    [Fact]
+    public async Task Saving_as_xlsx_writes_the_conditional_formats_and_data_validations_made_in_the_page()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "50", Range = "D2:D5", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+        await spreadsheet.InvokeAsync(() => s.AddDataValidationAsync(new ValidationRule { Range = "B2:B5", Type = ValidationType.WholeNumber, Operator = ValidationOperator.Between, Value1 = "1", Value2 = "100" }));
+
+        await spreadsheet.InvokeAsync(() => s.PopupController.SaveFile("book", SaveType.Xlsx));
+
+        using var saved = new XLWorkbook(new MemoryStream(Downloads().Single().Bytes));
+        var format = saved.Worksheet("Prices").ConditionalFormats.Single();
+        Assert.Equal(("D2:D5", XLConditionalFormatType.CellIs, XLCFOperator.GreaterThan, "50", 0xFFC7CE), (format.Range.RangeAddress.ToString(), format.ConditionalFormatType, format.Operator, format.Values[1].Value, format.Style.Fill.BackgroundColor.Color.ToArgb() & 0xFFFFFF));
+        var validation = saved.Worksheet("Prices").DataValidations.Single();
+        Assert.Equal(("B2:B5", XLAllowedValues.WholeNumber, XLOperator.Between, "1", "100"), (validation.Ranges.Single().RangeAddress.ToString(), validation.AllowedValues, validation.Operator, validation.MinValue, validation.MaxValue));
+    }
+
+    [Fact]
+    public async Task Opening_an_xlsx_applies_its_conditional_formats_and_data_validations()
+    {
+        var spreadsheet = Open(Xlsx(book =>
+        {
+            var sheet = book.AddWorksheet("Scores");
+            int[] scores = { 40, 75, 20, 90 };
+            for (int i = 0; i < scores.Length; i++)
+            {
+                sheet.Cell(i + 2, 2).Value = i + 1;
+                sheet.Cell(i + 2, 4).Value = scores[i];
+            }
+            sheet.Range("D2:D5").AddConditionalFormat().WhenGreaterThan(50).Fill.SetBackgroundColor(XLColor.FromHtml("#FFC0CB"));
+            sheet.Range("B2:B5").CreateDataValidation().WholeNumber.Between(1, 100);
+        }));
+        var s = spreadsheet.Instance;
+        string StyleOf(string address) => spreadsheet.Find($"td.e-cell[data-uid='{address}']").GetAttribute("style") ?? "";
+
+        Assert.Contains("#FFC0CB", StyleOf("D3"));
+        Assert.DoesNotContain("#FFC0CB", StyleOf("D2"));
+        var cell = s.WorkBook.Worksheets[0].Range["B3"];
+        s.GetActiveSheet().ActiveCell = "B3";
+        s.GetActiveSheet().SelectedRange = "B3:B3";
+        await spreadsheet.InvokeAsync(async () =>
+        {
+            await s._jsAdaptor.StartEdit(true, cell.Row - 1, cell.Column - 1, false);
+            await s.EditController.UpdateCellAsync(default, "500", isFormulaTextEdited: true);
+        });
+        Assert.True(s.EditController.IsInvalidValidationEdit);
+        Assert.Equal("2", cell.DisplayText);
     }
 }

@@ -2,7 +2,8 @@
 // spreadsheet calls (replaces more of the vendor's ApplicationImpl/WorkbookImpl/WorksheetImpl).
 // Worksheets, names, protection, row heights, column widths, insert/delete, find, sort and
 // auto-filter ranges go to the ClosedXML workbook; charts, conditional formats and data
-// validations are kept as a plain model beside it.
+// validations are kept as a plain model beside it (the last two read from and written to the file
+// by WorksheetRules.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;

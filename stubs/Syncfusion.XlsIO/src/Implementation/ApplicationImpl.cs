@@ -212,6 +212,10 @@ namespace Syncfusion.XlsIO.Implementation
             }
             // The file keeps the formulas of a circular reference.
             bool circular = RestoreCircularFormulas();
+            foreach (var sheet in sheets.Values)
+            {
+                sheet.WriteRulesToSheet();
+            }
             if (Version == ExcelVersion.Excel97to2003)
             {
                 XlsFile.Write(Book, stream);
@@ -226,6 +230,10 @@ namespace Syncfusion.XlsIO.Implementation
             else
             {
                 Book.SaveAs(stream);
+            }
+            foreach (var sheet in sheets.Values)
+            {
+                sheet.RemoveWrittenRules();
             }
             if (circular)
             {

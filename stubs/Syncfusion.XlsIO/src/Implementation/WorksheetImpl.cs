@@ -23,6 +23,7 @@ namespace Syncfusion.XlsIO.Implementation
             WorkbookImpl = workbook;
             Sheet = sheet;
             PivotTablesImpl = new PivotTablesImpl(this);
+            TakeRulesFromSheet();
         }
 
         internal WorkbookImpl WorkbookImpl { get; }
