@@ -1,7 +1,8 @@
 // Stand-in helper: an xlsx package inside the password-encrypted container (agile encryption:
-// AES-256 in CBC mode, SHA-512). NPOI holds the container (POIFS), writes and parses the
-// encryption description and checks a password; the segment ciphers of NPOI 2.7.2 are not
-// implemented, so the package's 4096-byte segments and the keys are ciphered here with .NET's AES.
+// AES-256 in CBC mode, SHA-512). NPOI holds the container (POIFS), gives the classes of the
+// encryption description (written here with the XML serializer), parses it and checks a password;
+// NPOI 2.7.2 implements neither its segment ciphers nor the description's saving, so the package's
+// 4096-byte segments and the keys are ciphered here with .NET's AES.
 using System;
 using System.Collections.Generic;
 using System.IO;
