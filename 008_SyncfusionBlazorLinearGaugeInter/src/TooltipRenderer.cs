@@ -155,9 +155,9 @@ internal sealed class TooltipRenderer
             // Three cases apply to a pointer value of 40. With no Format the text is "40". With
             // Format "N2", which has no placeholder, it is formatted as a .NET numeric format:
             // "40.00". With Format "{value} km" the placeholder is replaced: "40 km".
-            this.TooltipSetting.PointerValue = string.IsNullOrEmpty(this.parent?.TooltipSettings.Format) ? axis?.Pointers?[index].PointerValue.ToString(CultureInfo.InvariantCulture) :
-                                                !this.parent.TooltipSettings.Format.Contains("{value}", StringComparison.InvariantCulture) ? this.parent.Axes[axisIndex].Pointers?[index].PointerValue.ToString(this.parent.TooltipSettings.Format, CultureInfo.InvariantCulture) :
-                                                this.parent.TooltipSettings.Format.Replace("{value}", axis?.Pointers?[index].PointerValue.ToString(CultureInfo.InvariantCulture), StringComparison.InvariantCulture);
+            this.TooltipSetting.PointerValue = string.IsNullOrEmpty(this.parent?.TooltipSettings.Format) ? axis?.Pointers?[index].CurrentValue.ToString(CultureInfo.InvariantCulture) :
+                                                !this.parent.TooltipSettings.Format.Contains("{value}", StringComparison.InvariantCulture) ? this.parent.Axes[axisIndex].Pointers?[index].CurrentValue.ToString(this.parent.TooltipSettings.Format, CultureInfo.InvariantCulture) :
+                                                this.parent.TooltipSettings.Format.Replace("{value}", axis?.Pointers?[index].CurrentValue.ToString(CultureInfo.InvariantCulture), StringComparison.InvariantCulture);
             LinearGaugeTooltipTextStyle? pointerTextSetting = this.parent?.TooltipSettings.TextStyle;
             // The explicit text size wins. Otherwise the theme's tooltip font size is used, and
             // the template branch below reads this value back.

@@ -65,6 +65,43 @@ public class LinearGaugeTests : BunitContext
     }
 
     [Fact]
+    public void TooltipAfterSetPointerValue_ShowsTheNewValue_AlsoAfterThePageRendersAgain()
+    {
+        IRenderedComponent<SfLinearGauge> cut = RenderGauge(300);
+        cut.WaitForAssertion(() => Assert.NotNull(cut.Find("#g_AxisIndex_0_MarkerPointer_0")));
+
+        cut.InvokeAsync(() => cut.Instance.SetPointerValue(0, 0, 450));
+        cut.Render(parameters => parameters.AddChildContent(GaugeContent(300)));
+        cut.InvokeAsync(() => cut.Instance.TriggerTooltip("g_AxisIndex_0_MarkerPointer_0", 0, 0, 0, 0, new DomRect(), new DomRect { X = 100, Left = 100, Top = 50, Height = 300 }, new DomRect(), new DomRect { Top = 200, Left = 100, Width = 10, Height = 10 }));
+        cut.WaitForAssertion(() => Assert.Equal("450 mV", cut.Find("#g_LinearGaugeTooltip .e-lineargauge-tooltip-text").TextContent));
+    }
+
+    [Fact]
+    public void DraggingAPointer_ReportsTheValueBeforeTheDragAsPreviousValue()
+    {
+        PointerDragEventArgs? dragEnd = null;
+        IRenderedComponent<SfLinearGauge> cut = RenderGauge(300, builder =>
+        {
+            builder.OpenComponent<LinearGaugeEvents>(10);
+            builder.AddComponentParameter(11, "OnDragEnd", EventCallback.Factory.Create<PointerDragEventArgs>(this, args => dragEnd = args));
+            builder.CloseComponent();
+        });
+        cut.WaitForAssertion(() => Assert.NotNull(cut.Find("#g_AxisIndex_0_MarkerPointer_0")));
+        RectOptions line = cut.Instance.AxisRender.LineBounds[0];
+        // The dropped marker's bounds put its centre a quarter down the axis line, at 450.
+        double y = line.Y + (line.Height * 0.25);
+        JSInterop.Setup<DomRect>("sfBlazor.LinearGauge.getElementBounds", "g_AxisIndex_0_MarkerPointer_0").SetResult(new DomRect { Top = y - 5, Height = 10 });
+
+        cut.InvokeAsync(() => cut.Instance.TriggerDragStart(0, 0));
+        cut.InvokeAsync(() => cut.Instance.TriggerDrag("g_AxisIndex_0_MarkerPointer_0", 0, 0, line.X, y));
+        cut.InvokeAsync(() => cut.Instance.TriggerDragEnd(0, 0, "g", "g_AxisIndex_0_MarkerPointer_0", line.X, y));
+
+        cut.WaitForAssertion(() => Assert.NotNull(dragEnd));
+        Assert.Equal(300, dragEnd!.PreviousValue);
+        Assert.Equal(450, dragEnd.CurrentValue, 3);
+    }
+
+    [Fact]
     public void ValueToCoefficient_FollowsOrientationInversionAndThermometer()
     {
         VisibleRange range = new VisibleRange { Min = 0, Max = 600, Delta = 600, Interval = 100 };
@@ -90,14 +127,14 @@ public class LinearGaugeTests : BunitContext
         Assert.False(GaugeHelper.WithinRange(0, 700, 600, 600, 0, "Range"));
     }
 
-    private IRenderedComponent<SfLinearGauge> RenderGauge(double value)
+    private IRenderedComponent<SfLinearGauge> RenderGauge(double value, RenderFragment? more = null)
     {
         return Render<SfLinearGauge>(parameters => parameters
             .Add(gauge => gauge.ID, "g")
             .Add(gauge => gauge.Orientation, Orientation.Vertical)
             .Add(gauge => gauge.Height, "400")
             .Add(gauge => gauge.Width, "200")
-            .AddChildContent(GaugeContent(value)));
+            .AddChildContent(GaugeContent(value) + more));
     }
 
     private static RenderFragment GaugeContent(double value) => builder =>

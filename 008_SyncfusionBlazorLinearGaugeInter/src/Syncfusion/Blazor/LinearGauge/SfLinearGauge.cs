@@ -618,7 +618,8 @@ namespace Syncfusion.Blazor.LinearGauge
         public async Task TriggerDragStart(int axisIndex, int pointerIndex)
         {
             // The arguments carry the stored pointer value as both current and previous value,
-            // since nothing has moved yet.
+            // since nothing has moved yet; the pointer keeps it as PreviousValue for the drag end.
+            this.Axes[axisIndex].Pointers[pointerIndex].PreviousValue = this.GetDragEventArguments(axisIndex, pointerIndex).CurrentValue;
             if (this.LinearGaugeEvents?.OnDragStart.HasDelegate == true)
             {
                 var pointerDragEventArgs = this.GetDragEventArguments(axisIndex, pointerIndex);
@@ -640,11 +641,9 @@ namespace Syncfusion.Blazor.LinearGauge
         [EditorBrowsable(EditorBrowsableState.Never)]
         public async Task TriggerDragEnd(int axisIndex, int pointerIndex, string parentId, string pointerId, double x, double y)
         {
-            // Read before the pointer moves, so its CurrentValue is the value before the drag and
-            // becomes PreviousValue of the drag-end event.
-            PointerDragEventArgs dragArgs = this.GetDragEventArguments(axisIndex, pointerIndex);
-
-            PointerDragEventArgs dragEnd = new PointerDragEventArgs { AxisIndex = axisIndex, PointerIndex = pointerIndex, PreviousValue = dragArgs.CurrentValue };
+            // The value before the drag, which TriggerDragStart kept, is PreviousValue of the
+            // drag-end event.
+            PointerDragEventArgs dragEnd = new PointerDragEventArgs { AxisIndex = axisIndex, PointerIndex = pointerIndex, PreviousValue = this.Axes[axisIndex].Pointers[pointerIndex].PreviousValue };
 
             LinearGaugeEvents? eventCallback = this.LinearGaugeEvents;
 
