@@ -7,8 +7,8 @@
  * wires the mouse: hovering a pointer, range or the title asks the gauge for a tooltip
  * (TriggerTooltip, with client coordinates and element bounds), dragging a pointer whose EnableDrag
  * is set reports TriggerDragStart/TriggerDrag/TriggerDragEnd with coordinates relative to the gauge,
- * and mouse down, up and leave and window resizes are passed on. Load in the page with
- * <script src="_content/Syncfusion.Blazor/scripts/lineargauge.js"></script>.
+ * and mouse down, up and leave and window resizes are passed on; it also loads sfexport.js. Load
+ * in the page with <script src="_content/Syncfusion.Blazor/scripts/lineargauge.js"></script>.
  */
 (function () {
     'use strict';
@@ -355,4 +355,6 @@
 
     window.sfBlazor = window.sfBlazor || {};
     window.sfBlazor.LinearGauge = api;
+    // The gauge's PDF export calls sfExport.exportToImage straight, so its script comes with the gauge's.
+    import('./sfexport.js');
 }());

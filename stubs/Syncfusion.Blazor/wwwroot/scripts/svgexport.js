@@ -2,6 +2,7 @@
  * Stand-in browser side of SvgPrintExport: prints an SVG element, or exports it as SVG, PNG,
  * JPEG or a one-page PDF holding the JPEG picture, and downloads the file when asked. The export
  * returns only a blob: URL of the file; bytes hands the file's content to the server as a stream.
+ * sfexport.js (the linear gauge's export) uses print, export and download from here.
  */
 window.sfBlazor = window.sfBlazor || {};
 window.sfBlazor.SvgExport = {
@@ -20,16 +21,7 @@ window.sfBlazor.SvgExport = {
         var markup = new XMLSerializer().serializeToString(svg);
         var svgUrl = 'data:image/svg+xml;charset=utf-8,' + encodeURIComponent(markup);
         var done = function (blob, extension) {
-            var url = URL.createObjectURL(blob);
-            if (allowDownload) {
-                var link = document.createElement('a');
-                link.href = url;
-                link.download = /\.[A-Za-z0-9]+$/.test(fileName) ? fileName : fileName + '.' + extension;
-                document.body.appendChild(link);
-                link.click();
-                link.remove();
-            }
-            return url;
+            return allowDownload ? window.sfBlazor.SvgExport.download(blob, fileName, extension) : URL.createObjectURL(blob);
         };
         if (type === 'SVG') { return Promise.resolve(done(new Blob([markup], { type: 'image/svg+xml' }), 'svg')); }
         return new Promise(function (resolve) {
@@ -49,6 +41,17 @@ window.sfBlazor.SvgExport = {
             };
             image.src = svgUrl;
         });
+    },
+    // Downloads a Blob under the name given (an extension it already has is kept); returns its blob: URL.
+    download: function (blob, fileName, extension) {
+        var url = URL.createObjectURL(blob);
+        var link = document.createElement('a');
+        link.href = url;
+        link.download = /\.[A-Za-z0-9]+$/.test(fileName) ? fileName : fileName + '.' + extension;
+        document.body.appendChild(link);
+        link.click();
+        link.remove();
+        return url;
     },
     bytes: function (url) {
         return fetch(url).then(function (response) { return response.arrayBuffer(); }).then(function (buffer) { return new Uint8Array(buffer); });
