@@ -609,6 +609,24 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
         /// Holds the actual data.
         /// </summary>
         private IEnumerable<TItem> MainData { get; set; }
+
+        /// <summary>
+        /// The rows a load takes: with AllowPaging all of them (0), which the grid's pager pages
+        /// through; otherwise PageSize, and PageSize more each time the popup is scrolled to its
+        /// end (PopupScrollEndAsync).
+        /// </summary>
+        private int TakeCount => AllowPaging ? 0 : Math.Max(PageSize, LoadedCount);
+
+        /// <summary>
+        /// The rows loaded so far plus PageSize, set when the popup is scrolled to its end.
+        /// </summary>
+        private int LoadedCount { get; set; }
+
+        /// <summary>
+        /// The loaded rows followed by the whole bound data source, where a value or text is looked
+        /// up, so one beyond the loaded rows is found too.
+        /// </summary>
+        private IEnumerable<TItem> LookupData => DataSource == null ? GridData : GridData.Concat(DataSource);
         /// <summary>
         /// This method used to triggered when clear button is clicked
         /// </summary>
@@ -860,7 +878,9 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                             // On the first filter, UpdateMainListDataAsync loads the unfiltered
                             // MainData while the loaded flag is still false. SetGridDataAsync then
                             // builds a query from TypedString and replaces GridData. IsKeyAction
-                            // keeps ShowPopupAsync from loading the data a second time.
+                            // keeps ShowPopupAsync from loading the data a second time. A new
+                            // filter starts again with PageSize matches.
+                            LoadedCount = 0;
                             await UpdateMainListDataAsync().ConfigureAwait(true);
                             await SetGridDataAsync().ConfigureAwait(true);
                             IsKeyAction = true;
@@ -1230,7 +1250,12 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
         {
             // Maps the action names sent by the script to behaviour. Arrows, home and end move the
             // grid selection; space and open show the popup; enter commits the selected row; hide,
-            // tab, close and escape close an open popup. An unknown name does nothing.
+            // tab, close and escape close an open popup. An unknown name does nothing, and a
+            // read-only combo box takes no key action.
+            if (ReadOnly)
+            {
+                return;
+            }
             switch (arguments.Action)
             {
                 case "down":
@@ -1413,8 +1438,10 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
             // Only user or keyboard selections are processed; programmatic ones from SelectRowItem
             // pass through untouched. OnValueSelect can cancel, which also cancels the grid
             // selection. A click commits the value and closes the popup, while a keyboard move
-            // only previews the row's text, leaving the commit to enter.
-            if (args.IsInteracted || IsKeyBoardSelection)
+            // only previews the row's text, leaving the commit to enter. A read-only combo box
+            // cancels the user's selection.
+            args.Cancel = ReadOnly && (args.IsInteracted || IsKeyBoardSelection);
+            if (!args.Cancel && (args.IsInteracted || IsKeyBoardSelection))
             {
                 // IsSelected is cleared so that a later data bind may re-select the row of the
                 // committed value.
@@ -1628,8 +1655,8 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                     await (DataManager.IsOfflineData.InvokeAsync(DataManager)).ConfigureAwait(true);
                 }
                 var clonedQuery = GetQuery(query);
-                // Each adaptor load takes at most PageSize items, which is 12 by default.
-                clonedQuery.TakeValue = PageSize;
+                // Each adaptor load takes TakeCount items (see there).
+                clonedQuery.TakeValue = TakeCount;
                 DataManager.Json = (IEnumerable<object>)dataSource;
                 var result = await DataManager.ExecuteQuery<TItem>(clonedQuery).ConfigureAwait(true);
                 dataSource = (IEnumerable<TItem>)result;
@@ -1640,7 +1667,7 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                 if (dataSource == null && this.query == null)
                 {
                     var clonedQuery = GetQuery(null);
-                    clonedQuery.TakeValue = PageSize;
+                    clonedQuery.TakeValue = TakeCount;
                     var result = await DataManager.ExecuteQuery<TItem>(clonedQuery).ConfigureAwait(false);
                     dataSource = (IEnumerable<TItem>)result;
                     await ActionCompleteHandler(new ActionCompleteEventArgs<TItem>() { Result = dataSource, Query = clonedQuery }, true).ConfigureAwait(true);
@@ -1717,11 +1744,11 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
                         IncludeFields = true
                     };
                     string multiValue = JsonSerializer.Serialize(value, options);
-                    ItemData = GridData.FirstOrDefault(item => string.Equals(JsonSerializer.Serialize(item, options), multiValue, StringComparison.Ordinal));
+                    ItemData = LookupData.FirstOrDefault(item => string.Equals(JsonSerializer.Serialize(item, options), multiValue, StringComparison.Ordinal));
                 }
                 else
                 {
-                    ItemData = GridData.FirstOrDefault(item => GetPropertyValue(item, ValueField).Equals(value)) ?? default(TItem);
+                    ItemData = LookupData.FirstOrDefault(item => GetPropertyValue(item, ValueField).Equals(value)) ?? default(TItem);
                 }
                 await TriggerValueChangeAsync(true).ConfigureAwait(true);
             }
@@ -2118,19 +2145,19 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
         /// <returns></returns>
         private object GetValueByText(string text)
         {
-            // Looks the text up in GridData only, so an item that is not loaded under the current
-            // page or filter is not found. Primitive items use an equals clause with ignore-case;
-            // object items compare the text field case-insensitively and need a non-null value
-            // field. For example, "paris" matches an item whose text is "Paris".
+            // Looks the text up in the loaded rows and then the whole data source (LookupData).
+            // Primitive items use an equals clause with ignore-case; object items compare the text
+            // field case-insensitively and need a non-null value field. For example, "paris"
+            // matches an item whose text is "Paris".
             object item = null;
             if (GridData != null)
             {
                 var fields = Fields;
                 item = IsPrimitiveDataType() ?
                     // For primitive data
-                    ExecuteSimpleQuery(GridData, new Query().Where(string.Empty, "equals", text, true)).FirstOrDefault() :
+                    ExecuteSimpleQuery(LookupData, new Query().Where(string.Empty, "equals", text, true)).FirstOrDefault() :
                     // For object data
-                    GridData.FirstOrDefault(item => GetPropertyValue(item, fields.Value) != null && GetPropertyValue(item, fields.Text)?.ToString().Equals(text, StringComparison.OrdinalIgnoreCase) == true
+                    LookupData.FirstOrDefault(item => GetPropertyValue(item, fields.Value) != null && GetPropertyValue(item, fields.Text)?.ToString().Equals(text, StringComparison.OrdinalIgnoreCase) == true
                 );
             }
             return item;
@@ -2833,6 +2860,22 @@ namespace Syncfusion.Blazor.MultiColumnComboBox
             PersistFocus = persistFocus;
             await HidePopupAsync().ConfigureAwait(true);
             PersistFocus = true;
+        }
+
+        /// <summary>
+        /// Loads the next PageSize rows (of the filter's matches while filtering) when the popup
+        /// without a pager is scrolled to its end.
+        /// </summary>
+        [JSInvokable]
+        [EditorBrowsable(EditorBrowsableState.Never)]
+        public async Task PopupScrollEndAsync()
+        {
+            if (!AllowPaging && GridData != null)
+            {
+                LoadedCount = GridData.Count() + PageSize;
+                await SetGridDataAsync().ConfigureAwait(true);
+                StateHasChanged();
+            }
         }
 
         #endregion

@@ -26,7 +26,20 @@ namespace MultiColumnComboBox.Tests
             new PortInfo { Port = "/dev/ttyUSB0", Type = "Quadro" },
         };
 
+        public class City
+        {
+            public int Id { get; set; }
+            public string Name { get; set; } = "";
+            public string Country { get; set; } = "";
+            public int Population { get; set; }
+        }
+
+        // 150 rows, more than a page: Kelton 1 to Kelton 150.
+        private readonly List<City> cities = Enumerable.Range(1, 150)
+            .Select(i => new City { Id = i, Name = "Kelton " + i, Country = i % 2 == 0 ? "Norway" : "Chile", Population = i * 1000 }).ToList();
+
         private string value;
+        private int? cityId;
         private ValueSelectEventArgs<PortInfo> selected;
 
         public MultiColumnComboBoxTests()
@@ -47,6 +60,21 @@ namespace MultiColumnComboBox.Tests
                 .Add(p => p.Value, value)
                 .Add(p => p.ValueChanged, (string v) => value = v)
                 .Add(p => p.OnValueSelect, (ValueSelectEventArgs<PortInfo> args) => selected = args));
+        }
+
+        private IRenderedComponent<SfMultiColumnComboBox<int?, City>> RenderCities(Action<ComponentParameterCollectionBuilder<SfMultiColumnComboBox<int?, City>>> more = null)
+        {
+            return Render<SfMultiColumnComboBox<int?, City>>(parameters =>
+            {
+                parameters
+                    .Add(p => p.DataSource, cities)
+                    .Add(p => p.ValueField, "Id")
+                    .Add(p => p.TextField, "Name")
+                    .Add(p => p.DebounceDelay, 0)
+                    .Add(p => p.Value, cityId)
+                    .Add(p => p.ValueChanged, (int? v) => cityId = v);
+                more?.Invoke(parameters);
+            });
         }
 
         private static string[] RowPorts(IRenderedComponent<SfMultiColumnComboBox<string, PortInfo>> cut)
@@ -87,7 +115,7 @@ namespace MultiColumnComboBox.Tests
             cut.Find(".e-multicolumn-list-icon").Click();
             cut.WaitForAssertion(() => Assert.Equal(3, cut.FindAll("tr.e-row").Count));
 
-            cut.FindAll("tr.e-row")[1].Click(new MouseEventArgs { Type = "click" });
+            cut.InvokeAsync(() => cut.FindAll("tr.e-row")[1].Click(new MouseEventArgs { Type = "click" })).Wait();
 
             cut.WaitForAssertion(() => Assert.Equal("COM12", value));
             Assert.Equal("COM12", selected.ItemData.Port);
@@ -133,6 +161,77 @@ namespace MultiColumnComboBox.Tests
             // The enter key's own key-up edits nothing and must not open the popup again.
             cut.Find("input").KeyUp(new KeyboardEventArgs { Key = "Enter", Code = "Enter" });
             Assert.Equal("false", cut.Find("input").GetAttribute("aria-expanded"));
+        }
+    
+
+        [Fact]
+        public void ScrollingThePopupToItsEnd_LoadsTheNextRowsUpToTheLast()
+        {
+            var cut = RenderCities();
+            cut.Find(".e-multicolumn-list-icon").Click();
+            cut.WaitForAssertion(() => Assert.Equal(12, cut.FindAll("tr.e-row").Count));
+
+            cut.InvokeAsync(() => cut.Instance.PopupScrollEndAsync()).Wait();
+            cut.WaitForAssertion(() => Assert.Equal(24, cut.FindAll("tr.e-row").Count));
+            for (int i = 0; i < 11; i++)
+            {
+                cut.InvokeAsync(() => cut.Instance.PopupScrollEndAsync()).Wait();
+            }
+
+            cut.WaitForAssertion(() => Assert.Equal(150, cut.FindAll("tr.e-row").Count));
+            cut.InvokeAsync(() => cut.FindAll("tr.e-row")[149].Click(new MouseEventArgs { Type = "click" })).Wait();
+            cut.WaitForAssertion(() => Assert.Equal(150, cityId));
+        }
+
+        [Fact]
+        public void WithPaging_ThePagerReachesEveryMatchOfAFilter()
+        {
+            var cut = RenderCities(p => p.Add(x => x.AllowPaging, true).Add(x => x.PageSize, 50).Add(x => x.AllowFiltering, true));
+            var input = cut.Find("input");
+            input.Input("Kelton 1");
+            input.KeyUp(new KeyboardEventArgs { Key = "1", Code = "Digit1" });
+            cut.WaitForAssertion(() => Assert.Equal(50, cut.FindAll("tr.e-row").Count));
+
+            // 62 matches (1, 10-19, 100-150): the second page holds the last 12.
+            cut.InvokeAsync(() => cut.FindAll(".e-pager .e-numericitem")[1].Click()).Wait();
+            cut.WaitForAssertion(() => Assert.Equal(12, cut.FindAll("tr.e-row").Count));
+            Assert.Equal("Kelton 150", cut.FindAll("tr.e-row")[11].QuerySelectorAll("td")[1].TextContent);
+        }
+
+        [Fact]
+        public void AValueBeyondTheLoadedRowsShowsAndTypedTextOfSuchARowSelectsIt()
+        {
+            cityId = 140;
+            var cut = RenderCities();
+            cut.WaitForAssertion(() => Assert.Equal("Kelton 140", cut.Find("input").GetAttribute("value")));
+            Assert.Equal(140, cityId);
+
+            var input = cut.Find("input");
+            input.Input("Kelton 100");
+            input.Blur();
+            cut.WaitForAssertion(() => Assert.Equal(100, cityId));
+        }
+
+        [Fact]
+        public void ReadOnly_KeepsItsValueAgainstKeysAndRowClicks()
+        {
+            cityId = 5;
+            var cut = RenderCities(p => p.Add(x => x.ReadOnly, true));
+            cut.WaitForAssertion(() => Assert.Equal("Kelton 5", cut.Find("input").GetAttribute("value")));
+
+            foreach (var action in new[] { "open", "down", "enter" })
+            {
+                cut.InvokeAsync(() => cut.Instance.KeyActionHandler(new KeyActions { Action = action })).Wait();
+            }
+            Assert.Empty(cut.FindAll("tr.e-row"));
+
+            // Shown by the page's code, the popup still refuses a click.
+            cut.InvokeAsync(() => cut.Instance.ShowPopupAsync()).Wait();
+            cut.Render();
+            cut.WaitForAssertion(() => Assert.Equal(12, cut.FindAll("tr.e-row").Count));
+            cut.InvokeAsync(() => cut.FindAll("tr.e-row")[1].Click(new MouseEventArgs { Type = "click" })).Wait();
+            Assert.Equal(5, cityId);
+            Assert.Equal("Kelton 5", cut.Find("input").GetAttribute("value"));
         }
     }
 }

@@ -1,8 +1,10 @@
 /*
  * Stand-in for the browser side of the vendor's multi-column combo box (part 002). Plain script,
  * only the functions that SfMultiColumnComboBox calls: initialize, renderPopup, focusIn, focusOut,
- * closePopup, destroy. It turns keys on the input into KeyActionHandler actions, places the popup
- * under the input, and hides it on a click outside (Hide) or on closePopup (ClosePopupActionAsync).
+ * closePopup, destroy. It turns keys on a writable input into KeyActionHandler actions, places the
+ * popup under the input, asks for more rows when the popup is scrolled to its end
+ * (PopupScrollEndAsync), and hides it on a click outside (Hide) or on closePopup
+ * (ClosePopupActionAsync).
  */
 (function () {
     'use strict';
@@ -11,6 +13,9 @@
 
     function keyAction(instance, e) {
         var open = instance.isOpen;
+        if (instance.input && instance.input.readOnly) {
+            return null;
+        }
         switch (e.key) {
             case 'ArrowDown': return e.altKey ? 'open' : (open ? 'down' : 'open');
             case 'ArrowUp': return e.altKey ? 'hide' : (open ? 'up' : null);
@@ -88,6 +93,14 @@
             instance.props = props || instance.props;
             instance.isOpen = true;
             place(instance);
+            // Scrolled to its end, the popup asks for the next rows, once for each height it has.
+            instance.endHeight = 0;
+            popup.onscroll = function () {
+                if (popup.scrollTop + popup.clientHeight >= popup.scrollHeight - 1 && popup.scrollHeight !== instance.endHeight) {
+                    instance.endHeight = popup.scrollHeight;
+                    instance.dotnetRef.invokeMethodAsync('PopupScrollEndAsync');
+                }
+            };
         },
 
         focusIn: function (dataId) {
