@@ -99,6 +99,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             switch (saveType)
             {
                 case SaveType.Xlsx:
+                    // A save as .xls before this one left the older Version on the workbook.
+                    workbook.Version = ExcelVersion.Xlsx;
                     workbook.SaveAs(stream);
                     fileExt = ".xlsx";
                     break;
