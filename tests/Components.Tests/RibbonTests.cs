@@ -184,7 +184,7 @@ public class RibbonTests : BunitContext
             .Add(r => r.TabSelecting, args => { events.Add("selecting"); args.Cancel = true; })
             .Add(r => r.TabSelected, args => events.Add("selected")));
 
-        ribbon.Find("#insert_header").MouseDown();
+        ribbon.InvokeAsync(() => ribbon.Find("#insert_header").MouseDown()).GetAwaiter().GetResult();
         ribbon.InvokeAsync(() => ribbon.Find("#e-item-insert").Click()).GetAwaiter().GetResult();
 
         Assert.Equal(new[] { "selecting" }, events);
