@@ -3,8 +3,8 @@
  * active sheet and the selected chart. Protection and overlay changes come in as handlers that
  * take an object argument. Each one re-derives button states through SetItemEnabled, then calls
  * UpdateAllRibbonButtonDisabledStates and queues a re-render. Chart menus are built once into
- * fields, and the add-element menu is rebuilt whenever the chart type or selection changes, using
- * _chartMenuType, which is set while a chart-family submenu is open. Chart selection events set
+ * fields, and the add-element menu is rebuilt whenever the chart type or selection changes, from
+ * the selected chart's type. Chart selection events set
  * _selectedChartId, _selectedTheme and _isChartSelected, and each chart command checks these
  * before calling ChartController.
  */
@@ -529,8 +529,7 @@ namespace Syncfusion.Blazor.Spreadsheet
         }
         private void ChartDropDownClosed()
         {
-            // Clearing the type drops the family CSS class and makes IsAccumulationChart return
-            // false on later refreshes.
+            // Clearing the type drops the family CSS class.
             _chartMenuType = "";
         }
 
@@ -678,8 +677,8 @@ namespace Syncfusion.Blazor.Spreadsheet
             {
                 _ = SelectTab("chartDesignTab");
             }
-            // Rebuilt on every selection change. Whether the axis menus appear depends on
-            // _chartMenuType at this moment.
+            // Rebuilt on every selection change. Whether the axis menus appear depends on the
+            // selected chart's type.
             RefreshAddChartElementOptions();
             _ = InvokeAsync(StateHasChanged);
         }
@@ -706,7 +705,8 @@ namespace Syncfusion.Blazor.Spreadsheet
 
         private bool IsAccumulationChart()
         {
-            return string.Equals(_chartMenuType, "e-pie-doughnut-chart", StringComparison.OrdinalIgnoreCase);
+            string type = _isChartSelected && !string.IsNullOrEmpty(_selectedChartId) ? _parent.ChartController.GetChartInfo(_selectedChartId)?.Type : null;
+            return string.Equals(type, "Pie", StringComparison.OrdinalIgnoreCase) || string.Equals(type, "Doughnut", StringComparison.OrdinalIgnoreCase);
         }
 
         private async Task HandleThemeSelection(MenuItem menuItem)
@@ -746,8 +746,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                 return;
             }
 
-            // The element menu is refreshed afterwards, but RefreshAddChartElementOptions decides
-            // on axis menus from _chartMenuType, not from chartType.
+            // The element menu is refreshed afterwards for the new type.
             await _parent.ChartController.UpdateChartTypeAsync(_selectedChartId, chartType).ConfigureAwait(false);
             RefreshAddChartElementOptions();
             _chartTypeButtonRef?.Toggle();

@@ -205,7 +205,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 builder.OpenComponent<SfAccumulationChart>(9);
                 builder.AddComponentParameter(10, "Title", GetChartTitle());
                 builder.AddComponentParameter(11, "Theme", GetChartTheme());
-                builder.AddComponentParameter(12, "ID", ChartId);
+                builder.AddComponentParameter(12, "ID", ChartId + "_chart");
                 builder.AddComponentParameter(13, "Width", "100%");
                 builder.AddComponentParameter(14, "Height", "100%");
                 builder.AddAttribute(15, "ChildContent", (RenderFragment)(chartBuilder =>

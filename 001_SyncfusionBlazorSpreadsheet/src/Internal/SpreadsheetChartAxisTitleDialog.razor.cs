@@ -275,10 +275,13 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         private string GetDialogHeader()
         {
-            // ChartTitle shares the vertical-axis header text; every other key gets the
-            // horizontal-axis header.
-            if (string.Equals(_axis, "PrimaryVertical", StringComparison.OrdinalIgnoreCase) ||
-                string.Equals(_axis, "ChartTitle", StringComparison.OrdinalIgnoreCase))
+            // ChartTitle gets the chart title header, PrimaryVertical the vertical-axis one; every
+            // other key gets the horizontal-axis header.
+            if (string.Equals(_axis, "ChartTitle", StringComparison.OrdinalIgnoreCase))
+            {
+                return _parent.Localizer.GetText(SpreadsheetLocaleKeys.ChartTitle);
+            }
+            if (string.Equals(_axis, "PrimaryVertical", StringComparison.OrdinalIgnoreCase))
             {
                 return _parent.Localizer.GetText(SpreadsheetLocaleKeys.VerticalAxisTitle);
             }

@@ -188,7 +188,7 @@ namespace Syncfusion.XlsIO
 
         string HtmlString { get; }
 
-        IList<IHyperLink> Hyperlinks { get; }
+        IHyperLinks Hyperlinks { get; }
 
         bool IsBlank { get; }
 
@@ -579,9 +579,13 @@ namespace Syncfusion.XlsIO
     }
 
     /// <summary>The hyperlinks of a worksheet.</summary>
-    public interface IHyperLinks
+    public interface IHyperLinks : IEnumerable<IHyperLink>
     {
         int Count { get; }
+
+        IHyperLink this[int index] { get; }
+
+        void RemoveAt(int index);
 
         IHyperLink Add(IRange range);
 

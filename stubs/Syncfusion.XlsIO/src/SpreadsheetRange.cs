@@ -128,22 +128,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public string HtmlString => FirstCell.HasRichText ? string.Concat(FirstCell.GetRichText().Select(t => t.Text)) : null;
 
-        public IList<IHyperLink> Hyperlinks =>
-            new RangeHyperLinks(XLRange.Cells(false).Where(c => c.HasHyperlink).Select(c => (IHyperLink)new HyperLinkImpl(WorksheetImpl, c)).ToList());
-
-        /// <summary>The links of a range's cells; removing one deletes it from its cell.</summary>
-        private sealed class RangeHyperLinks : System.Collections.ObjectModel.Collection<IHyperLink>
-        {
-            internal RangeHyperLinks(IList<IHyperLink> links) : base(links)
-            {
-            }
-
-            protected override void RemoveItem(int index)
-            {
-                ((HyperLinkImpl)this[index]).Delete();
-                base.RemoveItem(index);
-            }
-        }
+        public IHyperLinks Hyperlinks => new HyperLinksCollection(WorksheetImpl, XLRange);
 
         public bool IsBlank => XLRange.Cells(false).All(c => ValueOf(c).IsBlank && !c.HasFormula);
 
@@ -230,7 +215,11 @@ namespace Syncfusion.XlsIO.Implementation
             {
                 var source = Enumerable.Range(0, sourceCount).Select(i => vertical ? WorksheetImpl.Sheet.Cell(Row + i, Column + line) : WorksheetImpl.Sheet.Cell(Row + line, Column + i)).ToList();
                 bool numeric = fillType == ExcelAutoFillType.FillSeries && source.All(c => ValueOf(c).IsNumber && !c.HasFormula);
-                double step = numeric && source.Count > 1 ? (source[^1].Value.GetNumber() - source[0].Value.GetNumber()) / (source.Count - 1) : 1;
+                // Text with a number (Item1, 1 Item) goes on as a series of its number when the cells share their text.
+                var texts = source.Select(c => ValueOf(c).IsText && !c.HasFormula ? Regex.Match(ValueOf(c).GetText(), @"^(.*?)(\d+)(\s+[A-Za-z].*)?$") : Match.Empty).ToList();
+                bool textual = fillType == ExcelAutoFillType.FillSeries && texts.All(t => t.Success && t.Groups[1].Value == texts[0].Groups[1].Value && t.Groups[3].Value == texts[0].Groups[3].Value);
+                double Number(int i) => numeric ? source[i].Value.GetNumber() : double.Parse(texts[i].Groups[2].Value, CultureInfo.InvariantCulture);
+                double step = (numeric || textual) && source.Count > 1 ? (Number(source.Count - 1) - Number(0)) / (source.Count - 1) : 1;
                 int start = vertical ? target.Row : target.Column;
                 int end = vertical ? target.LastRow : target.LastColumn;
                 int first = vertical ? Row : Column;
@@ -248,6 +237,10 @@ namespace Syncfusion.XlsIO.Implementation
                     if (numeric)
                     {
                         cell.Value = source[0].Value.GetNumber() + (step * offset);
+                    }
+                    else if (textual)
+                    {
+                        cell.Value = texts[0].Groups[1].Value + Math.Abs(Number(0) + (step * offset)).ToString(new string('0', texts[0].Groups[2].Length), CultureInfo.InvariantCulture) + texts[0].Groups[3].Value;
                     }
                     else if (values)
                     {
@@ -344,10 +337,62 @@ namespace Syncfusion.XlsIO.Implementation
             return dependents.Length == 0 ? null : dependents;
         }
 
+        /// <summary>Moves the cells: a moved formula keeps its references, and every reference to a moved cell follows it.</summary>
         public void MoveTo(IRange destination)
         {
+            var target = (RangeImpl)destination;
+            IXLWorksheet from = WorksheetImpl.Sheet, to = target.WorksheetImpl.Sheet;
+            int rows = target.Row - Row, columns = target.Column - Column;
+            var moved = XLRange.CellsUsed(c => c.HasFormula).Select(c => (Cell: to.Cell(c.Address.RowNumber + rows, c.Address.ColumnNumber + columns), c.FormulaA1)).ToList();
             CopyTo(destination);
             XLRange.Clear(XLClearOptions.All);
+            foreach (IXLCell cell in WorksheetImpl.WorkbookImpl.Book.Worksheets.SelectMany(sheet => sheet.CellsUsed(c => c.HasFormula)).ToList())
+            {
+                if (!moved.Any(m => m.Cell.Worksheet == cell.Worksheet && m.Cell.Address.RowNumber == cell.Address.RowNumber && m.Cell.Address.ColumnNumber == cell.Address.ColumnNumber))
+                {
+                    cell.FormulaA1 = Follow(cell.FormulaA1, cell.Worksheet, cell.Worksheet);
+                }
+            }
+            foreach (var (cell, formula) in moved)
+            {
+                cell.FormulaA1 = Follow(formula, from, to);
+            }
+
+            // The formula with each reference that lies inside the moved cells shifted to where they went;
+            // home is the sheet its plain references name, and the formula now stands on sheet owner.
+            string Follow(string formula, IXLWorksheet home, IXLWorksheet owner) =>
+                Regex.Replace(formula, "\"(?:[^\"]|\"\")*\"|" + WorkbookImpl.Reference, m =>
+                {
+                    if (m.Value.StartsWith('"'))
+                    {
+                        return m.Value;
+                    }
+                    var (sheetName, row1, column1, row2, column2) = WorkbookImpl.FormulaReferences(m.Value).First();
+                    IXLWorksheet sheet = home;
+                    if (sheetName != null && !home.Workbook.Worksheets.TryGetWorksheet(sheetName, out sheet))
+                    {
+                        return m.Value;
+                    }
+                    bool inside = sheet == from && row1 >= Row && row2 <= LastRow && column1 >= Column && column2 <= LastColumn;
+                    var parts = new[] { 3, 4, 5, 6 }.Select(g => m.Groups[g]).Where(g => g.Success).OrderByDescending(g => g.Index);
+                    string text = m.Value;
+                    foreach (Group part in parts)
+                    {
+                        int at = part.Index - m.Index;
+                        string value = !inside ? part.Value : char.IsDigit(part.Value[0])
+                            ? (int.Parse(part.Value, CultureInfo.InvariantCulture) + rows).ToString(CultureInfo.InvariantCulture)
+                            : XLHelper.GetColumnLetterFromNumber(XLHelper.GetColumnNumberFromLetter(part.Value) + columns);
+                        text = text.Substring(0, at) + value + text.Substring(at + part.Length);
+                    }
+                    IXLWorksheet now = inside ? to : sheet;
+                    int bang = text.IndexOf('!');
+                    if (bang > 0 && now == sheet)
+                    {
+                        return text;
+                    }
+                    text = bang > 0 ? text.Substring(bang + 1) : text;
+                    return now == owner ? text : "'" + now.Name.Replace("'", "''", StringComparison.Ordinal) + "'!" + text;
+                });
         }
 
         public void UnMerge() => XLRange.Unmerge();

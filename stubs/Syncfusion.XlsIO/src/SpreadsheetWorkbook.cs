@@ -704,17 +704,26 @@ namespace Syncfusion.XlsIO.Implementation.Collections
         }
     }
 
-    /// <summary>The hyperlinks of a worksheet.</summary>
+    /// <summary>The hyperlinks of a worksheet, or of one range of it.</summary>
     public class HyperLinksCollection : IHyperLinks, IEnumerable<HyperLinkImpl>
     {
         private readonly WorksheetImpl sheet;
+        private readonly IXLRange range;
 
-        internal HyperLinksCollection(WorksheetImpl sheet)
+        internal HyperLinksCollection(WorksheetImpl sheet, IXLRange range = null)
         {
             this.sheet = sheet;
+            this.range = range;
         }
 
-        public int Count => sheet.Sheet.CellsUsed(XLCellsUsedOptions.All, c => c.HasHyperlink).Count();
+        private List<HyperLinkImpl> Links =>
+            (range?.Cells(false).Where(c => c.HasHyperlink) ?? sheet.Sheet.CellsUsed(XLCellsUsedOptions.All, c => c.HasHyperlink)).Select(c => new HyperLinkImpl(sheet, c)).ToList();
+
+        public int Count => Links.Count;
+
+        public IHyperLink this[int index] => Links[index];
+
+        public void RemoveAt(int index) => Links[index].Delete();
 
         public IHyperLink Add(IRange range) => new HyperLinkImpl(sheet, ((RangeImpl)range).XLRange.FirstCell());
 
@@ -728,8 +737,9 @@ namespace Syncfusion.XlsIO.Implementation.Collections
 
         public void Remove(HyperLinkImpl link) => link.Delete();
 
-        public IEnumerator<HyperLinkImpl> GetEnumerator() =>
-            sheet.Sheet.CellsUsed(XLCellsUsedOptions.All, c => c.HasHyperlink).Select(c => new HyperLinkImpl(sheet, c)).ToList().GetEnumerator();
+        public IEnumerator<HyperLinkImpl> GetEnumerator() => Links.GetEnumerator();
+
+        IEnumerator<IHyperLink> IEnumerable<IHyperLink>.GetEnumerator() => GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -240,7 +240,7 @@ namespace Syncfusion.XlsIO.Implementation
             }
         }
 
-        private static readonly System.Text.RegularExpressions.Regex Reference = new System.Text.RegularExpressions.Regex(
+        internal static readonly System.Text.RegularExpressions.Regex Reference = new System.Text.RegularExpressions.Regex(
             @"(?<![\w.$])(?:(?:'((?:[^']|'')+)'|([A-Za-z_][\w.]*))!)?\$?([A-Za-z]{1,3})\$?(\d+)(?::\$?([A-Za-z]{1,3})\$?(\d+))?(?![\w(!])");
 
         /// <summary>
