@@ -285,24 +285,43 @@ namespace Syncfusion.Blazor.Navigations
 
 namespace Syncfusion.Blazor.Charts
 {
-    /// <summary>Minor grid lines of an axis.</summary>
-    public class ChartAxisMinorGridLines : ComponentBase
+    /// <summary>Minor grid lines of an axis, drawn at its MinorTicksPerInterval between the major ticks.</summary>
+    public class ChartAxisMinorGridLines : ChartAxisPart
     {
         [Parameter]
         public double Width { get; set; }
 
         [Parameter]
         public string Color { get; set; }
+
+        internal override void Register()
+        {
+            if (Axis != null)
+            {
+                Axis.MinorGridLines = this;
+            }
+        }
     }
 
-    /// <summary>Data labels of a series' markers.</summary>
-    public class ChartDataLabel : ComponentBase
+    /// <summary>Data labels of a series' markers: each point's value as text.</summary>
+    public class ChartDataLabel : ChartSettingsBase
     {
+        [CascadingParameter]
+        internal ChartMarker Marker { get; set; }
+
         [Parameter]
         public bool Visible { get; set; }
 
         [Parameter]
         public LabelPosition Position { get; set; }
+
+        internal override void Register()
+        {
+            if (Marker != null)
+            {
+                Marker.DataLabel = this;
+            }
+        }
     }
 
     /// <summary>The axis an axis label belongs to.</summary>

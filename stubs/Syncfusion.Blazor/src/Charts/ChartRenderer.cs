@@ -198,8 +198,10 @@ namespace Syncfusion.Blazor.Charts
             }
             double fixedMin = ToNumber(axis?.Minimum, type);
             double fixedMax = ToNumber(axis?.Maximum, type);
-            double min = double.IsFinite(fixedMin) ? fixedMin : dataMin;
-            double max = double.IsFinite(fixedMax) ? fixedMax : dataMax;
+            // A category axis keeps room for the columns beside its first and last category.
+            double edge = type == ValueType.Category ? padding : 0;
+            double min = double.IsFinite(fixedMin) ? fixedMin - edge : dataMin;
+            double max = double.IsFinite(fixedMax) ? fixedMax + edge : dataMax;
             if (max <= min)
             {
                 max = min + (time ? 1000 : 1);
@@ -263,6 +265,11 @@ namespace Syncfusion.Blazor.Charts
                 return ticks;
             }
             double first = Math.Ceiling(Math.Round((scale.VisibleMin - scale.Min) / scale.Interval, 9)) * scale.Interval + scale.Min;
+            if (axis?.ValueType == ValueType.Category)
+            {
+                // Categories are ticked at their own (whole) positions.
+                first = Math.Ceiling(Math.Round(scale.VisibleMin, 9));
+            }
             double epsilon = scale.Interval * 1e-9;
             for (int i = 0; i < 500; i++)
             {
@@ -344,7 +351,12 @@ namespace Syncfusion.Blazor.Charts
             ValueType xType = xAxis?.ValueType ?? ValueType.Double;
             var series = chart.Series.Where(item => item.Visible).ToList();
             var points = series.ToDictionary(item => item, item => PointsOf(item, xType));
-            bool hasColumns = series.Any(item => item.Type == ChartSeriesType.Column || item.Type == ChartSeriesType.Bar);
+            Stack(series, points);
+            bool hasColumns = series.Any(item => IsColumn(item.Type));
+            // A bar chart lays its categories up the vertical axis and its values along the horizontal one.
+            bool bars = series.Count > 0 && series.All(item => IsBar(item.Type));
+            ChartAxis hAxis = bars ? yAxis : xAxis;
+            ChartAxis vAxis = bars ? xAxis : yAxis;
 
             double marginLeft = chart.Margin?.Left ?? 10;
             double marginRight = chart.Margin?.Right ?? 10;
@@ -365,60 +377,68 @@ namespace Syncfusion.Blazor.Charts
                 subTitleY = top + subTitleSize;
                 top = subTitleY + 6;
             }
+            // Room for the data labels past the ends of the columns (or bars).
+            bool dataLabels = series.Any(item => item.Marker?.DataLabel?.Visible == true);
+            top += dataLabels && !bars ? 12 : 0;
             bool legend = (chart.Legend?.Visible ?? true) && series.Any(item => !string.IsNullOrEmpty(item.Name));
             double bottom = height - marginBottom - (legend ? 22 : 0);
-            double labelSizeX = FontSize(xAxis?.LabelStyle?.Size, 12);
-            double labelSizeY = FontSize(yAxis?.LabelStyle?.Size, 12);
-            double axisTitleSizeX = FontSize(xAxis?.TitleStyle?.Size, 13);
-            double axisTitleSizeY = FontSize(yAxis?.TitleStyle?.Size, 13);
-            bool xVisible = xAxis?.Visible ?? true;
-            bool yVisible = yAxis?.Visible ?? true;
+            double labelSizeX = FontSize(hAxis?.LabelStyle?.Size, 12);
+            double labelSizeY = FontSize(vAxis?.LabelStyle?.Size, 12);
+            double axisTitleSizeX = FontSize(hAxis?.TitleStyle?.Size, 13);
+            double axisTitleSizeY = FontSize(vAxis?.TitleStyle?.Size, 13);
+            bool xVisible = hAxis?.Visible ?? true;
+            bool yVisible = vAxis?.Visible ?? true;
             if (xVisible)
             {
                 bottom -= labelSizeX + 10;
-                if (!string.IsNullOrEmpty(xAxis?.Title))
+                if (!string.IsNullOrEmpty(hAxis?.Title))
                 {
                     bottom -= axisTitleSizeX + 6;
                 }
             }
 
-            // The Y scale is computed first with an estimated height, so the label width can be measured.
+            // The vertical axis's scale is computed first with an estimated height, so the label width can be measured.
             double estimatedHeight = Math.Max(40, bottom - top);
-            IEnumerable<double> yValues = points.Values.SelectMany(list => list.SelectMany(point => new[] { point.Y, point.High, point.Low }));
-            SfChart.AxisScale yScale = Scale(yAxis, yValues, Math.Max(2, estimatedHeight / 45), hasColumns, 0);
-            List<(double Value, string Text)> yTicks = Ticks(yAxis, yScale);
-            double left = marginLeft;
-            if (yVisible)
-            {
-                double labelWidth = yTicks.Count == 0 ? 10 : yTicks.Max(tick => TextWidth(tick.Text, labelSizeY));
-                left += labelWidth + 10;
-                if (!string.IsNullOrEmpty(yAxis?.Title))
-                {
-                    left += axisTitleSizeY + 8;
-                }
-            }
-            double right = width - marginRight - (xVisible ? 10 : 0);
-            double plotWidth = Math.Max(10, right - left);
-            double plotHeight = Math.Max(10, bottom - top);
-
+            IEnumerable<double> yValues = points.Values.SelectMany(list => list.SelectMany(point => new[] { double.IsFinite(point.High) ? point.High : point.Y, point.Low }));
             var xValues = points.Values.SelectMany(list => list.Select(point => point.X)).Where(double.IsFinite).ToList();
             double padding = 0;
             if (hasColumns && xValues.Count > 0)
             {
                 padding = MinSpacing(xValues) / 2;
             }
-            SfChart.AxisScale xScale = Scale(xAxis, xValues, Math.Max(2, plotWidth / 90), false, padding);
-            List<(double Value, string Text)> xTicks = Ticks(xAxis, xScale);
+            SfChart.AxisScale xScale = bars ? Scale(xAxis, xValues, Math.Max(2, estimatedHeight / 45), false, padding) : null;
+            SfChart.AxisScale yScale = bars ? null : Scale(yAxis, yValues, Math.Max(2, estimatedHeight / 45), hasColumns, 0);
+            List<(double Value, string Text)> vTicks = Ticks(vAxis, bars ? xScale : yScale);
+            double left = marginLeft;
+            if (yVisible)
+            {
+                double labelWidth = vTicks.Count == 0 ? 10 : vTicks.Max(tick => TextWidth(tick.Text, labelSizeY));
+                left += labelWidth + 10;
+                if (!string.IsNullOrEmpty(vAxis?.Title))
+                {
+                    left += axisTitleSizeY + 8;
+                }
+            }
+            double right = width - marginRight - (xVisible ? 10 : 0) - (dataLabels && bars ? 24 : 0);
+            double plotWidth = Math.Max(10, right - left);
+            double plotHeight = Math.Max(10, bottom - top);
+
+            xScale ??= Scale(xAxis, xValues, Math.Max(2, plotWidth / 90), false, padding);
+            yScale ??= Scale(yAxis, yValues, Math.Max(2, plotWidth / 90), hasColumns, 0);
+            List<(double Value, string Text)> hTicks = Ticks(hAxis, bars ? yScale : xScale);
             var plotInfo = new SfChart.PlotInfo { Left = left, Top = top, Width = plotWidth, Height = plotHeight, X = xScale, Y = yScale };
             chart.SetPlot(plotInfo);
 
             double xSpan = xScale.VisibleMax - xScale.VisibleMin;
             double ySpan = yScale.VisibleMax - yScale.VisibleMin;
-            Func<double, double> px = value => left + ((value - xScale.VisibleMin) / xSpan * plotWidth);
-            Func<double, double> py = value => top + plotHeight - ((value - yScale.VisibleMin) / ySpan * plotHeight);
+            // px places an x value and py a y value: across and up the plot, or up and across it for bars.
+            Func<double, double> px = bars ? value => top + plotHeight - ((value - xScale.VisibleMin) / xSpan * plotHeight) : value => left + ((value - xScale.VisibleMin) / xSpan * plotWidth);
+            Func<double, double> py = bars ? value => left + ((value - yScale.VisibleMin) / ySpan * plotWidth) : value => top + plotHeight - ((value - yScale.VisibleMin) / ySpan * plotHeight);
+            Func<double, double> hx = bars ? py : px;
+            Func<double, double> vy = bars ? px : py;
             if (chart.Tooltip?.Enable == true)
             {
-                plotInfo.TooltipPoints = TooltipPoints(series, points, px, py, xAxis, left, top, plotWidth, plotHeight);
+                plotInfo.TooltipPoints = TooltipPoints(series, points, px, py, xAxis, left, top, plotWidth, plotHeight, bars);
             }
 
             builder.OpenElement(0, "svg");
@@ -453,24 +473,39 @@ namespace Syncfusion.Blazor.Charts
                 builder.CloseRegion();
             }
 
-            // Grid lines.
+            // Grid lines: the y axis's by default, the x axis's when given a width; minor ones between the major ticks.
             builder.OpenRegion(18);
-            if (yAxis?.MajorGridLines?.Width != 0)
+            foreach (bool across in new[] { true, false })
             {
-                string gridColor = string.IsNullOrEmpty(yAxis?.MajorGridLines?.Color) ? "#e0e0e0" : yAxis.MajorGridLines.Color;
-                foreach (var tick in yTicks)
+                ChartAxis axis = across ? vAxis : hAxis;
+                var ticks = across ? vTicks : hTicks;
+                Func<double, double> at = across ? vy : hx;
+                void GridLine(double position, string color, double lineWidth, string dash)
                 {
-                    double y = py(tick.Value);
-                    Line(builder, left, y, left + plotWidth, y, gridColor, yAxis?.MajorGridLines?.Width ?? 1, yAxis?.MajorGridLines?.DashArray);
+                    if (across)
+                    {
+                        Line(builder, left, position, left + plotWidth, position, color, lineWidth, dash);
+                    }
+                    else
+                    {
+                        Line(builder, position, top, position, top + plotHeight, color, lineWidth, dash);
+                    }
                 }
-            }
-            if (xAxis?.MajorGridLines != null && xAxis.MajorGridLines.Width > 0)
-            {
-                string gridColor = string.IsNullOrEmpty(xAxis.MajorGridLines.Color) ? "#e0e0e0" : xAxis.MajorGridLines.Color;
-                foreach (var tick in xTicks)
+                int minor = axis?.MinorGridLines?.Width > 0 ? (int)MinorTicks(axis) : 0;
+                for (int i = 0; i + 1 < ticks.Count && minor > 0; i++)
                 {
-                    double x = px(tick.Value);
-                    Line(builder, x, top, x, top + plotHeight, gridColor, xAxis.MajorGridLines.Width, xAxis.MajorGridLines.DashArray);
+                    for (int m = 1; m <= minor; m++)
+                    {
+                        GridLine(at(ticks[i].Value + ((ticks[i + 1].Value - ticks[i].Value) * m / (minor + 1))), string.IsNullOrEmpty(axis.MinorGridLines.Color) ? "#f0f0f0" : axis.MinorGridLines.Color, axis.MinorGridLines.Width, null);
+                    }
+                }
+                if (across != bars ? axis?.MajorGridLines?.Width != 0 : axis?.MajorGridLines?.Width > 0)
+                {
+                    string gridColor = string.IsNullOrEmpty(axis?.MajorGridLines?.Color) ? "#e0e0e0" : axis.MajorGridLines.Color;
+                    foreach (var tick in ticks)
+                    {
+                        GridLine(at(tick.Value), gridColor, axis?.MajorGridLines?.Width ?? 1, axis?.MajorGridLines?.DashArray);
+                    }
                 }
             }
             builder.CloseRegion();
@@ -492,19 +527,19 @@ namespace Syncfusion.Blazor.Charts
             builder.OpenRegion(29);
             if (xVisible)
             {
-                string lineColor = string.IsNullOrEmpty(xAxis?.LineStyle?.Color) ? "#b5b5b5" : xAxis.LineStyle.Color;
-                Line(builder, left, top + plotHeight, left + plotWidth, top + plotHeight, lineColor, xAxis?.LineStyle?.Width ?? 1, xAxis?.LineStyle?.DashArray);
-                string labelStyle = FontStyle(xAxis?.LabelStyle?.FontFamily, xAxis?.LabelStyle?.Size, xAxis?.LabelStyle?.FontWeight, xAxis?.LabelStyle?.Color, "12px", "#686868");
-                foreach (var tick in xTicks)
+                string lineColor = string.IsNullOrEmpty(hAxis?.LineStyle?.Color) ? "#b5b5b5" : hAxis.LineStyle.Color;
+                Line(builder, left, top + plotHeight, left + plotWidth, top + plotHeight, lineColor, hAxis?.LineStyle?.Width ?? 1, hAxis?.LineStyle?.DashArray);
+                string labelStyle = FontStyle(hAxis?.LabelStyle?.FontFamily, hAxis?.LabelStyle?.Size, hAxis?.LabelStyle?.FontWeight, hAxis?.LabelStyle?.Color, "12px", "#686868");
+                foreach (var tick in hTicks)
                 {
-                    double x = px(tick.Value);
+                    double x = hx(tick.Value);
                     Line(builder, x, top + plotHeight, x, top + plotHeight + 5, lineColor, 1);
                     if (string.IsNullOrEmpty(tick.Text))
                     {
                         continue;
                     }
                     double half = TextWidth(tick.Text, labelSizeX) / 2;
-                    EdgeLabelPlacement edge = xAxis?.EdgeLabelPlacement ?? EdgeLabelPlacement.None;
+                    EdgeLabelPlacement edge = hAxis?.EdgeLabelPlacement ?? EdgeLabelPlacement.None;
                     if (edge == EdgeLabelPlacement.Shift)
                     {
                         x = Math.Clamp(x, half, width - half);
@@ -515,32 +550,32 @@ namespace Syncfusion.Blazor.Charts
                     }
                     Text(builder, x, top + plotHeight + 8 + labelSizeX, tick.Text, "middle", labelStyle, cssClass: "e-axis-label");
                 }
-                if (!string.IsNullOrEmpty(xAxis?.Title))
+                if (!string.IsNullOrEmpty(hAxis?.Title))
                 {
-                    Text(builder, left + (plotWidth / 2), top + plotHeight + 14 + labelSizeX + axisTitleSizeX, xAxis.Title, "middle",
-                        FontStyle(xAxis.TitleStyle?.FontFamily, xAxis.TitleStyle?.Size, xAxis.TitleStyle?.FontWeight, xAxis.TitleStyle?.Color, "13px", "#424242"), cssClass: "e-axis-title");
+                    Text(builder, left + (plotWidth / 2), top + plotHeight + 14 + labelSizeX + axisTitleSizeX, hAxis.Title, "middle",
+                        FontStyle(hAxis.TitleStyle?.FontFamily, hAxis.TitleStyle?.Size, hAxis.TitleStyle?.FontWeight, hAxis.TitleStyle?.Color, "13px", "#424242"), cssClass: "e-axis-title");
                 }
             }
             if (yVisible)
             {
-                string lineColor = string.IsNullOrEmpty(yAxis?.LineStyle?.Color) ? "#b5b5b5" : yAxis.LineStyle.Color;
-                Line(builder, left, top, left, top + plotHeight, lineColor, yAxis?.LineStyle?.Width ?? 1, yAxis?.LineStyle?.DashArray);
-                string labelStyle = FontStyle(yAxis?.LabelStyle?.FontFamily, yAxis?.LabelStyle?.Size, yAxis?.LabelStyle?.FontWeight, yAxis?.LabelStyle?.Color, "12px", "#686868");
-                foreach (var tick in yTicks)
+                string lineColor = string.IsNullOrEmpty(vAxis?.LineStyle?.Color) ? "#b5b5b5" : vAxis.LineStyle.Color;
+                Line(builder, left, top, left, top + plotHeight, lineColor, vAxis?.LineStyle?.Width ?? 1, vAxis?.LineStyle?.DashArray);
+                string labelStyle = FontStyle(vAxis?.LabelStyle?.FontFamily, vAxis?.LabelStyle?.Size, vAxis?.LabelStyle?.FontWeight, vAxis?.LabelStyle?.Color, "12px", "#686868");
+                foreach (var tick in vTicks)
                 {
-                    double y = py(tick.Value);
+                    double y = vy(tick.Value);
                     Line(builder, left - 5, y, left, y, lineColor, 1);
                     if (!string.IsNullOrEmpty(tick.Text))
                     {
                         Text(builder, left - 8, y + (labelSizeY / 3), tick.Text, "end", labelStyle, cssClass: "e-axis-label");
                     }
                 }
-                if (!string.IsNullOrEmpty(yAxis?.Title))
+                if (!string.IsNullOrEmpty(vAxis?.Title))
                 {
                     double x = marginLeft + axisTitleSizeY;
                     double y = top + (plotHeight / 2);
-                    Text(builder, x, y, yAxis.Title, "middle",
-                        FontStyle(yAxis.TitleStyle?.FontFamily, yAxis.TitleStyle?.Size, yAxis.TitleStyle?.FontWeight, yAxis.TitleStyle?.Color, "13px", "#424242"),
+                    Text(builder, x, y, vAxis.Title, "middle",
+                        FontStyle(vAxis.TitleStyle?.FontFamily, vAxis.TitleStyle?.Size, vAxis.TitleStyle?.FontWeight, vAxis.TitleStyle?.Color, "13px", "#424242"),
                         "rotate(-90 " + F(x) + " " + F(y) + ")", "e-axis-title");
                 }
             }
@@ -561,14 +596,25 @@ namespace Syncfusion.Blazor.Charts
             builder.AddAttribute(38, "id", chart.ID + "SeriesCollection");
             builder.AddAttribute(39, "clip-path", "url(#" + clipId + ")");
             int index = 0;
+            // Columns and bars stand side by side at an x, one slot a series, all stacked ones in one slot.
+            var slots = series.Where(item => IsColumn(item.Type)).Select(item => IsStacked(item.Type) ? null : item).Distinct().ToList();
+            var labels = new List<(double X, double Y, string Text)>();
             foreach (ChartSeries item in series)
             {
                 builder.OpenRegion(40 + index);
-                RenderSeries(builder, item, index, points[item], px, py, yScale, xValues, plotWidth / Math.Max(xSpan, double.Epsilon));
+                RenderSeries(builder, item, index, points[item], px, py, yScale, xValues, (bars ? plotHeight : plotWidth) / Math.Max(xSpan, double.Epsilon), slots.IndexOf(IsStacked(item.Type) ? null : item), slots.Count, labels);
                 builder.CloseRegion();
                 index++;
             }
             builder.CloseElement();
+
+            // Data labels, outside the clip so that a label past a column's end shows.
+            builder.OpenRegion(999);
+            foreach (var label in labels)
+            {
+                Text(builder, label.X, label.Y, label.Text, "middle", "font-size:11px;fill:#424242", cssClass: "e-data-label");
+            }
+            builder.CloseRegion();
 
             if (legend)
             {
@@ -580,7 +626,7 @@ namespace Syncfusion.Blazor.Charts
         }
 
         /// <summary>The visible points the tooltip can show: position, series name and the x and y texts (at most 1500).</summary>
-        private List<object[]> TooltipPoints(List<ChartSeries> series, Dictionary<ChartSeries, List<Point>> points, Func<double, double> px, Func<double, double> py, ChartAxis xAxis, double left, double top, double width, double height)
+        private List<object[]> TooltipPoints(List<ChartSeries> series, Dictionary<ChartSeries, List<Point>> points, Func<double, double> px, Func<double, double> py, ChartAxis xAxis, double left, double top, double width, double height, bool bars)
         {
             var result = new List<object[]>();
             foreach (ChartSeries item in series.Where(item => item.EnableTooltip))
@@ -592,7 +638,11 @@ namespace Syncfusion.Blazor.Charts
                         return result;
                     }
                     double x = px(point.X);
-                    double y = py(point.Y);
+                    double y = py(double.IsFinite(point.High) ? point.High : point.Y);
+                    if (bars)
+                    {
+                        (x, y) = (y, x);
+                    }
                     if (!double.IsFinite(x) || !double.IsFinite(y) || x < left || x > left + width || y < top || y > top + height)
                     {
                         continue;
@@ -603,6 +653,37 @@ namespace Syncfusion.Blazor.Charts
                 }
             }
             return result;
+        }
+
+        private static bool IsBar(ChartSeriesType type) => type is ChartSeriesType.Bar or ChartSeriesType.StackingBar or ChartSeriesType.StackingBar100;
+
+        private static bool IsColumn(ChartSeriesType type) => IsBar(type) || type is ChartSeriesType.Column or ChartSeriesType.StackingColumn or ChartSeriesType.StackingColumn100;
+
+        private static bool IsStacked(ChartSeriesType type) => type.ToString().StartsWith("Stacking", StringComparison.Ordinal);
+
+        private static double MinorTicks(ChartAxis axis) => axis is ChartPrimaryXAxis x ? x.MinorTicksPerInterval : (axis as ChartPrimaryYAxis)?.MinorTicksPerInterval ?? 0;
+
+        /// <summary>
+        /// Gives each point of a stacked series the Low and High its value spans on the stack of the
+        /// series before it at its x (positive and negative values stack apart), in percent of the
+        /// x's total for the 100% types.
+        /// </summary>
+        private static void Stack(List<ChartSeries> series, Dictionary<ChartSeries, List<Point>> points)
+        {
+            var stacked = series.Where(item => IsStacked(item.Type)).ToList();
+            var valid = stacked.SelectMany(item => points[item]).Where(point => double.IsFinite(point.X) && double.IsFinite(point.Y)).ToHashSet();
+            var totals = valid.GroupBy(point => point.X).ToDictionary(group => group.Key, group => group.Sum(point => Math.Abs(point.Y)));
+            var ends = new Dictionary<(bool, double), double>();
+            foreach (ChartSeries item in stacked)
+            {
+                bool percent = item.Type.ToString().EndsWith("100", StringComparison.Ordinal);
+                foreach (Point point in points[item].Where(valid.Contains))
+                {
+                    double value = !percent ? point.Y : totals[point.X] > 0 ? point.Y / totals[point.X] * 100 : 0;
+                    point.Low = ends.GetValueOrDefault((value >= 0, point.X));
+                    point.High = ends[(value >= 0, point.X)] = point.Low + value;
+                }
+            }
         }
 
         private static double MinSpacing(List<double> values)
@@ -616,10 +697,16 @@ namespace Syncfusion.Blazor.Charts
             return double.IsFinite(spacing) && spacing > 0 ? spacing : 1;
         }
 
-        private void RenderSeries(RenderTreeBuilder builder, ChartSeries series, int index, List<Point> points, Func<double, double> px, Func<double, double> py, SfChart.AxisScale yScale, List<double> allX, double pixelsPerX)
+        private void RenderSeries(RenderTreeBuilder builder, ChartSeries series, int index, List<Point> points, Func<double, double> px, Func<double, double> py, SfChart.AxisScale yScale, List<double> allX, double pixelsPerX, int slot, int slotCount, List<(double X, double Y, string Text)> labels)
         {
+            bool stacked = IsStacked(series.Type);
+            bool bar = IsBar(series.Type);
+            ChartDataLabel dataLabel = series.Marker?.DataLabel?.Visible == true ? series.Marker.DataLabel : null;
+            void AddLabel(Point point, double x, double y) => labels.Add((x, y + 4, Math.Round(point.Y, 4).ToString(CultureInfo.CurrentCulture)));
             string color = chart.SeriesColor(series);
             string opacity = F(series.Opacity);
+            // A stacked line or area is drawn at its stacked values; its labels still show its own.
+            var drawn = stacked ? points.Select(point => new Point { X = point.X, Y = point.High, Color = point.Color }).ToList() : points;
             builder.OpenElement(0, "g");
             builder.AddAttribute(1, "id", chart.ID + "SeriesGroup" + index);
             builder.AddAttribute(2, "class", "e-series e-series-" + series.Type.ToString().ToLowerInvariant());
@@ -627,21 +714,51 @@ namespace Syncfusion.Blazor.Charts
             {
                 case ChartSeriesType.Column:
                 case ChartSeriesType.Bar:
+                case ChartSeriesType.StackingColumn:
+                case ChartSeriesType.StackingColumn100:
+                case ChartSeriesType.StackingBar:
+                case ChartSeriesType.StackingBar100:
                     double spacing = MinSpacing(allX.Count > 0 ? allX : points.Select(point => point.X).ToList());
-                    double columnWidth = Math.Max(1, spacing * pixelsPerX * Math.Clamp(series.ColumnWidth, 0, 1));
-                    double baseline = py(Math.Clamp(0, yScale.VisibleMin, yScale.VisibleMax));
+                    double groupWidth = Math.Max(1, spacing * pixelsPerX * Math.Clamp(series.ColumnWidth, 0, 1));
+                    double columnWidth = groupWidth / Math.Max(1, slotCount);
+                    double zero = Math.Clamp(0, yScale.VisibleMin, yScale.VisibleMax);
                     var paths = new Dictionary<string, StringBuilder>();
                     foreach (Point point in points.Where(point => double.IsFinite(point.X) && double.IsFinite(point.Y)))
                     {
-                        double x = px(point.X) - (columnWidth / 2);
-                        double y = py(point.Y);
+                        // x runs across the column (up the bar), y from its base to its end.
+                        double x = px(point.X) - (groupWidth / 2) + (Math.Max(0, slot) * columnWidth);
+                        double baseline = py(stacked ? point.Low : zero);
+                        double y = py(stacked ? point.High : point.Y);
                         string fill = string.IsNullOrEmpty(point.Color) ? color : point.Color;
                         if (!paths.TryGetValue(fill, out StringBuilder path))
                         {
                             path = paths[fill] = new StringBuilder();
                         }
-                        path.Append('M').Append(F(x)).Append(' ').Append(F(Math.Min(y, baseline)))
-                            .Append('h').Append(F(columnWidth)).Append('v').Append(F(Math.Abs(baseline - y))).Append('h').Append(F(-columnWidth)).Append('Z');
+                        if (bar)
+                        {
+                            path.Append('M').Append(F(Math.Min(y, baseline))).Append(' ').Append(F(x))
+                                .Append('h').Append(F(Math.Abs(baseline - y))).Append('v').Append(F(columnWidth)).Append('h').Append(F(-Math.Abs(baseline - y))).Append('Z');
+                        }
+                        else
+                        {
+                            path.Append('M').Append(F(x)).Append(' ').Append(F(Math.Min(y, baseline)))
+                                .Append('h').Append(F(columnWidth)).Append('v').Append(F(Math.Abs(baseline - y))).Append('h').Append(F(-columnWidth)).Append('Z');
+                        }
+                        if (dataLabel != null)
+                        {
+                            // Outer past the end, Top inside the end, Middle halfway, Bottom inside the base.
+                            double room = bar ? (TextWidth(F(point.Y), 11) / 2) + 4 : 10;
+                            double direction = Math.Sign(y - baseline);
+                            double along = dataLabel.Position switch
+                            {
+                                LabelPosition.Top => y - (direction * room),
+                                LabelPosition.Middle => (y + baseline) / 2,
+                                LabelPosition.Bottom => baseline + (direction * room),
+                                _ => y + (direction * room),
+                            };
+                            double across = x + (columnWidth / 2);
+                            AddLabel(point, bar ? along : across, bar ? across : along);
+                        }
                     }
                     foreach (var pair in paths)
                     {
@@ -656,7 +773,10 @@ namespace Syncfusion.Blazor.Charts
                     break;
                 case ChartSeriesType.Area:
                 case ChartSeriesType.RangeArea:
-                    bool isRange = series.Type == ChartSeriesType.RangeArea;
+                case ChartSeriesType.StackingArea:
+                case ChartSeriesType.StackingArea100:
+                    // A stacked area fills between the stack below it (Low) and its own top (High).
+                    bool isRange = series.Type == ChartSeriesType.RangeArea || stacked;
                     foreach (List<Point> segment in Segments(points, isRange))
                     {
                         var area = new StringBuilder();
@@ -682,8 +802,18 @@ namespace Syncfusion.Blazor.Charts
                 case ChartSeriesType.Scatter:
                     break;
                 default:
-                    RenderLines(builder, series, points, px, py, color, opacity);
+                    RenderLines(builder, series, drawn, px, py, color, opacity);
                     break;
+            }
+            if (dataLabel != null && !IsColumn(series.Type))
+            {
+                for (int i = 0; i < points.Count; i++)
+                {
+                    if (double.IsFinite(drawn[i].X) && double.IsFinite(drawn[i].Y))
+                    {
+                        AddLabel(points[i], px(drawn[i].X), py(drawn[i].Y) - 10);
+                    }
+                }
             }
             ChartMarker marker = series.Marker;
             bool scatter = series.Type == ChartSeriesType.Scatter;
@@ -693,7 +823,7 @@ namespace Syncfusion.Blazor.Charts
                 double markerHeight = marker?.Height ?? 5;
                 if (markerWidth > 0 && markerHeight > 0)
                 {
-                    RenderMarkers(builder, series, points, px, py, color, marker, markerWidth, markerHeight, scatter);
+                    RenderMarkers(builder, series, drawn, px, py, color, marker, markerWidth, markerHeight, scatter);
                 }
             }
             builder.CloseElement();

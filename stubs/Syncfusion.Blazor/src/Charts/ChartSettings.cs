@@ -260,6 +260,8 @@ namespace Syncfusion.Blazor.Charts
 
         internal ChartAxisMajorGridLines MajorGridLines { get; set; }
 
+        internal ChartAxisMinorGridLines MinorGridLines { get; set; }
+
         internal ChartAxisTitleStyle TitleStyle { get; set; }
 
         internal abstract bool IsX { get; }
@@ -637,6 +639,8 @@ namespace Syncfusion.Blazor.Charts
         public RenderFragment ChildContent { get; set; }
 
         internal ChartMarkerBorder Border { get; set; }
+
+        internal ChartDataLabel DataLabel { get; set; }
 
         internal override void Register()
         {
