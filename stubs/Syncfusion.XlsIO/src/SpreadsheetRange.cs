@@ -344,8 +344,24 @@ namespace Syncfusion.XlsIO.Implementation
             IXLWorksheet from = WorksheetImpl.Sheet, to = target.WorksheetImpl.Sheet;
             int rows = target.Row - Row, columns = target.Column - Column;
             var moved = XLRange.CellsUsed(c => c.HasFormula).Select(c => (Cell: to.Cell(c.Address.RowNumber + rows, c.Address.ColumnNumber + columns), c.FormulaA1)).ToList();
-            CopyTo(destination);
-            XLRange.Clear(XLClearOptions.All);
+            // Cells that move onto their own range go through a scratch sheet first, so none is overwritten before it is copied.
+            bool overlap = from == to && XLRange.Intersects(target.XLRange);
+            IXLWorksheet scratch = overlap ? from.Workbook.AddWorksheet() : null;
+            IXLRange source = overlap ? scratch.Range(1, 1, LastRow - Row + 1, LastColumn - Column + 1) : XLRange;
+            if (overlap)
+            {
+                XLRange.CopyTo(scratch.FirstCell());
+                XLRange.Clear(XLClearOptions.All);
+            }
+            source.CopyTo(target.XLRange.FirstCell());
+            if (overlap)
+            {
+                scratch.Delete();
+            }
+            else
+            {
+                XLRange.Clear(XLClearOptions.All);
+            }
             foreach (IXLCell cell in WorksheetImpl.WorkbookImpl.Book.Worksheets.SelectMany(sheet => sheet.CellsUsed(c => c.HasFormula)).ToList())
             {
                 if (!moved.Any(m => m.Cell.Worksheet == cell.Worksheet && m.Cell.Address.RowNumber == cell.Address.RowNumber && m.Cell.Address.ColumnNumber == cell.Address.ColumnNumber))
