@@ -72,10 +72,14 @@ public class PivotEngineTests
         Values = { new FieldOptions { Name = "Amount", Type = type, BaseField = "Year", BaseItem = "2023" } },
     };
 
-    private static XLWorkbook Export(PivotEngine<Sale> engine)
+    private static XLWorkbook Export(PivotEngine<Sale> engine) =>
+        new XLWorkbook(((FileStreamResult)new ExcelExport().ExportToExcel("Excel", ExportProperties(engine))).FileStream);
+
+    /// <summary>The engine's matrix and fields as the export reads them.</summary>
+    private static EngineProperties ExportProperties(PivotEngine<Sale> engine)
     {
         int valueColumns = engine.PivotValues[0].Count() - 1;
-        var properties = new EngineProperties
+        return new EngineProperties
         {
             Data = engine.Data,
             FieldList = engine.FieldList,
@@ -84,7 +88,6 @@ public class PivotEngineTests
             PivotValues = engine.PivotValues,
             PivotCount = new PivotCount { ColumnCount = valueColumns, ColumnHeadersCount = valueColumns },
         };
-        return new XLWorkbook(((FileStreamResult)new ExcelExport().ExportToExcel("Excel", properties)).FileStream);
     }
 
     /// <summary>Each matrix row as "header: cell, cell, ...", the cells' formatted texts.</summary>
@@ -225,16 +228,7 @@ public class PivotEngineTests
     public async Task ExportToExcel_WritesTheMatrixIntoAnXlsxWorkbook()
     {
         var engine = await Render(Report());
-        int valueColumns = engine.PivotValues[0].Count() - 1;
-        var properties = new EngineProperties
-        {
-            Data = engine.Data,
-            FieldList = engine.FieldList,
-            FormatFields = engine.FormatFields,
-            Locale = engine.Locale,
-            PivotValues = engine.PivotValues,
-            PivotCount = new PivotCount { ColumnCount = valueColumns, ColumnHeadersCount = valueColumns },
-        };
+        var properties = ExportProperties(engine);
 
         var result = (FileStreamResult)new ExcelExport().ExportToExcel("Excel", properties, null, new ExcelExportProperties { FileName = "sales.xlsx" });
 
