@@ -1485,11 +1485,7 @@ namespace Syncfusion.Blazor.Sankey
             {
                 // Leave and enter fire only when the node changes. Moving from A to B raises
                 // NodeLeave for A and then NodeEnter for B, and staying on A raises nothing.
-                if (_lastHitNode != null && NodeLeave != null)
-                {
-                    var leaveArgs = new SankeyNodeEventArgs { Node = _lastHitNode };
-                    NodeLeave(leaveArgs);
-                }
+                RaiseNodeLeave();
                 if (currentNode != null && NodeEnter != null)
                 {
                     var enterArgs = new SankeyNodeEventArgs { Node = currentNode };
