@@ -1551,8 +1551,8 @@ namespace Syncfusion.Blazor.Sankey
         /// <param name="args">The mouse event args.</param>
         private void ProcessChartAreaMouseMove(SankeyMouseEventArgs args)
         {
-            // The cleanup depends on what the pointer has just left. A link raises LinkLeave and
-            // hides the tooltip, a node hides the tooltip, and a legend item clears the legend
+            // The cleanup depends on what the pointer has just left. A link clears the cached link
+            // and hides the tooltip, a node hides the tooltip, and a legend item clears the legend
             // highlight. previousTargetType is refreshed on every move, so this runs only on the
             // first empty-area move.
             if (previousTargetType == TargetType.Link)
@@ -1651,9 +1651,8 @@ namespace Syncfusion.Blazor.Sankey
         /// </summary>
         private void ProcessLinkMouseLeave()
         {
-            // Fire link leave event
-            RaiseLinkLeave();
-            // Clearing the cached link keeps later moves from using it after the pointer has left.
+            // ProcessChartMouseMove has already raised LinkLeave. Clearing the cached link keeps
+            // later moves from using it after the pointer has left.
             if (currentLinkInfo.linkInfo != null && currentLinkInfo.nodeInfo != null)
             {
                 currentLinkInfo = (null, null)!;
