@@ -7,6 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace Syncfusion.Pivot.Engine
 {
@@ -51,6 +52,25 @@ namespace Syncfusion.Pivot.Engine
             {
                 return culture;
             }
+            // Fraction digits apply when either is above 0, as the larger of the two.
+            var key = (settings.Currency, settings.UseGrouping, Math.Max(settings.MinimumFractionDigits, settings.MaximumFractionDigits));
+            // A culture that cannot change is derived once per settings key, not once per number;
+            // one that can is derived afresh each time.
+            return culture.IsReadOnly ? FormatCultures.GetOrCreateValue(culture).GetOrAdd(key, DeriveFormatCulture, culture) : DeriveFormatCulture(key, culture);
+        }
+
+        /// <summary>
+        /// The cultures GetFormatCulture derived from a read-only culture, by currency, grouping
+        /// and fraction digits.
+        /// </summary>
+        private static readonly ConditionalWeakTable<CultureInfo, ConcurrentDictionary<(string Currency, bool UseGrouping, int FractionDigits), CultureInfo>> FormatCultures = new ConditionalWeakTable<CultureInfo, ConcurrentDictionary<(string Currency, bool UseGrouping, int FractionDigits), CultureInfo>>();
+
+        /// <summary>
+        /// A read-only copy of the culture with the currency, grouping and fraction digits applied
+        /// (see GetFormatCulture).
+        /// </summary>
+        private static CultureInfo DeriveFormatCulture((string Currency, bool UseGrouping, int FractionDigits) settings, CultureInfo culture)
+        {
             culture = (CultureInfo)culture.Clone();
             NumberFormatInfo number = culture.NumberFormat;
             if (!string.IsNullOrEmpty(settings.Currency))
@@ -61,11 +81,11 @@ namespace Syncfusion.Pivot.Engine
             {
                 number.NumberGroupSeparator = number.CurrencyGroupSeparator = number.PercentGroupSeparator = string.Empty;
             }
-            if (settings.MinimumFractionDigits > 0 || settings.MaximumFractionDigits > 0)
+            if (settings.FractionDigits > 0)
             {
-                number.NumberDecimalDigits = number.CurrencyDecimalDigits = number.PercentDecimalDigits = Math.Max(settings.MinimumFractionDigits, settings.MaximumFractionDigits);
+                number.NumberDecimalDigits = number.CurrencyDecimalDigits = number.PercentDecimalDigits = settings.FractionDigits;
             }
-            return culture;
+            return CultureInfo.ReadOnly(culture);
         }
 
         /// <summary>
