@@ -243,13 +243,15 @@ namespace Syncfusion.Blazor.Charts
         protected override void BuildRenderTree(RenderTreeBuilder builder) => builder.AddContent(0, ChildContent);
     }
 
-    /// <summary>Legend settings of an accumulation chart.</summary>
-    public class AccumulationChartLegendSettings : ComponentBase
+    /// <summary>A settings tag of an accumulation chart: hands itself to the chart and redraws it when one of its values changed.</summary>
+    public abstract class AccumulationChartSettings : ComponentBase
     {
         [CascadingParameter]
         internal SfAccumulationChart Chart { get; set; }
 
         private string lastSignature;
+
+        internal abstract void Register();
 
         protected override void OnParametersSet()
         {
@@ -257,10 +259,16 @@ namespace Syncfusion.Blazor.Charts
             if (Chart != null && signature != lastSignature)
             {
                 lastSignature = signature;
-                Chart.Legend = this;
+                Register();
                 Chart.SeriesChanged();
             }
         }
+    }
+
+    /// <summary>Legend settings of an accumulation chart.</summary>
+    public class AccumulationChartLegendSettings : AccumulationChartSettings
+    {
+        internal override void Register() => Chart.Legend = this;
 
         [Parameter]
         public bool Visible { get; set; } = true;
@@ -283,23 +291,9 @@ namespace Syncfusion.Blazor.Charts
     }
 
     /// <summary>Data label settings of an accumulation chart.</summary>
-    public class AccumulationDataLabelSettings : ComponentBase
+    public class AccumulationDataLabelSettings : AccumulationChartSettings
     {
-        [CascadingParameter]
-        internal SfAccumulationChart Chart { get; set; }
-
-        private string lastSignature;
-
-        protected override void OnParametersSet()
-        {
-            string signature = ChartSettingsBase.Signature(this);
-            if (Chart != null && signature != lastSignature)
-            {
-                lastSignature = signature;
-                Chart.DataLabel = this;
-                Chart.SeriesChanged();
-            }
-        }
+        internal override void Register() => Chart.DataLabel = this;
 
         [Parameter]
         public bool Visible { get; set; }
