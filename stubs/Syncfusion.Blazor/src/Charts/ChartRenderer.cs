@@ -734,16 +734,14 @@ namespace Syncfusion.Blazor.Charts
                         {
                             path = paths[fill] = new StringBuilder();
                         }
+                        // A bar is a column with its x and y swapped.
+                        var (cornerX, cornerY, sizeX, sizeY) = (x, Math.Min(y, baseline), columnWidth, Math.Abs(baseline - y));
                         if (bar)
                         {
-                            path.Append('M').Append(F(Math.Min(y, baseline))).Append(' ').Append(F(x))
-                                .Append('h').Append(F(Math.Abs(baseline - y))).Append('v').Append(F(columnWidth)).Append('h').Append(F(-Math.Abs(baseline - y))).Append('Z');
+                            (cornerX, cornerY, sizeX, sizeY) = (cornerY, cornerX, sizeY, sizeX);
                         }
-                        else
-                        {
-                            path.Append('M').Append(F(x)).Append(' ').Append(F(Math.Min(y, baseline)))
-                                .Append('h').Append(F(columnWidth)).Append('v').Append(F(Math.Abs(baseline - y))).Append('h').Append(F(-columnWidth)).Append('Z');
-                        }
+                        path.Append('M').Append(F(cornerX)).Append(' ').Append(F(cornerY))
+                            .Append('h').Append(F(sizeX)).Append('v').Append(F(sizeY)).Append('h').Append(F(-sizeX)).Append('Z');
                         if (dataLabel != null)
                         {
                             // Outer past the end, Top inside the end, Middle halfway, Bottom inside the base.
