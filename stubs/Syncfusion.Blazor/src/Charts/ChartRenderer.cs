@@ -430,12 +430,16 @@ namespace Syncfusion.Blazor.Charts
             chart.SetPlot(plotInfo);
 
             double xSpan = xScale.VisibleMax - xScale.VisibleMin;
-            double ySpan = yScale.VisibleMax - yScale.VisibleMin;
-            // px places an x value and py a y value: across and up the plot, or up and across it for bars.
-            Func<double, double> px = bars ? value => top + plotHeight - ((value - xScale.VisibleMin) / xSpan * plotHeight) : value => left + ((value - xScale.VisibleMin) / xSpan * plotWidth);
-            Func<double, double> py = bars ? value => left + ((value - yScale.VisibleMin) / ySpan * plotWidth) : value => top + plotHeight - ((value - yScale.VisibleMin) / ySpan * plotHeight);
-            Func<double, double> hx = bars ? py : px;
-            Func<double, double> vy = bars ? px : py;
+            SfChart.AxisScale hScale = bars ? yScale : xScale;
+            SfChart.AxisScale vScale = bars ? xScale : yScale;
+            double hSpan = hScale.VisibleMax - hScale.VisibleMin;
+            double vSpan = vScale.VisibleMax - vScale.VisibleMin;
+            // hx places a value across the plot and vy one up it; px places an x value and py a y
+            // value: across and up the plot, or up and across it for bars.
+            Func<double, double> hx = value => left + ((value - hScale.VisibleMin) / hSpan * plotWidth);
+            Func<double, double> vy = value => top + plotHeight - ((value - vScale.VisibleMin) / vSpan * plotHeight);
+            Func<double, double> px = bars ? vy : hx;
+            Func<double, double> py = bars ? hx : vy;
             if (chart.Tooltip?.Enable == true)
             {
                 plotInfo.TooltipPoints = TooltipPoints(series, points, px, py, xAxis, left, top, plotWidth, plotHeight, bars);
