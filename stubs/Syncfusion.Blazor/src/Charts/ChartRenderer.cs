@@ -430,12 +430,16 @@ namespace Syncfusion.Blazor.Charts
             chart.SetPlot(plotInfo);
 
             double xSpan = xScale.VisibleMax - xScale.VisibleMin;
-            double ySpan = yScale.VisibleMax - yScale.VisibleMin;
-            // px places an x value and py a y value: across and up the plot, or up and across it for bars.
-            Func<double, double> px = bars ? value => top + plotHeight - ((value - xScale.VisibleMin) / xSpan * plotHeight) : value => left + ((value - xScale.VisibleMin) / xSpan * plotWidth);
-            Func<double, double> py = bars ? value => left + ((value - yScale.VisibleMin) / ySpan * plotWidth) : value => top + plotHeight - ((value - yScale.VisibleMin) / ySpan * plotHeight);
-            Func<double, double> hx = bars ? py : px;
-            Func<double, double> vy = bars ? px : py;
+            SfChart.AxisScale hScale = bars ? yScale : xScale;
+            SfChart.AxisScale vScale = bars ? xScale : yScale;
+            double hSpan = hScale.VisibleMax - hScale.VisibleMin;
+            double vSpan = vScale.VisibleMax - vScale.VisibleMin;
+            // hx places a value across the plot and vy one up it; px places an x value and py a y
+            // value: across and up the plot, or up and across it for bars.
+            Func<double, double> hx = value => left + ((value - hScale.VisibleMin) / hSpan * plotWidth);
+            Func<double, double> vy = value => top + plotHeight - ((value - vScale.VisibleMin) / vSpan * plotHeight);
+            Func<double, double> px = bars ? vy : hx;
+            Func<double, double> py = bars ? hx : vy;
             if (chart.Tooltip?.Enable == true)
             {
                 plotInfo.TooltipPoints = TooltipPoints(series, points, px, py, xAxis, left, top, plotWidth, plotHeight, bars);
@@ -734,16 +738,14 @@ namespace Syncfusion.Blazor.Charts
                         {
                             path = paths[fill] = new StringBuilder();
                         }
+                        // A bar is a column with its x and y swapped.
+                        var (cornerX, cornerY, sizeX, sizeY) = (x, Math.Min(y, baseline), columnWidth, Math.Abs(baseline - y));
                         if (bar)
                         {
-                            path.Append('M').Append(F(Math.Min(y, baseline))).Append(' ').Append(F(x))
-                                .Append('h').Append(F(Math.Abs(baseline - y))).Append('v').Append(F(columnWidth)).Append('h').Append(F(-Math.Abs(baseline - y))).Append('Z');
+                            (cornerX, cornerY, sizeX, sizeY) = (cornerY, cornerX, sizeY, sizeX);
                         }
-                        else
-                        {
-                            path.Append('M').Append(F(x)).Append(' ').Append(F(Math.Min(y, baseline)))
-                                .Append('h').Append(F(columnWidth)).Append('v').Append(F(Math.Abs(baseline - y))).Append('h').Append(F(-columnWidth)).Append('Z');
-                        }
+                        path.Append('M').Append(F(cornerX)).Append(' ').Append(F(cornerY))
+                            .Append('h').Append(F(sizeX)).Append('v').Append(F(sizeY)).Append('h').Append(F(-sizeX)).Append('Z');
                         if (dataLabel != null)
                         {
                             // Outer past the end, Top inside the end, Middle halfway, Bottom inside the base.
