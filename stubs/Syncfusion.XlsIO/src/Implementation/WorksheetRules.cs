@@ -262,16 +262,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         private static void WriteValidation(DataValidationImpl validation, IXLDataValidation target)
         {
-            target.AllowedValues = validation.AllowType switch
-            {
-                ExcelDataType.Integer => XLAllowedValues.WholeNumber,
-                ExcelDataType.Decimal => XLAllowedValues.Decimal,
-                ExcelDataType.User => XLAllowedValues.List,
-                ExcelDataType.Date => XLAllowedValues.Date,
-                ExcelDataType.Time => XLAllowedValues.Time,
-                ExcelDataType.TextLength => XLAllowedValues.TextLength,
-                _ => XLAllowedValues.Custom,
-            };
+            target.AllowedValues = Paired(AllowTypes, validation.AllowType, XLAllowedValues.Custom);
             target.IgnoreBlanks = validation.IsEmptyCellAllowed;
             target.InCellDropdown = !validation.IsSuppressDropDownArrow;
             if (validation.AllowType == ExcelDataType.User)
@@ -286,16 +277,7 @@ namespace Syncfusion.XlsIO.Implementation
                 target.Value = validation.FirstFormula?.TrimStart('=');
                 return;
             }
-            target.Operator = Enum.Parse<XLOperator>(validation.CompareOperator switch
-            {
-                ExcelDataValidationComparisonOperator.Equal => "EqualTo",
-                ExcelDataValidationComparisonOperator.NotEqual => "NotEqualTo",
-                ExcelDataValidationComparisonOperator.Greater => "GreaterThan",
-                ExcelDataValidationComparisonOperator.Less => "LessThan",
-                ExcelDataValidationComparisonOperator.GreaterOrEqual => "EqualOrGreaterThan",
-                ExcelDataValidationComparisonOperator.LessOrEqual => "EqualOrLessThan",
-                var other => other.ToString(),
-            });
+            target.Operator = Paired(Operators, validation.CompareOperator, XLOperator.Between);
             bool isDate = validation.AllowType == ExcelDataType.Date || validation.AllowType == ExcelDataType.Time;
             string first = isDate && validation.FirstFormula == null ? DateValue(validation.FirstDateTime, validation.AllowType) : validation.FirstFormula?.TrimStart('=');
             string second = isDate && validation.SecondFormula == null ? DateValue(validation.SecondDateTime, validation.AllowType) : validation.SecondFormula?.TrimStart('=');
@@ -311,17 +293,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         private static void ReadValidation(IXLDataValidation source, DataValidationImpl validation, RangeImpl range)
         {
-            validation.AllowType = source.AllowedValues switch
-            {
-                XLAllowedValues.WholeNumber => ExcelDataType.Integer,
-                XLAllowedValues.Decimal => ExcelDataType.Decimal,
-                XLAllowedValues.List => ExcelDataType.User,
-                XLAllowedValues.Date => ExcelDataType.Date,
-                XLAllowedValues.Time => ExcelDataType.Time,
-                XLAllowedValues.TextLength => ExcelDataType.TextLength,
-                XLAllowedValues.Custom => ExcelDataType.Formula,
-                _ => ExcelDataType.Any,
-            };
+            validation.AllowType = Paired(AllowTypes.Select(p => (p.File, p.Model)), source.AllowedValues, ExcelDataType.Any);
             validation.IsEmptyCellAllowed = source.IgnoreBlanks;
             validation.IsSuppressDropDownArrow = !source.InCellDropdown;
             if (source.AllowedValues == XLAllowedValues.List)
@@ -335,17 +307,7 @@ namespace Syncfusion.XlsIO.Implementation
                 validation.FirstFormula = "=" + source.Value;
                 return;
             }
-            validation.CompareOperator = source.Operator switch
-            {
-                XLOperator.EqualTo => ExcelDataValidationComparisonOperator.Equal,
-                XLOperator.NotEqualTo => ExcelDataValidationComparisonOperator.NotEqual,
-                XLOperator.GreaterThan => ExcelDataValidationComparisonOperator.Greater,
-                XLOperator.LessThan => ExcelDataValidationComparisonOperator.Less,
-                XLOperator.EqualOrGreaterThan => ExcelDataValidationComparisonOperator.GreaterOrEqual,
-                XLOperator.EqualOrLessThan => ExcelDataValidationComparisonOperator.LessOrEqual,
-                XLOperator.NotBetween => ExcelDataValidationComparisonOperator.NotBetween,
-                _ => ExcelDataValidationComparisonOperator.Between,
-            };
+            validation.CompareOperator = Paired(Operators.Select(p => (p.File, p.Model)), source.Operator, ExcelDataValidationComparisonOperator.Between);
             validation.FirstFormula = string.IsNullOrEmpty(source.MinValue) ? null : source.MinValue;
             validation.SecondFormula = string.IsNullOrEmpty(source.MaxValue) ? null : source.MaxValue;
             if (double.TryParse(source.MinValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double first) && (validation.AllowType == ExcelDataType.Date || validation.AllowType == ExcelDataType.Time))
@@ -358,25 +320,35 @@ namespace Syncfusion.XlsIO.Implementation
         private static string DateValue(DateTime value, ExcelDataType type) =>
             value == default ? null : (type == ExcelDataType.Time ? value.TimeOfDay.TotalDays : value.ToOADate()).ToString(CultureInfo.InvariantCulture);
 
-        private static XLCFContentType ContentType(ConditionValueType type) => type switch
+        // The model's kinds and ClosedXML's, each map serving both directions.
+        private static readonly (ExcelDataType Model, XLAllowedValues File)[] AllowTypes =
         {
-            ConditionValueType.LowestValue => XLCFContentType.Minimum,
-            ConditionValueType.HighestValue => XLCFContentType.Maximum,
-            ConditionValueType.Percent => XLCFContentType.Percent,
-            ConditionValueType.Percentile => XLCFContentType.Percentile,
-            ConditionValueType.Formula => XLCFContentType.Formula,
-            _ => XLCFContentType.Number,
+            (ExcelDataType.Integer, XLAllowedValues.WholeNumber), (ExcelDataType.Decimal, XLAllowedValues.Decimal), (ExcelDataType.User, XLAllowedValues.List),
+            (ExcelDataType.Date, XLAllowedValues.Date), (ExcelDataType.Time, XLAllowedValues.Time), (ExcelDataType.TextLength, XLAllowedValues.TextLength),
+            (ExcelDataType.Formula, XLAllowedValues.Custom),
         };
 
-        private static ConditionValueType ConditionType(XLCFContentType type) => type switch
+        private static readonly (ExcelDataValidationComparisonOperator Model, XLOperator File)[] Operators =
         {
-            XLCFContentType.Minimum => ConditionValueType.LowestValue,
-            XLCFContentType.Maximum => ConditionValueType.HighestValue,
-            XLCFContentType.Percent => ConditionValueType.Percent,
-            XLCFContentType.Percentile => ConditionValueType.Percentile,
-            XLCFContentType.Formula => ConditionValueType.Formula,
-            _ => ConditionValueType.Number,
+            (ExcelDataValidationComparisonOperator.Between, XLOperator.Between), (ExcelDataValidationComparisonOperator.NotBetween, XLOperator.NotBetween),
+            (ExcelDataValidationComparisonOperator.Equal, XLOperator.EqualTo), (ExcelDataValidationComparisonOperator.NotEqual, XLOperator.NotEqualTo),
+            (ExcelDataValidationComparisonOperator.Greater, XLOperator.GreaterThan), (ExcelDataValidationComparisonOperator.Less, XLOperator.LessThan),
+            (ExcelDataValidationComparisonOperator.GreaterOrEqual, XLOperator.EqualOrGreaterThan), (ExcelDataValidationComparisonOperator.LessOrEqual, XLOperator.EqualOrLessThan),
         };
+
+        private static readonly (ConditionValueType Model, XLCFContentType File)[] ContentTypes =
+        {
+            (ConditionValueType.LowestValue, XLCFContentType.Minimum), (ConditionValueType.HighestValue, XLCFContentType.Maximum), (ConditionValueType.Percent, XLCFContentType.Percent),
+            (ConditionValueType.Percentile, XLCFContentType.Percentile), (ConditionValueType.Formula, XLCFContentType.Formula),
+        };
+
+        /// <summary>What a map pairs with the value (its first item), or otherwise when it has none.</summary>
+        private static TOther Paired<TValue, TOther>(IEnumerable<(TValue, TOther)> map, TValue value, TOther otherwise) =>
+            map.Where(pair => EqualityComparer<TValue>.Default.Equals(pair.Item1, value)).Select(pair => pair.Item2).DefaultIfEmpty(otherwise).First();
+
+        private static XLCFContentType ContentType(ConditionValueType type) => Paired(ContentTypes, type, XLCFContentType.Number);
+
+        private static ConditionValueType ConditionType(XLCFContentType type) => Paired(ContentTypes.Select(p => (p.File, p.Model)), type, ConditionValueType.Number);
 
         private static XLColor ToXL(Color color) => XLColor.FromArgb(color.A, color.R, color.G, color.B);
 
