@@ -619,6 +619,9 @@ namespace Syncfusion.XlsIO.Implementation
             return color != null && color.ColorType == XLColorType.Color ? Syncfusion.Drawing.Color.FromArgb(color.Color.ToArgb()) : Syncfusion.Drawing.Color.Empty;
         }
 
+        /// <summary>Whether the colour is an RGB or palette colour (not a theme or automatic one).</summary>
+        internal static bool HasRgb(XLColor color) => color.ColorType == XLColorType.Color || (color.ColorType == XLColorType.Indexed && color.Indexed < 64);
+
         private static readonly Dictionary<XLThemeColor, int> ThemeColors = new Dictionary<XLThemeColor, int>
         {
             [XLThemeColor.Text1] = 0x000000, [XLThemeColor.Background1] = 0xFFFFFF, [XLThemeColor.Text2] = 0x44546A, [XLThemeColor.Background2] = 0xE7E6E6,

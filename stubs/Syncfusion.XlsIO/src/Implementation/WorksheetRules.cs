@@ -354,6 +354,6 @@ namespace Syncfusion.XlsIO.Implementation
 
         /// <summary>The colour of an RGB or palette colour; none (empty) for a theme colour.</summary>
         private static Color FromXL(XLColor color) =>
-            color != null && (color.ColorType == XLColorType.Color || (color.ColorType == XLColorType.Indexed && color.Indexed < 64)) ? Color.FromArgb(color.Color.ToArgb()) : Color.Empty;
+            color != null && KnownColors.HasRgb(color) ? Color.FromArgb(color.Color.ToArgb()) : Color.Empty;
     }
 }

@@ -62,13 +62,13 @@ namespace Syncfusion.XlsIO.Implementation
                 font.IsBold = style.Font.Bold;
                 font.IsItalic = style.Font.Italic;
                 font.Underline = Enum.Parse<FontUnderlineType>(style.Font.Underline.ToString());
-                if (HasRgb(style.Font.FontColor))
+                if (KnownColors.HasRgb(style.Font.FontColor))
                 {
                     font.Color = ColorIndex(style.Font.FontColor);
                 }
                 var cellStyle = xls.CreateCellStyle();
                 cellStyle.SetFont(font);
-                if (style.Fill.PatternType == XLFillPatternValues.Solid && HasRgb(style.Fill.BackgroundColor))
+                if (style.Fill.PatternType == XLFillPatternValues.Solid && KnownColors.HasRgb(style.Fill.BackgroundColor))
                 {
                     cellStyle.FillPattern = FillPattern.SolidForeground;
                     cellStyle.FillForegroundColor = ColorIndex(style.Fill.BackgroundColor);
@@ -81,10 +81,10 @@ namespace Syncfusion.XlsIO.Implementation
                 cellStyle.BorderRight = Border(style.Border.RightBorder);
                 cellStyle.BorderTop = Border(style.Border.TopBorder);
                 cellStyle.BorderBottom = Border(style.Border.BottomBorder);
-                if (HasRgb(style.Border.LeftBorderColor)) cellStyle.LeftBorderColor = ColorIndex(style.Border.LeftBorderColor);
-                if (HasRgb(style.Border.RightBorderColor)) cellStyle.RightBorderColor = ColorIndex(style.Border.RightBorderColor);
-                if (HasRgb(style.Border.TopBorderColor)) cellStyle.TopBorderColor = ColorIndex(style.Border.TopBorderColor);
-                if (HasRgb(style.Border.BottomBorderColor)) cellStyle.BottomBorderColor = ColorIndex(style.Border.BottomBorderColor);
+                if (KnownColors.HasRgb(style.Border.LeftBorderColor)) cellStyle.LeftBorderColor = ColorIndex(style.Border.LeftBorderColor);
+                if (KnownColors.HasRgb(style.Border.RightBorderColor)) cellStyle.RightBorderColor = ColorIndex(style.Border.RightBorderColor);
+                if (KnownColors.HasRgb(style.Border.TopBorderColor)) cellStyle.TopBorderColor = ColorIndex(style.Border.TopBorderColor);
+                if (KnownColors.HasRgb(style.Border.BottomBorderColor)) cellStyle.BottomBorderColor = ColorIndex(style.Border.BottomBorderColor);
                 styles[key] = cellStyle;
                 return cellStyle;
             }
@@ -225,9 +225,7 @@ namespace Syncfusion.XlsIO.Implementation
             return book;
         }
 
-        private static bool HasRgb(XLColor color) => color.ColorType == XLColorType.Color || (color.ColorType == XLColorType.Indexed && color.Indexed < 64);
-
-        private static string Key(XLColor color) => HasRgb(color) ? color.Color.ToArgb().ToString() : "-";
+        private static string Key(XLColor color) => KnownColors.HasRgb(color) ? color.Color.ToArgb().ToString() : "-";
 
         private static BorderStyle Border(XLBorderStyleValues style) => Enum.Parse<BorderStyle>(style.ToString().Replace("SlantDashDot", "SlantedDashDot", StringComparison.Ordinal));
 
