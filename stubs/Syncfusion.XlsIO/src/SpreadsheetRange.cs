@@ -344,6 +344,8 @@ namespace Syncfusion.XlsIO.Implementation
             IXLWorksheet from = WorksheetImpl.Sheet, to = target.WorksheetImpl.Sheet;
             int rows = target.Row - Row, columns = target.Column - Column;
             var moved = XLRange.CellsUsed(c => c.HasFormula).Select(c => (Cell: to.Cell(c.Address.RowNumber + rows, c.Address.ColumnNumber + columns), c.FormulaA1)).ToList();
+            // Where the moved formulas land on sheet to, looked up once per formula of the workbook below.
+            var landed = moved.Select(m => (m.Cell.Address.RowNumber, m.Cell.Address.ColumnNumber)).ToHashSet();
             // Cells that move onto their own range go through a scratch sheet first, so none is overwritten before it is copied.
             bool overlap = from == to && XLRange.Intersects(target.XLRange);
             IXLWorksheet scratch = overlap ? from.Workbook.AddWorksheet() : null;
@@ -364,7 +366,7 @@ namespace Syncfusion.XlsIO.Implementation
             }
             foreach (IXLCell cell in WorksheetImpl.WorkbookImpl.Book.Worksheets.SelectMany(sheet => sheet.CellsUsed(c => c.HasFormula)).ToList())
             {
-                if (!moved.Any(m => m.Cell.Worksheet == cell.Worksheet && m.Cell.Address.RowNumber == cell.Address.RowNumber && m.Cell.Address.ColumnNumber == cell.Address.ColumnNumber))
+                if (cell.Worksheet != to || !landed.Contains((cell.Address.RowNumber, cell.Address.ColumnNumber)))
                 {
                     cell.FormulaA1 = Follow(cell.FormulaA1, cell.Worksheet, cell.Worksheet);
                 }
