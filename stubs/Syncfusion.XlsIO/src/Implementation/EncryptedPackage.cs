@@ -22,6 +22,8 @@ namespace Syncfusion.XlsIO.Implementation
     {
         private const int SpinCount = 100000;
 
+        private static readonly NPOI.POIFS.Crypt.HashAlgorithm Sha512 = NPOI.POIFS.Crypt.HashAlgorithm.sha512;
+
         // The block keys of the verifier input, verifier hash, key value and the two integrity values.
         private static readonly byte[] VerifierInputBlock = { 0xfe, 0xa7, 0xd2, 0x76, 0x3b, 0x4b, 0x9e, 0x79 };
         private static readonly byte[] VerifierValueBlock = { 0xd7, 0xaa, 0x0f, 0x6d, 0x30, 0x61, 0x34, 0x4e };
@@ -36,11 +38,7 @@ namespace Syncfusion.XlsIO.Implementation
         {
             byte[] keySalt = RandomNumberGenerator.GetBytes(16), passwordSalt = RandomNumberGenerator.GetBytes(16);
             byte[] secretKey = RandomNumberGenerator.GetBytes(32), verifier = RandomNumberGenerator.GetBytes(16), hmacKey = RandomNumberGenerator.GetBytes(64);
-            byte[] passwordHash = SHA512.HashData(Concat(passwordSalt, Encoding.Unicode.GetBytes(password)));
-            for (int i = 0; i < SpinCount; i++)
-            {
-                passwordHash = SHA512.HashData(Concat(BitConverter.GetBytes(i), passwordHash));
-            }
+            byte[] passwordHash = CryptoFunctions.HashPassword(password, Sha512, passwordSalt, SpinCount);
 
             var data = new MemoryStream();
             data.Write(BitConverter.GetBytes((long)package.Length));
@@ -130,17 +128,10 @@ namespace Syncfusion.XlsIO.Implementation
             return package.ToArray();
         }
 
-        private static byte[] Concat(byte[] first, byte[] second)
-        {
-            var result = new byte[first.Length + second.Length];
-            first.CopyTo(result, 0);
-            second.CopyTo(result, first.Length);
-            return result;
-        }
+        // The keys and initialization vectors are derived as the decryptor derives them when reading.
+        private static byte[] PasswordKey(byte[] passwordHash, byte[] blockKey) => CryptoFunctions.GenerateKey(passwordHash, Sha512, blockKey, 32);
 
-        private static byte[] PasswordKey(byte[] passwordHash, byte[] blockKey) => SHA512.HashData(Concat(passwordHash, blockKey)).AsSpan(0, 32).ToArray();
-
-        private static byte[] Iv(byte[] salt, byte[] blockKey) => SHA512.HashData(Concat(salt, blockKey)).AsSpan(0, 16).ToArray();
+        private static byte[] Iv(byte[] salt, byte[] blockKey) => CryptoFunctions.GenerateIv(Sha512, salt, blockKey, 16);
 
         /// <summary>AES-CBC of the bytes, padded with zeros to whole blocks.</summary>
         private static byte[] Encrypt(byte[] key, byte[] iv, byte[] bytes)
