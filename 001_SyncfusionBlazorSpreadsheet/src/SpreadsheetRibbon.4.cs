@@ -544,8 +544,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             if (args.ParentItem != null)
             {
                 // Example: opening the chart_pie submenu sets "e-pie-doughnut-chart", which
-                // ChartMenuCssClass appends and IsAccumulationChart matches. An unknown Id gives
-                // "".
+                // ChartMenuCssClass appends. An unknown Id gives "".
                 _chartMenuType = args.ParentItem.Id switch
                 {
                     "chart_column" => "e-column-chart",
