@@ -705,7 +705,7 @@ namespace Syncfusion.Blazor.Spreadsheet
         private bool IsAccumulationChart()
         {
             string type = _isChartSelected && !string.IsNullOrEmpty(_selectedChartId) ? _parent.ChartController.GetChartInfo(_selectedChartId)?.Type : null;
-            return string.Equals(type, "Pie", StringComparison.OrdinalIgnoreCase) || string.Equals(type, "Doughnut", StringComparison.OrdinalIgnoreCase);
+            return ChartRenderer.IsPieOrDoughnut(type);
         }
 
         private async Task HandleThemeSelection(MenuItem menuItem)

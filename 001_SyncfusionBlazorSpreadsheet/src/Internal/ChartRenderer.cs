@@ -692,7 +692,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <summary>
         /// Determines whether the given chart type is a pie or doughnut chart.
         /// </summary>
-        private static bool IsPieOrDoughnut(string chartType)
+        internal static bool IsPieOrDoughnut(string chartType)
         {
             // The comparison ignores case, so 'pie', 'Pie' and 'PIE' all match; null or empty
             // matches neither.
