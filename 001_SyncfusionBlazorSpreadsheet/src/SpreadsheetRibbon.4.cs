@@ -544,8 +544,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             if (args.ParentItem != null)
             {
                 // Example: opening the chart_pie submenu sets "e-pie-doughnut-chart", which
-                // ChartMenuCssClass appends and IsAccumulationChart matches. An unknown Id gives
-                // "".
+                // ChartMenuCssClass appends. An unknown Id gives "".
                 _chartMenuType = args.ParentItem.Id switch
                 {
                     "chart_column" => "e-column-chart",
@@ -706,7 +705,7 @@ namespace Syncfusion.Blazor.Spreadsheet
         private bool IsAccumulationChart()
         {
             string type = _isChartSelected && !string.IsNullOrEmpty(_selectedChartId) ? _parent.ChartController.GetChartInfo(_selectedChartId)?.Type : null;
-            return string.Equals(type, "Pie", StringComparison.OrdinalIgnoreCase) || string.Equals(type, "Doughnut", StringComparison.OrdinalIgnoreCase);
+            return ChartRenderer.IsPieOrDoughnut(type);
         }
 
         private async Task HandleThemeSelection(MenuItem menuItem)
