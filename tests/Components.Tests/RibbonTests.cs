@@ -166,8 +166,8 @@ public class RibbonTests : BunitContext
         ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(collapse)).GetAwaiter().GetResult();
 
         ribbon.WaitForAssertion(() => Assert.Empty(ribbon.FindAll("#clipboard_col")), Wait);
-        ribbon.Find("#clipboard_overflow_dropdown").Click();
-        ribbon.Find("button#copy").Click();
+        ribbon.InvokeAsync(() => ribbon.Find("#clipboard_overflow_dropdown").Click()).GetAwaiter().GetResult();
+        ribbon.InvokeAsync(() => ribbon.Find("button#copy").Click()).GetAwaiter().GetResult();
         Assert.Equal(new[] { "copy" }, clicks);
 
         ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(collapse.Replace("true", "false"))).GetAwaiter().GetResult();
@@ -205,13 +205,13 @@ public class RibbonTests : BunitContext
                 ("PopupClosing", EventCallback.Factory.Create<GalleryPopupCloseEventArgs>(this, () => events.Add("closing")))),
             ("ID", "gallery"), ("Type", RibbonItemType.Gallery));
         var ribbon = RenderRibbon(tabs: Tab("home", "Home", Group("styles", "Styles", gallery)));
-        ribbon.Find("#gallery_popupButton").Click();
+        ribbon.InvokeAsync(() => ribbon.Find("#gallery_popupButton").Click()).GetAwaiter().GetResult();
 
         bool cancel = ribbon.InvokeAsync(() => ribbon.Instance.GalleryPopupDocumentClickHandler(new MouseEventArgs(), "gallery")).GetAwaiter().GetResult();
 
         Assert.False(cancel);
         ribbon.WaitForAssertion(() => Assert.DoesNotContain("e-gallery-button-active", ribbon.Find("#gallery_popupButton").ClassName), Wait);
-        ribbon.Find("#gallery_popupButton").Click();
+        ribbon.InvokeAsync(() => ribbon.Find("#gallery_popupButton").Click()).GetAwaiter().GetResult();
         Assert.Equal(new[] { "opening", "closing", "opening" }, events);
     }
 
