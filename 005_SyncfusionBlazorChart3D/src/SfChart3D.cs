@@ -3091,10 +3091,12 @@ namespace Syncfusion.Blazor.Chart3D
                 this.Chart3DSeriesRendererContainer?.InitSeriesRendererFields();
                 this.ProcessChart3DData();
                 await this.GetChart3DOtherLanguageCharSize(updateDataSource).ConfigureAwait(true);
-                // Marks the chart as refreshed before redrawing, which lets GetChart3DPoints
-                // ignore errors from series that are updating their data source.
+                // Marks the chart as refreshed while it redraws, which lets GetChart3DPoints
+                // ignore errors from series that are updating their data source; cleared after
+                // the redraw so later collection changes reach RefreshSeries again.
                 isRefreshed = true;
                 this.UpdateRenderers();
+                isRefreshed = false;
             }
             catch (Exception ex) when (ex is System.ObjectDisposedException || ex is System.InvalidOperationException || ex is System.Threading.Tasks.TaskCanceledException || ex is JSDisconnectedException) { }
         }

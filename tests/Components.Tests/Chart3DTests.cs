@@ -210,6 +210,25 @@ public class Chart3DTests : BunitContext
     }
 
     [Fact]
+    public void An_item_added_after_the_page_around_the_chart_rendered_again_is_drawn()
+    {
+        var data = new ObservableCollection<object>(Sales);
+        int ranges = 0;
+        var page = Render<Page>(p => p.AddChildContent<SfChart3D>(c => c.Add(x => x.ID, "c3d").Add(x => x.Width, "600px").Add(x => x.Height, "400px").Add(x => x.AxisRangeRendered, _ => ranges++)
+            .AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "PrimaryXAxis").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Category))
+            .AddChildContent<Chart3DSeriesCollection>(s => s.AddChildContent<Chart3DSeries>(e => e.Add(x => x.DataSource, data).Add(x => x.XName, "Month").Add(x => x.YName, "Amount")))));
+        page.WaitForState(() => page.Markup.Contains("region-series-0-point-2"), TimeSpan.FromSeconds(5));
+        int before = ranges;
+
+        // A render of the page that changes nothing still lays the chart out again.
+        page.InvokeAsync(() => page.Instance.RenderAgain());
+        page.WaitForState(() => ranges > before, TimeSpan.FromSeconds(5));
+        page.InvokeAsync(() => data.Add(new Sale("Apr", 25, 0)));
+
+        page.WaitForAssertion(() => Assert.Contains("region-series-0-point-3", page.Markup), TimeSpan.FromSeconds(5));
+    }
+
+    [Fact]
     public async Task A_point_click_after_a_dropped_layout_request_still_raises_PointClick()
     {
         var clicked = new List<double>();
@@ -271,5 +290,16 @@ public class Chart3DTests : BunitContext
         Assert.Equal(new[] { "front", "back" }, graphics.GetSortedPolygons(chart).Select(p => p.Name));
         var turned = chart.Chart3DTransformRenderer.ToScreen(vectors.Vector(0, 0, 90), chart.Chart3DBasicRenderer.Transform);
         Assert.NotEqual(straight.X, turned.X, 3);
+    }
+
+    /// <summary>A page around the chart that renders again when asked, as after a click that changes nothing.</summary>
+    private sealed class Page : Microsoft.AspNetCore.Components.ComponentBase
+    {
+        [Microsoft.AspNetCore.Components.Parameter]
+        public Microsoft.AspNetCore.Components.RenderFragment? ChildContent { get; set; }
+
+        public void RenderAgain() => StateHasChanged();
+
+        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder) => builder.AddContent(0, ChildContent);
     }
 }
