@@ -81,11 +81,14 @@ window.sfBlazor.InlineAIAssist = (function () {
                 inst.textArea.addEventListener('keydown', inst.onKeyDown);
             }
             inst.onEscape = function (e) {
-                // Escape closes the popup wherever the focus is within it (editor, toolbar, lists).
-                if (e.key === 'Escape') { window.sfBlazor.InlineAIAssist.hidePopup(inst.dataId); }
+                // Escape closes the open popup wherever the focus is within it (editor, toolbar,
+                // lists), or on the page body after a click in it (response text, edge).
+                var active = document.activeElement;
+                if (e.key === 'Escape' && isOpen(inst) && (inst.element.contains(active) || (inst.clickedIn && (!active || active === document.body)))) { window.sfBlazor.InlineAIAssist.hidePopup(inst.dataId); }
             };
-            if (inst.element) { inst.element.addEventListener('keydown', inst.onEscape); }
+            document.addEventListener('keydown', inst.onEscape);
             inst.onOutside = function (e) {
+                inst.clickedIn = !!inst.element && inst.element.contains(e.target);
                 // A click outside the popup (and outside any of its mention popups) closes it.
                 if (!isOpen(inst) || inst.element.contains(e.target) || (e.target.closest && e.target.closest('.e-popup, .e-mention'))) { return; }
                 var relate = inst.relateTo ? document.querySelector(inst.relateTo) : null;
@@ -192,7 +195,7 @@ window.sfBlazor.InlineAIAssist = (function () {
                 inst.textArea.removeEventListener('input', inst.onInput);
                 inst.textArea.removeEventListener('keydown', inst.onKeyDown);
             }
-            if (inst.element) { inst.element.removeEventListener('keydown', inst.onEscape); }
+            document.removeEventListener('keydown', inst.onEscape);
             document.removeEventListener('mousedown', inst.onOutside);
             delete instances[dataId];
         }
