@@ -838,7 +838,7 @@ namespace Syncfusion.Blazor.InteractiveChat
             if (PromptRequested.HasDelegate)
             {
                 // A stop belongs to the request it was pressed on, so this one starts unstopped.
-                int requestNumber = ++promptRequestCount;
+                int requestNumber = handlerRequestNumber.Value = ++promptRequestCount;
                 shouldStopResponse = false;
                 // isLoaded blocks GenerateContent, and shouldRestrictValueUpdate blocks
                 // UpdateToolbarItems, until the cleanup at the end of this method.

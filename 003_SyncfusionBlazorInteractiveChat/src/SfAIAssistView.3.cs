@@ -933,8 +933,8 @@ namespace Syncfusion.Blazor.InteractiveChat
         /// </summary>
         public async Task UpdateResponseAsync(string response, List<IResponseBlock>? blocks = null)
         {
-            // A stopped answer takes no further pieces.
-            if (shouldStopResponse) { return; }
+            // A stopped answer takes no further pieces, nor does a handler whose request a newer one followed.
+            if (shouldStopResponse || handlerRequestNumber.Value != 0 && handlerRequestNumber.Value != promptRequestCount) { return; }
             // Content that is already HTML is kept; otherwise markdown is converted, and when
             // MarkdownObj is null htmlResponse is null.
             string? htmlResponse = IsHtmlContent(response) ? response : MarkdownObj?.ToHtml(response);

@@ -137,6 +137,12 @@ namespace Syncfusion.Blazor.InteractiveChat
         private int promptRequestCount { get; set; }
 
         /// <summary>
+        /// The number of the request whose handler runs in the current async flow (0 outside one),
+        /// so UpdateResponseAsync can tell a newer request's pieces from a stopped one's.
+        /// </summary>
+        private readonly AsyncLocal<int> handlerRequestNumber = new AsyncLocal<int>();
+
+        /// <summary>
         /// Controls whether the value assigned to the Prompt property should be update
         /// </summary>
         private bool shouldRestrictValueUpdate { get; set; }
@@ -880,7 +886,8 @@ namespace Syncfusion.Blazor.InteractiveChat
                 // The sequence numbers are fixed constants, so Blazor can match each element and
                 // attribute between renders of the same attachment.
                 builder.OpenElement(0, "div");
-                builder.AddAttribute(1, "class", "e-attachment");
+                // A file whose upload failed (marked by OnAttachmentUploadFailure) is shown as failed.
+                builder.AddAttribute(1, "class", IsAttachmentFailed(fileData) ? "e-attachment e-attachment-failed" : "e-attachment");
                 builder.AddAttribute(2, "id", $"attachment-file_{index})");
                 builder.AddAttribute(3, "data-index", index);
 

@@ -5,8 +5,9 @@
  * sent; a second view declared in AssistViews gets its own header tab, which shows its content
  * when clicked, and the chat editor is bound again only once the chat view is back on screen.
  * Stop turns the button back to Send at once, drops what the stopped handler still hands in (in
- * pieces or as its answer) and leaves the next prompt its own answer; an attachment over the size
- * limit shows the size failure and leaves sending to the typed text. The browser
+ * pieces or as its answer) and leaves the next prompt its own answer, even where the stopped
+ * handler's pieces come after it; an attachment over the size limit shows the size failure, its
+ * chip is shown as failed and sending is left to the typed text. The browser
  * side is absent (bunit's loose JS interop), as the component's interop calls allow.
  */
 using Bunit;
@@ -67,12 +68,13 @@ namespace InteractiveChat.Tests
         private static void Send(IRenderedComponent<SfAIAssistView> cut, string text)
         {
             Type(cut, text);
-            cut.Find(".e-assist-textarea").KeyDown(new KeyboardEventArgs { Key = "Enter" });
+            cut.InvokeAsync(() => cut.Find(".e-assist-textarea").KeyDown(new KeyboardEventArgs { Key = "Enter" })).GetAwaiter().GetResult();
         }
 
         private static void ClickStop(IRenderedComponent<SfAIAssistView> cut)
         {
-            cut.WaitForElement(".e-assist-stop").ParentElement!.Click();
+            cut.WaitForElement(".e-assist-stop");
+            cut.InvokeAsync(() => cut.Find(".e-assist-stop").ParentElement!.Click()).GetAwaiter().GetResult();
         }
 
         [Fact]
@@ -216,7 +218,38 @@ namespace InteractiveChat.Tests
         }
 
         [Fact]
-        public void AttachmentOverTheSizeLimitShowsTheSizeFailureAndSendingFollowsTheText()
+        public void PiecesOfAStoppedHandlerStayOutOfTheNextPromptsAnswer()
+        {
+            var release = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            bool slowDone = false;
+            IRenderedComponent<SfAIAssistView> cut = null!;
+            cut = RenderChat(async args =>
+            {
+                if (args.Prompt == "slow A")
+                {
+                    await cut.Instance.UpdateResponseAsync("First piece.");
+                    await release.Task;
+                    await cut.Instance.UpdateResponseAsync("First piece. Late piece.");
+                    slowDone = true;
+                    return;
+                }
+                args.Response = "Echo: new N0";
+            });
+
+            Send(cut, "slow A");
+            cut.WaitForAssertion(() => Assert.Equal("First piece.", cut.Find(".e-response").TextContent.Trim()));
+            ClickStop(cut);
+            Send(cut, "new N0");
+            cut.WaitForAssertion(() => Assert.Contains("Echo: new N0", cut.Instance.Prompts[1].Response));
+            release.SetResult();
+            cut.WaitForAssertion(() => Assert.True(slowDone));
+
+            Assert.Contains("Echo: new N0", cut.Instance.Prompts[1].Response);
+            Assert.DoesNotContain("Late piece", cut.Markup);
+        }
+
+        [Fact]
+        public void AttachmentOverTheSizeLimitShowsTheSizeFailureAFailedChipAndSendingFollowsTheText()
         {
             var cut = Render<SfAIAssistView>(parameters => parameters
                 .Add(p => p.ID, "chat")
@@ -227,9 +260,10 @@ namespace InteractiveChat.Tests
             var upload = Task.Run(() => cut.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(new byte[2_500_000], "scan.bin")));
             cut.WaitForElement(".e-upload-failure-alert .e-size-failure");
             upload.Wait();
-            Type(cut, "Summarize the scan");
 
-            Assert.Equal("scan.bin", cut.Find(".e-attachment-file-name").TextContent);
+            Assert.Equal("scan.bin", cut.Find(".e-attachment.e-attachment-failed .e-attachment-file-name").TextContent);
+            Assert.NotEmpty(cut.FindAll(".e-assist-send.disabled"));
+            Type(cut, "Summarize the scan");
             Assert.NotEmpty(cut.FindAll(".e-assist-send.enabled"));
         }
     }
