@@ -377,9 +377,8 @@ namespace Syncfusion.Blazor.Ribbon
             builder.OpenElement(96, "div");
             builder.AddAttribute(97, "id", overflowTab.ID + "_overflow");
             builder.AddAttribute(98, "class", "e-ribbon-of-tab e-ribbon-active");
-            // Groups are listed last to first; for example, groups [Clipboard, Font] put Font's
-            // items first in the popup.
-            for (int groupIndex = overflowTab.Groups.Count - 1; groupIndex >= 0; groupIndex--)
+            // Groups are listed in the ribbon's order.
+            for (int groupIndex = 0; groupIndex < overflowTab.Groups.Count; groupIndex++)
             {
                 RibbonGroup group = overflowTab.Groups[groupIndex];
                 // The header is added at most once per group, just before its first item that

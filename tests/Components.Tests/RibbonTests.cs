@@ -177,6 +177,22 @@ public class RibbonTests : BunitContext
     }
 
     [Fact]
+    public void The_layout_callback_lists_the_moved_items_in_the_overflow_popup_in_the_ribbon_order()
+    {
+        var ribbon = RenderRibbon(p => p.Add(r => r.ActiveLayout, RibbonLayout.Simplified), Tab("home", "Home",
+            Group("clipboard", "Clipboard", Button("paste", "Paste"), Button("copy", "Copy")), Group("counter", "Counter", Button("add", "Add"))));
+        // Moved from the end, as the layout pass moves them.
+        const string move = """[{"groupId":"counter","itemId":"add","value":true,"isItem":true},{"groupId":"clipboard","itemId":"copy","value":true,"isItem":true}]""";
+
+        ribbon.InvokeAsync(() => ribbon.Instance.ToggleOverflowDropdownsInBulk(move)).GetAwaiter().GetResult();
+        ribbon.WaitForAssertion(() => Assert.NotNull(ribbon.Find("#rb_tab_sim_ovrl_overflow")), Wait);
+        ribbon.InvokeAsync(() => ribbon.Find("#rb_tab_sim_ovrl_overflow").Click()).GetAwaiter().GetResult();
+
+        ribbon.WaitForAssertion(() => Assert.Equal(new[] { "Clipboard", "copy_container", "Counter", "add_container" },
+            ribbon.FindAll("#home_overflow .e-ribbon-overflow-header, #home_overflow .e-ribbon-item").Select(e => e.ClassName == "e-ribbon-overflow-header" ? e.TextContent : e.Id)), Wait);
+    }
+
+    [Fact]
     public void A_tab_selection_cancelled_in_TabSelecting_keeps_the_current_tab()
     {
         var events = new List<string>();
