@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.Json;
 using Bunit;
 using Microsoft.AspNetCore.Components.Web;
@@ -92,5 +93,23 @@ public class SpreadsheetClipboardChartTests : SpreadsheetTestContext
         string axes = s.Localizer.GetText(SpreadsheetLocaleKeys.Axes);
         Assert.DoesNotContain(axes, await ElementsOf(pie));
         Assert.Contains(axes, await ElementsOf(column));
+    }
+
+    [Fact]
+    public async Task Legends_right_draws_the_column_chart_legend_right_of_the_plot()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.InsertChart("Column", "A1:B3", null, "Material", false));
+        string chart = s.WorkBook.Worksheets[0].Charts[0].Name;
+
+        // The menu item's text, as the Legends menu hands it on.
+        await spreadsheet.InvokeAsync(() => s.ChartController.UpdateAddChartAsync(chart, s.Localizer.GetText(SpreadsheetLocaleKeys.ChartRight), "LegendsRight"));
+
+        spreadsheet.WaitForAssertion(() =>
+        {
+            double At(string selector, string name) => double.Parse(spreadsheet.Find(selector).GetAttribute(name)!, CultureInfo.InvariantCulture);
+            Assert.True(At(".e-chart-legend rect", "x") > At("[id$=_ChartAreaBorder]", "x") + At("[id$=_ChartAreaBorder]", "width"));
+        });
     }
 }

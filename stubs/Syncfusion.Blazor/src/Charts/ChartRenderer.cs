@@ -377,11 +377,22 @@ namespace Syncfusion.Blazor.Charts
                 subTitleY = top + subTitleSize;
                 top = subTitleY + 6;
             }
+            bool legend = (chart.Legend?.Visible ?? true) && series.Any(item => !string.IsNullOrEmpty(item.Name));
+            // The legend takes a row below (or above) the plot, or a column of its names left or right of it.
+            LegendPosition? legendSide = !legend ? null : chart.Legend?.Position is LegendPosition.Top or LegendPosition.Left or LegendPosition.Right ? chart.Legend.Position : LegendPosition.Bottom;
+            double legendY = height - marginBottom - 6;
+            double legendWidth = series.Select(item => 26 + TextWidth(item.Name, 12)).DefaultIfEmpty().Max();
+            marginLeft += legendSide == LegendPosition.Left ? legendWidth : 0;
+            marginRight += legendSide == LegendPosition.Right ? legendWidth : 0;
+            if (legendSide == LegendPosition.Top)
+            {
+                legendY = top + 16;
+                top += 22;
+            }
             // Room for the data labels past the ends of the columns (or bars).
             bool dataLabels = series.Any(item => item.Marker?.DataLabel?.Visible == true);
             top += dataLabels && !bars ? 12 : 0;
-            bool legend = (chart.Legend?.Visible ?? true) && series.Any(item => !string.IsNullOrEmpty(item.Name));
-            double bottom = height - marginBottom - (legend ? 22 : 0);
+            double bottom = height - marginBottom - (legendSide == LegendPosition.Bottom ? 22 : 0);
             double labelSizeX = FontSize(hAxis?.LabelStyle?.Size, 12);
             double labelSizeY = FontSize(vAxis?.LabelStyle?.Size, 12);
             double axisTitleSizeX = FontSize(hAxis?.TitleStyle?.Size, 13);
@@ -623,7 +634,8 @@ namespace Syncfusion.Blazor.Charts
             if (legend)
             {
                 builder.OpenRegion(1000);
-                RenderLegend(builder, series);
+                bool column = legendSide is LegendPosition.Left or LegendPosition.Right;
+                RenderLegend(builder, series, column, legendSide == LegendPosition.Left ? chart.Margin?.Left ?? 10 : width - marginRight + 4, column ? top + (plotHeight / 2) : legendY);
                 builder.CloseRegion();
             }
             builder.CloseElement();
@@ -1008,12 +1020,13 @@ namespace Syncfusion.Blazor.Charts
             }
         }
 
-        private void RenderLegend(RenderTreeBuilder builder, List<ChartSeries> series)
+        /// <summary>Draws the legend in a row centred across the chart at y, or (column) from x in a column centred on y.</summary>
+        private void RenderLegend(RenderTreeBuilder builder, List<ChartSeries> series, bool column, double x, double y)
         {
             var named = series.Where(item => !string.IsNullOrEmpty(item.Name)).ToList();
             double total = named.Sum(item => 20 + TextWidth(item.Name, 12) + 12);
-            double x = Math.Max(4, (width - total) / 2);
-            double y = height - (chart.Margin?.Bottom ?? 10) - 6;
+            x = column ? x : Math.Max(4, (width - total) / 2);
+            y = column ? y - (named.Count * 9) + 14 : y;
             builder.OpenElement(0, "g");
             builder.AddAttribute(1, "class", "e-chart-legend");
             foreach (ChartSeries item in named)
@@ -1026,7 +1039,8 @@ namespace Syncfusion.Blazor.Charts
                 builder.AddAttribute(7, "fill", chart.SeriesColor(item));
                 builder.CloseElement();
                 Text(builder, x + 14, y, item.Name, "start", "font-size:12px;fill:#424242");
-                x += 20 + TextWidth(item.Name, 12) + 12;
+                x += column ? 0 : 20 + TextWidth(item.Name, 12) + 12;
+                y += column ? 18 : 0;
             }
             builder.CloseElement();
         }

@@ -26,6 +26,9 @@ namespace Syncfusion.Blazor
             // The component prefix ("Grid_", "AIAssistView_") is dropped; the rest is split into words.
             int underscore = key.IndexOf('_');
             string name = underscore >= 0 && underscore < key.Length - 1 ? key.Substring(underscore + 1) : key;
+            // The spreadsheet's "ChartLeft" and "ChartRight" carry "Chart" only to stay apart from AlignLeft
+            // and InsertLeft: their texts are the bare sides, as the chart's legend menu reads them.
+            name = name is "ChartLeft" or "ChartRight" ? name.Substring(5) : name;
             var text = new StringBuilder(name.Length + 8);
             for (int i = 0; i < name.Length; i++)
             {
