@@ -1,3 +1,4 @@
+using System.Globalization;
 using Bunit;
 using ClosedXML.Excel;
 using Syncfusion.Blazor.Ribbon;
@@ -91,6 +92,19 @@ public class SpreadsheetRibbonFormattingTests : SpreadsheetTestContext
 
         Assert.Equal("45.00%", Cell(spreadsheet, "C2").DisplayText);
         Assert.Equal("0.00%", Cell(spreadsheet, "C2").NumberFormat);
+    }
+
+    [Fact]
+    public async Task Currency_under_the_invariant_culture_shows_the_number_with_its_symbol()
+    {
+        // The invariant culture (a process with no locale, LANG=C.UTF-8) has the currency symbol "¤".
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        var spreadsheet = RenderWithSelection("B2");
+
+        await Click(spreadsheet, "#numberFormatbutton_container button.e-dropdown-btn");
+        await Click(spreadsheet, "#numberFormatbutton_container li#Currency > div");
+
+        Assert.Equal(("¤#,##0.00", "¤120.00"), (Cell(spreadsheet, "B2").NumberFormat, Cell(spreadsheet, "B2").DisplayText));
     }
 
     [Fact]

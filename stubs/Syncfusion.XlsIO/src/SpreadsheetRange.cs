@@ -457,13 +457,20 @@ namespace Syncfusion.XlsIO.Implementation
         /// <summary>A cell's formatted text; a formula in a circular reference gives "0".</summary>
         internal static string Formatted(IXLCell cell)
         {
-            if (Kept(cell))
+            // ClosedXML's formatter takes a bare "¤" (the invariant culture's currency symbol) for no
+            // literal and gives back the format text: the cell of its own formats it with "¤" escaped.
+            string format = cell.Style.NumberFormat.Format;
+            if (Kept(cell) || format.Contains('¤'))
             {
                 // ClosedXML formats only a cell's current value: a cell of its own, styled alike, formats the kept one.
                 lock (KeptFormatter)
                 {
                     KeptFormatter.Style = cell.Style;
-                    KeptFormatter.Value = cell.CachedValue;
+                    if (format.Contains('¤'))
+                    {
+                        KeptFormatter.Style.NumberFormat.Format = Regex.Replace(format, "(?<![\\\\\"$])¤", "\\¤");
+                    }
+                    try { KeptFormatter.Value = Kept(cell) ? cell.CachedValue : cell.Value; } catch (InvalidOperationException) { return "0"; }
                     return KeptFormatter.GetFormattedString();
                 }
             }
