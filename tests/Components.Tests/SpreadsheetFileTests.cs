@@ -43,6 +43,22 @@ public class SpreadsheetFileTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Strikethrough_survives_saving_as_excel_97_2003_and_opening_the_xls()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s.CellFormatAsync(new CellFormat { TextDecoration = TextDecoration.LineThrough }, "A2"));
+
+        await spreadsheet.InvokeAsync(() => s.PopupController.SaveFile("book", SaveType.Xls));
+        var bytes = Downloads().Single().Bytes;
+        var xls = new HSSFWorkbook(new MemoryStream(bytes));
+        Assert.True(xls.GetSheet("Prices").GetRow(1).GetCell(0).CellStyle.GetFont(xls).IsStrikeout);
+
+        await spreadsheet.InvokeAsync(() => s.OpenAsync(new MemoryStream(bytes)));
+        Assert.True(s.WorkBook.Worksheets[0].Range["A2"].CellStyle.Font.Strikethrough);
+    }
+
+    [Fact]
     public async Task Opening_an_xls_workbook_shows_its_sheets_values_computed_formulas_and_formats()
     {
         var xls = new HSSFWorkbook();

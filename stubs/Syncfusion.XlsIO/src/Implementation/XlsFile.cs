@@ -1,7 +1,7 @@
 // Stand-in helper: the 97-2003 (.xls) format through NPOI's HSSF workbook. The data is handed
 // across between the stand-in's ClosedXML workbook and an HSSF workbook: sheets (name, order),
-// cell values, formulas, number formats, cell styles (font name, size, bold, italic, underline and
-// colour, fill, borders, alignment, wrap), merged cells, column widths and row heights.
+// cell values, formulas, number formats, cell styles (font name, size, bold, italic, underline,
+// strikethrough and colour, fill, borders, alignment, wrap), merged cells, column widths and row heights.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,7 +47,7 @@ namespace Syncfusion.XlsIO.Implementation
             }
             ICellStyle StyleOf(IXLStyle style)
             {
-                string key = string.Join("|", style.Font.FontName, style.Font.FontSize, style.Font.Bold, style.Font.Italic, style.Font.Underline, Key(style.Font.FontColor),
+                string key = string.Join("|", style.Font.FontName, style.Font.FontSize, style.Font.Bold, style.Font.Italic, style.Font.Underline, style.Font.Strikethrough, Key(style.Font.FontColor),
                     style.Fill.PatternType, Key(style.Fill.BackgroundColor), style.Alignment.Horizontal, style.Alignment.Vertical, style.Alignment.WrapText,
                     style.NumberFormat.NumberFormatId, style.NumberFormat.Format,
                     style.Border.LeftBorder, Key(style.Border.LeftBorderColor), style.Border.RightBorder, Key(style.Border.RightBorderColor),
@@ -61,6 +61,7 @@ namespace Syncfusion.XlsIO.Implementation
                 font.FontHeightInPoints = style.Font.FontSize;
                 font.IsBold = style.Font.Bold;
                 font.IsItalic = style.Font.Italic;
+                font.IsStrikeout = style.Font.Strikethrough;
                 font.Underline = Enum.Parse<FontUnderlineType>(style.Font.Underline.ToString());
                 if (KnownColors.HasRgb(style.Font.FontColor))
                 {
@@ -181,6 +182,7 @@ namespace Syncfusion.XlsIO.Implementation
                         style.Font.FontSize = font.FontHeightInPoints;
                         style.Font.Bold = font.IsBold;
                         style.Font.Italic = font.IsItalic;
+                        style.Font.Strikethrough = font.IsStrikeout;
                         style.Font.Underline = Enum.Parse<XLFontUnderlineValues>(font.Underline.ToString());
                         if (ColorAt(font.Color) is XLColor fontColor)
                         {
