@@ -63,6 +63,21 @@ public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task The_delete_dialog_closed_by_its_close_icon_opens_again_on_the_next_delete()
+    {
+        var spreadsheet = Open(Workbook());
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.DeleteSheetAsync(1));
+        spreadsheet.WaitForElement(".e-delete-dialog", Wait);
+
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-dialog .e-dlg-closeicon-btn").Click());
+        spreadsheet.WaitForAssertion(() => Assert.Empty(spreadsheet.FindAll(".e-delete-dialog")), Wait);
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.DeleteSheetAsync(1));
+
+        spreadsheet.WaitForElement(".e-delete-dialog", Wait);
+        Assert.Equal(new[] { "*Prices", "Summary" }, Tabs(spreadsheet));
+    }
+
+    [Fact]
     public async Task Hiding_the_selected_sheet_selects_and_shows_the_next_visible_one()
     {
         var spreadsheet = Open(Workbook());

@@ -7,10 +7,11 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace Syncfusion.Blazor.Popups
 {
-    /// <summary>The events of a dialog, raised when its visibility changes.</summary>
+    /// <summary>The events of a dialog, raised when its visibility changes; OnClose also before a close by the close icon or Escape, which its Cancel stops.</summary>
     public class DialogEvents : ComponentBase
     {
         private bool? lastVisible;
+        private bool closeRaised;
 
         [CascadingParameter]
         internal SfDialog Parent { get; set; }
@@ -30,7 +31,23 @@ namespace Syncfusion.Blazor.Popups
         [Parameter]
         public EventCallback<CloseEventArgs> Closed { get; set; }
 
-        protected override Task OnInitializedAsync() => Created.InvokeAsync(null);
+        protected override Task OnInitializedAsync()
+        {
+            if (Parent != null)
+            {
+                Parent.Events = this;
+            }
+            return Created.InvokeAsync(null);
+        }
+
+        /// <summary>Raises OnClose for a close by the user; true when the handler cancelled it.</summary>
+        internal async Task<bool> CloseCancelledAsync(string closedBy)
+        {
+            var args = new BeforeCloseEventArgs { IsInteracted = true, ClosedBy = closedBy };
+            await OnClose.InvokeAsync(args);
+            closeRaised = !args.Cancel;
+            return args.Cancel;
+        }
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
@@ -45,7 +62,11 @@ namespace Syncfusion.Blazor.Popups
                 }
                 else
                 {
-                    await OnClose.InvokeAsync(new BeforeCloseEventArgs { IsInteracted = true });
+                    if (!closeRaised)
+                    {
+                        await OnClose.InvokeAsync(new BeforeCloseEventArgs { IsInteracted = true });
+                    }
+                    closeRaised = false;
                     await Closed.InvokeAsync(new CloseEventArgs { IsInteracted = true });
                 }
             }

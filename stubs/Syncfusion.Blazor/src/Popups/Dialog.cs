@@ -1,8 +1,8 @@
 // Stand-in: Syncfusion.Blazor.Popups dialog (replaces the vendor's SfDialog): SfDialog,
 // DialogTemplates, DialogButtons, DialogButton, DialogAnimationSettings, DialogEffect and
 // CloseEventArgs. A visible dialog renders a centred box (over a shaded overlay when modal) with its
-// header, content and footer buttons; the close icon and Escape hide it and raise VisibleChanged
-// and Closed.
+// header, content and footer buttons; the close icon and Escape first raise its DialogEvents'
+// OnClose (a cancel there keeps it open), then hide it and raise VisibleChanged and Closed.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -113,11 +113,20 @@ namespace Syncfusion.Blazor.Popups
 
         internal DialogEffect Effect { get; set; } = DialogEffect.Fade;
 
+        /// <summary>The DialogEvents declared inside the dialog.</summary>
+        internal DialogEvents Events { get; set; }
+
         public Task ShowAsync(bool? isFullScreen = null) => SetVisibleAsync(true, false, null);
 
         public Task HideAsync() => SetVisibleAsync(false, false, "user action");
 
-        internal Task CloseByUserAsync(string closedBy, object args) => SetVisibleAsync(false, true, closedBy, args);
+        internal async Task CloseByUserAsync(string closedBy, object args)
+        {
+            if (Events == null || !await Events.CloseCancelledAsync(closedBy).ConfigureAwait(true))
+            {
+                await SetVisibleAsync(false, true, closedBy, args).ConfigureAwait(true);
+            }
+        }
 
         private async Task SetVisibleAsync(bool visible, bool interacted, string closedBy, object args = null)
         {
