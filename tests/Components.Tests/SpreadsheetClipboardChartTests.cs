@@ -56,6 +56,22 @@ public class SpreadsheetClipboardChartTests : SpreadsheetTestContext
         Assert.Equal("", Text(s, "D2"));
     }
 
+    [Theory]
+    [InlineData("copypaste", "H3", "=F3*G3")]
+    [InlineData("cutpaste", "H2", "=B2*C2")]
+    public async Task Redo_of_a_paste_puts_the_pasted_formula_back(string action, string target, string formula)
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.UpdateCellByCopyRange(action, "D2", target, "Prices", "Prices", false, JsonSerializer.SerializeToElement(new { range = "D2" })));
+
+        await spreadsheet.InvokeAsync(s.Undo);
+        await spreadsheet.InvokeAsync(s.Redo);
+
+        Assert.Equal(formula, sheet.Range[target].Formula);
+    }
+
     [Fact]
     public async Task Dragging_the_fill_handle_continues_text_with_a_number()
     {

@@ -1,7 +1,7 @@
 /*
  * Records a merge so it can be undone and redone. At construction the command snapshots each
- * cell's value and horizontal alignment in the target range, plus every existing merged region
- * that overlaps it. Execute serves both undo and redo. It first pushes a fresh MergeCommand onto
+ * cell's value, formula and horizontal alignment in the target range, plus every existing merged
+ * region that overlaps it. Execute serves both undo and redo. It first pushes a fresh MergeCommand onto
  * the opposite stack, which captures the sheet as it is now. It then clears every overlapping
  * merge, writes the snapshot cells back and re-merges the snapshot regions. Each run therefore
  * returns the range to the state captured when the command was built.
@@ -75,11 +75,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     string cellAddress = SpreadsheetUtils.GetCellAddress(rowIndex, columnIndex);
                     IRange cellRange = worksheet.Range[rowIndex, columnIndex];
 
-                    // Value2 is read here because RestoreCells writes the same property back.
+                    // Value2 and the formula are read here because RestoreCells writes both back.
                     CellStates.Add(new CellState
                     {
                         Address = cellAddress,
                         Value = cellRange.Value2,
+                        Formula = cellRange.Formula,
                         HorizontalAlignment = cellRange.CellStyle.HorizontalAlignment
                     });
                 }
@@ -204,7 +205,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         }
 
         /// <summary>
-        /// Restores recorded cell values and alignment for the given state list.
+        /// Restores recorded cell values, formulas and alignment for the given state list.
         /// </summary>
         /// <param name="worksheet">Worksheet where cells exist.</param>
         /// <param name="cellStates">Previously captured cell states.</param>
@@ -219,6 +220,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // snapshotted cells are written, in the same row-by-row order.
                 IRange cell = worksheet.Range[state.Address];
                 cell.Value2 = state.Value;
+                if (!string.IsNullOrEmpty(state.Formula))
+                {
+                    cell.Formula = state.Formula;
+                }
                 cell.CellStyle.HorizontalAlignment = state.HorizontalAlignment;
             }
         }

@@ -95,6 +95,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 		public dynamic Value { get; set; }
 
 		/// <summary>
+		/// Gets or sets the formula of the cell, or null or empty when it holds a plain value.
+		/// </summary>
+		public string Formula { get; set; }
+
+		/// <summary>
 		/// Gets or sets the horizontal alignment of the cell.
 		/// </summary>
 		public Syncfusion.XlsIO.ExcelHAlign HorizontalAlignment { get; set; }
