@@ -89,6 +89,22 @@ public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
         spreadsheet.WaitForAssertion(() => Assert.Equal("Totals", spreadsheet.Find("td.e-cell[data-uid='A1']").TextContent.Trim()), Wait);
     }
 
+    [Fact]
+    public async Task An_added_sheets_used_range_counts_contents_only_like_an_opened_sheets()
+    {
+        var spreadsheet = Open(Workbook());
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-add-sheet-tab").Click());
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "Prices", "*Sheet1", "Summary" }, Tabs(spreadsheet)), Wait);
+
+        // Text in A1 and a bold but empty C4.
+        var sheet = spreadsheet.Instance.WorkBook.Worksheets[1];
+        sheet.Range["A1"].Text = "third";
+        sheet.Range["C4"].CellStyle.Font.Bold = true;
+
+        var options = spreadsheet.Instance.GetClientOption();
+        Assert.Equal((1, 1), (options.usedRangeLastRow, options.usedRangeLastColumn));
+    }
+
     /// <summary>The spreadsheet with its ribbon, on the ribbon's tab of the given ID.</summary>
     private IRenderedComponent<SfSpreadsheet> OpenWithRibbon(string tabId)
     {

@@ -1078,11 +1078,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 sheets.Create(finalName).Move(insertIndex);
 
                 var sheet = sheets[insertIndex];
-                // The new sheet's calculation engine is switched on with formula values and
-                // dependency tracking, so formulas entered there are calculated.
-                sheet.EnableSheetCalculations();
-                sheet.CalcEngine.UseFormulaValues = true;
-                sheet.CalcEngine.UseDependencies = true;
+                // The new sheet is set up like an opened or duplicated one: its calculation engine
+                // is switched on (formulas entered there are calculated) and its used range counts
+                // contents only.
+                SpreadsheetUtils.EnableCalculations(sheet);
 
                 lastInsertedIndex = insertIndex;
 
