@@ -460,17 +460,18 @@ namespace Syncfusion.XlsIO.Implementation
             // ClosedXML's formatter takes a bare "¤" (the invariant culture's currency symbol) for no
             // literal and gives back the format text: the cell of its own formats it with "¤" escaped.
             string format = cell.Style.NumberFormat.Format;
-            if (Kept(cell) || format.Contains('¤'))
+            bool kept = Kept(cell), symbol = format.Contains('¤');
+            if (kept || symbol)
             {
                 // ClosedXML formats only a cell's current value: a cell of its own, styled alike, formats the kept one.
                 lock (KeptFormatter)
                 {
                     KeptFormatter.Style = cell.Style;
-                    if (format.Contains('¤'))
+                    if (symbol)
                     {
                         KeptFormatter.Style.NumberFormat.Format = Regex.Replace(format, "(?<![\\\\\"$])¤", "\\¤");
                     }
-                    try { KeptFormatter.Value = Kept(cell) ? cell.CachedValue : cell.Value; } catch (InvalidOperationException) { return "0"; }
+                    try { KeptFormatter.Value = kept ? cell.CachedValue : cell.Value; } catch (InvalidOperationException) { return "0"; }
                     return KeptFormatter.GetFormattedString();
                 }
             }
