@@ -81,6 +81,39 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task The_custom_filter_dialog_closed_by_its_close_icon_stays_closed_and_opens_again_from_the_filter_button()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var js = s._jsAdaptor;
+        await spreadsheet.InvokeAsync(() => js.UpdateSelectedRange("A1:C5", "CellSelected", 0));
+        await spreadsheet.InvokeAsync(() => s.FilterModule.FilterUIHandler(s.Localizer.GetText(SpreadsheetLocaleKeys.Filter)));
+        var quantity = SpreadsheetUtils.GetSpreadsheetColumn(1, s.GetActiveSheet());
+        // The Quantity column's filter button, then Number Filter > Equal in its popup.
+        async Task OpenEqual()
+        {
+            await spreadsheet.InvokeAsync(() => s.FilterModule.FilterIconClickedAsync(quantity));
+            await spreadsheet.InvokeAsync(() => js.GetFilterIconPosition("10", "20"));
+            foreach (var text in new[] { "Number Filter", "Equal" })
+            {
+                spreadsheet.WaitForAssertion(() => Assert.Contains(spreadsheet.FindAll(".e-excelfilter li > div"), item => item.TextContent.StartsWith(text, StringComparison.Ordinal)));
+                await spreadsheet.InvokeAsync(() => spreadsheet.FindAll(".e-excelfilter li > div").First(item => item.TextContent.StartsWith(text, StringComparison.Ordinal)).Click());
+            }
+        }
+        bool Shown() => spreadsheet.FindAll("[id$='-xlfldlg']").Any(dialog => dialog.ParentElement!.GetAttribute("style")!.Contains("visibility:visible", StringComparison.Ordinal));
+
+        await OpenEqual();
+        spreadsheet.WaitForAssertion(() => Assert.True(Shown()));
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find("[id$='-xlfldlg'] .e-dlg-closeicon-btn").Click());
+        spreadsheet.WaitForAssertion(() => Assert.False(Shown()));
+
+        // A press on the filter button closes the popup that the dialog left (the script's outside press).
+        await spreadsheet.InvokeAsync(() => js.FilterPopupClose());
+        await OpenEqual();
+        spreadsheet.WaitForAssertion(() => Assert.True(Shown()));
+    }
+
+    [Fact]
     public async Task Find_next_moves_to_each_match_and_replace_changes_the_current_one_then_all()
     {
         var spreadsheet = Open();

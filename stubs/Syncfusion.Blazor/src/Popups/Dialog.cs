@@ -2,7 +2,8 @@
 // DialogTemplates, DialogButtons, DialogButton, DialogAnimationSettings, DialogEffect and
 // CloseEventArgs. A visible dialog renders a centred box (over a shaded overlay when modal) with its
 // header, content and footer buttons; the close icon and Escape first raise its DialogEvents'
-// OnClose (a cancel there keeps it open), then hide it and raise VisibleChanged and Closed.
+// OnClose (a cancel there keeps it open), then hide it and raise VisibleChanged and Closed. The
+// owner's Visible shows or hides it when the owner hands a new value.
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -48,6 +49,8 @@ namespace Syncfusion.Blazor.Popups
         private ElementReference dialogElement;
         private bool wasVisible;
         private bool focusPending;
+        private bool? handedVisible;
+        private bool keepVisible;
 
         [Parameter]
         public string ID { get; set; }
@@ -145,10 +148,23 @@ namespace Syncfusion.Blazor.Popups
             await InvokeAsync(StateHasChanged).ConfigureAwait(true);
         }
 
+        public override Task SetParametersAsync(ParameterView parameters)
+        {
+            // Visible counts only when the owner hands a value other than its last one, so a dialog closed
+            // by its close icon or Escape stays closed while the owner keeps handing the same value.
+            keepVisible = !parameters.TryGetValue(nameof(Visible), out bool visible) || visible == handedVisible;
+            handedVisible = keepVisible ? handedVisible : visible;
+            return base.SetParametersAsync(parameters);
+        }
+
         protected override async Task OnParametersSetAsync()
         {
             await base.OnParametersSetAsync().ConfigureAwait(true);
-            if (wasVisible && !Visible)
+            if (keepVisible && handedVisible != null)
+            {
+                Visible = wasVisible;
+            }
+            else if (wasVisible && !Visible)
             {
                 // Hidden by the owner (Visible bound to false): Closed is raised as for a user close.
                 wasVisible = false;

@@ -31,11 +31,13 @@
         return openPopup ? document.getElementById(openPopup.dialogId) : null;
     }
 
-    // A mouse press outside the filter popup (and outside the menus and dialogs it opens) closes it.
+    // A mouse press outside the filter popup (and outside the menus and dialogs it opens) closes it;
+    // so does a press on a filter button once the popup is hidden (left by its Custom Filter dialog).
     document.addEventListener('mousedown', function (e) {
         var dialog = popupElement();
         if (!dialog || !e.target.closest) { return; }
-        if (dialog.contains(e.target) || e.target.closest('.e-filter-btn, .e-dialog, .e-popup, .e-contextmenu-wrapper, .e-menu-wrapper, .e-dropdown-popup, [role="listbox"], [role="menu"]')) { return; }
+        var button = getComputedStyle(dialog).visibility === 'hidden' ? '' : '.e-filter-btn, ';
+        if (dialog.contains(e.target) || e.target.closest(button + '.e-dialog, .e-popup, .e-contextmenu-wrapper, .e-menu-wrapper, .e-dropdown-popup, [role="listbox"], [role="menu"]')) { return; }
         var s = standIn.get(openPopup.dataId);
         openPopup = null;
         if (s) { s.dotnetRef.invokeMethodAsync('FilterPopupClose'); }
