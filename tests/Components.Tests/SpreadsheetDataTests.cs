@@ -33,6 +33,21 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
 
     private static string HiddenRows(SfSpreadsheet s) => string.Join(",", s.GetActiveSheet().HiddenRow.OrderBy(r => r));
 
+    /// <summary>Sort &amp; Filter &gt; Filter over A1:C5.</summary>
+    private static async Task FilterOn(IRenderedComponent<SfSpreadsheet> spreadsheet)
+    {
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.UpdateSelectedRange("A1:C5", "CellSelected", 0));
+        await spreadsheet.InvokeAsync(() => s.FilterModule.FilterUIHandler(s.Localizer.GetText(SpreadsheetLocaleKeys.Filter)));
+    }
+
+    /// <summary>A column's filter button: its popup opens where the script places it.</summary>
+    private static async Task OpenFilterPopup(IRenderedComponent<SfSpreadsheet> spreadsheet, SpreadsheetColumn column)
+    {
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.FilterModule.FilterIconClickedAsync(column));
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance._jsAdaptor.GetFilterIconPosition("10", "20"));
+    }
+
     [Fact]
     public async Task Sorting_a_selected_range_reorders_its_rows_with_their_formulas_and_undo_restores_them()
     {
@@ -52,14 +67,10 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
     {
         var spreadsheet = Open();
         var s = spreadsheet.Instance;
-        var js = s._jsAdaptor;
-        await spreadsheet.InvokeAsync(() => js.UpdateSelectedRange("A1:C5", "CellSelected", 0));
-        await spreadsheet.InvokeAsync(() => s.FilterModule.FilterUIHandler(s.Localizer.GetText(SpreadsheetLocaleKeys.Filter)));
+        await FilterOn(spreadsheet);
 
         // The Item column's popup: uncheck Books and press OK.
-        var column = SpreadsheetUtils.GetSpreadsheetColumn(0, s.GetActiveSheet());
-        await spreadsheet.InvokeAsync(() => s.FilterModule.FilterIconClickedAsync(column));
-        await spreadsheet.InvokeAsync(() => js.GetFilterIconPosition("10", "20"));
+        await OpenFilterPopup(spreadsheet, SpreadsheetUtils.GetSpreadsheetColumn(0, s.GetActiveSheet()));
         // The script focuses the popup's search box once it shows (focusExcelInput).
         await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-excelfilter .e-searchinput").Focus());
         spreadsheet.WaitForAssertion(() => Assert.Contains("Books", spreadsheet.Find(".e-excelfilter .e-checkboxlist").TextContent));
@@ -85,15 +96,12 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
     {
         var spreadsheet = Open();
         var s = spreadsheet.Instance;
-        var js = s._jsAdaptor;
-        await spreadsheet.InvokeAsync(() => js.UpdateSelectedRange("A1:C5", "CellSelected", 0));
-        await spreadsheet.InvokeAsync(() => s.FilterModule.FilterUIHandler(s.Localizer.GetText(SpreadsheetLocaleKeys.Filter)));
+        await FilterOn(spreadsheet);
         var quantity = SpreadsheetUtils.GetSpreadsheetColumn(1, s.GetActiveSheet());
         // The Quantity column's filter button, then Number Filter > Equal in its popup.
         async Task OpenEqual()
         {
-            await spreadsheet.InvokeAsync(() => s.FilterModule.FilterIconClickedAsync(quantity));
-            await spreadsheet.InvokeAsync(() => js.GetFilterIconPosition("10", "20"));
+            await OpenFilterPopup(spreadsheet, quantity);
             foreach (var text in new[] { "Number Filter", "Equal" })
             {
                 spreadsheet.WaitForAssertion(() => Assert.Contains(spreadsheet.FindAll(".e-excelfilter li > div"), item => item.TextContent.StartsWith(text, StringComparison.Ordinal)));
@@ -108,7 +116,7 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
         spreadsheet.WaitForAssertion(() => Assert.False(Shown()));
 
         // A press on the filter button closes the popup that the dialog left (the script's outside press).
-        await spreadsheet.InvokeAsync(() => js.FilterPopupClose());
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.FilterPopupClose());
         await OpenEqual();
         spreadsheet.WaitForAssertion(() => Assert.True(Shown()));
     }

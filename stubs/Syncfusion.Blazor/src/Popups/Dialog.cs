@@ -152,15 +152,16 @@ namespace Syncfusion.Blazor.Popups
         {
             // Visible counts only when the owner hands a value other than its last one, so a dialog closed
             // by its close icon or Escape stays closed while the owner keeps handing the same value.
-            keepVisible = !parameters.TryGetValue(nameof(Visible), out bool visible) || visible == handedVisible;
-            handedVisible = keepVisible ? handedVisible : visible;
+            bool handed = parameters.TryGetValue(nameof(Visible), out bool visible);
+            keepVisible = handed && visible == handedVisible;
+            handedVisible = handed ? visible : handedVisible;
             return base.SetParametersAsync(parameters);
         }
 
         protected override async Task OnParametersSetAsync()
         {
             await base.OnParametersSetAsync().ConfigureAwait(true);
-            if (keepVisible && handedVisible != null)
+            if (keepVisible)
             {
                 Visible = wasVisible;
             }
