@@ -413,11 +413,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         if (!isRightToLeft)
                         {
                             // For LTR part for negative values.
-                            double rectOne = mid * 100;
+                            double rectOne = (1 - mid) * 100;
                             // In LTR for a negative value, with mid 0.25 and cellPercent 0.5,
-                            // rectOne is 25 and rectTwo is 25 + 0.5 * 75 = 62.5, laid out "to
+                            // rectOne is 75 and rectTwo is 75 + 0.5 * 25 = 87.5, laid out "to
                             // left" from the right edge.
-                            double rectTwo = rectOne + (1 - cellPercent) * (100 - (mid * 100));
+                            double rectTwo = rectOne + (1 - cellPercent) * (mid * 100);
                             AppendStyle(styleBuilder, "background-image", $"linear-gradient(to left, transparent 0%, transparent {rectOne}%, {barColor} {rectOne}%, {barColor} {rectTwo}%, transparent {rectTwo}%, transparent 100%)");
                         }
                         else
@@ -1251,7 +1251,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             if (cellStyle.WrapText)
             {
                 wrapTextClass = "e-wraptext";
-                Syncfusion.XlsIO.Implementation.Collections.RowStorage rowStorage = WorksheetHelper.GetOrCreateRow(activeSheet as IInternalWorksheet, rowIndex, false);
+                Syncfusion.XlsIO.Implementation.Collections.RowStorage rowStorage = WorksheetHelper.GetOrCreateRow(activeSheet as IInternalWorksheet, rowIndex - 1, false);
                 // For wrapped cells in rows flagged with IsBadFontHeight and not manually resized,
                 // the row height in pixels is stored in sheet.ResizedRowHeights. Calling this
                 // method therefore also changes sheet state.
@@ -1389,6 +1389,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             bool isEmpty = cellValue == null || string.IsNullOrWhiteSpace(cellValue.ToString());
 
             int cfCount = cell.ConditionalFormats.Count;
+            bool distributionApplied = false;
 
             // Every matching rule appends its declarations in order. Because a later CSS
             // declaration of the same property wins, a later rule's colours override an earlier
@@ -1437,16 +1438,20 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     // Distribution rules skip empty cells. ColorScale, DataBar, TopBottom and
                     // AboveBelowAverage also need a numeric value, while Duplicate and Unique
                     // accept text.
-                    if (!isEmpty && (isError || type == ExcelCFType.DuplicateValues || type == ExcelCFType.UniqueValues))
+                    if (!distributionApplied && !isEmpty && (isError || type == ExcelCFType.DuplicateValues || type == ExcelCFType.UniqueValues))
                     {
+                        distributionApplied = true;
                         // The rules covering this row and column are fetched as
                         // ConditionalFormatImpl together with their range addresses, which the
-                        // statistics need. This fetch runs once for each distribution entry in
-                        // cell.ConditionalFormats, and every returned rule is applied.
+                        // statistics need. This fetch runs once per cell, and each returned rule
+                        // is applied when its type suits the cell value.
                         System.Collections.Generic.List<(string AddrStr, ConditionalFormatImpl Format, IRange RangeObj)> applicableFormats = ConditionalFormattingEvaluator.GetApplicableCFRules(worksheet, cell.Row, cell.Column, true);
                         foreach ((string rangeAddr, ConditionalFormatImpl format, IRange cfRange) in applicableFormats)
                         {
-                            ApplyDistributionBasedRule(styleBuilder, cell, format, cfRange, worksheet, rangeAddr);
+                            if (isError || format.FormatType == ExcelCFType.DuplicateValues || format.FormatType == ExcelCFType.UniqueValues)
+                            {
+                                ApplyDistributionBasedRule(styleBuilder, cell, format, cfRange, worksheet, rangeAddr);
+                            }
                         }
                     }
                 }
