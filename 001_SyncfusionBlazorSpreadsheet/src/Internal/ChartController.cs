@@ -567,7 +567,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             int lastRowToRead = indexes[2];
             if ((anchor.MergeArea != null))
             {
-                lastRowToRead = anchor.MergeArea.LastColumn;
+                lastRowToRead = anchor.MergeArea.LastRow;
             }
 
             // Rows run from the first data row, so a detected header row is never plotted.
