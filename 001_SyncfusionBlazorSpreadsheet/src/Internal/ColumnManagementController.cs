@@ -154,9 +154,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 return;
             }
             sheet.SelectedRange = GetRangeAddressColumnInsert(sheet.SelectedRange, columnCount, true);
-            // Splitting a space-separated list such as "C1:D4 F2" on ':' and taking index 0 yields
-            // "C1", the start of the first range.
-            sheet.ActiveCell = sheet.SelectedRange.Split(':')[0];
+            // Taking the first space-separated range of a list such as "C1:D4 F2" and then its part
+            // before ':' yields "C1", the start of the first range.
+            sheet.ActiveCell = sheet.SelectedRange.Split(' ')[0].Split(':')[0];
         }
 
         /// <summary>
@@ -373,7 +373,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             await _parent.SpinnerRef.ShowAsync().ConfigureAwait(false);
             var currentSheet = _parent.Spreadsheets[sheetIndex];
             var column = currentSheet.Columns[index - 1];
-            if (column == null) return;
+            if (column == null)
+            {
+                await _parent.SpinnerRef.HideAsync().ConfigureAwait(false);
+                return;
+            }
             var widthDelta = width - column.Width;
             var worksheet = _parent.WorkBook.Worksheets[sheetIndex];
             // When the first rendered column lies after the resized column, the rendered block's X
@@ -531,6 +535,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <returns>A task representing the asynchronous state update.</returns>
         private async Task UpdateSpreadsheetState(SpreadsheetColumn column, Sheet activeSheet)
         {
+            double previousWidth = activeSheet.ResizedColumnWidths.TryGetValue(column.Index, out double storedWidth) ? storedWidth : 64.0;
             // Update resized column widths dictionary
             if (!activeSheet.ResizedColumnWidths.TryAdd(column.Index, column.Width))
             {
@@ -540,12 +545,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             }
 
             // Update virtual scroll properties
-            _parent.VirtualScrollController.VirtualTrackWidth = _parent.VirtualScrollController.VirtualTrackWidth - 64.0 + (int)column.Width;
-            // Both the track width and the scroller width drop 64 and add the new width truncated
-            // to an int. Example: a track of 5000 and a new width of 100.9 give 5000 - 64 + 100 =
-            // 5036. The column's previous width is not used, so the result is the same whatever
-            // the width was before.
-            _parent.VirtualScrollController.ScrollerWidth = _parent.VirtualScrollController.ScrollerWidth - 64 + (int)column.Width;
+            _parent.VirtualScrollController.VirtualTrackWidth = _parent.VirtualScrollController.VirtualTrackWidth - (int)previousWidth + (int)column.Width;
+            // Both the track width and the scroller width drop the previous width (the stored
+            // resized width, or 64 when none) and add the new width truncated to an int. Example:
+            // a track of 5000, no earlier resize and a new width of 100.9 give 5000 - 64 + 100 =
+            // 5036.
+            _parent.VirtualScrollController.ScrollerWidth = _parent.VirtualScrollController.ScrollerWidth - (int)previousWidth + (int)column.Width;
         }
 
         /// <summary>
