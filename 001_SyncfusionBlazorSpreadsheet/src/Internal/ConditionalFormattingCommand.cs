@@ -261,6 +261,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 /* Redo: clear again */
                 foreach (var kvp in this.ClearedRulesSnapshot)
                 {
+                    cfController.RemoveRuleFromCache(kvp.Key);
                     // For Clear with a range, redo removes formats at ClearedRange, and it does so
                     // once for each snapshotted rule. For ClearAll it removes formats at each
                     // rule's own range.
