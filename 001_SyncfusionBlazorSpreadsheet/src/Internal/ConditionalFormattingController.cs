@@ -155,26 +155,27 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 return;
             }
 
-            // Extract first range from multiple ranges for command creation
-            string firstRange = ExtractFirstRange(range);
-
             if (!_spreadsheet.TriggerActionBegin("ConditionalFormat"))
             {
                 return;
             }
-            // The command receives the whole live cache plus the full and first ranges before
-            // anything is removed, so it can work out which rules to put back on undo.
+            // The command receives the whole live cache and the full range, as selection and as
+            // range to clear, before anything is removed, so it can work out which rules of every
+            // listed range to put back on undo.
             _spreadsheet.HistoryManagerModule.BeginTransaction("Clear Conditional Format");
             // Create command before clearing CF
             ConditionalFormattingCommand command = new(_spreadsheet, _ruleCache, range, _spreadsheet.ActiveSheet,
-                _spreadsheet.GetActiveSheet().ActiveCell, _spreadsheet.VirtualScrollController.ScrollTop, _spreadsheet.VirtualScrollController.ScrollLeft, firstRange);
+                _spreadsheet.GetActiveSheet().ActiveCell, _spreadsheet.VirtualScrollController.ScrollTop, _spreadsheet.VirtualScrollController.ScrollLeft, range);
             _spreadsheet.HistoryManagerModule.Push(command);
 
-            // Remove rules from cache for this range
-            RemoveRulesForRange(worksheet, firstRange);
+            foreach (string part in SfSpreadsheet.NormalizeMultipleRanges(range).Replace(",", " ", StringComparison.Ordinal).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            {
+                // Remove rules from cache for this range
+                RemoveRulesForRange(worksheet, part);
 
-            // Clear conditional formats from XlsIO
-            worksheet.Range[firstRange].ConditionalFormats.Remove();
+                // Clear conditional formats from XlsIO
+                worksheet.Range[part].ConditionalFormats.Remove();
+            }
 
             // Log telemetry
             SpreadsheetTelemetry.LogTelemetry(_spreadsheet, true, "Conditional Formatting");
@@ -227,6 +228,21 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // Clearing through UsedRange reaches only cells inside the sheet's used area, and
                 // the null check guards only this XlsIO call.
                 worksheet.UsedRange.Clear(ExcelClearOptions.ClearConditionalFormats);
+            }
+
+            // Formats applied to cells outside the used area are cleared by their own addresses.
+            if (worksheet is WorksheetImpl worksheetImpl && worksheetImpl.ConditionalFormats != null)
+            {
+                List<string> addresses = new();
+                foreach (ConditionalFormats cfCollection in worksheetImpl.ConditionalFormats)
+                {
+                    addresses.Add(cfCollection.Address);
+                }
+
+                foreach (string address in addresses)
+                {
+                    RemoveRuleFromXlsIOInternal(address);
+                }
             }
 
             // Log telemetry
