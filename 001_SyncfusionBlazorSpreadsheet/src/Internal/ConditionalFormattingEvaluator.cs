@@ -166,9 +166,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 string cellStr = System.Convert.ToString(cellValue, CultureInfo.InvariantCulture) ?? string.Empty;
                 // Numeric text is read as an OLE Automation serial date. For example, 45000.75
-                // becomes the date part of that serial day. Numbers at or below the bound skip to
+                // becomes the date part of that serial day. Numbers outside the bounds skip to
                 // ordinary date parsing.
-                if (double.TryParse(cellStr, NumberStyles.Any, CultureInfo.InvariantCulture, out double oaDate) && oaDate > -657434)
+                if (double.TryParse(cellStr, NumberStyles.Any, CultureInfo.InvariantCulture, out double oaDate) && oaDate > -657434 && oaDate < 2958466)
                 {
                     cellDate = System.DateTime.FromOADate(oaDate).Date;
                 }
