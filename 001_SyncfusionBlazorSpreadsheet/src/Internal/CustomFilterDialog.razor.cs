@@ -486,7 +486,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             string? datatype = _highestDataType?.Name!;
             // Compares Type.Name, so typeof(double) matches "Double" and typeof(DateTime) matches
             // "DateTime".
-            if ((datatype == "Double") || (datatype == "DateTime"))
+            if ((datatype == "Double") || (datatype == "DateTime") || (datatype == "TimeSpan"))
             {
                 return _firstNumericOperatorDropdownRef?.Value?.ToString();
             }
@@ -504,7 +504,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         private string? GetSecondActiveFilterOperator()
         {
             string? datatype = _highestDataType?.Name!;
-            if ((datatype == "Double") || (datatype == "DateTime"))
+            if ((datatype == "Double") || (datatype == "DateTime") || (datatype == "TimeSpan"))
             {
                 return _secondNumericOperatorDropdownRef?.Value?.ToString();
             }
@@ -530,6 +530,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             switch (datatype)
             {
                 case "Double":
+                case "TimeSpan":
                     filterValue = _firstTextBox?.Value;
                     if (string.IsNullOrEmpty(filterValue))
                     {
@@ -586,6 +587,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             switch (datatype)
             {
                 case "Double":
+                case "TimeSpan":
                     filterValue = _secondTextBox?.Value;
                     if (string.IsNullOrEmpty(filterValue))
                     {
