@@ -167,18 +167,20 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         
         /// <summary>
         /// Returns 1 when the operator matches, the first values match and the second values match;
-        /// in every other case it returns the count plus one. For each value, either an equal
-        /// non-null formula or an equal DateTime is enough to count as a match.
+        /// in every other case it returns the count plus one. For each value, an equal non-null
+        /// formula is enough to count as a match; for Date and Time rules an equal DateTime also
+        /// is, and for other types two null formulas are.
         /// </summary>
         private static int UpdateValidationCountForSameType(IDataValidation validation, IDataValidation cellValidation, int validationCount)
         {
+            bool isDateOrTime = validation.AllowType == ExcelDataType.Date || validation.AllowType == ExcelDataType.Time;
             if (validation.CompareOperator == cellValidation.CompareOperator)
             {
                 if ((validation.FirstFormula != null && validation.FirstFormula == cellValidation.FirstFormula) ||
-                    (validation.FirstDateTime == cellValidation.FirstDateTime))
+                    (isDateOrTime ? validation.FirstDateTime == cellValidation.FirstDateTime : validation.FirstFormula == null && cellValidation.FirstFormula == null))
                 {
                     if ((validation.SecondFormula != null && validation.SecondFormula == cellValidation.SecondFormula) ||
-                        (validation.SecondDateTime == cellValidation.SecondDateTime))
+                        (isDateOrTime ? validation.SecondDateTime == cellValidation.SecondDateTime : validation.SecondFormula == null && cellValidation.SecondFormula == null))
                     {
                         return 1;
                     }
