@@ -193,7 +193,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// </summary>
         private static bool IsTimeInvalid(IDataValidation validation, IRange cell, IWorksheet worksheet)
         {
-            bool parsed = TryParseTime(cell.HasDateTime ? cell.CalculatedValue : cell.Value2.ToString(), out double time);
+            bool parsed = TryParseTime(cell.HasDateTime ? cell.CalculatedValue : cell.Value2?.ToString() ?? string.Empty, out double time);
             if (!parsed && double.IsNaN(cell.Number))
             {
                 return true;
