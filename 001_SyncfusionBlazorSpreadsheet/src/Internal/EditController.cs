@@ -126,7 +126,13 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         {
             // Reads the text either from the editor element through JS interop or, for formula-bar
             // edits, straight from the value argument.
-            string result = await GetEditedValueAsync(editorDiv, value, isFormulaTextEdited).ConfigureAwait(false);
+            string? result = await GetEditedValueAsync(editorDiv, value, isFormulaTextEdited).ConfigureAwait(false);
+            // No text could be read (the script did not run), so nothing is committed.
+            if (result == null)
+            {
+                return;
+            }
+
             // Example: "True" or "fALSE" lower-cases to a match and is stored as "TRUE" or
             // "FALSE"; any other text keeps its casing.
             string lowerResult = result.ToLower(System.Globalization.CultureInfo.CurrentCulture);
@@ -607,7 +613,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <summary>
         /// Retrieves the edited value from the cell editor based on the editing context.
         /// </summary>
-        private async Task<string> GetEditedValueAsync(ElementReference editorDiv, string value, bool isFormulaTextEdited)
+        private async Task<string?> GetEditedValueAsync(ElementReference editorDiv, string value, bool isFormulaTextEdited)
         {
             if (isFormulaTextEdited)
             {
@@ -615,8 +621,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             }
 
             // The JS call returns an array whose first element is the editor text; that element's
-            // string form is returned, or an empty string when ToString yields null.
-            return (await _parent.InvokeMethod<object?[]>("sfBlazor.Spreadsheet.getEditedValue", false, _parent.DataId, editorDiv).ConfigureAwait(false))[0]!.ToString() ?? string.Empty;
+            // string form is returned, or an empty string when ToString yields null. When the
+            // script cannot run, the call yields no array and null is returned.
+            object?[]? edited = await _parent.InvokeMethod<object?[]>("sfBlazor.Spreadsheet.getEditedValue", false, _parent.DataId, editorDiv).ConfigureAwait(false);
+            return edited == null ? null : edited[0]!.ToString() ?? string.Empty;
         }
 
         /// <summary>
@@ -949,9 +957,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         {
             if (e.Key != "Escape")
             {
-                // The commit is started but not awaited, so the check below sees whatever state
-                // the commit has reached by then.
-                UpdateCellAsync(editorDiv).GetAwaiter();
+                // The commit is awaited, so the check below sees the state the commit left.
+                await UpdateCellAsync(editorDiv).ConfigureAwait(false);
 
                 // If validation rule was violated, UpdateCellAsync re-entered edit mode
                 // and posted the dialog. Preserve that edit mode by skipping the navigation
