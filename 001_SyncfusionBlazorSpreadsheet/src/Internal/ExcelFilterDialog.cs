@@ -2304,7 +2304,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 {
                     // Yields the raw value's text, not the display label, so filters match cell
                     // values.
-                    yield return checkboxData.Value.ToString();
+                    yield return checkboxData.Value?.ToString() ?? string.Empty;
                 }
             }
         }
