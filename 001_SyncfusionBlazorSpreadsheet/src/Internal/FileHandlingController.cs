@@ -114,7 +114,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 memoryStream.Position = 0;
 
                 // Handle password protection if provided
+                var previousWorkbook = _parent.WorkBook;
                 PasswordValidateDuringOpen(password, memoryStream);
+                // A rejected password leaves the current workbook in place, so the open stops here.
+                if (!string.IsNullOrEmpty(password) && ReferenceEquals(previousWorkbook, _parent.WorkBook)) return;
 
                 // Notify UI about protection change if needed
                 _parent.EventAggregator.Notify("WorkbookProtectionChanged", _parent.WorkBook.IsCellProtection);
