@@ -285,6 +285,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             _isShowDialog = true;
             _endingValidationError = null;
             _requiredValidationError = null;
+            _editorModel.Name = null;
+            _isButtonDisabled = false;
             // Goes through InvokeAsync so the render is queued on the renderer's dispatcher even
             // when the event is raised from another context; the returned task is not awaited.
             InvokeAsync(StateHasChanged);
