@@ -223,7 +223,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 // Each picked row is unhidden and its height set again to row.Height / 20.
                 // GetOrCreateRow takes the zero-based index, so row 2 is fetched as index 1.
-                Parallel.ForEach(rowsToUnhide, item =>
+                foreach (var item in rowsToUnhide)
                 {
                     var row = WorksheetHelper.GetOrCreateRow(
                         activeWorksheet as Syncfusion.XlsIO.Interfaces.IInternalWorksheet,
@@ -232,7 +232,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     row.IsHidden = false;
                     double height = row.Height / 20d;
                     activeWorksheet.SetRowHeight(item.rowIndex, height);
-                });
+                }
             }
         }
 
