@@ -409,7 +409,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 ExcelFilterCondition.Less => "lessthan",
                 ExcelFilterCondition.LessOrEqual => "lessthanorequal",
                 ExcelFilterCondition.BeginsWith => "startswith",
+                ExcelFilterCondition.DoesNotBeginWith => "doesnotstartwith",
                 ExcelFilterCondition.EndsWith => "endswith",
+                ExcelFilterCondition.DoesNotEndWith => "doesnotendwith",
                 ExcelFilterCondition.Contains => "contains",
                 ExcelFilterCondition.DoesNotContain => "doesnotcontain",
                 _ => "equal"
@@ -465,7 +467,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 "lessthan" => ExcelFilterCondition.Less,
                 "lessthanorequal" => ExcelFilterCondition.LessOrEqual,
                 "startswith" => ExcelFilterCondition.BeginsWith,
+                "doesnotstartwith" => ExcelFilterCondition.DoesNotBeginWith,
                 "endswith" => ExcelFilterCondition.EndsWith,
+                "doesnotendwith" => ExcelFilterCondition.DoesNotEndWith,
                 "contains" => ExcelFilterCondition.Contains,
                 "doesnotcontain" => ExcelFilterCondition.DoesNotContain,
                 _ => ExcelFilterCondition.Equal
@@ -880,7 +884,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <summary>
         /// Determines whether to show the filter icon at a specific cell position.
         /// </summary>
-        /// <param name="rowIndex">The 0-based row index.</param>
+        /// <param name="rowIndex">The 1-based row index.</param>
         /// <param name="columnIndex">The 1-based column index.</param>
         /// <returns>True if the filter icon should be shown; otherwise, false.</returns>
         internal bool ShouldShowFilterIcon(int rowIndex, int columnIndex)
@@ -1238,9 +1242,6 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         private async Task ProcessFilterApplicationAsync(SpreadsheetColumn column, IAutoFilter filter, string operator1, string operator2, object value1, object value2)
         {
-            // Copies the current row hidden flags into HiddenRows before any text items are added.
-            await ReduceVirtualTrackAsync().ConfigureAwait(false);
-
             // Text items are added only when both operators are the lowercase text "equal".
             if (operator1 == "equal" && operator2 == "equal")
             {
@@ -1249,6 +1250,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             // Rebuilds the HiddenRow set from the worksheet after the filter has changed.
             await UpdateHiddenRowsFromFilterAsync().ConfigureAwait(false);
+
+            // Copies the current row hidden flags into HiddenRows after the text items are added.
+            await ReduceVirtualTrackAsync().ConfigureAwait(false);
 
             // Charts are refreshed only when at least one exists.
             if (this.Parent.ChartController.GetAllCharts().Count > 0)
