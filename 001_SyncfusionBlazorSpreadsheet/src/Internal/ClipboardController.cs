@@ -884,7 +884,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 {
                     // Rows flagged with a bad font height are not refit on the wrap-text test,
                     // though the size and height test can still refit them.
-                    var rowStorage = WorksheetHelper.GetOrCreateRow(workSheet as IInternalWorksheet, range.Row, false);
+                    var rowStorage = WorksheetHelper.GetOrCreateRow(workSheet as IInternalWorksheet, range.Row - 1, false);
                     bool isbadFontHeight = rowStorage != null && rowStorage.IsBadFontHeight;
                     // A row is refit if it is not manually resized and its first cell wraps text,
                     // or if that cell's font is over 11 points or the row is over 20 pixels and it

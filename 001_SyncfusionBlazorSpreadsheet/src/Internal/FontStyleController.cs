@@ -175,15 +175,15 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 }
                 else
                 {
-                    // Wrapped ranges go through row fitting instead. The checks here use the
-                    // range's first row, and FitRowHeight then repeats the hidden, manual-resize
+                    // Wrapped ranges go through row fitting instead. The checks here gate only a
+                    // single-row range, and FitRowHeight then repeats the hidden, manual-resize
                     // and bad-font-height checks for each row it visits.
-                    var row = WorksheetHelper.GetOrCreateRow(_spreadsheet.ExcelLibrary.GetActiveWorksheet()! as IInternalWorksheet, cell.Row, false);
+                    var row = WorksheetHelper.GetOrCreateRow(_spreadsheet.ExcelLibrary.GetActiveWorksheet()! as IInternalWorksheet, cell.Row - 1, false);
                     // Since we arrange the rows based on the font height when the row resized.
                     bool badFontHeight = row != null && row.IsBadFontHeight;
                     // Rows resized by the user keep their height.
                     bool resize = _spreadsheet.GetActiveSheet().ManuallyResizedRows.Any(x => x == cell.Row);
-                    if (!resize && !badFontHeight )
+                    if ((!resize && !badFontHeight) || cell.Row != cell.LastRow)
                     {
                         FitRowHeight(range);
                     }

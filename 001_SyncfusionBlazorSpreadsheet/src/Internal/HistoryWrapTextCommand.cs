@@ -50,9 +50,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             commandStack.Push(new HistoryWrapTextCommand(SfSpreadsheet, currentCell, SelectedRange, cellAddress, currentCell.Worksheet.Index, ActiveCell, ScrollTop, ScrollLeft));
             Range[CurrentCellAddress].CellStyle.WrapText = IsWrapText;
             Sheet ss = SfSpreadsheet.GetActiveSheet();
-            // Row storage is looked up by the cell's Row without being created; a missing row
-            // counts as not flagged, so the refit may still run.
-            bool IsFontInvalid = (worksheet as Syncfusion.XlsIO.Interfaces.IInternalWorksheet).GetOrCreateRow(Range[CurrentCellAddress].Row, false) is Syncfusion.XlsIO.Implementation.Collections.RowStorage row && row.IsBadFontHeight;
+            // Row storage is looked up by the cell's zero-based row without being created; a
+            // missing row counts as not flagged, so the refit may still run.
+            bool IsFontInvalid = (worksheet as Syncfusion.XlsIO.Interfaces.IInternalWorksheet).GetOrCreateRow(Range[CurrentCellAddress].Row - 1, false) is Syncfusion.XlsIO.Implementation.Collections.RowStorage row && row.IsBadFontHeight;
             // Any row listed in ManuallyResizedRows keeps its height; for example, if row 5 is
             // listed, toggling wrap in C5 leaves its height unchanged.
             if (!SfSpreadsheet.GetActiveSheet().ManuallyResizedRows.Any(x => x == Range[CurrentCellAddress].Row) && !IsFontInvalid)
