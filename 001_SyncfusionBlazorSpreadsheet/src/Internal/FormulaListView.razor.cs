@@ -524,7 +524,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             }
 
             // Only the first matching call opens and positions the popup. While it stays open,
-            // this method makes no render or positioning call of its own.
+            // this method only re-renders so the dropdown receives the new list.
             if (_canShowDropdown)
             {
                 // The list was already assigned by the caller, so the popup opens with the
@@ -538,6 +538,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 await InvokeAsync(StateHasChanged);
                 // Positions the popup through the same script call that the formula path uses.
                 await _parent.InvokeMethod("sfBlazor.Spreadsheet.positionFormulaSuggestions", _parent.DataId, true);
+            }
+            else
+            {
+                await InvokeAsync(StateHasChanged);
             }
         }
 
