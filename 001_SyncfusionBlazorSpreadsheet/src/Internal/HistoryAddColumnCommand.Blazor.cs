@@ -192,7 +192,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             // The chart refresh is skipped when there are no charts.
             if (this.SfSpreadsheet.ChartController.GetAllCharts().Count > 0) {
-                this.SfSpreadsheet.ChartController.RefreshChartAsync(worksheet.Index, 1, InsertingIndex, ChartSeriesChange.ColumnInserted, 1, 1, InsertingCount, null);
+                this.SfSpreadsheet.ChartController.RefreshChartAsync(worksheet.Index, 1, InsertingIndex, ChartSeriesChange.ColumnInserted, 1, 1, mode == CommandMode.Undo ? -InsertingCount : InsertingCount, null);
             }
             this.SfSpreadsheet.HistoryManagerModule.UpdateSheetProperties(this.ScrollTop, this.ScrollLeft, this.SelectedRange, this.ActiveCell);
             // These assignments run last so they override the window that
