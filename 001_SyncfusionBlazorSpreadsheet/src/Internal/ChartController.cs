@@ -3066,7 +3066,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <param name="series">The kind of change.</param>
         /// <param name="rowCount">The number of rows affected.</param>
         /// <param name="colCount">The number of columns affected.</param>
-        /// <param name="count">The inserted count used to shift the chart data range.</param>
+        /// <param name="count">The inserted count used to shift the chart data range; negative when an insert is undone.</param>
         /// <param name="cutRange">Optional source range [startRow, startCol, endRow, endCol] of
         /// the cells just cut. When non-null, charts overlapping the cut source are refreshed.</param>
         internal async Task RefreshChartAsync(int sheetIndex, int row, int col, ChartSeriesChange series, int rowCount = 1, int colCount = 1, int count = 1, int[] cutRange = null)

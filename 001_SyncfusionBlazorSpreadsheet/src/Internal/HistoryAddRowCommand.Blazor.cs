@@ -141,7 +141,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             if (this.SfSpreadsheet.ChartController.GetAllCharts().Count > 0)
             {
-                this.SfSpreadsheet.ChartController.RefreshChartAsync(worksheet.Index, InsertingIndex, 1, ChartSeriesChange.RowInserted, 1, 1, InsertingCount, null);
+                this.SfSpreadsheet.ChartController.RefreshChartAsync(worksheet.Index, InsertingIndex, 1, ChartSeriesChange.RowInserted, 1, 1, rowCountChange, null);
             }
 
             this.SfSpreadsheet.HistoryManagerModule.UpdateSheetProperties(this.ScrollTop, this.ScrollLeft, this.SelectedRange, this.ActiveCell);
