@@ -390,7 +390,14 @@ internal class HistoryManager
                 this.RedoStack.Push(null);
             }
 
+            int undoCount = this.UndoStack.Count;
             this.Undo();
+            if (undoCount > 0 && this.UndoStack.Count == undoCount)
+            {
+                // The undo was cancelled, so the marker and the spinner are withdrawn.
+                this.RedoStack.Pop();
+                this.SfSpreadsheet.SpinnerRef?.HideAsync().GetAwaiter();
+            }
         }
         else if (e.CtrlKey && e.Key == "y")
         {
@@ -403,7 +410,14 @@ internal class HistoryManager
                 this.UndoStack.Push(null);
             }
 
+            int redoCount = this.RedoStack.Count;
             this.Redo();
+            if (redoCount > 0 && this.RedoStack.Count == redoCount)
+            {
+                // The redo was cancelled, so the marker and the spinner are withdrawn.
+                this.UndoStack.Pop();
+                this.SfSpreadsheet.SpinnerRef?.HideAsync().GetAwaiter();
+            }
         }
 
         // This notification is sent for every key that reaches this point, not only Ctrl+Z and
