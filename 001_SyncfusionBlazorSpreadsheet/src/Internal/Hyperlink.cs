@@ -256,8 +256,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // For example, active index 2 named "Q1 Data" matches Id "2" or FolderName "'Q1
             // Data'".
             TreeviewSheetDetails? selectedNode = _treeviewData.FirstOrDefault(n =>
-                n.Id == activeIndex.ToString(CultureInfo.InvariantCulture) ||
-                n.FolderName == formattedActiveSheetName);
+                n.ParentId == "11" &&
+                (n.Id == activeIndex.ToString(CultureInfo.InvariantCulture) ||
+                n.FolderName == formattedActiveSheetName));
 
             if (selectedNode != null)
             {
@@ -372,7 +373,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 _targetRowData.RowIndex = rowCell.Row;
                 // A cell with a number format other than "General" shows its formatted
                 // DisplayText. Otherwise the raw Value2 is converted to text.
-                _targetRowData.CellValue = activeCell.NumberFormat != "General" ? activeCell.DisplayText : activeCell.Value2.ToString();
+                _targetRowData.CellValue = activeCell.NumberFormat != "General" ? activeCell.DisplayText : activeCell.Value2?.ToString();
             }
 
             // Get the hyperlink of the selected cell to edit the hyperlink
