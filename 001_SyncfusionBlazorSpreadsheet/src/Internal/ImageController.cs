@@ -303,7 +303,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
                 // Pixel values are truncated to whole numbers for the workbook, so a top of 120.7
                 // becomes 120, while the client call below still receives the unrounded values.
-                this.Parent?.HistoryManagerModule.Push(new imageCommand(this.Parent, sheet, this.Parent!.GetActiveSheet()!.ActiveCell, sheet!.Index, scrollDetails!.ScrollTop, scrollDetails!.ScrollLeft, (int)top, (int)left, (int)width, (int)height, newId, rowIndex, colIndex, stream, isInsert: true, isUpdate: false));
+                this.Parent?.HistoryManagerModule.Push(new imageCommand(this.Parent, sheet, this.Parent!.GetActiveSheet()!.ActiveCell, sheet!.Index, scrollDetails!.ScrollTop, scrollDetails!.ScrollLeft, (int)top, (int)left, (int)width, (int)height, newId, rowIndex + 1, colIndex + 1, stream, isInsert: true, isUpdate: false));
                 // The pasted picture is named with the new id, so copies of the same image stay
                 // distinct.
                 IPictureShape pasteImage = sheet.Pictures.AddPicture(rowIndex + 1, colIndex + 1, stream);
