@@ -332,7 +332,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         {
             // Runs after every render, not just the first, and uses the active worksheet of that
             // moment.
-            Parent.ExcelLibrary.GetActiveWorksheet().EnableSheetCalculations();
+            Parent?.ExcelLibrary?.GetActiveWorksheet().EnableSheetCalculations();
             // The function list is built once, on the first render, and only when the active
             // worksheet has a calculation engine. Later sheet switches do not reload it.
             if (firstRender && Parent != null && Parent.ExcelLibrary != null && Parent.ExcelLibrary.GetActiveWorksheet().CalcEngine != null)
