@@ -101,9 +101,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // steps after the branches still run.
             if (action == mergeCellsText || action == mergeCenterText)
             {
-                // The active cell's range is taken before merging; merge-and-center sets center
+                // The top-left cell's range is taken before merging; merge-and-center sets center
                 // alignment on that cell only, not on every cell in the selection.
-                IRange activeRange = sheet.Range[sheetModel.ActiveCell];
+                IRange selRange = sheet.Range[normalizedSelection];
+                IRange activeRange = sheet.Range[selRange.Row, selRange.Column];
                 // Handle Merge and Merge Center
                 sheet.Range[normalizedSelection].Merge();
 
