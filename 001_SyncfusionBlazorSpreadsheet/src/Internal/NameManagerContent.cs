@@ -439,8 +439,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         /// <summary>
         /// Replaces the first working-list entry whose Name matches the edited entry's name, and
-        /// stages the (before, after) pair even when none matched. It then leaves edit mode and
-        /// loads the selection into the emptied form.
+        /// stages the (before, after) pair even when none matched, unless the entry was added in
+        /// this session, in which case its staged addition is replaced. It then leaves edit mode
+        /// and loads the selection into the emptied form.
         /// </summary>
         private void UpdateNamedRangeInList(NamedRangeInfo originalRange, NamedRangeInfo updatedRange, Sheet activeSheet)
         {
@@ -451,7 +452,15 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 NamedRanges[index] = updatedRange;
             }
 
-            UpdatedRanges.Add(new System.Tuple<NamedRangeInfo, NamedRangeInfo>(originalRange, updatedRange));
+            int addedIndex = AddedRanges.FindIndex(nr => ReferenceEquals(nr, EditingRange));
+            if (addedIndex >= 0)
+            {
+                AddedRanges[addedIndex] = updatedRange;
+            }
+            else
+            {
+                UpdatedRanges.Add(new System.Tuple<NamedRangeInfo, NamedRangeInfo>(originalRange, updatedRange));
+            }
             CurrentName = string.Empty;
             CurrentRange = string.Empty;
             IsEditing = false;
@@ -473,12 +482,19 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             if (addedCount == 0)
             {
+                var deleteSource = namedRange;
+                System.Tuple<NamedRangeInfo, NamedRangeInfo> staged;
+                while ((staged = UpdatedRanges.FindLast(u => u.Item2.Name == deleteSource.Name && u.Item2.Scope == deleteSource.Scope)) != null)
+                {
+                    UpdatedRanges.Remove(staged);
+                    deleteSource = staged.Item1;
+                }
                 var deleteRange = new NamedRangeInfo
                 {
-                    Name = namedRange.Name,
-                    Range = namedRange.Range,
-                    Scope = namedRange.Scope,
-                    ActiveCell = namedRange.ActiveCell
+                    Name = deleteSource.Name,
+                    Range = deleteSource.Range,
+                    Scope = deleteSource.Scope,
+                    ActiveCell = deleteSource.ActiveCell
                 };
                 DeletedRanges.Add(deleteRange);
             }
