@@ -660,12 +660,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // client call does not apply the same selection again.
                 this.NamedRangeSelectionPending = false;
                 this._parent.IsNameRange = false;
-                activeSheet.SelectedRange = this.pendingNamedRange;
+                activeSheet.SelectedRange = NameManagerContent.GetRangeAddressOnly(this.pendingNamedRange);
                 activeSheet.ActiveCell = this.pendingActiveCell;
-                // Unlike ApplyRangeSelection, the stored range goes to the client unchanged and
-                // the call is awaited; this path does not record the name in
+                // As in ApplyRangeSelection, the range address without its sheet prefix goes to
+                // the client, but here the call is awaited; this path does not record the name in
                 // lastSelectedNamedRangeBySheet.
-                await this._parent.InvokeMethod("sfBlazor.Spreadsheet.selectRange", new object[] { this._parent.DataId, this._parent.GetClientOption(), this.pendingNamedRange!, this.pendingActiveCell!, this.activeName! })!.ConfigureAwait(false);
+                await this._parent.InvokeMethod("sfBlazor.Spreadsheet.selectRange", new object[] { this._parent.DataId, this._parent.GetClientOption(), activeSheet.SelectedRange, this.pendingActiveCell!, this.activeName! })!.ConfigureAwait(false);
                 // Resetting the stored values after the client call means each pending selection
                 // is used only once.
                 this.activeName = null!;
