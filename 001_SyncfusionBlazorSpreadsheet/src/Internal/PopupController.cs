@@ -99,16 +99,25 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             switch (saveType)
             {
                 case SaveType.Xlsx:
-                    // A save as .xls before this one left the older Version on the workbook.
+                    // A workbook opened from an .xls file carries the older Version.
                     workbook.Version = ExcelVersion.Xlsx;
                     workbook.SaveAs(stream);
                     fileExt = ".xlsx";
                     break;
                 case SaveType.Xls:
                     // The Version is set before SaveAs so the older binary format is written. The
-                    // setting stays on the workbook afterwards.
+                    // earlier setting is put back on the workbook afterwards.
+                    ExcelVersion previousVersion = workbook.Version;
                     workbook.Version = ExcelVersion.Excel97to2003;
-                    workbook.SaveAs(stream);
+                    try
+                    {
+                        workbook.SaveAs(stream);
+                    }
+                    finally
+                    {
+                        workbook.Version = previousVersion;
+                    }
+
                     fileExt = ".xls";
                     break;
                 case SaveType.Csv:
