@@ -24,6 +24,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         private double ResizedColumnWidth { get; set; }
 
+        private double ReplacedColumnWidth { get; set; }
+
         internal ResizeColumnCommand(SfSpreadsheet sfSpreadsheet, string selectedRange, int columnIndex, double resizedColumnWidth, int sheetIndex,
             string activeCell, double scrollTop, double scrollLeft)
         {
@@ -43,6 +45,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // The width is read before the new one is set, so the complementary command remembers
             // the width being replaced.
             double columnWidth = SfSpreadsheet.ExcelLibrary.GetActiveWorksheet().GetColumnWidthInPixels(ColumnIndex);
+            ReplacedColumnWidth = columnWidth;
             Stack<HistoryCommandBase> commandStack = mode == CommandMode.Undo ? SfSpreadsheet.HistoryManagerModule.RedoStack : SfSpreadsheet.HistoryManagerModule.UndoStack;
             commandStack.Push(new ResizeColumnCommand(SfSpreadsheet, SelectedRange, ColumnIndex, columnWidth, SheetIndex,
                 SfSpreadsheet.GetActiveSheet().ActiveCell, ScrollTop, ScrollLeft));
@@ -72,10 +75,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             //Calling the width controller private method to resizing the column width.
             SfSpreadsheet.EventAggregator.Notify("UpdateWidthController", null);
-            // Both sizes drop by 64 and grow by the truncated width; with a track width of 1000
-            // and a column width of 100.6, the new track width is 1036.
-            SfSpreadsheet.VirtualScrollController.VirtualTrackWidth = SfSpreadsheet.VirtualScrollController.VirtualTrackWidth - 64D + (int)columnWidth;
-            SfSpreadsheet.VirtualScrollController.ScrollerWidth = SfSpreadsheet.VirtualScrollController.ScrollerWidth - 64 + (int)columnWidth;
+            // Both sizes drop by the replaced width and grow by the truncated width; with a track width of 1000,
+            // a replaced width of 64 and a column width of 100.6, the new track width is 1036.
+            SfSpreadsheet.VirtualScrollController.VirtualTrackWidth = SfSpreadsheet.VirtualScrollController.VirtualTrackWidth - (int)ReplacedColumnWidth + (int)columnWidth;
+            SfSpreadsheet.VirtualScrollController.ScrollerWidth = SfSpreadsheet.VirtualScrollController.ScrollerWidth - (int)ReplacedColumnWidth + (int)columnWidth;
         }
     }
 }
