@@ -472,7 +472,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 new SpreadsheetRibbonItem { ItemId = "addchartelementbutton", GroupId = "addchartelementGroup", Order = 0 },
                 new SpreadsheetRibbonItem { ItemId = "switchrowbutton", GroupId = "switchRowGroup", Order = 0 },
                 new SpreadsheetRibbonItem { ItemId = "themeButton", GroupId = "themeGroup", Order = 0 },
-                new SpreadsheetRibbonItem { ItemId = "chattypebutton", GroupId = "charttypeGroup", Order = 0 }
+                new SpreadsheetRibbonItem { ItemId = "charttypebutton", GroupId = "charttypeGroup", Order = 0 }
             };
 
             // Initialize custom ribbon items
