@@ -356,7 +356,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             await ExecuteResizeWorkflowAsync(sheet, worksheet, rowIndex, height).ConfigureAwait(false);
 
             // Update spreadsheet state
-            await UpdateSpreadsheetRowState(rowIndex, height).ConfigureAwait(false);
+            sheet.ManuallyResizedRows.Add(rowIndex);
+            sheet.ResizedRowHeights[rowIndex] = height;
 
             // Refresh UI components
             await RefreshUIAsync().ConfigureAwait(false);
@@ -385,7 +386,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 {
                     RowResizedEventArgs args = new RowResizedEventArgs
                     {
-                        RowIndex = rowIndex,
+                        RowIndex = rowIndex - 1,
                         RowHeight = _parent.ExcelLibrary.GetActiveWorksheet().GetRowHeightInPixels(rowIndex),
                     };
                     await _parent.RowResized.InvokeAsync(args).ConfigureAwait(false);
