@@ -222,7 +222,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // Formatting only: clears the target's formatting, re-imports the values saved in
                 // FillRangeFormatData at the target's top-left cell without column headers, then
                 // fills the source formatting over them.
-                dataRange.Clear(ExcelClearOptions.ClearFormatting);
+                dataRange.Clear(ExcelClearOptions.ClearFormat);
                 activeWorksheet.ImportDataTable(_parent.AutofillController.FillRangeFormatData, false, dataRange.Row, dataRange.Column);
                 originalRange.AutoFill(dataRange, ExcelAutoFillType.FillFormatting);
             }
