@@ -269,7 +269,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// Notifies other components with the close arguments and the menu instance, then gives the
         /// host's ContextMenuClosing handler a copy of the arguments.
         /// </summary>
-        private void ContextMenuCloseEvent(BeforeOpenCloseMenuEventArgs<MenuItem> args)
+        private async Task ContextMenuCloseEvent(BeforeOpenCloseMenuEventArgs<MenuItem> args)
         {
             if (contextMenuInstance != null)
             {
@@ -287,7 +287,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         Top = args.Top,
                         Left = args.Left
                     };
-                    _parent.ContextMenuClosing.InvokeAsync(eventArgs).ConfigureAwait(false);
+                    await _parent.ContextMenuClosing.InvokeAsync(eventArgs).ConfigureAwait(false);
                     args.Cancel = eventArgs.Cancel;
                     // When the host leaves Cancel set, the method returns here, keeping the
                     // current disabled and hidden state and the target.
@@ -347,9 +347,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 items = targetItems.Item1;
             }
-            // Turns the requested Ids into the texts of matching top-level items before removing
-            // those strings from allDefaultItems.
-            items = menuItems.Where(item => !string.IsNullOrEmpty(item.Id) && items.Contains(item.Id!)).Select(item => item.Text).ToList();
+            // Turns the requested Ids into the default item names of matching top-level items
+            // before removing those strings from allDefaultItems.
+            items = defaultItems.Where(pair => menuItems.Contains(pair.Value) && !string.IsNullOrEmpty(pair.Value.Id) && items.Contains(pair.Value.Id!)).Select(pair => pair.Key).ToList();
             foreach (var itemId in items)
             {
                 allDefaultItems.Remove(itemId);
@@ -437,8 +437,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         /// <summary>
         /// Handler for "ProtectionStateChanged": a true value turns the shared "Protect Sheet"
-        /// entry into an unprotect command with an unlock icon, false turns it back. Its Id is
-        /// rebuilt from the new text.
+        /// entry into an unprotect command with an unlock icon, false turns it back. Its Id stays
+        /// the one built at initialization.
         /// </summary>
         private void UpdateProtectionMenuItems(object args)
         {
@@ -447,12 +447,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 if (defaultItems.TryGetValue("Protect Sheet", out var unprotectItem))
                 {
                     unprotectItem.Text = protectSheet
-                        ? "Unprotect Sheet"
-                        : "Protect Sheet";
+                        ? localizer.GetText(SpreadsheetLocaleKeys.UnprotectSheet)
+                        : localizer.GetText(SpreadsheetLocaleKeys.ProtectSheet);
                     unprotectItem.IconCss = protectSheet
                         ? "e-icons e-unlock"
                         : "e-icons e-lock";
-                    unprotectItem.Id = _parent.ID + "_cmenu_" + unprotectItem.Text;
+                    unprotectItem.Id = _parent.ID + "_cmenu_" + "Protect Sheet";
                     unprotectItem.Disabled = false;
                 }
             }
@@ -477,7 +477,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             base.OnInitialized();
             localizer = _parent.Localizer;
             InitializeDefaultItems();
-            GetMenuItems();
+            if (_parent.ContextMenuItems != null)
+            {
+                GetMenuItems();
+            }
             // Subscriptions removed in Dispose; the handlers update state between openings.
             _parent.EventAggregator.Add("MouseDown", MouseDownHandler);
             _parent.EventAggregator.Add("ProtectionStateChanged", UpdateProtectionMenuItems);
