@@ -762,6 +762,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             if (!Parent.TriggerActionBegin("MoveSheet"))
             {
                 args.Cancel = true;
+                _dropDownItems = GetSheetTabItems().DropDownItems;
                 return;
             }
 
@@ -816,10 +817,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             Parent.WorkBook.Worksheets[index].Move(Parent.ActiveSheet);
 
             _sheetTabs.Clear();
-            // Only the tab list is replaced here. The menu list returned alongside it is not used,
-            // because UpdateDropdownOrder has already reordered _dropDownItems.
+            // Both lists are rebuilt from the reordered model, so menu entries follow the sheets'
+            // final positions.
             var (tabItems, dropDownItems) = GetSheetTabItems();
             _sheetTabs = tabItems;
+            _dropDownItems = dropDownItems;
             Parent.TriggerActionComplete("MoveSheet");
         }
 
@@ -1352,6 +1354,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 _dropDownItems.RemoveAt(sourceIndex);
                 _dropDownItems.Insert(destinationIndex, dropDownItem);
 
+                var sheetTab = _sheetTabs[sourceIndex];
+                _sheetTabs.RemoveAt(sourceIndex);
+                _sheetTabs.Insert(destinationIndex, sheetTab);
+
                 Parent.ActiveSheet = destinationIndex;
                 await UpdateUIAfterContentChange();
                 Parent.TriggerActionComplete("MoveSheet");
@@ -1366,6 +1372,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         {
             _currentTabItem = _tabInstance.Items[Parent.ActiveSheet];
             _renameValue = _currentTabItem.Header.Text;
+            _editorModel.Name = null;
+            _editorModel.Compare = null;
+            _editorModel.InvalidChars = null;
+            _isButtonDisabled = false;
             _isDivElementNeeded = true;
         }
 
@@ -1698,7 +1708,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                                     // Try to parse the cleaned numeric text using current culture
                                     if (double.TryParse(cleanedNumericText, NumberStyles.Any, CultureInfo.CurrentCulture, out double parsedNumeric))
                                     {
-                                        numericValues.Add(parsedNumeric);
+                                        numericValues.Add(cellText.Contains('%') ? parsedNumeric / 100 : parsedNumeric);
                                     }
                                     else if (ExcelFilterDialog.IsFractionNumber(cellText, out double fractionValue, true))
                                     {
@@ -1713,7 +1723,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                                         // fails is counted but contributes no value.
                                         if (double.TryParse(invariantCleanedText, NumberStyles.Any, CultureInfo.InvariantCulture, out double invariantParsedNumeric))
                                         {
-                                            numericValues.Add(invariantParsedNumeric);
+                                            numericValues.Add(cellText.Contains('%') ? invariantParsedNumeric / 100 : invariantParsedNumeric);
                                         }
                                     }
                                 }
