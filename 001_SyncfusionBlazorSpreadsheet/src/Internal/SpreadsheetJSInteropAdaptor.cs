@@ -335,7 +335,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // SelectedRange may hold several space-separated ranges, and only the last one is
             // tested. It counts as a single cell when its start and end match, so "B2:B2" gives
             // true and "B2:C5" gives false.
-            bool isSingleCellSelection = currentSheet.SelectedRange.Split(' ').Last().Split(":")[0] == currentSheet.SelectedRange.Split(' ').Last().Split(":")[1];
+            bool isSingleCellSelection = currentSheet.SelectedRange.Split(' ').Last().Split(":").First() == currentSheet.SelectedRange.Split(' ').Last().Split(":").Last();
             // A formula bar value sent with the click is broadcast, and the ribbon and footer are
             // switched with true. This is the same call that StartEdit makes with false when
             // editing begins.
