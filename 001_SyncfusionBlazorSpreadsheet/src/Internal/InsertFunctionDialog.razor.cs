@@ -830,7 +830,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 {"DB", Localizer.GetText(SpreadsheetLocaleKeys.DB) },
                 {"DDB", Localizer.GetText(SpreadsheetLocaleKeys.DDB) },
                 {"DEC2BIN", Localizer.GetText(SpreadsheetLocaleKeys.DEC2BIN) },
-                {"DECHEX", Localizer.GetText(SpreadsheetLocaleKeys.DECHEX) },
+                {"DEC2HEX", Localizer.GetText(SpreadsheetLocaleKeys.DECHEX) },
                 {"DEC2OCT", Localizer.GetText(SpreadsheetLocaleKeys.DEC2OCT) },
                 {"DEGREES", Localizer.GetText(SpreadsheetLocaleKeys.DEGREES) },
                 {"DELTA", Localizer.GetText(SpreadsheetLocaleKeys.DELTA) },
