@@ -350,16 +350,16 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         ProtectionSettings,
                         Password,
                         UnlockedRanges,
-                        null).ConfigureAwait(false);
+                        null);
                 }
                 else
                 {
-                    await Parent.ProtectionController.RemoveSheetProtection("", null).ConfigureAwait(false);
+                    await Parent.ProtectionController.RemoveSheetProtection("", null);
                 }
 
                 // Runs only after the controller call completes without an exception. Its argument
                 // tells listeners whether protection was turned on or off.
-                await OnProtectionApplied.InvokeAsync(IsProtectionEnabled).ConfigureAwait(false);
+                await OnProtectionApplied.InvokeAsync(IsProtectionEnabled);
                 CloseDialog();
             }
             catch (UnauthorizedAccessException authEx)
