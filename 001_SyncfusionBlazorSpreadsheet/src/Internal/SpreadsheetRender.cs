@@ -135,7 +135,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 {
                     var sheetChanged = firstRender || spreadsheetInstance.RequestType == "New";
                     await spreadsheetInstance.ImageController.RenderImagesOnSheetSwitch(sheetChanged).ConfigureAwait(false);
-                    spreadsheetInstance.EventAggregator.Notify("ChartSheetChanged", Parent.ActiveSheet);
+                    spreadsheetInstance.EventAggregator.Notify("ChartSheetChanged", spreadsheetInstance.ActiveSheet);
                 }
 
                 // A pending named range selection is completed only after the sheet it targets has
