@@ -223,11 +223,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // an unprotected sheet, OK behaves exactly like Cancel.
                 if (this.Parent!.ExcelLibrary.GetActiveWorksheet().IsPasswordProtected)
                 {
-                    await this.Parent.ProtectionController.RemoveSheetProtection(this.Password, null).ConfigureAwait(false);
+                    await this.Parent.ProtectionController.RemoveSheetProtection(this.Password, null).ConfigureAwait(true);
                     // The callback is raised only after RemoveSheetProtection completes without
                     // throwing. If it throws, the catch blocks below skip both this callback and
                     // the close, and the dialog stays open.
-                    await this.OnUnprotectionApplied.InvokeAsync(true).ConfigureAwait(false);
+                    await this.OnUnprotectionApplied.InvokeAsync(true).ConfigureAwait(true);
                     this.CloseDialog();
                 }
                 else
