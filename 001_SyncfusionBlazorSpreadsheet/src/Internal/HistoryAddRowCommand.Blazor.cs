@@ -167,7 +167,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 int shift = System.Math.Min(rowCountDelta, 20);
                 virtualScrollController.RowStartIndex += shift;
                 virtualScrollController.RowEndIndex += shift;
-                virtualScrollController.TranslateY += rowCountDelta * (int)defaultRowSize;
+                virtualScrollController.TranslateY += shift * (int)defaultRowSize;
             }
 
             virtualScrollController.VirtualTrackHeight += rowCountDelta * defaultRowSize;

@@ -222,15 +222,15 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // RowCount + 1 is the bottom-of-sheet state set by VerticalScroll.
             if (RowEndIndex == sheet.RowCount + 1)
             {
-                // The window moves by at most 20 rows, but the offset uses the full count.
+                // The window and the offset both move by at most 20 rows.
                 // Inserting 50 rows at a 20 px height shifts the window by 20 and TranslateY by
-                // 1000.
+                // 400.
                 int rowCount = Math.Min(count, 20);
                 RowStartIndex += rowCount;
                 RowEndIndex += rowCount;
                 // The height is truncated to whole pixels here, while the track height below adds
                 // the unrounded value.
-                TranslateY += count * (int)height;
+                TranslateY += rowCount * (int)height;
             }
             VirtualTrackHeight += count * height;
         }
