@@ -1423,6 +1423,16 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             // Resolve the catalog name through the cached alias map for these settings.
             Dictionary<string, string> aliasMap = (Dictionary<string, string>)GetAliasMapCached(settings);
+            var strippedCandidate = baseCommand;
+            while (!aliasMap.ContainsKey(strippedCandidate) && strippedCandidate.Contains('_', StringComparison.Ordinal))
+            {
+                strippedCandidate = StripPrefix(strippedCandidate);
+            }
+
+            if (aliasMap.ContainsKey(strippedCandidate))
+            {
+                baseCommand = strippedCandidate;
+            }
             // Tools that are disabled, or off by default and not enabled, are absent from the
             // alias map. They fail here with UnknownTool even though the static catalog still
             // holds them.
@@ -1571,8 +1581,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         /// <summary>
         /// Drops everything up to and including the first underscore, and only the first. For
-        /// example, 'my_sheet_getCellValue' becomes 'sheet_getCellValue' and then fails the alias
-        /// lookup, so a prefix containing an underscore stops built-in names from resolving.
+        /// example, 'my_sheet_getCellValue' becomes 'sheet_getCellValue'; ExecuteHandlerCore
+        /// strips again while the alias lookup fails, so the result resolves to 'getCellValue'.
         /// </summary>
         private static string StripPrefix(string command)
         {
@@ -1881,8 +1891,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     var rowOut = new string[columnsToReturn];
                     for (int c = 0; c < columnsToReturn; c++)
                     {
-                        // The range indexer is called with the 1-based numbers r + 1 and c + 1.
-                        var cell = range[r + 1, c + 1];
+                        // The worksheet indexer is called with absolute sheet coordinates offset
+                        // from the range's first row and column.
+                        var cell = worksheet.Range[range.Row + r, range.Column + c];
                         // DisplayText is preferred. Value2 is used only when DisplayText is null,
                         // and an empty string when both are missing, so 'values' never contains
                         // null.
@@ -3372,8 +3383,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 }
 
                 await _parent.FindAsync(searchText, scope, matchCase, matchEntireCell, direction, option).ConfigureAwait(true);
+                var foundAddresses = await _parent.FindAllAsync(searchText, scope, matchCase, matchEntireCell).ConfigureAwait(true);
+                var matchFound = foundAddresses != null && foundAddresses.Length > 0;
 
-                return new { success = true, matchFound = true, message = $"Find executed for '{searchText}' ({optStr})." };
+                return new { success = true, matchFound, message = $"Find executed for '{searchText}' ({optStr})." };
             }
             catch (WebMcpException)
             {
