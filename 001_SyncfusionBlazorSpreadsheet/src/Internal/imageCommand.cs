@@ -200,6 +200,7 @@ internal class imageCommand : HistoryCommandBase
             // Added to the worksheet captured at construction and anchored at the stored row and
             // column. It is then moved and sized to the stored pixels, and named Id so later
             // commands can find it.
+            this.ImageMemoryStream.Position = 0;
             IPictureShape image = ((ITabSheet)this.ActiveWorkSheet).Pictures.AddPicture(this.RowIndexes, this.ColumnIndexes, this.ImageMemoryStream);
             ((IShape)image).Top = this.Top;
             ((IShape)image).Left = this.Left;
