@@ -2270,9 +2270,9 @@ namespace Syncfusion.Blazor.Spreadsheet
         /// <returns>A task that represents the sort operation.</returns>
         public async Task SortRangeAsync(string selectedRange = "", SortDirection sortDirection = SortDirection.Ascending)
         {
-            // Sorting is refused only when AllowSorting is false and the current protection
-            // settings also deny sorting.
-            if (!this.AllowSorting && !SpreadsheetUtils.GetCurrentProtectionSettings(this, null).Sort)
+            // Sorting is refused when AllowSorting is false, or when the active sheet is protected
+            // and its current protection settings deny sorting.
+            if (!this.AllowSorting || (this.ExcelLibrary.GetActiveWorksheet().IsPasswordProtected && !SpreadsheetUtils.GetCurrentProtectionSettings(this, null).Sort))
             {
                 return;
             }
@@ -2507,14 +2507,14 @@ namespace Syncfusion.Blazor.Spreadsheet
             IDictionary<int, List<string>> filterValues = this.FilterModule.GetFilterStateValue(this.GetActiveSheet().FilteredColumns);
             // Each stored FilterCondition becomes a ConditionalFilterInfo; the operator comes from
             // the first operator key or else the second, and a Not flag is set when that text
-            // contains "Not". Keys are the column's position in the FilteredColumns enumeration.
-            Dictionary<int, ConditionalFilterInfo> filterCondition = this.GetActiveSheet().FilteredColumns.Values
-                .Select((column, index) => new
+            // contains "Not". Keys are the stored column keys of FilteredColumns.
+            Dictionary<int, ConditionalFilterInfo> filterCondition = this.GetActiveSheet().FilteredColumns
+                .Select(column => new
                 {
-                    Index = index,
-                    FilterCondition = column?.FilterCondition is null
+                    Index = column.Key,
+                    FilterCondition = column.Value?.FilterCondition is null
                         ? null
-                        : column.FilterCondition.ToDictionary(c => c.Key, c => c.Value),
+                        : column.Value.FilterCondition.ToDictionary(c => c.Key, c => c.Value),
                 })
                 .Where(x => x.FilterCondition != null)
                 .ToDictionary(
@@ -2537,12 +2537,12 @@ namespace Syncfusion.Blazor.Spreadsheet
                 IAutoFilter autofilter = sheet.AutoFilters[columnIndex];
                 string conditonValue1 = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info1) ? info1.Value1 as string : null;
                 string conditonValue2 = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info2) ? info2.Value2 as string : null;
-                autofilter.FirstCondition.Value = conditonValue1;
-                autofilter.SecondCondition.Value = conditonValue2;
                 autofilter.FirstCondition.Clear();
                 autofilter.SecondCondition.Clear();
+                autofilter.FirstCondition.Value = conditonValue1;
+                autofilter.SecondCondition.Value = conditonValue2;
                 string firstcondition = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info3) ? info3.Operator : null;
-                string secondcondition = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info4) ? info4.Operator : null;
+                string secondcondition = entry.Value?.FilterCondition is not null && entry.Value.FilterCondition.TryGetValue(Constants.LOGICALOPERATIONOPERATOR2, out string info4) ? info4 : null;
                 string logCondition = filterCondition.TryGetValue(columnIndex, out ConditionalFilterInfo info) ? info.LogicalOperator : null;
                 // Operator names are compared lower-cased, so "GreaterThan" maps to Greater; a
                 // missing or unknown name maps to None.
@@ -4044,6 +4044,8 @@ namespace Syncfusion.Blazor.Spreadsheet
                 this.HyperlinkController.NavigateToSheetReference(sheetIndex, cellAddress);
                 return;
             }
+
+            this.HyperlinkController.NavigateToSheetReference(this.ActiveSheet, cellAddress);
         }
 
         /// <summary>
