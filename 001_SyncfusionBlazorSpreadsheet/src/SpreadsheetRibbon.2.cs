@@ -34,9 +34,9 @@ namespace Syncfusion.Blazor.Spreadsheet
         private void InitializeFontOptions()
         {
             // The combo box reads each item's fields by the names held here, and both names are
-            // taken from the localizer under the Text and Value keys. They pair with the Text and
+            // the fixed property names Text and Value. They pair with the Text and
             // Value properties set on the ComboBoxItem entries in textFormatItems below.
-            fieldSetings = new FieldSettingsModel() { Text = _parent.Localizer.GetText(Internal.SpreadsheetLocaleKeys.Text), Value = _parent.Localizer.GetText(Internal.SpreadsheetLocaleKeys.Value) };
+            fieldSetings = new FieldSettingsModel() { Text = "Text", Value = "Value" };
             // Each number format has a localized Text for display and a fixed English Value. Value
             // does not change between locales, so it is the stable way to identify a chosen
             // format. The twelve entries appear in the order listed, with Custom last.
