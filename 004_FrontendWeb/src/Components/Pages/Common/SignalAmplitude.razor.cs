@@ -240,7 +240,14 @@ public class SignalAmplitude : ComponentBase, IDisposable
 
         // StateHasChanged must run on the renderer's dispatcher, and InvokeAsync moves it there
         // from the timer thread.
-        await InvokeAsync(StateHasChanged);
+        try
+        {
+            await InvokeAsync(StateHasChanged);
+        }
+        catch (ObjectDisposedException)
+        {
+            // The component or circuit was disposed while this tick was in flight.
+        }
     }
 
     /// <summary>
