@@ -983,7 +983,15 @@ namespace Frontend.Web.Components.Pages.Connection
 
 				await InvokeAsync(StateHasChanged);
 
-				bool retVal = await TryingConnectToEncoder(GetNcpType(portSelectValue), portSelectValue);
+				bool retVal;
+				try
+				{
+					retVal = await TryingConnectToEncoder(GetNcpType(portSelectValue), portSelectValue);
+				}
+				catch (HttpRequestException)
+				{
+					retVal = false;
+				}
 				if (retVal)
 				{
 					await ConnectionWasSuccessfull();
