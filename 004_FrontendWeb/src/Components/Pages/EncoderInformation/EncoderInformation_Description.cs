@@ -447,7 +447,7 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
             EventNotification.NotifyOn_ShowHomeButton(new PairRecord<string>() { Id = clientID, Data = "EncoderInformation_TechnicalData" });
 
             // A missing catalog number becomes an empty string before the two backend calls.
-            var catalogNumber = ManagerEncoderInformation.Dic[clientID].CatalogNumber ?? "";
+            var catalogNumber = HasEncoderInformation ? (ManagerEncoderInformation.Dic[clientID].CatalogNumber ?? "") : "";
             // The two fetches run one after the other. Each raw string is parsed right away into
             // the field that the render loops read.
             var encoderFeatures = await EncoderInfoClient.GetEncoderInfoFeaturesAsync(clientID, catalogNumber);
@@ -582,12 +582,13 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
         }
 
         /// <summary>
-        /// Explicit interface implementation. It only raises the disposed flag that guards the
-        /// toast writes.
+        /// Explicit interface implementation. It raises the disposed flag that guards the toast
+        /// writes and then runs the public Dispose.
         /// </summary>
         void IDisposable.Dispose()
         {
             disposed = true;
+            Dispose();
         }
 
         /// <summary>
