@@ -455,15 +455,15 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
 
             // Must come first, because every event, lookup and fetch below is keyed by clientID.
             clientID = (await ClientIdentityProvider.GetAsync()).InstanceId;
-            // Sends the page name as Data for the hidden setting button; the back and home events
-            // below instead carry the tag "EncoderInformation_TechnicalData", which Dispose sends
-            // again to hide them.
+            // Sends the page name as Data for the hidden setting button and the back button, so the
+            // Description page's hide does not reach this back button; the home event carries the
+            // tag "EncoderInformation_TechnicalData". Dispose sends both tags again to hide them.
             EventNotification.NotifyOn_HideSettingButton(new() { Id = clientID, Data = nameof(EncoderInformation_Specification) });
-            EventNotification.NotifyOn_ShowBackButton(new() { Id = clientID, Data = "EncoderInformation_TechnicalData" });
+            EventNotification.NotifyOn_ShowBackButton(new() { Id = clientID, Data = nameof(EncoderInformation_Specification) });
             EventNotification.NotifyOn_ShowHomeButton(new() { Id = clientID, Data = "EncoderInformation_TechnicalData" });
 
             // A null catalog number is sent to the backend as an empty string rather than as null.
-            string catalogNumber = ManagerEncoderInformation.Dic[clientID].CatalogNumber ?? "";
+            string catalogNumber = HasEncoderInformation ? ManagerEncoderInformation.Dic[clientID].CatalogNumber ?? "" : "";
             // Awaited before any fetch, so Communication has its value by the time the data
             // renders; failures are only logged.
             await ReadProtocol();
@@ -633,16 +633,17 @@ namespace Frontend.Web.Components.Pages.EncoderInformation
             // showing them, and does nothing if clientID was never resolved.
             if (!string.IsNullOrWhiteSpace(clientID))
             {
-                EventNotification.NotifyOn_HideBackButton(new() { Id = clientID, Data = "EncoderInformation_TechnicalData" });
+                EventNotification.NotifyOn_HideBackButton(new() { Id = clientID, Data = nameof(EncoderInformation_Specification) });
                 EventNotification.NotifyOn_HideHomeButton(new() { Id = clientID, Data = "EncoderInformation_TechnicalData" });
             }
         }
 
         void IDisposable.Dispose()
         {
-            // This runs when the component is disposed through IDisposable, and it only sets the
-            // flag read by ShowToast and the outdated-data check.
+            // This runs when the component is disposed through IDisposable; it sets the flag read
+            // by ShowToast and the outdated-data check, then hides the back and home buttons.
             disposed = true;
+            Dispose();
         }
 
         private void ShowToast(ToastData toastData)
