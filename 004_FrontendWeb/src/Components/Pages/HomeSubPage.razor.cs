@@ -37,6 +37,13 @@ namespace Frontend.Web.Components.Pages
 		
 
 
+		protected override void OnAfterRender(bool firstRender)
+		{
+			base.OnAfterRender(firstRender);
+			if (firstRender)
+				firstRenderDone.TrySetResult(true);
+		}
+
 		private async Task ShowCustomToast(string title, string content, string cssClass, int timeOut, string icon, string width, string height)
 		{
 			// Saves the shared foreground colour so it can be put back once ShowAsync returns.
@@ -53,9 +60,9 @@ namespace Frontend.Web.Components.Pages
 				Width = width,
 				Height = height
 			};
-			// toastCustomObj is assigned through @ref only during rendering, so the wait lets the
-			// first render happen before it is used.
-			await Task.Delay(100);
+			// toastCustomObj is assigned through @ref only during rendering, so this waits until the
+			// first render has completed before it is used.
+			await firstRenderDone.Task;
 			await toastCustomObj.ShowAsync(toastModel);
 			UIApparence.Toast_Custom_ForgroundColor = tempForground;
 		}
@@ -67,6 +74,7 @@ namespace Frontend.Web.Components.Pages
 		#region Declarations
 			
 		SfToast toastCustomObj;
+		private readonly TaskCompletionSource<bool> firstRenderDone = new TaskCompletionSource<bool>();
 
 		string toastTitle = "";
 		string toastContent = "";
