@@ -78,8 +78,8 @@ namespace Frontend.Web.Components.Pages.Position
         // Message shown for the encoder's internal errors
         private const string InternalError = "Internal Error: Contact Dallerel Support.";
 
-        // Bits the customer can act on: bits 7-21
-        private const uint CustomerErrorsMask = 0x3F_FF80;
+        // Bits the customer can act on: bits 7-21 and the AqB error bit 23
+        private const uint CustomerErrorsMask = 0xBF_FF80;
 
         // Description of each error bit by its name
         private static readonly Dictionary<string, string> BitMeanings = new()
