@@ -581,8 +581,17 @@ namespace Frontend.Web.Components.Pages.Position
                         ManagerPositionRecorded.Dic[ClientID].Date = today;
                         await InvokeAsync(StateHasChanged);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Console.WriteLine(ClientID + ": Save recorded data error:");
+                        Console.WriteLine(ex.ToString());
+                        ToastData errorToastData = new ToastData();
+                        errorToastData.Title = "Recording could not be saved";
+                        errorToastData.Content = ex.Message;
+                        errorToastData.TimeOut = 5000;
+                        errorToastData.CssClass = "e-toast-danger";
+                        errorToastData.Icon = "e-error toast-icons";
+                        ToastNotification.ToastMsg = errorToastData;
                     }
                 }
             }
