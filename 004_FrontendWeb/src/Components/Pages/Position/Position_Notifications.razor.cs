@@ -200,6 +200,8 @@ namespace Frontend.Web.Components.Pages.Position
 		/// events do not read the flag again.
 		/// </summary>
 		private bool bitStatusLoaded;
+		// Set by Dispose so a read still in progress does not start background tasks afterwards.
+		private bool disposed;
 
 		private const string TooltipCssClass = "dallerel-tooltip";
 
@@ -572,6 +574,11 @@ namespace Frontend.Web.Components.Pages.Position
 				}
 			}
 
+			if (disposed)
+			{
+				return;
+			}
+
 			// Does nothing when the read produced false.
 			StartBitErrorsPolling();
 
@@ -828,6 +835,7 @@ namespace Frontend.Web.Components.Pages.Position
 			EventNotification.ShowPositionMultiTurnInformation -= OnShowPositionMultiTurnInformation;
 			EventNotification.NewEncoderInformation -= OnNewEncoderInformation;
 			EventNotification.OperationalModeChanged -= OnOperationalModeChanged;
+			disposed = true;
 			StopBitErrorsPolling();
 			bitStatusConfirmCts?.Cancel();
 			bitStatusConfirmCts?.Dispose();
