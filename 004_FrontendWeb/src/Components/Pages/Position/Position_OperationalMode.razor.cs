@@ -450,6 +450,7 @@ namespace Frontend.Web.Components.Pages.Position
                 }
 
                 EventNotification.NotifyOn_OperationalModeChanged(new PairRecord<bool> { Id = ClientID, Data = false });
+                EventNotification.NotifyOn_RunWatchDog(new PairRecord<bool> { Id = ClientID, Data = true });
             }
         }
 
