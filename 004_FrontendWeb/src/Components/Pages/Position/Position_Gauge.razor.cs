@@ -557,7 +557,7 @@ namespace Frontend.Web.Components.Pages.Position
                                     item.CurrentTime.Minute + ":" +
                                     item.CurrentTime.Second + ":" +
                                     item.CurrentTime.Millisecond + GlobalsShared.CsvSeparatorChar +
-                                    item.Value + GlobalsShared.CsvSeparatorChar +
+                                    item.Value.ToString(System.Globalization.CultureInfo.InvariantCulture) + GlobalsShared.CsvSeparatorChar +
                                     item.Counts + GlobalsShared.CsvSeparatorChar;
                                 writer.WriteLine(value);
                             }

@@ -888,6 +888,8 @@ namespace Frontend.Web.Components.Pages.Position
         /// </summary>
         private async void PositionDataRecordUpdated(object? sender, Shared.Records.PairRecord<PositionDataRecord> value)
         {
+            await InvokeAsync(() =>
+            {
             if (value.Id == ClientID
                  && Expand
                  && value.Data != null)
@@ -917,13 +919,14 @@ namespace Frontend.Web.Components.Pages.Position
                     // Each row is the sample timestamp with milliseconds, the position with four
                     // decimals (123.45678 becomes 123.4568) and the raw counts, in the order of
                     // the header written by StartLogging.
-                    logWriter?.WriteLine(
-                        $"{value.Data.CurrentTime:yyyy-MM-dd HH:mm:ss.fff},{value.Data.Value:F4},{value.Data.Counts}");
+                    logWriter?.WriteLine(FormattableString.Invariant(
+                        $"{value.Data.CurrentTime:yyyy-MM-dd HH:mm:ss.fff},{value.Data.Value:F4},{value.Data.Counts}"));
                     recordedSampleCount++;
                 }
 
-                await InvokeAsync(StateHasChanged);
+                StateHasChanged();
             }
+            });
         }
 
         /// <summary>
