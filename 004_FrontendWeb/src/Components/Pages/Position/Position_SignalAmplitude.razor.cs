@@ -63,6 +63,7 @@ public class Position_SignalAmplitude : ComponentBase, IDisposable
     // Shared across all card instances so a later one consumes the cached value
     // instead of re-fetching.
     private static readonly Dictionary<string, (double Low, double High)> cachedLimitsByClient = [];
+    private static readonly object cachedLimitsLock = new();
 
     // State fields
     private double amplitudeValue = 0;
@@ -466,9 +467,12 @@ public class Position_SignalAmplitude : ComponentBase, IDisposable
     /// </summary>
     private async Task<(double Low, double High)> GetCachedOrFetchLimitsAsync(string clientId)
     {
-        if (cachedLimitsByClient.TryGetValue(clientId, out (double Low, double High) cached))
+        lock (cachedLimitsLock)
         {
-            return cached;
+            if (cachedLimitsByClient.TryGetValue(clientId, out (double Low, double High) cached))
+            {
+                return cached;
+            }
         }
 
         const int maxAttempts = 5;
@@ -485,7 +489,10 @@ public class Position_SignalAmplitude : ComponentBase, IDisposable
 
                 if (low > 0 && high > 0)
                 {
-                    cachedLimitsByClient[clientId] = (low, high);
+                    lock (cachedLimitsLock)
+                    {
+                        cachedLimitsByClient[clientId] = (low, high);
+                    }
                     return (low, high);
                 }
 
