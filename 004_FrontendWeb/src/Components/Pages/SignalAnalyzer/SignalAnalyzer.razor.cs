@@ -111,6 +111,9 @@ namespace Frontend.Web.Components.Pages.SignalAnalyzer
         // captures into the same two PDFs on disk.
         private bool pdfExportPending;
 
+        // Set once the first-render setup has run with a known client Id.
+        private bool setupDone;
+
         protected override async Task OnInitializedAsync()
         {
             // Resolved first, because the channel query, the notifications and every later call
@@ -217,11 +220,13 @@ namespace Frontend.Web.Components.Pages.SignalAnalyzer
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
             // The panel references only exist after rendering, so the setup runs once, on the
-            // first render.
-            if (!firstRender || string.IsNullOrEmpty(ClientID))
+            // first render after the client Id is known.
+            if (setupDone || string.IsNullOrEmpty(ClientID))
             {
                 return;
             }
+
+            setupDone = true;
 
             // The encoder must be on the requested channel before the first batch comes in.
             await PositionClient.SetChannelAsync(ClientID, channel);
