@@ -387,9 +387,9 @@ public class SignalAnalyzer_Potentiometer : ComponentBase
         }
 
         // Levels are kept in device direction, so an inverted "+" checks the Down rule. For
-        // example, with Step 4, level 3 cannot go down because 3 - 4 < 0. Up is allowed while the
-        // level is below Maximum.
-        return DeviceUp(up) ? CurrentLevel < info.Maximum : CurrentLevel - info.Step >= 0;
+        // example, with Step 4, level 3 cannot go down because 3 - 4 < 0. Up is allowed while one
+        // Step up stays within Maximum.
+        return DeviceUp(up) ? CurrentLevel + info.Step <= info.Maximum : CurrentLevel - info.Step >= 0;
     }
 
     private async Task StepAsync(bool up)
