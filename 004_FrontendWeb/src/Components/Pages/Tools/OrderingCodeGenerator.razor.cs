@@ -250,7 +250,8 @@ public partial class OrderingCodeGenerator : IDisposable
         // For example " p-12-ab3-c-evl " becomes P, 12, AB3, C, EVL, and the trailing EVL is then
         // dropped so the rest reads like a normal part number.
         var segments = partNumber.Trim().ToUpperInvariant().Split('-').ToList();
-        if (segments.Count > 0 && segments[^1] == EvlSuffix)
+        var handedEvl = segments.Count > 0 && segments[^1] == EvlSuffix;
+        if (handedEvl)
             segments.RemoveAt(segments.Count - 1);
 
         var match = data?.Families.FirstOrDefault(f =>
@@ -262,6 +263,8 @@ public partial class OrderingCodeGenerator : IDisposable
             return;
 
         SelectFamily(match.Key);
+        if (handedEvl && EvlFamilies.Contains(match.Key))
+            evl = true;
         var odField = match.Fields.First(f => f.Attr == OdAttr);
         // The second segment is matched against each product code's catalog Code, not against the
         // option id.
