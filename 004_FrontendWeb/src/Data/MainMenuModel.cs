@@ -14,7 +14,7 @@ public class MainMenuModel : BaseModel
     public int FindIndexById(int id)
     {
         int index = MainMenuItemsList.FindIndex(p => p.Id == id.ToString());
-        if (index > 0)
+        if (index >= 0)
             return index;
         else
             return -1;
@@ -23,7 +23,7 @@ public class MainMenuModel : BaseModel
     public int FindIndexById(string idStr)
     {
         int index = MainMenuItemsList.FindIndex(p => p.Id == idStr);
-        if (index > 0)
+        if (index >= 0)
             return index;
         else
             return -1;
