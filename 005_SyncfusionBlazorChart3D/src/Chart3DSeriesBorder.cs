@@ -107,7 +107,7 @@ namespace Syncfusion.Blazor.Chart3D
                 // The flag is cleared before the queue is processed, so each batch of changes is
                 // rendered only once.
                 this.isPropertyChanged = false;
-                this.Series?.Renderer.ProcessRenderQueue();
+                this.Series?.Renderer?.ProcessRenderQueue();
             }
         }
 
