@@ -468,7 +468,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                     {
                         max.Add((seriesRenderer.Points?.Count ?? 0) - 1);
                     }
-                    Max = max.Max();
+                    Max = max.Count > 0 ? max.Max() : Max;
                 }
             }
             // A user Minimum always wins; otherwise a missing or positive-infinite Min becomes 0.
