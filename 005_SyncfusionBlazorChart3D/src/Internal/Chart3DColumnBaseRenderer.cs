@@ -355,8 +355,8 @@ namespace Syncfusion.Blazor.Chart3D.Internal
         }
 
         /// <summary>
-        /// Draws one stored point, but only when both its left and right x edges lie inside the
-        /// visible x range; otherwise nothing is drawn.
+        /// Draws one stored point when any part of it lies inside the visible x range, clipping it
+        /// to that range; otherwise nothing is drawn.
         /// </summary>
         protected void Update(Chart3DPoint? point, int pointIndex)
         {
@@ -369,7 +369,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             double yVisibleRangeMax = YAxisRenderer.Axis?.ValueType == Syncfusion.Blazor.Charts.ValueType.Logarithmic ? Math.Pow(YAxisRenderer.Axis.LogBase, YAxisRenderer.VisibleRange.End) : YAxisRenderer.VisibleRange.End;
             double xVisibleRangeMin = XAxisRenderer.VisibleRange.Start;
             double xVisibleRangeMax = XAxisRenderer.VisibleRange.End;
-            if (top1 >= xVisibleRangeMin && top1 <= xVisibleRangeMax && top2 >= xVisibleRangeMin && top2 <= xVisibleRangeMax)
+            if (top1 <= xVisibleRangeMax && top2 >= xVisibleRangeMin)
             {
                 double bottom;
                 // A negative top is raised to the visible minimum. A non-negative top is lowered
