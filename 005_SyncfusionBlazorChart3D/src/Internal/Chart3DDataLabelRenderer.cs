@@ -384,8 +384,8 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             // Only the first measured template size is used; with no size yet, the label is placed
             // from a zero size and hidden.
             Size labelSize = point.TemplateSize.Count > 0 ? point.TemplateSize[0] : new Size(0, 0);
-            Rect rect = new Rect(0, 0, 0, 0);
             Rect labelPosition = CalculateTextPosition(labelSize, location);
+            Rect rect = new Rect(labelPosition.X, labelPosition.Y, labelSize.Width, labelSize.Height);
             double labelX = labelPosition.X;
             double labelY = labelPosition.Y;
             // Coordinates are written with the invariant culture, so the CSS always uses a dot as
