@@ -354,7 +354,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             double padding = Legend?.Padding ?? default(double);
             bool isAllowPaging = Legend?.AllowPaging ?? default(bool);
             Chart3DLegendTitlePosition? titlePosition = Legend?.TitlePosition;
-            double pagingButtonSize = isAllowPaging && Legend != null && !Legend.AllowPaging && IsVertical ? this.PageButtonSize : 0;
+            double pagingButtonSize = IsPaging && Legend != null && !Legend.AllowPaging && IsVertical ? this.PageButtonSize : 0;
             LegendRegions = new Dictionary<int, Rect>();
             ChartRowCount = 1;
             double height = 0d;
@@ -384,15 +384,15 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                                     PageButtonSize + 2 * FivePixel;
             }
             else if (IsTitle && !IsPaging && !IsVertical
-                && titlePosition == (!IsRTL ? Chart3DLegendTitlePosition.Right : Chart3DLegendTitlePosition.Left))
+                && titlePosition == (!IsRTL ? Chart3DLegendTitlePosition.Left : Chart3DLegendTitlePosition.Right))
             {
-                // In a horizontal legend without paging, a title on the trailing side (right for
-                // LTR, left for RTL) shifts the item start by its width plus FivePixel.
+                // In a horizontal legend without paging, a title on the leading side (left for
+                // LTR, right for RTL) shifts the item start by its width plus FivePixel.
                 interval = FivePixel + LegendTitleSize.Width;
             }
             else
             {
-                // No paging arrow or trailing title, so items start right after the padding.
+                // No paging arrow or leading title, so items start right after the padding.
                 interval = 0;
             }
 
@@ -1137,7 +1137,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 else
                 {
                     // Side titles are trimmed to a single line within MaximumTitleWidth.
-                    LegendTitleCollections[0] = Chart3DHelper.TextTrim(legend.MaximumTitleWidth, legend.Title, titleFont);
+                    LegendTitleCollections = new List<string> { Chart3DHelper.TextTrim(legend.MaximumTitleWidth, legend.Title, titleFont) };
                 }
                 string titleText = IsTop ? legend.Title : this.LegendTitleCollections[0];
                 LegendTitleSize = Chart3DHelper.MeasureText(titleText, titleFont);
