@@ -533,7 +533,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             // Rectangle path centred on (x, y) and closed with Z. For x 50, y 20, width 10 and
             // height 6 it is M 45 17 L 55 17 L 55 23 L 45 23 L 45 17 Z. It is built before the
             // guard below, so it is computed even when nothing is drawn.
-            string direction = "M " + (x + -(width / 2)) + " " + (y + -(height / 2)) + " L " + (x + (width / 2)) + " " + (y + -(height / 2)) + " L " + (x + (width / 2)) + " " + (y + (height / 2)) + " L " + (x + -(width / 2)) + " " + (y + (height / 2)) + " L " + (x + -(width / 2)) + " " + (y + -(height / 2)) + " Z";
+            string direction = "M " + (x + -(width / 2)).ToString(CultureInfo.InvariantCulture) + " " + (y + -(height / 2)).ToString(CultureInfo.InvariantCulture) + " L " + (x + (width / 2)).ToString(CultureInfo.InvariantCulture) + " " + (y + -(height / 2)).ToString(CultureInfo.InvariantCulture) + " L " + (x + (width / 2)).ToString(CultureInfo.InvariantCulture) + " " + (y + (height / 2)).ToString(CultureInfo.InvariantCulture) + " L " + (x + -(width / 2)).ToString(CultureInfo.InvariantCulture) + " " + (y + (height / 2)).ToString(CultureInfo.InvariantCulture) + " L " + (x + -(width / 2)).ToString(CultureInfo.InvariantCulture) + " " + (y + -(height / 2)).ToString(CultureInfo.InvariantCulture) + " Z";
             // Nothing is drawn without a series, its data label, its border or its renderer.
             if (series == null || series.DataLabel == null || series.DataLabel.Border == null || series.Renderer == null)
             {
