@@ -592,7 +592,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                         X = Chart3DHelper.GetObjectValue(data.GetProperty(xName!)),
                         Y = data.GetProperty(yName!).ValueKind == JsonValueKind.Null ? double.NaN : Chart3DHelper.GetObjectValue(data.GetProperty(yName!)),
                         Interior = data.TryGetProperty(pointColor ?? string.Empty, out JsonElement interiorColor) ? Convert.ToString(data.GetProperty(pointColor ?? string.Empty).GetString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty,
-                        Text = data.TryGetProperty(GetTextMapping(), out JsonElement textValue) ? Convert.ToString(data.GetProperty(GetTextMapping()).GetString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty,
+                        Text = data.TryGetProperty(GetTextMapping(), out JsonElement textValue) ? Convert.ToString(textValue.ToString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty,
                         Tooltip = data.TryGetProperty(tooltipField ?? string.Empty, out JsonElement tooltipValue) ? Convert.ToString(data.GetProperty(tooltipField ?? string.Empty).GetString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty
                     };
                     if (point.X is not null)
@@ -718,7 +718,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             // is the label.
             if (XAxisRenderer!.Axis?.ValueType == ValueType.Category)
             {
-                PushCategoryData(point, index, point.X!.ToString() ?? string.Empty);
+                PushCategoryData(point, index, point.X?.ToString() ?? string.Empty);
             }
             else if (XAxisRenderer!.Axis?.ValueType == ValueType.DateTime || XAxisRenderer.Axis?.ValueType == ValueType.DateTimeCategory)
             {
@@ -744,7 +744,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                     {
                         // DateTimeCategory axes use the numeric time value, formatted as text, as
                         // the category label.
-                        PushCategoryData(point, index, Chart3DHelper.GetTime(Convert.ToDateTime(point.X, Culture)).ToString(Culture));
+                        PushCategoryData(point, index, Chart3DHelper.GetTime(Convert.ToDateTime((XAxisRenderer.IsDateOnly || XAxisRenderer.IsTimeOnly || IsDateTimeOffset) ? Convert.ToString(point.X, Culture) : point.X, Culture)).ToString(Culture));
                     }
                 }
                 else
@@ -879,7 +879,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
             object nextPoint = ((i + 1) < CurrentViewData?.Count()) ? CurrentViewData.ElementAt(i + 1) : null!;
             // A missing, null or NaN neighbour counts as 0 and the sum is always halved, e.g.
             // neighbours 4 and 6 give 5, and 4 with a missing next row gives 2.
-            return (((previousPoint is not null && property?.GetValue(previousPoint) is not null) ? ((double)(property.GetValue(previousPoint) ?? null) is not double.NaN) ? (double)(property.GetValue(previousPoint) ?? null) : 0 : 0) + ((nextPoint is not null && property?.GetValue(nextPoint) is not null) ? ((double)(property.GetValue(nextPoint) ?? null) is not double.NaN) ? (double)(property.GetValue(nextPoint) ?? null) : 0 : 0)) / 2;
+            return (((previousPoint is not null && property?.GetValue(previousPoint) is not null) ? (Convert.ToDouble(property.GetValue(previousPoint), Culture) is not double.NaN) ? Convert.ToDouble(property.GetValue(previousPoint), Culture) : 0 : 0) + ((nextPoint is not null && property?.GetValue(nextPoint) is not null) ? (Convert.ToDouble(property.GetValue(nextPoint), Culture) is not double.NaN) ? Convert.ToDouble(property.GetValue(nextPoint), Culture) : 0 : 0)) / 2;
         }
 
         /// <summary>
@@ -1288,8 +1288,8 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 return string.Empty;
             }
             // Twelve fields are joined with commas in a fixed order; null values such as a missing
-            // name or format become empty strings, and Opacity uses the default ToString of
-            // double.
+            // name or format become empty strings, and Opacity is formatted with the invariant
+            // culture.
             var delimiter = ",";
             var values = new object[] {
                 Series.Name,
@@ -1302,7 +1302,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 Series.EnableTooltip ? "true" : "false",
                 Series.DataLabel.Format,
                 Interior,
-                Series.Opacity,
+                Series.Opacity.ToString(CultureInfo.InvariantCulture),
                 Series.PointColor,
             };
             return string.Join(delimiter, values);
