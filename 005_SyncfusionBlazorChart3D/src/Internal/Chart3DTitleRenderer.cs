@@ -299,7 +299,7 @@ public partial class Chart3DTitleRenderer : Chart3DRenderer
                         anchor = this.Chart3D.SyncfusionService.options.EnableRtl ? anchor == "end" ? "start" : anchor == "start" ? "end" : anchor : anchor;
                         // Rotation is about the anchor point itself, so x and y stay where the
                         // text starts.
-                        titleTransform = "rotate(" + -90 + "," + x + "," + y + ")";
+                        titleTransform = "rotate(" + -90 + "," + x.ToString(this.culture) + "," + y.ToString(this.culture) + ")";
                         break;
                     }
 
@@ -311,7 +311,7 @@ public partial class Chart3DTitleRenderer : Chart3DRenderer
                         // map to the opposite anchors.
                         anchor = anchors == Alignment.Far ? "end" : anchors == Alignment.Near ? "start" : "middle";
                         anchor = this.Chart3D.SyncfusionService.options.EnableRtl ? anchor == "end" ? "start" : anchor == "start" ? "end" : anchor : anchor;
-                        titleTransform = "rotate(" + 90 + "," + x + "," + y + ")";
+                        titleTransform = "rotate(" + 90 + "," + x.ToString(this.culture) + "," + y.ToString(this.culture) + ")";
                         break;
                     }
 
