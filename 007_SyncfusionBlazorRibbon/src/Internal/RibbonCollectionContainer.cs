@@ -172,9 +172,9 @@ namespace Syncfusion.Blazor.Ribbon.Internal
                         }
                         else
                         {
-                            // When removeShrink is set on the group, every item of the collection
+                            // When removeShrink is set on the group, every item from Start onward
                             // is rendered flat instead of in shrink containers.
-                            for (int itemIndex = 0; itemIndex < (collection.Items?.Count ?? 0); itemIndex++)
+                            for (int itemIndex = startIndex; itemIndex < (collection.Items?.Count ?? 0); itemIndex++)
                             {
                                 RibbonItem normalItem = collection.Items![itemIndex];
                                 builder.OpenComponent<RibbonItemContainer>(10);
