@@ -97,7 +97,7 @@ namespace Syncfusion.Blazor.Ribbon.Internal
         }
 
         //Triggers the OnFileMenuClosing
-        internal async void TriggerFileMenuClosing(BeforeOpenCloseMenuEventArgs<MenuItem> args)
+        internal async Task TriggerFileMenuClosing(BeforeOpenCloseMenuEventArgs<MenuItem> args)
         {
             if (Parent?.FileMenuSettings != null)
             {
@@ -121,7 +121,7 @@ namespace Syncfusion.Blazor.Ribbon.Internal
         }
 
         //Triggers the OnFileMenuOpening
-        internal async void TriggerFileMenuOpening(BeforeOpenCloseMenuEventArgs<MenuItem> args)
+        internal async Task TriggerFileMenuOpening(BeforeOpenCloseMenuEventArgs<MenuItem> args)
         {
             if (Parent?.FileMenuSettings != null)
             {
@@ -154,7 +154,7 @@ namespace Syncfusion.Blazor.Ribbon.Internal
         }
 
         //Triggers the OnFileMenuClosing from DropDownButton
-        internal async void TriggerDDBMenuClosing(BeforeOpenCloseMenuEventArgs args)
+        internal async Task TriggerDDBMenuClosing(BeforeOpenCloseMenuEventArgs args)
         {
             if (Parent != null)
             {
@@ -185,7 +185,7 @@ namespace Syncfusion.Blazor.Ribbon.Internal
         }
 
         //Triggers the OnFileMenuOpening from DropDownButton
-        internal async void TriggerDDBMenuOpening(BeforeOpenCloseMenuEventArgs args)
+        internal async Task TriggerDDBMenuOpening(BeforeOpenCloseMenuEventArgs args)
         {
             if (Parent != null)
             {
