@@ -1587,10 +1587,13 @@ namespace Syncfusion.Blazor.Ribbon
             // GetCollectionHierarchy needs to find it later.
             collection.Parent = group.InternalCollections;
             collection.BaseParent = this;
-            // A collection with no items gets an empty items container before it is inserted.
+            // A collection with no items gets an empty items container before it is inserted,
+            // linked back to the collection and sharing its item list, as a rendered one does.
             if (collection.Items.Count == 0)
             {
                 collection.InternalItems = new RibbonItems();
+                collection.InternalItems.Collection = collection;
+                collection.InternalItems.Items = collection.Items;
             }
 
             // Same position rule as AddGroup: an empty or unknown target appends; otherwise insert
