@@ -134,14 +134,14 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                         if (this.parent?.Orientation == Orientation.Vertical)
                         {
                             // Vertical gauge: the band's inner edge sits at the line's X plus the
-                            // offset, moved by the placement. Outside shifts it left by half the
-                            // line width, Inside shifts it right by half, Auto by half the start
-                            // width, and Cross not at all. For example, line X 100, width 4,
+                            // offset, moved by the placement. Outside and Auto shift it left by
+                            // half the line width, Inside shifts it right by half, and Cross right
+                            // by half the start width. For example, line X 100, width 4,
                             // offset 0 and Inside give centerX 102.
                             double tickPosition = lineBounds.X + offset;
-                            double offsetPoint = position == Position.Outside ? (-(lineBounds.Width / 2))
-                                : (position == Position.Inside ? lineBounds.Width / 2
-                                : (position == Position.Auto ? startWidth / 2 : 0));
+                            double offsetPoint = position == Position.Outside || position == Position.Auto ? (-(lineBounds.Width / 2))
+                                : (position == Position.Cross ? startWidth / 2
+                                : (position == Position.Inside ? lineBounds.Width / 2 : 0));
                             double centerX = tickPosition + offsetPoint;
                             // y2 is the pixel y of the end value and y1 that of the start value,
                             // each the axis coefficient times the line height plus the line top.
@@ -158,9 +158,8 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                             centerX + startWidth)) : (position == Position.Auto ? centerX - startWidth
                             : (position == Position.Inside ?
                             centerX + startWidth : centerX - startWidth));
-                            // Same choice for the end width, except that with OpposedPosition the
-                            // left-going placements are Auto and Inside, while Cross goes right.
-                            double endX = axis.OpposedPosition ? (position == Position.Auto ?
+                            // Same choice for the end width.
+                            double endX = axis.OpposedPosition ? (position == Position.Cross ?
                              centerX - endWidth : position == Position.Inside ?
                              centerX - endWidth : centerX + endWidth) : (position == Position.Auto ?
                              centerX - endWidth : (position == Position.Inside ?
