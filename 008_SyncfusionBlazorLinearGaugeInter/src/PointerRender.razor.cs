@@ -113,7 +113,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                                     __builder.OpenElement(15, "defs");
                                     __builder.OpenElement(16, "radialGradient");
                                     __builder.AddAttribute(17, "id", pointerRectSetting.RadialColor);
-                                    __builder.AddAttribute(18, "radius", pointerRadialGradient.Radius.ToString(this.LinearGauge.Culture));
+                                    __builder.AddAttribute(18, "r", pointerRadialGradient.Radius.ToString(this.LinearGauge.Culture));
                                     // OuterPosition supplies the centre cx and cy, and
                                     // InnerPosition supplies the focal fx and fy. A missing
                                     // position leaves the value null, and Blazor then omits that
