@@ -93,7 +93,7 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                             __builder.OpenElement(15, "defs");
                             __builder.OpenElement(16, "radialGradient");
                             __builder.AddAttribute(17, "id", rangeRectSetting.RadialColor);
-                            __builder.AddAttribute(18, "radius", rangeRadialGradient.Radius);
+                            __builder.AddAttribute(18, "r", rangeRadialGradient.Radius);
                             // Missing Outer or Inner positions leave cx, cy, fx or fy null, and
                             // Blazor omits null-valued attributes.
                             __builder.AddAttribute(19, "cx", rangeRadialGradient.OuterPosition?.X);
