@@ -195,6 +195,7 @@ internal sealed class TooltipRenderer
             TooltipRenderEventArgs pointerTooltipArgs = await this.CreateTooltipRenderEventArguments(this.TooltipSetting.PointerValue ?? string.Empty, this.TooltipSetting.Location).ConfigureAwait(false);
             // Records whether the host cancelled the pointer tooltip.
             this.TooltipSetting.PointerTooltip = pointerTooltipArgs.Cancel;
+            result = pointerTooltipArgs;
             // When the gauge Format is set, the content, possibly changed by the host, is parsed
             // back to a double and re-formatted. It must therefore still be numeric text in that
             // case.
@@ -296,6 +297,7 @@ internal sealed class TooltipRenderer
             // Records whether the host cancelled the tooltip. The host's content then replaces the
             // range text.
             this.TooltipSetting.RangeTooltip = rangeTooltipArgs.Cancel;
+            result = rangeTooltipArgs;
             this.TooltipSetting.RangeTooltipStart = rangeTooltipArgs.Content;
             string? pointPosition = this.GetTooltipPosition(axis ?? null);
             // Unlike the pointer rectangle, X is the anchor itself, with no one-pixel offset.
@@ -334,7 +336,8 @@ internal sealed class TooltipRenderer
                 X = mouseLocation.X - areaRect.X + 10,
                 Y = mouseLocation.Y - areaRect.Y + 10,
             } : this.GetTooltipLocation(axisIndex, index, pointerId, parentElement, lineElement, tickElement, pointElement);
-            TooltipRenderEventArgs args = await this.CreateTooltipRenderEventArguments(this.TooltipSetting.RangeTooltipStart ?? string.Empty, this.TooltipSetting.Location).ConfigureAwait(false);
+            TooltipRenderEventArgs args = await this.CreateTooltipRenderEventArguments((isPointer ? this.TooltipSetting.PointerValue : this.TooltipSetting.RangeTooltipStart) ?? string.Empty, this.TooltipSetting.Location).ConfigureAwait(false);
+            result = args;
             // The content returned by the host becomes the value shown for the template.
             this.TooltipSetting.PointerValue = args.Content;
             string? pointPosition = this.GetTooltipPosition(axis ?? null);
@@ -348,7 +351,7 @@ internal sealed class TooltipRenderer
         this.TooltipSetting.TooltipStroke = this.parent?.TooltipSettings.Border != null && !string.IsNullOrEmpty(this.parent.TooltipSettings.Border.Color) && !string.IsNullOrEmpty(this.parent.TooltipSettings.Border.Color) ? this.parent.TooltipSettings.Border.Color : !string.IsNullOrEmpty(this.parent?.AxisRender?.ThemeStyle?.TooltipBorderColor) ? this.parent.AxisRender.ThemeStyle?.TooltipBorderColor : "transparent";
         this.TooltipSetting.TooltipStrokeWidth = this.parent?.TooltipSettings.Border != null && !double.IsNaN(this.parent.TooltipSettings.Border.Width) ? this.parent.TooltipSettings.Border.Width : this.parent?.AxisRender?.ThemeStyle?.TooltipBorderWidth ?? 0;
         this.TooltipSetting.TooltipStrokeDashArray = this.parent?.TooltipSettings.Border != null ? this.parent.TooltipSettings.Border.DashArray : string.Empty;
-        return result!;
+        return result ?? new TooltipRenderEventArgs();
     }
 
     internal void Dispose()
