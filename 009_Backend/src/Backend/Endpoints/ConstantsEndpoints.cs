@@ -2,7 +2,7 @@
  * Maps a "constants" group of GET endpoints that serve calibration values from the connected
  * encoder and product specification texts from the local database. The ECR, offset and
  * medium-channel handlers reach the encoder through the connection manager by clientId. The
- * firmware handler uses the singleton service's NCP instead. The six specification handlers all
+ * firmware handler does the same. The six specification handlers all
  * follow one pattern: they reduce the catalog number to a family type, take the first
  * EncoderProduct whose EncoderName equals it, and return one text column, or an empty string when
  * no row matches. The EECdataContext is injected into each request's handler by the framework,
@@ -91,9 +91,8 @@ public static class ConstantsEndpoints
             {
               Console.WriteLine("Get FW Version");
 
-              // clientId is not used here. The version comes from the singleton service's NCP, not
-              // from the encoder chosen by clientId.
-              string fwVersion = "FW version: " + httpSingletonService.NCP!.GetFwVersionAsStr();
+              // The version comes from the encoder chosen by clientId.
+              string fwVersion = "FW version: " + encoderConnectionManager.GetNCP(clientId).GetFwVersionAsStr();
               return Results.Ok(fwVersion);
             });
 

@@ -3,7 +3,7 @@
  * main endpoint reads live values for one client through the connection manager and merges them
  * with the product-table row whose EncoderName equals the family derived from the catalog number.
  * The remaining endpoints return either one text column from that same row, chosen by a catalog
- * number in the route, or a firmware string from the singleton service. Services are resolved once
+ * number in the route, or the client's firmware string. Services are resolved once
  * at mapping time and captured by the handler closures, so every request reuses those same
  * instances.
  */
@@ -127,13 +127,12 @@ namespace Backend.Endpoints
             // Get encoder Info details
             encoderInfoGroup.MapGet("/fw/{clientId}", async (string clientId) =>
             {
-                // Unlike the first handler, this one ignores clientId and reads the NCP held by
-                // the singleton service, so the route value does not select a device.
+                // Like the first handler, this one reads the NCP of the encoder chosen by clientId.
                 Console.WriteLine("Get FW Version");
 
                 // The version text is prefixed, giving a string of the form "FW version: "
                 // followed by the device's version string.
-                var fw_Version = "FW version: " + _encoderHttpSingletonService.NCP!.GetFwVersionAsStr();
+                var fw_Version = "FW version: " + _encoderConnectionManager.GetNCP(clientId).GetFwVersionAsStr();
                 return Results.Ok(fw_Version);
             });
 
