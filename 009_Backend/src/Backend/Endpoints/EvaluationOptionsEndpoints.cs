@@ -399,6 +399,11 @@ public static class EvaluationOptionsEndpoints
                     return Results.BadRequest($"Protocol {evaluationOptionsDto.ProtocolType} cannot be set.");
                 }
 
+                if (evaluationOptionsDto.ResolutionBits < 1 || evaluationOptionsDto.ResolutionBits > MaxResolutionBits)
+                {
+                    return Results.BadRequest($"Resolution {evaluationOptionsDto.ResolutionBits} is out of range.");
+                }
+
                 var applied = new List<string>();
                 var ignored = new List<string>();
 
