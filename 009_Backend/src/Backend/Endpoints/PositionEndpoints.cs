@@ -275,15 +275,15 @@ public static class PositionEndpoints
             switch (channelType)
             {
                 case ChannelType.Fine:
-                    encoderConnectionManager.GetNCP(clientId).SwitchToFineMode();
+                    isSet = encoderConnectionManager.GetNCP(clientId).SwitchToFineMode();
                     Console.WriteLine(clientId + ": Set Channel to Channel Fine");
                     break;
                 case ChannelType.Medium:
-                    encoderConnectionManager.GetNCP(clientId).SwitchToMidMode();
+                    isSet = encoderConnectionManager.GetNCP(clientId).SwitchToMidMode();
                     Console.WriteLine(clientId + ": Set Channel to Channel Medium");
                     break;
                 case ChannelType.Coarse:
-                    encoderConnectionManager.GetNCP(clientId).SwitchToCoarseMode();
+                    isSet = encoderConnectionManager.GetNCP(clientId).SwitchToCoarseMode();
                     Console.WriteLine(clientId + ": Set Channel to Channel Coarse");
                     break;
                 default:
