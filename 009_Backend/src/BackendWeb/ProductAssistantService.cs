@@ -340,7 +340,8 @@ public class ProductAssistantService
     private static AssistantAnswerDto SearchCatalog(string question, string[] words, IReadOnlyList<EncoderProduct> catalog)
     {
         // Joins a short letter word with the number after it, so "ip 67" also yields "ip67".
-        var pairs = LetterNumberPairs(words).ToArray();
+        var pairs = LetterNumberPairs(words)
+            .Where(p => !StopWords.Contains(new string(p.TakeWhile(char.IsLetter).ToArray()))).ToArray();
         // Keeps words of at least three letters or with a digit, and drops a bare number that ends
         // a pair. "Which encoders are rated IP 67?" keeps rated and ip67.
         var keywords = words.Where(w => !StopWords.Contains(w) && (w.Length >= 3 || w.Any(char.IsDigit)))
