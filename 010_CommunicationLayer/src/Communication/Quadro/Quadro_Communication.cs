@@ -228,14 +228,15 @@ namespace Communication.Quadro
         /// </summary>
         private void SendPacketViaTransport(byte[] packet)
         {
-            // The receive buffer is sized to the 1024-byte default and trimmed afterwards.
-            var encoderRx = new byte[DefaultMaxEncoderBytesToRead];
+            // The receive buffer holds at least the expected reply length and is trimmed afterwards.
+            int expectedLength = GetExpectedResponseLength(packet) ?? DefaultMaxEncoderBytesToRead;
+            var encoderRx = new byte[Math.Max(expectedLength, DefaultMaxEncoderBytesToRead)];
             int bytesReceived = packetTransport.PassToEncoder(
                 packet,
                 packet.Length,
                 encoderRx,
                 DefaultEncoderReadTimeoutMs,
-                GetExpectedResponseLength(packet) ?? DefaultMaxEncoderBytesToRead);
+                expectedLength);
 
             // Do not expose stale data after a failed transaction.
             if (bytesReceived <= 0)
