@@ -69,9 +69,10 @@ namespace Communication.TELTANOR
         {
             try
             {
-                // Open throws if the port is already open or cannot be opened; the catch turns
-                // that into false, so OpenAndSync works once per open port.
-                serialPort!.Open();
+                // Open throws if the port cannot be opened; the catch turns that into false. An
+                // already open port is reused, so OpenAndSync can be called again after a failed sync.
+                if (!serialPort!.IsOpen)
+                    serialPort.Open();
                 // Discarding both buffers before the sync byte keeps stale input from being taken
                 // as the reply.
                 serialPort.DiscardInBuffer();
