@@ -27,6 +27,7 @@ namespace CommunicationLayer.DalteTix
         private int intervalMs = 5;
 
         private double startTimestamp;
+        private double lastBatchTime;
 
         public event Action<List<DecodedSample>> OnSamplesAvailable;
         public event Action<string> OnError;
@@ -73,6 +74,7 @@ namespace CommunicationLayer.DalteTix
             // TickCount64 counts milliseconds, so dividing by 1000 gives seconds; sample times are
             // measured from this point.
             startTimestamp = Environment.TickCount64 / 1000.0;
+            lastBatchTime = 0.0;
 
             samplingTask = Task.Run(
                 () => SamplingLoop(protocol, cancelSource.Token)
@@ -140,9 +142,10 @@ namespace CommunicationLayer.DalteTix
                         Environment.TickCount64 / 1000.0 -
                         startTimestamp;
 
-                    // Samples in a batch get times spaced 1/sampleCount seconds apart, starting at
-                    // the read time. Four samples read at 2.0 s get 2.0, 2.25, 2.5 and 2.75.
-                    double dt = 1.0 / sampleCount;
+                    // Samples in a batch get times spread evenly over the span since the previous
+                    // read, the last one at the read time. Four samples read at 2.0 s after a read
+                    // at 1.0 s get 1.25, 1.5, 1.75 and 2.0.
+                    double dt = (now - lastBatchTime) / sampleCount;
 
                     for (int i = 0; i < sampleCount; i++)
                     {
@@ -151,7 +154,7 @@ namespace CommunicationLayer.DalteTix
                             BitConverter.ToUInt32(buf, i * 4);
 
                         double t =
-                            now + i * dt;
+                            lastBatchTime + (i + 1) * dt;
 
                         DecodedSample sample =
                             decoder.Decode(
@@ -162,6 +165,8 @@ namespace CommunicationLayer.DalteTix
 
                         batch.Add(sample);
                     }
+
+                    lastBatchTime = now;
 
                     OnSamplesAvailable?.Invoke(batch);
                 }
