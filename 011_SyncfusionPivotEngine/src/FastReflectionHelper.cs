@@ -3,7 +3,7 @@
  * accessor so reflection runs only on first use. A name containing dots is split into segments and
  * resolved one level at a time, each step feeding its result to the next. Every lookup first
  * checks whether the object is dynamic and, if so, reads it through the dynamic path. Otherwise it
- * finds or creates a PropertyAccessorProvider keyed by the object's type name, which keeps one
+ * finds or creates a PropertyAccessorProvider keyed by the object's full type name, which keeps one
  * accessor per property name. FastReflectionExtension shares one static cache across callers,
  * while each ReflectionHelper owns its own cache, cleared on Dispose, and ReflectionHelper<T> also
  * keeps a single provider for T chosen once in its constructor.
@@ -22,10 +22,10 @@ namespace Syncfusion.Pivot.Engine;
 public static class FastReflectionExtension
 {
     /// <summary>
-    /// Shared by every static GetValue call; keys are the object's Type.Name and values hold that
-    /// type's per-property accessors.
+    /// Shared by every static GetValue call; keys are the object's Type.FullName and values hold
+    /// that type's per-property accessors.
     /// </summary>
-    private static IDictionary<string, IPropertyAccessorProvider> statictypescache = new Dictionary<string, IPropertyAccessorProvider>();
+    private static IDictionary<string, IPropertyAccessorProvider> statictypescache = new ConcurrentDictionary<string, IPropertyAccessorProvider>();
 
     /// <summary>
     /// CreateAccessor method will create a strongly typed a class derived from IPropertyBase based on 
@@ -109,10 +109,10 @@ public static class FastReflectionExtension
         IPropertyAccessorProvider cachedAccessor;
         // The first sight of a type name creates an empty provider; the provider then resolves and
         // caches each property on demand.
-        if (!cache.TryGetValue(objectType.Name, out cachedAccessor))
+        if (!cache.TryGetValue(objectType.FullName, out cachedAccessor))
         {
             cachedAccessor = new PropertyAccessorProvider();
-            cache.Add(objectType.Name, cachedAccessor);
+            cache[objectType.FullName] = cachedAccessor;
         }
 
         return cachedAccessor.GetValue(obj, propertyName);
@@ -191,7 +191,7 @@ public class ReflectionHelper : IDisposable
             return null;
         }
 
-        if (type.Name == "DateTime")
+        if (val is DateTime)
         {
             // Uses the invariant sortable pattern yyyy-MM-ddTHH:mm:ss, so the key does not depend
             // on the current culture.
@@ -244,10 +244,10 @@ public class ReflectionHelper : IDisposable
             // A dynamic object that is neither an ExpandoObject nor a DynamicObject falls through
             // to the static accessor path.
             IPropertyAccessorProvider cachedAccessor;
-            if (!StaticTypeAccessorCache.TryGetValue(objectType.Name, out cachedAccessor))
+            if (!StaticTypeAccessorCache.TryGetValue(objectType.FullName, out cachedAccessor))
             {
                 cachedAccessor = new PropertyAccessorProvider();
-                StaticTypeAccessorCache.Add(objectType.Name, cachedAccessor);
+                StaticTypeAccessorCache.Add(objectType.FullName, cachedAccessor);
             }
 
             return cachedAccessor.TryGetValue(obj, propertyName, out value);
@@ -481,6 +481,12 @@ internal class PropertyAccessorProvider : IPropertyAccessorProvider, IDisposable
 
             propertyAccess = FastReflectionExtension.CreateAccessor(prop);
             propertyAccessor.TryAdd(propertyName, propertyAccess);
+        }
+
+        if (propertyAccess == null)
+        {
+            value = null;
+            return false;
         }
 
         value = propertyAccess.GetValue(obj);
