@@ -185,10 +185,10 @@ namespace Syncfusion.Pivot.Engine
                 parentMember = levelName != null ? (string)levelName : set.FormattedText;
                 if (!DataSourceSettings.ShowHeaderWhenEmpty && (keys.Count - 1) > keyIndex && set.Index != null && set.Index.Count > 0 && !showNoDataItems)
                 {
-                    var value = valueMatrix[hierarchy[hierarchy.Count - 1].Index[0]][actualValue].Member;
+                    var value = valueMatrix[set.Index[0]][actualValue].Member;
                     set.HasChild = value != null && PivotUtils.ConvertToString(value) != nullableText ? true : set.Index.Count != 1;
                 }
-                else if (!DataSourceSettings.ShowHeaderWhenEmpty && showNoDataItems && keys[keyIndex + 1] != null && FieldList[keys[keyIndex + 1].Name].Members.Keys.Count > 0)
+                else if (!DataSourceSettings.ShowHeaderWhenEmpty && showNoDataItems && (keys.Count - 1) > keyIndex && keys[keyIndex + 1] != null && FieldList[keys[keyIndex + 1].Name].Members.Keys.Count > 0)
                 {
                     set.HasChild = true;
                 }
