@@ -213,7 +213,7 @@ namespace Syncfusion.Pivot.Engine
                         {
                             string previousAxis = previousAxisSet?.ValueSort != null && previousAxisSet.ValueSort.ContainsKey("axis") ? previousAxisSet?.ValueSort["axis"].ToString() : null;
                             string prevHead = previousHeader?.ValueSort != null && previousHeader.ValueSort.ContainsKey("axis") ? previousHeader?.ValueSort["axis"].ToString() : null;
-                            if (previousAxis.Contains("custom_group") || (previousHeader != null && prevHead.Contains("custom_group")))
+                            if ((previousAxis?.Contains("custom_group") ?? false) || (previousHeader != null && (prevHead?.Contains("custom_group") ?? false)))
                             {
                                 if (rowMaxLevel > 0 && rowMaxLevel <= levelNameParts.Length && ((previousAxisSet?.FormattedText == levelNameParts[rowMaxLevel - 1] && previousAxisSet.FormattedText != levelNameParts[^1]) || previousHeader?.FormattedText == levelNameParts[rowMaxLevel - 1]))
                                 {
@@ -636,6 +636,10 @@ namespace Syncfusion.Pivot.Engine
                             colSpan++;
                             currentRow[i - 1].ColSpan = colSpan;
                         }
+                    }
+                    else
+                    {
+                        colSpan = 1;
                     }
                 }
 
