@@ -3,7 +3,7 @@
  * SetHeaderValue under the value field's name and index. It first seeds or normalises the cell
  * from existingValue. It then applies the summary type: count increments, min and max replace on a
  * strictly smaller or larger value, product multiplies and any other type adds. The seeding step
- * never reassigns existingValue, so the switch still works on the value as passed in.
+ * also assigns the seed to existingValue, so the switch works on the seeded value.
  */
 using System;
 using System.Linq;
@@ -37,7 +37,8 @@ namespace Syncfusion.Pivot.Engine
             {
                 // An empty cell is seeded with the identity for its summary: 1 for product, null
                 // for min and max, and 0 for everything else.
-                this.SetHeaderValue(existingData, valueField.Name, index, valueField.Type == SummaryTypes.Product ? (object)1 : (valueField.Type == SummaryTypes.Min || valueField.Type == SummaryTypes.Max ? null : (object)0));
+                existingValue = valueField.Type == SummaryTypes.Product ? (object)1 : (valueField.Type == SummaryTypes.Min || valueField.Type == SummaryTypes.Max ? null : (object)0);
+                this.SetHeaderValue(existingData, valueField.Name, index, (object)existingValue);
             }
             else
             {
@@ -55,7 +56,9 @@ namespace Syncfusion.Pivot.Engine
                     this.SetHeaderValue(existingData, valueField.Name, index, (!defaultDataType ? PivotUtils.ConvertToDouble(existingValue) : existingValue) + 1);
                     break;
                 case SummaryTypes.Min:
-                    // With no existing value, min leaves the cell as seeded.
+                    // With no existing value, min takes the current value.
+                    if (existingValue == null)
+                        this.SetHeaderValue(existingData, valueField.Name, index, !defaultDataType ? PivotUtils.ConvertToDouble(currentValue) : currentValue);
                     if (existingValue != null)
                     {
 						var val1 = PivotUtils.ConvertToDouble(existingValue);
@@ -68,7 +71,9 @@ namespace Syncfusion.Pivot.Engine
 					}
                     break;
                 case SummaryTypes.Max:
-                    // With no existing value, max leaves the cell as seeded.
+                    // With no existing value, max takes the current value.
+                    if (existingValue == null)
+                        this.SetHeaderValue(existingData, valueField.Name, index, !defaultDataType ? PivotUtils.ConvertToDouble(currentValue) : currentValue);
                     if (existingValue != null)
                     {
 						var val1 = PivotUtils.ConvertToDouble(existingValue);
