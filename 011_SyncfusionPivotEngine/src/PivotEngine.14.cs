@@ -617,7 +617,7 @@ namespace Syncfusion.Pivot.Engine
         {
             // Empty placeholder entries are added to hierarchy before the loop below, which pairs
             // them with slicedHeaders by index.
-            for (var k = 0; k < slicedHeaders.Count - hierarchy.Count; k++)
+            for (var k = hierarchy.Count; k < slicedHeaders.Count; k++)
             {
                 hierarchy.Add(new AxisSet { Members = new List<AxisSet>() });
             }
