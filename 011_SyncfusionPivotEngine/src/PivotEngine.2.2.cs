@@ -376,8 +376,8 @@ namespace Syncfusion.Pivot.Engine
         /// Adds row index to an existing member, or creates a member whose ordinal is the running
         /// count plus one. Values A, B, A give A ordinal 1 with indexes 0 and 2, and B ordinal 2
         /// with index 1. Caption uses the formatted text and Name the key; both fall back to the
-        /// locale text for nulls. A new member is drilled when either isExpandAll or
-        /// isFieldHasExpandAll is true. Returns the updated count.
+        /// locale text for nulls. A new member is drilled when either isExpandAll or the field's
+        /// own ExpandAll is true. Returns the updated count.
         /// </summary>
         private int UpdateDateMembers(string fieldName, Dictionary<string, Members> members, string memberKey, string formattedKey, int membersCount, bool isMemberNull, string localeText, int index)
         {
@@ -391,7 +391,7 @@ namespace Syncfusion.Pivot.Engine
                 var memberName = formattedKey ?? localeText;
                 var name = !isMemberNull ? memberKey : localeText;
                 //Here we are going to update the field members into the field list
-                Members allMembers = new Members() { Index = new List<int>() { index }, Ordinal = membersCount, IsDrilled = (isExpandAll == true || isFieldHasExpandAll == true), Caption = memberName, Name = name };
+                Members allMembers = new Members() { Index = new List<int>() { index }, Ordinal = membersCount, IsDrilled = (isExpandAll == true || FieldList[fieldName].ExpandAll == true), Caption = memberName, Name = name };
                 members[memberKey] = allMembers;
             }
             return membersCount;

@@ -30,8 +30,8 @@ namespace Syncfusion.Pivot.Engine
             Field field = this.FieldList[fieldName];
             List<Members> arrayMember = field.Members.Values.ToList();
             int totalMemCount = arrayMember.Count;
-            // The field's own ExpandAll is stored in shared state, so later code can read the last
-            // field updated here.
+            // The field's own ExpandAll is also stored in shared state, but the members below read
+            // it from the field, since the fields are updated in parallel tasks.
             this.isFieldHasExpandAll = field.ExpandAll;
             if (totalMemCount > 0)
             {
@@ -42,7 +42,7 @@ namespace Syncfusion.Pivot.Engine
                         // Each member is marked as drilled when either the engine-wide isExpandAll
                         // or the field's ExpandAll is set. Otherwise the flag is cleared, so an
                         // earlier drill state is never kept.
-                        arrayMember[i].IsDrilled = this.isExpandAll || this.isFieldHasExpandAll;
+                        arrayMember[i].IsDrilled = this.isExpandAll || field.ExpandAll;
                     }
                 }
             }
