@@ -54,7 +54,7 @@ namespace Syncfusion.Pivot.Engine
                     // the source it replaced.
                     this.itemProperties = ((ITypedList)((DataTable)this.Data).DefaultView).GetItemProperties(null).Cast<PropertyDescriptor>().ToList();
                 }
-                else if (((IList)this.Data)[0] is string[] && string.IsNullOrEmpty(this.DataSourceSettings.Url))
+                else if (((IList)this.Data).Count > 0 && ((IList)this.Data)[0] is string[] && string.IsNullOrEmpty(this.DataSourceSettings.Url))
                 {
                     // Only a CSV source without a Url is converted; any other string-array source
                     // is left unchanged.
@@ -96,7 +96,7 @@ namespace Syncfusion.Pivot.Engine
                         return;
                     }
                 }
-                else if (!(((IList)this.Data)[0] is string[]))
+                else if (((IList)this.Data).Count == 0 || !(((IList)this.Data)[0] is string[]))
                 {
                     // For object data, the runtime type of the first item supplies the properties;
                     // otherwise the declared properties of TValue are used.
