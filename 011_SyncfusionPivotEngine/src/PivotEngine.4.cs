@@ -40,9 +40,8 @@ namespace Syncfusion.Pivot.Engine
                     }
                     else
                     {
-                        // A null record, or one lacking either key, still adds a pair, and its Key
-                        // and Value are both zero.
-                        keyValues.Add(new KeyValuePair<int, int>());
+                        // A null record, or one lacking either key, is skipped and adds no pair.
+                        continue;
                     }
                 }
                 var dataSource = allowDataCompression ? UncompressedData : CastData;
@@ -189,7 +188,7 @@ namespace Syncfusion.Pivot.Engine
                     }
                     else
                     {
-                        if (dataSource[0] is string[])
+                        if (dataSource.Count > 0 && dataSource[0] is string[])
                         {
                             List<string> temp = new List<string>();
                             // The array's values follow TValue's property order, and null property
@@ -199,7 +198,7 @@ namespace Syncfusion.Pivot.Engine
                                 var value = descriptor.GetValue(eventArgsData[addIndex]);
                                 temp.Add(value != null ? value.ConvertToString() : null);
                             }
-                            if (temp.GetType() == Data.GetType() && Data is IList && ((Data as IList).Count == dataSource.Count + 1))
+                            if (Data.GetType() == typeof(List<string[]>) && Data is IList && ((Data as IList).Count == dataSource.Count + 1))
                             {
                                 (Data as IList).Add(temp.ToArray());
                             }
