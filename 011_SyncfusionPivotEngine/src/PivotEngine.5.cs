@@ -134,11 +134,11 @@ namespace Syncfusion.Pivot.Engine
                                         drColl.Add(value != null ? value.ConvertToString() : null);
                                     }
                                     cacheData[index] = drColl.ToArray();
-                                    // Only when Data's runtime type is List<string> and it holds
+                                    // Only when Data's runtime type is List<string[]> and it holds
                                     // exactly one more entry than the cache is the source also
                                     // written, and then at index + 1, so source entry 0 is never
                                     // overwritten.
-                                    if (drColl.GetType() == (this.Data as dynamic).GetType() && (this.Data as IList)?.Count == cacheData.Count + 1)
+                                    if (typeof(List<string[]>) == (this.Data as dynamic).GetType() && (this.Data as IList)?.Count == cacheData.Count + 1)
                                     {
                                         (this.Data as IList)[index + 1] = drColl.ToArray();
                                     }
@@ -284,8 +284,9 @@ namespace Syncfusion.Pivot.Engine
                             break;
                         case DateOperators.Between:
                         // Both operators return the members inside the inclusive range from value1
-                        // to value2, and both need value2 to be set, since reading Value on a null
-                        // DateTime? throws InvalidOperationException.
+                        // to value2 (ApplyLabelFilter makes NotBetween a LabelOr filter, which
+                        // excludes them), and both need value2 to be set, since reading Value on a
+                        // null DateTime? throws InvalidOperationException.
                         case DateOperators.NotBetween:
                             if (DateTime.Compare(memberValue, value1.Value) < 0 ||
                                 DateTime.Compare(memberValue, value2.Value) > 0)
