@@ -128,7 +128,7 @@ namespace Syncfusion.Pivot.Engine
                             // bool result is written back with Convert.ToString, which gives
                             // "True" or "False".
                             sb.Replace(
-                            matches[i].Value, Convert.ToString(operatorValue == ">" ? PivotUtils.ConvertToDouble(groups[1].Value) > PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == GREATER_THAN_EQUAL ? PivotUtils.ConvertToDouble(groups[1].Value) >= PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "<" ? PivotUtils.ConvertToDouble(groups[1].Value) < PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == LESS_THEN_EQUAL ? PivotUtils.ConvertToDouble(groups[1].Value) <= PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == EQUALS ? PivotUtils.ConvertToDouble(groups[1].Value) == PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == NOT_EQUALS ? PivotUtils.ConvertToDouble(groups[1].Value) != PivotUtils.ConvertToDouble(groups[3].Value) : (bool?)null, CultureInfo.InvariantCulture));
+                            matches[i].Value, Convert.ToString(operatorValue == ">" ? PivotUtils.ConvertToDouble(groups[1].Value) > PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == GREATER_THAN_EQUAL ? PivotUtils.ConvertToDouble(groups[1].Value) >= PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "<" ? PivotUtils.ConvertToDouble(groups[1].Value) < PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == LESS_THEN_EQUAL ? PivotUtils.ConvertToDouble(groups[1].Value) <= PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == EQUALS ? PivotUtils.ConvertToDouble(groups[1].Value) == PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == NOT_EQUALS ? PivotUtils.ConvertToDouble(groups[1].Value) != PivotUtils.ConvertToDouble(groups[3].Value) : (bool?)null, CultureInfo.InvariantCulture), matches[i].Index, matches[i].Length);
                         }
                     }
                 }
@@ -183,7 +183,7 @@ namespace Syncfusion.Pivot.Engine
                         // 3.5. Division by zero follows double rules, giving Infinity or NaN,
                         // which is written back as text.
                         sb.Replace(
-                        matches[i].Value, Convert.ToString(operatorValue == "+" ? PivotUtils.ConvertToDouble(groups[1].Value) + PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "-" ? PivotUtils.ConvertToDouble(groups[1].Value) - PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "*" ? PivotUtils.ConvertToDouble(groups[1].Value) * PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "/" ? PivotUtils.ConvertToDouble(groups[1].Value) / PivotUtils.ConvertToDouble(groups[3].Value) : (double?)null, CultureInfo.InvariantCulture));
+                        matches[i].Value, Convert.ToString(operatorValue == "+" ? PivotUtils.ConvertToDouble(groups[1].Value) + PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "-" ? PivotUtils.ConvertToDouble(groups[1].Value) - PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "*" ? PivotUtils.ConvertToDouble(groups[1].Value) * PivotUtils.ConvertToDouble(groups[3].Value) : operatorValue == "/" ? PivotUtils.ConvertToDouble(groups[1].Value) / PivotUtils.ConvertToDouble(groups[3].Value) : (double?)null, CultureInfo.InvariantCulture), matches[i].Index, matches[i].Length);
                     }
                 }
                 expression = sb.ToString();
@@ -197,9 +197,9 @@ namespace Syncfusion.Pivot.Engine
             // check whether the formula containg the "^" symbol since it may be exponent value
             if (formula.IndexOf('^', StringComparison.Ordinal) > -1)
             {
-                // \w matches letters, digits and underscore, so in "2^3" the two sides are "2" and
-                // "3".
-                MatchCollection matches = Regex.Matches(formula, "(\\w*)\\^(\\w*)", RegexOptions.CultureInvariant);
+                // [\w.] matches letters, digits, underscore and the decimal point, so in "2.5^3"
+                // the two sides are "2.5" and "3".
+                MatchCollection matches = Regex.Matches(formula, "([\\w.]*)\\^([\\w.]*)", RegexOptions.CultureInvariant);
                 StringBuilder sb = new StringBuilder(formula);
                 // Going backwards keeps the index of every earlier match valid, because each
                 // replacement only shifts text that comes after it.
