@@ -71,7 +71,7 @@ namespace Syncfusion.Pivot.Engine
             DataSourceSettings.FilterSettings = filterSettings ?? new List<Filter>();
             // An include filter that lists as many items as the field has members selects
             // everything. It is stored as no filter: an empty list and an empty FilterType.
-            if (filterItem.Type.ToString() == "Include" && filterItem.Items.Length == this.FieldList[filterItem.Name].Members.Count)
+            if (filterItem.Type.ToString() == "Include" && filterItem.Items != null && filterItem.Items.Length == this.FieldList[filterItem.Name].Members.Count)
             {
                 this.FieldList[filterItem.Name].Filter = new List<string>();
                 this.FieldList[filterItem.Name].FilterType = string.Empty;
@@ -323,7 +323,7 @@ namespace Syncfusion.Pivot.Engine
             }
 
             // Visible row indices are keyed for lookup by MatchIndex.
-            SortedList<int, int> filterMembersInfo = new SortedList<int, int>(filterMembers.ToDictionary(x => x, x => x));
+            SortedList<int, int> filterMembersInfo = new SortedList<int, int>(filterMembers.Distinct().ToDictionary(x => x, x => x));
             // A header survives if it still has children, is a grand total, or has at least one
             // row index still visible.
             return headers.Where(item => (item.Members.Count > 0) || (item.Type == "grand sum") || MatchIndex(item.IndexObject, filterMembersInfo)).ToList();
@@ -628,7 +628,7 @@ namespace Syncfusion.Pivot.Engine
                 list[type].IndexObject = new SortedList<int, int>(list[type].Index.Distinct().ToDictionary(x => x, x => x));
                 // Only items that are real members are kept as the excluded names used by
                 // ProcessExcludeFilter.
-                this.fieldBasedFilterInfo[name].Member = new Dictionary<string, string>(filterItems.Where(item => members.ContainsKey(item)).ToDictionary(x => x, x => x));
+                this.fieldBasedFilterInfo[name].Member = new Dictionary<string, string>(filterItems.Where(item => members.ContainsKey(item)).Distinct().ToDictionary(x => x, x => x));
             }
 
             if (type == "include")
