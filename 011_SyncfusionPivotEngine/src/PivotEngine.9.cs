@@ -439,7 +439,7 @@ namespace Syncfusion.Pivot.Engine
                     if (position.Count < 1)
                     {
                         isValEmpty = true;
-                        position = new List<int>(memberCollection.Count);
+                        position = new List<int>(new int[membersCollection.Count]);
                     }
                 }
                 // Empty values are recognised by the localized Null text, or "Null" when Locale
@@ -618,15 +618,14 @@ namespace Syncfusion.Pivot.Engine
                         ScrollPageInfo.ColumnCount += isTabular ? rowMaxLevel + ScrollPageInfo.ColumnValuesLength : ScrollPageInfo.ColumnValuesLength;
                     }
 
-                    var isBottoms = this.DataSourceSettings.GrandTotalsPosition == GrandTotalsPosition.Bottom;
                     headers.Add(PivotUtils.FrameHeaderWithKeys(member, false, true));
                     // The copy's Members start empty and are only filled when the source member is
                     // drilled and has children; its children are filtered into a fresh list by the
                     // same rules.
-                    headers[isBottoms ? (headers.Count - 1) : 0].Members = new List<AxisSet>();
+                    headers[headers.Count - 1].Members = new List<AxisSet>();
                     if (member.HasChild && member.IsDrilled && member.Members.Count > 0)
                     {
-                        headers[isBottoms ? (headers.Count - 1) : 0].Members = UpdateHeaders(member.Members, filteredHeaders, new List<AxisSet>(), type);
+                        headers[headers.Count - 1].Members = UpdateHeaders(member.Members, filteredHeaders, new List<AxisSet>(), type);
                     }
                 }
             }

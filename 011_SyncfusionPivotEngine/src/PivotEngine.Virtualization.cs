@@ -80,9 +80,10 @@ namespace Syncfusion.Pivot.Engine
                                 {
                                     isExist = true;
                                     // Row headers are measured against the column grand total, or
-                                    // against the last column header when no grand total is kept;
-                                    // j passes the field's level depth among the row fields.
-                                    rowFilteredData = await this.ApplyValueFilter(rowFields[j], j, rowHeaders, this.columnGrandTotal ?? columnHeaders[columnHeaders.Count - 1], valueFilters, this.valueFilteredHeaders, "row");
+                                    // against the grand-total column header, first or last by
+                                    // GrandTotalsPosition, when no grand total is kept; j passes the
+                                    // field's level depth among the row fields.
+                                    rowFilteredData = await this.ApplyValueFilter(rowFields[j], j, rowHeaders, this.columnGrandTotal ?? columnHeaders[this.DataSourceSettings.GrandTotalsPosition == GrandTotalsPosition.Top ? 0 : columnHeaders.Count - 1], valueFilters, this.valueFilteredHeaders, "row");
                                     break;
                                 }
                             }
@@ -97,9 +98,9 @@ namespace Syncfusion.Pivot.Engine
                                     if (this.DataSourceSettings.FilterSettings[i].Name == columnFields[j].Name && valueFields.ContainsKey(this.DataSourceSettings.FilterSettings[i].Measure))
                                     {
                                         // Mirrors the row case: column headers are measured
-                                        // against the row grand total, falling back to the last
-                                        // row header.
-                                        columnFilteredData = await this.ApplyValueFilter(columnFields[j], j, columnHeaders, this.rowGrandTotal ?? rowHeaders[rowHeaders.Count - 1], valueFilters, this.valueFilteredHeaders, "column");
+                                        // against the row grand total, falling back to the
+                                        // grand-total row header.
+                                        columnFilteredData = await this.ApplyValueFilter(columnFields[j], j, columnHeaders, this.rowGrandTotal ?? rowHeaders[this.DataSourceSettings.GrandTotalsPosition == GrandTotalsPosition.Top ? 0 : rowHeaders.Count - 1], valueFilters, this.valueFilteredHeaders, "column");
                                         break;
                                     }
                                 }
