@@ -520,7 +520,7 @@ namespace Syncfusion.Pivot.Engine
                 // At the top level, a candidate matches when its ValueSort has the sibling's
                 // levelName key, it sits at the same level as the base header and it is not a
                 // grand sum.
-                if (headers[index] != null && (!selectedHeader.IsChild && header != null && headers[index].ValueSort.TryGetValue((string)header.ValueSort["levelName"], out headerValue) && headers[index].Level == activeValues.Level && headers[index].Type != "grand sum" || selectedHeader.IsChild && PivotUtils.ConvertToString(headerValue).Split(".".ToCharArray()).Contains(selectedHeader.UniqueName.Split(".".ToCharArray()).Last()) && headers[index].Level == activeValues.Level))
+                if (headers[index] != null && (!selectedHeader.IsChild && header != null && headers[index].ValueSort.TryGetValue((string)header.ValueSort["levelName"], out headerValue) && headers[index].Level == activeValues.Level && headers[index].Type != "grand sum" || selectedHeader.IsChild && headers[index].ValueSort.TryGetValue("levelName", out headerValue) && PivotUtils.ConvertToString(headerValue).Split(".".ToCharArray()).Contains(selectedHeader.UniqueName.Split(".".ToCharArray()).Last()) && headers[index].Level == activeValues.Level))
                 {
                     for (int j = 0; j < headerIndexCollection.Count; j++)
                     {
