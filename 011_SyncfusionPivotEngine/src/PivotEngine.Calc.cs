@@ -105,12 +105,12 @@ namespace Syncfusion.Pivot.Engine
                 if (this.DataSourceSettings.ValueAxis.Equals("row", StringComparison.Ordinal))
                 {
                     this.HeaderInfo.RowHeadersCount = this.ScrollPageInfo.RowCount =
-                        (this.ScrollPageInfo.RowCount / (validValues.Count - 1)) * validValues.Count;
+                        (this.ScrollPageInfo.RowCount / Math.Max(validValues.Count - 1, 1)) * validValues.Count;
                 }
                 else
                 {
                     this.HeaderInfo.ColumnHeadersCount = this.ScrollPageInfo.ColumnCount =
-                        (this.ScrollPageInfo.ColumnCount / (validValues.Count - 1)) * validValues.Count;
+                        (this.ScrollPageInfo.ColumnCount / Math.Max(validValues.Count - 1, 1)) * validValues.Count;
                 }
             }
 
