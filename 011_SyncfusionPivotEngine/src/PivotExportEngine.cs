@@ -383,7 +383,7 @@ namespace Syncfusion.Pivot.Engine
                         // "string" fields are written through Text so their content is stored as
                         // text; other types are assigned through Value, and a null value gives an
                         // empty cell in both cases.
-                        if (field.Type == "string")
+                        else if (field.Type == "string")
                         {
                             sheet.Range[index, cell].Text = currentData != null ? currentData.ToString() : null;
                         }
