@@ -83,7 +83,8 @@ namespace BusinessLogicLayer.Encoders
                 case FwValueKind.Resolution:
                     {
                         // Resolutions stored in firmware as 2^x (1, 2, 3, 4, ...)
-                        _=int.TryParse(value.ToString(), out int dbValue);
+                        if (!int.TryParse(value.ToString(), out int dbValue))
+                            throw new FormatException($"Cannot parse '{value}' to Resolution");
                         // The cast truncates toward zero: 1024 gives 10, and 1000 (log2 ≈ 9.97)
                         // gives 9.
                         uint fwValue = (uint)Math.Log2(dbValue); //logarithmus with base of 2
