@@ -1930,7 +1930,10 @@ namespace BusinessLogicLayer.Encoders
             if (!errorBitNamesFwVersion.HasValue && GetFirmwareVersion(out int fwVersion, out int fwRevision))
             {
                 // Example: version 4 and revision 2 give the text "4.2", which parses to 4.2.
-                errorBitNamesFwVersion = double.Parse($"{fwVersion}.{fwRevision}", System.Globalization.CultureInfo.InvariantCulture);
+                // A three-digit version such as 410 keeps its hundreds and tens digits, giving 4.1.
+                errorBitNamesFwVersion = fwVersion >= 100
+                    ? (fwVersion / 10) / 10.0
+                    : double.Parse($"{fwVersion}.{fwRevision}", System.Globalization.CultureInfo.InvariantCulture);
             }
 
             // Until the firmware version can be read, the names for version 4.2 are used.
