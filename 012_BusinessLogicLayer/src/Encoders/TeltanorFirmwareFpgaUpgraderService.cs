@@ -291,6 +291,13 @@ namespace BusinessLogicLayer.Encoders
                         sent++;
                     }
 
+                    // A command longer than the limit goes out in limit-sized pieces across packets.
+                    if (bulk.Length == 0 && commands.Count > 0)
+                    {
+                        bulk = commands[0].Substring(0, uploadSize);
+                        commands[0] = commands[0].Substring(uploadSize);
+                    }
+
                     if (bulk.Length > 0)
                     {
                         var data = Encoding.ASCII.GetBytes(bulk);
