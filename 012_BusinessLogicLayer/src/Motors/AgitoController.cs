@@ -259,6 +259,7 @@ namespace BusinessLogicLayer.Motors
             SendCmd("AStop");
             System.Threading.Thread.Sleep(50);
             SendCmd("AMotorOn=0");
+            IsMotorOn = false;
             System.Threading.Thread.Sleep(100);
 
             // Try common zeroing/preset options
