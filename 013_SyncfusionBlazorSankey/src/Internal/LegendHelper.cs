@@ -441,9 +441,9 @@ namespace Syncfusion.Blazor.Sankey.Internal
                     renderingSize.ReduceWidth(legendBounds.Width + marginLeft + marginRight);
                     break;
                 case SankeyLegendPosition.Right:
-                    // Right puts the box's left edge at the area's right end, less the box width,
-                    // plus the left margin.
-                    translateX = renderingSize.X + renderingSize.Width - legendBounds.Width + marginLeft;
+                    // Right puts the box's left edge at the area's right end, less the box width
+                    // and the right margin.
+                    translateX = renderingSize.X + renderingSize.Width - legendBounds.Width - marginRight;
                     translateY = (renderingSize.Height - legendBounds.Height) / 2;
                     renderingSize.ReduceDimensions(legendBounds.Width + marginLeft + marginRight, 0);
                     break;
