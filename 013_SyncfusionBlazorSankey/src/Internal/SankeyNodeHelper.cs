@@ -86,7 +86,7 @@ namespace Syncfusion.Blazor.Sankey.Internal
                 }
 
                 // Create NodeLevel instances based on calculated levels
-                int maxLevel = nodeLevelMap.Count > 0 ? nodeLevelMap.Values.Max() : -1;
+                int maxLevel = nodeLevelMap.Count > 0 ? System.Math.Max(nodeLevelMap.Values.Max(), 0) : -1;
                 for (int i = 0; i <= maxLevel; i++)
                 {
                     nodeLevels[i] = new NodeLevel(i);
@@ -95,11 +95,11 @@ namespace Syncfusion.Blazor.Sankey.Internal
                 // Populate RenderingNodes with calculated values
                 foreach (var node in data.Nodes)
                 {
-                    var level = nodeLevelMap[node.Id];
+                    var level = System.Math.Max(nodeLevelMap[node.Id], 0);
                     var nodeInfo = new NodeDetails(node.Id, nodeValues[node.Id])
                     {
-                        IncomingNodes = incomingLinks[node.Id].ToDictionary(link => link.SourceId, link => link.Value),
-                        OutgoingNodes = outgoingLinks[node.Id].ToDictionary(link => link.TargetId, link => link.Value),
+                        IncomingNodes = incomingLinks[node.Id].GroupBy(link => link.SourceId).ToDictionary(group => group.Key, group => group.Sum(link => link.Value)),
+                        OutgoingNodes = outgoingLinks[node.Id].GroupBy(link => link.TargetId).ToDictionary(group => group.Key, group => group.Sum(link => link.Value)),
                         Color = node.Color,
                         Padding = node.Padding,
                         Width = node.Width
@@ -117,14 +117,20 @@ namespace Syncfusion.Blazor.Sankey.Internal
         /// </summary>
         private static void AssignLevels(string nodeId, int level, Dictionary<string, int> nodeLevelMap, Dictionary<string, List<SankeyDataLink>> outgoingLinks)
         {
+            AssignLevels(nodeId, level, nodeLevelMap, outgoingLinks, new HashSet<string>());
+        }
+
+        private static void AssignLevels(string nodeId, int level, Dictionary<string, int> nodeLevelMap, Dictionary<string, List<SankeyDataLink>> outgoingLinks, HashSet<string> path)
+        {
             // Update the node's level if it hasn't been set or if we found a longer path
-            if (nodeLevelMap[nodeId] < level)
+            if (nodeLevelMap[nodeId] < level && path.Add(nodeId))
             {
                 nodeLevelMap[nodeId] = level;
                 foreach (var link in outgoingLinks[nodeId])
                 {
-                    AssignLevels(link.TargetId, level + 1, nodeLevelMap, outgoingLinks);
+                    AssignLevels(link.TargetId, level + 1, nodeLevelMap, outgoingLinks, path);
                 }
+                path.Remove(nodeId);
             }
         }
 
