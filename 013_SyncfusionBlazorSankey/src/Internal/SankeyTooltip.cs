@@ -35,6 +35,7 @@ namespace Syncfusion.Blazor.Sankey.Internal
         /// way.
         /// </summary>
         private bool isTooltipVisible;
+        private int _showVersion;
         /// <summary>
         /// Parallel arrays filled by UpdateTooltipContent, already reversed for right-to-left, and
         /// read by index in RenderTooltipTexts.
@@ -188,7 +189,7 @@ namespace Syncfusion.Blazor.Sankey.Internal
             this.SetTooltipVisibility(true);
             // Fresh arrays each time, so no entries from a longer earlier list survive.
             this.tooltipTexts = new string[msg.Length];
-            this.tooltipShapeColors = new string[colors.Length];
+            this.tooltipShapeColors = new string[msg.Length];
             // Base size of 42 by 20 px, to which each measured text is added.
             this._tooltipWidth = 42;
             this._tooltipHeight = 20;
@@ -202,7 +203,7 @@ namespace Syncfusion.Blazor.Sankey.Internal
                 // goes to slot 2.
                 int idx = this._isRTL ? msg.Length - 1 - i : i;
                 this.tooltipTexts[idx] = msg[i];
-                this.tooltipShapeColors[idx] = colors[i];
+                this.tooltipShapeColors[idx] = i < colors.Length ? colors[i] : "#000000";
                 var (width, height) = SankeyHelper.MeasureText(this.tooltipTexts[idx], textStyle);
                 // Width grows by each text plus i times 16 px, using the original index: two items
                 // 50 and 60 px wide give 42 + 50 + 60 + 16 = 168. Height adds each line's height.
@@ -262,6 +263,11 @@ namespace Syncfusion.Blazor.Sankey.Internal
         private void SetTooltipVisibility(bool visibility)
         {
             this.isTooltipVisible = visibility;
+            if (visibility)
+            {
+                this._showVersion++;
+            }
+
             this.tooltipClass = visibility ? "e-sankeychart-tooltip visible" : "e-sankeychart-tooltip fade-out";
         }
 
@@ -282,14 +288,23 @@ namespace Syncfusion.Blazor.Sankey.Internal
         {
             // The fade class is applied first so the element is still present while it fades.
             this.SetTooltipClass(false);
+            int version = this._showVersion;
             // The duration is truncated to whole milliseconds, e.g. 1500.9 becomes 1500.
             await Task.Delay((int)this._fadeOutDuration).ConfigureAwait(false);
             // The content is removed and the template state cleared only after the wait.
-            this.SetTooltipVisibility(false);
-            this.ClearTemplateContents();
             // After ConfigureAwait(false) this may resume outside the renderer's context, so the
-            // render request goes through InvokeAsync.
-            await this.InvokeAsync(StateHasChanged).ConfigureAwait(false);
+            // updates and render request go through InvokeAsync.
+            await this.InvokeAsync(() =>
+            {
+                if (version != this._showVersion)
+                {
+                    return;
+                }
+
+                this.SetTooltipVisibility(false);
+                this.ClearTemplateContents();
+                this.StateHasChanged();
+            }).ConfigureAwait(false);
         }
 
         /// <summary>
