@@ -87,4 +87,25 @@ public class SpreadsheetEditingTests : SpreadsheetTestContext
         Assert.Equal("5", Text(s, "B2"));
         Assert.Contains(JSInterop.Invocations, i => i.Identifier == "sfBlazor.Spreadsheet.exitEditMode");
     }
+
+    [Fact]
+    public async Task Enter_on_a_value_its_validation_refuses_keeps_the_edit_on_that_cell()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        await spreadsheet.InvokeAsync(() => s.AddDataValidationAsync(new ValidationRule { Range = "B3", Type = ValidationType.List, ListSource = "Yes,No" }));
+        var editorText = JSInterop.Setup<object[]>("sfBlazor.Spreadsheet.getEditedValue", _ => true);
+        s.GetActiveSheet().ActiveCell = "B3";
+        s.GetActiveSheet().SelectedRange = "B3:B3";
+
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.StartEdit(true, 2, 1));
+        // The browser answers with the editor's text after the key press has been dispatched.
+        var enter = spreadsheet.Find("div.e-spreadsheet-edit").KeyDownAsync(new Microsoft.AspNetCore.Components.Web.KeyboardEventArgs { Key = "Enter" });
+        editorText.SetResult(new object[] { "Maybe" });
+        await enter;
+
+        Assert.True(s.EditController.IsEdit);
+        Assert.Equal("B3", s.GetActiveSheet().ActiveCell);
+        Assert.Equal("12", Text(s, "B3"));
+    }
 }

@@ -71,6 +71,24 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
         Assert.DoesNotContain("background", StyleOf("A3"));
     }
 
+    [Fact]
+    public async Task Clearing_conditional_formats_of_a_selection_of_two_ranges_clears_both_and_undo_brings_both_back()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+        foreach (string range in new[] { "A2:A3", "C2:C3" })
+        {
+            await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "10", Range = range, ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+        }
+
+        await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync("A2:A3 C2:C3"));
+        Assert.Equal((0, 0), (sheet.Range["A3"].ConditionalFormats.Count, sheet.Range["C3"].ConditionalFormats.Count));
+
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        Assert.Equal((1, 1), (sheet.Range["A3"].ConditionalFormats.Count, sheet.Range["C3"].ConditionalFormats.Count));
+    }
+
     /// <summary>Types <paramref name="text"/> into a cell and ends the edit as Enter does.</summary>
     private static Task Type(IRenderedComponent<SfSpreadsheet> spreadsheet, string address, string text)
     {
