@@ -46,6 +46,17 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Go_to_with_a_plain_address_selects_that_cell_of_the_active_sheet()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+
+        await spreadsheet.InvokeAsync(() => s.GoTo("A3"));
+
+        Assert.Equal((0, "A3", "A3:A3"), (s.ActiveSheet, s.GetActiveSheet().ActiveCell, s.GetActiveSheet().SelectedRange));
+    }
+
+    [Fact]
     public async Task Conditional_format_rules_style_the_cells_they_match_and_follow_edits_until_cleared()
     {
         var spreadsheet = Open();
