@@ -90,6 +90,18 @@ public class SpreadsheetGridTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task A_row_height_set_for_another_sheet_is_kept_by_that_sheet()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+
+        await spreadsheet.InvokeAsync(() => s.SetRowHeightAsync(40, 2, 1));
+
+        Assert.Equal(40, s.Spreadsheets[1].ResizedRowHeights[3]);
+        Assert.False(s.Spreadsheets[0].ResizedRowHeights.ContainsKey(3));
+    }
+
+    [Fact]
     public async Task Context_menu_on_a_row_header_inserts_a_row_above_and_undo_removes_it()
     {
         var spreadsheet = Open();
