@@ -48,6 +48,16 @@ public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Moving_a_sheet_by_its_index_moves_its_tab_with_it()
+    {
+        var spreadsheet = Open(Workbook());
+
+        await spreadsheet.InvokeAsync(() => spreadsheet.Instance.MoveSheetAsync(0, 1));
+
+        spreadsheet.WaitForAssertion(() => Assert.Equal(new[] { "Summary", "*Prices" }, Tabs(spreadsheet)), Wait);
+    }
+
+    [Fact]
     public async Task Deleting_the_selected_last_tab_selects_the_one_left_and_the_next_sheet_action_works()
     {
         var spreadsheet = Open(Workbook());
