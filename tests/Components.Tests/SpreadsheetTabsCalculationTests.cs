@@ -1,3 +1,4 @@
+using AngleSharp.Dom;
 using Bunit;
 using Microsoft.AspNetCore.Components.Web;
 using Syncfusion.Blazor.Spreadsheet;
@@ -85,6 +86,22 @@ public class SpreadsheetTabsCalculationTests : SpreadsheetTestContext
 
         spreadsheet.WaitForElement(".e-delete-dialog", Wait);
         Assert.Equal(new[] { "*Prices", "Summary" }, Tabs(spreadsheet));
+    }
+
+    [Fact]
+    public async Task Rename_opened_again_after_a_refused_name_was_cancelled_offers_Update_for_the_current_name()
+    {
+        var spreadsheet = Open(Workbook());
+        IElement Button(string text) => spreadsheet.FindAll(".e-edit-dialog button").Single(b => b.TextContent.Trim() == text);
+        await Footer(spreadsheet, "Rename");
+        spreadsheet.WaitForElement(".e-edit-dialog #Rename", Wait);
+        await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-edit-dialog #Rename").Input("Q1/Q2"));
+        spreadsheet.WaitForAssertion(() => Assert.True(Button("Update").HasAttribute("disabled")), Wait);
+        await spreadsheet.InvokeAsync(() => Button("Cancel").Click());
+
+        await Footer(spreadsheet, "Rename");
+
+        spreadsheet.WaitForAssertion(() => Assert.False(Button("Update").HasAttribute("disabled")), Wait);
     }
 
     [Fact]
