@@ -3,6 +3,7 @@ using Bunit;
 using ClosedXML.Excel;
 using Syncfusion.Blazor.Ribbon;
 using Syncfusion.Blazor.Spreadsheet;
+using Syncfusion.Blazor.Spreadsheet.Internal;
 using Syncfusion.XlsIO;
 using Microsoft.AspNetCore.Components.Web;
 
@@ -132,6 +133,23 @@ public class SpreadsheetRibbonFormattingTests : SpreadsheetTestContext
         await spreadsheet.InvokeAsync(() => spreadsheet.Instance._jsAdaptor.UpdateSelectedRange("E5:F6", "CellSelected", 0));
         spreadsheet.WaitForAssertion(() => Assert.Contains("e-active", spreadsheet.Find("#strikethroughbutton").ClassName));
         spreadsheet.WaitForAssertion(() => Assert.Contains("Arial", spreadsheet.Find("#fontFamilybutton").TextContent));
+    }
+
+    [Fact]
+    public async Task Merge_and_center_of_a_selection_dragged_upward_centres_the_merged_cell_and_the_next_press_is_handled()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        // Dragged from C3 up to B2: C3 stays the active cell.
+        s.GetActiveSheet().SelectedRange = "C3:B2";
+        s.GetActiveSheet().ActiveCell = "C3";
+
+        await spreadsheet.InvokeAsync(() => s.MergeCellController.UpdateMergeCell(s.Localizer.GetText(SpreadsheetLocaleKeys.MergeCenter)));
+
+        Assert.True(Cell(spreadsheet, "B2").IsMerged);
+        Assert.Equal(ExcelHAlign.HAlignCenter, Cell(spreadsheet, "B2").CellStyle.HorizontalAlignment);
+        // The selection is now the single active cell; the next press on a cell is handled.
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.MouseDownHandler("Content", null, "D4", true));
     }
 
     [Fact]
