@@ -88,6 +88,14 @@ public class BackendEndpointsTests : IClassFixture<BackendFactory>
     }
 
     [Fact]
+    public async Task Position_SetChannelReportsTheSwitch()
+    {
+        string clientId = await ConnectEmulatorAsync();
+        foreach (var channel in new[] { ChannelType.Fine, ChannelType.Medium, ChannelType.Coarse })
+            Assert.True(await client.GetFromJsonAsync<bool>($"position/setchannel/{clientId}/{channel}"));
+    }
+
+    [Fact]
     public async Task AutoCalibration_StepAndParameters()
     {
         string clientId = await ConnectEmulatorAsync();
@@ -137,6 +145,13 @@ public class BackendEndpointsTests : IClassFixture<BackendFactory>
         Assert.Empty(offline.SitePages);
         var online = await client.GetFromJsonAsync<AssistantAnswerDto>("assistant/ask/test?q=resolution%20of%20VLP-140&online=true");
         Assert.Contains(online!.SitePages, p => p.Url.StartsWith(SiteStandInHandler.BaseAddress));
+    }
+
+    [Fact]
+    public async Task Assistant_FindsEncodersByANumberAfterAStopWord()
+    {
+        var answer = await client.GetFromJsonAsync<AssistantAnswerDto>("assistant/ask/test?q=which%20encoders%20have%20a%20resolution%20of%2020%20bits&online=false");
+        Assert.NotEmpty(answer!.Products);
     }
 
     [Fact]
