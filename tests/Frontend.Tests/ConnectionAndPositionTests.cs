@@ -4,6 +4,7 @@
  * session, the step list, the status strip, reverse rotation, recording to CSV, and a failed
  * amplitude read. The settings file and data folder of each test live in a temp folder.
  */
+using System.Globalization;
 using System.Net;
 using Frontend.Web.Clients;
 using Frontend.Web.Components.Pages.Connection;
@@ -131,9 +132,13 @@ public class ConnectionAndPositionTests : IClassFixture<TestBackend>, IDisposabl
         card.WaitForAssertion(() => Assert.Contains($"/position/setreverserotation/{clientId}/1", sent.Paths), TimeSpan.FromSeconds(10));
     }
 
-    [Fact]
-    public async Task RecordCard_StartAndStop_WritesTheRecordedPositionsToCsv()
+    [Theory]
+    [InlineData("en-US")]
+    [InlineData("de-DE")]
+    public async Task RecordCard_StartAndStop_WritesTheRecordedPositionsToCsv(string culture)
     {
+        // A decimal comma must not split the position into two columns of either file.
+        CultureInfo.CurrentCulture = new CultureInfo(culture);
         AddServices(backend.CreateClient);
         string clientId = await backend.ConnectEmulatorAsync();
         var info = await new EncoderInfoClient(backend.CreateClient()).GetEncoderInfoAsync(clientId);
@@ -160,6 +165,9 @@ public class ConnectionAndPositionTests : IClassFixture<TestBackend>, IDisposabl
         string[] lines = File.ReadAllLines(card);
         Assert.Equal("Timestamp,Position_deg,Counts", lines[1]);
         Assert.True(lines.Length > 3);
+        Assert.All(lines.Skip(2), line => Assert.Equal(3, line.Split(',').Length));
+        string gauge = Directory.GetFiles(folder, "*.csv").Single(f => f != card);
+        Assert.All(File.ReadAllLines(gauge), line => Assert.Equal(4, line.Split(',').Length));
     }
 
     [Fact]
