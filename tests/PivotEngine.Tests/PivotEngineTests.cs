@@ -132,6 +132,18 @@ public class PivotEngineTests
         Assert.Equal(new[] { "France: 25.00, 50.00, 30.00", "Germany: 10.00, 5.00, 9.17", "Grand Total: 16.67, 27.50, 18.64" }, Rows(engine).Skip(1));
     }
 
+    [Fact]
+    public async Task CalculatedField_ComputesEachProductOfItsFormulaOnItsOwn()
+    {
+        var options = new DataOptions { Rows = { new FieldOptions { Name = "Country" } }, Values = { new FieldOptions { Name = "Doubled" } } };
+        options.CalculatedFieldSettings.Add(new CalculatedFieldSettings { Name = "Doubled", Formula = "\"Sum(Amount)\"*2+\"Sum(Units)\"*2" });
+
+        var engine = await Render(options, new List<Sale> { new Sale { Country = "France", Amount = 12, Units = 2 } });
+
+        // 12*2 + 2*2, whose second product's text also occurs inside the first.
+        Assert.Equal("France: 28", Rows(engine)[1]);
+    }
+
     [Theory]
     [InlineData(SummaryTypes.Count, 5)]
     [InlineData(SummaryTypes.Avg, 41)]
@@ -159,6 +171,18 @@ public class PivotEngineTests
         await engine.OnDrill(new DrilledItem { FieldName = "Country", Axis = "row", MemberName = "Germany", Action = "down" }, options, false);
 
         Assert.Equal(new[] { "Germany: 50, 5, 55", "Bike: 30, , 30", "Car: 20, 5, 25" }, Rows(engine).Skip(2).Take(3));
+    }
+
+    [Fact]
+    public async Task ShowNoDataItems_OnTheInnermostRowField_ListsEveryProductUnderEachCountry()
+    {
+        var options = Report();
+        options.Rows[1].ShowNoDataItems = true;
+        options.ExpandAll = true;
+
+        var engine = await Render(options, Sales().Where(sale => sale.Country != "Germany" || sale.Product != "Bike").ToList());
+
+        Assert.Equal(new[] { "Germany: 20, 5, 25", "Bike: , , ", "Car: 20, 5, 25" }, Rows(engine).Skip(4).Take(3));
     }
 
     [Fact]
@@ -225,6 +249,25 @@ public class PivotEngineTests
     }
 
     [Fact]
+    public async Task ValueFilter_WithGrandTotalsAtTheTop_KeepsEachMemberWithItsOwnChildren()
+    {
+        var options = Report();
+        options.AllowValueFilter = true;
+        options.ExpandAll = true;
+        options.GrandTotalsPosition = GrandTotalsPosition.Top;
+        options.FilterSettings.Add(new Filter { Name = "Country", Type = FilterType.Value, Measure = "Amount", Condition = Operators.GreaterThan, Value1 = "10" });
+
+        var engine = await Render(options);
+
+        // Germany's total 55 passes, though its last column, 2024, holds only 5.
+        Assert.Equal(new[]
+        {
+            "Grand Total: 205, 150, 55", "France: 150, 100, 50", "Bike: 100, 100, ", "Car: 50, , 50",
+            "Germany: 55, 50, 5", "Bike: 30, 30, ", "Car: 25, 20, 5",
+        }, Rows(engine).Skip(1));
+    }
+
+    [Fact]
     public async Task ExportToExcel_WritesTheMatrixIntoAnXlsxWorkbook()
     {
         var engine = await Render(Report());
@@ -267,6 +310,23 @@ public class PivotEngineTests
 
         // 2024 less 2023: France 390 - 650, Germany 810 - 520, Italy 620 - 300, Spain 520 - 540, all 2340 - 2010.
         Assert.Equal(new[] { "France: , -260, ", "Germany: , 290, ", "Italy: , 320, ", "Spain: , -20, ", "Grand Total: , 330, " }, Rows(engine).Skip(1));
+    }
+
+    [Fact]
+    public async Task DifferenceFrom_ComparesEachChildWithTheSameChildOfTheBaseItem()
+    {
+        var options = new DataOptions
+        {
+            Rows = { new FieldOptions { Name = "Year" }, new FieldOptions { Name = "Product" } },
+            Columns = { new FieldOptions { Name = "Country" } },
+            Values = { new FieldOptions { Name = "Amount", Type = SummaryTypes.DifferenceFrom, BaseField = "Year", BaseItem = "2023" } },
+            ExpandAll = true,
+        };
+
+        var engine = await Render(options);
+
+        // 2024 less 2023: France 50 - 100, Germany 5 - 50; their cars 50 - 0 and 5 - 20.
+        Assert.Equal(new[] { "2024: -50, -45, -95", "Car: 50, -15, 35" }, Rows(engine).Skip(4).Take(2));
     }
 
     [Fact]
