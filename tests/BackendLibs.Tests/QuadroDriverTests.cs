@@ -68,6 +68,9 @@ public class QuadroDriverTests : IEncoderPacketTransport
         Assert.Equal(77, ncp.ReadParameter((byte)ParameterId.PositionCosineOffset));
         Assert.True(ncp.ReadParameters(0x03, 2, out List<int> values));
         Assert.Equal(new[] { 0, 77 }, values);
+        // 300 registers in one request: a 1203-byte reply, longer than the 1024-byte default.
+        Assert.True(ncp.ReadParameters(0x00, 300, out values));
+        Assert.Equal(300, values.Count);
         Assert.Equal(new[] { "Fine Cosine Offset", "Medium Sine Offset" }, ncp.GetOffsetsList().Select(p => p.Name));
     }
 
@@ -77,6 +80,10 @@ public class QuadroDriverTests : IEncoderPacketTransport
         change = reply => reply[1] == 0x0E ? Utilities.AppendChecksum([0xB0, 0x0E, 0x00, 0x01, 0x20]) : reply;
         Assert.True(ncp.ReadErrorFlags(out ErrorBits flags));
         Assert.Equal(ErrorBits.Ncp | ErrorBits.Flrl, flags);
+
+        // Firmware 410 is version 4.1, whose bit 21 is the VDD error (from 4.2 on the MT error).
+        change = reply => reply[1] == 0x12 ? Utilities.AppendChecksum([0xB0, 0x12, 0x00, 0x00, 0x01, 0x9A]) : reply;
+        Assert.Equal("VDD Error", ncp.GetErrorFlags()!.Bits[21].Name);
 
         // The stand-in finishes each step at once; the step byte is the 006 value.
         Assert.True(ncp.RunCalibrationStep(AutoCalibrationStateEnums.FineJitterTest).Result);
