@@ -158,6 +158,27 @@ public class RibbonTests : BunitContext
     }
 
     [Fact]
+    public void An_item_added_to_a_collection_that_was_added_empty_is_disabled_and_removed_through_the_public_calls()
+    {
+        var ribbon = RenderRibbon();
+        var ribbonInstance = ribbon.Instance;
+
+        ribbon.InvokeAsync(() => ribbonInstance.AddCollection(new RibbonCollection { ID = "more_col" }, "clipboard"));
+        ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "cut", Type = RibbonItemType.Button, ButtonSettings = new RibbonButtonSettings { Content = "Cut" } }, "more_col"));
+        ribbon.Render();
+        Assert.NotNull(ribbon.Find("#more_col #cut_container"));
+
+        ribbon.InvokeAsync(() => ribbonInstance.DisableItem("cut"));
+        ribbon.Render();
+        Assert.True(ribbon.Find("button#cut").HasAttribute("disabled"));
+
+        ribbon.InvokeAsync(() => ribbonInstance.RemoveItem("cut"));
+        ribbon.Render();
+        Assert.Empty(ribbon.FindAll("#cut_container"));
+        Assert.Null(ribbonInstance.GetItem("cut"));
+    }
+
+    [Fact]
     public void The_layout_callback_collapses_a_group_into_a_drop_down_and_expands_it_again()
     {
         var ribbon = RenderRibbon();
