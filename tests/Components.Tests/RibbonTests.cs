@@ -158,6 +158,29 @@ public class RibbonTests : BunitContext
     }
 
     [Fact]
+    public async Task A_FileMenuOpening_handler_that_sets_Cancel_after_an_await_keeps_the_file_menu_or_its_sub_menu_closed()
+    {
+        bool cancelAll = true;
+        var items = new List<Syncfusion.Blazor.Navigations.MenuItem> { new() { Text = "Open", Items = new() { new() { Text = "Recent" } } } };
+        var ribbon = RenderRibbon(p => p.AddChildContent(Node<RibbonFileMenuSettings>(null, ("Visible", true), ("MenuItems", items),
+            ("FileMenuOpening", EventCallback.Factory.Create<FileMenuOpenEventArgs>(this, async args =>
+            {
+                bool cancel = cancelAll || args.ParentItem != null;
+                await Task.Yield();
+                args.Cancel = cancel;
+            })))));
+
+        await ribbon.Find("#rb_filemenu").ClickAsync(new MouseEventArgs());
+        Assert.Empty(ribbon.FindAll(".e-ribbon-menu"));
+
+        cancelAll = false;
+        await ribbon.Find("#rb_filemenu").ClickAsync(new MouseEventArgs());
+        await ribbon.Find(".e-ribbon-menu li > div").ClickAsync(new MouseEventArgs());
+
+        Assert.DoesNotContain("Recent", ribbon.Find(".e-ribbon-menu").TextContent);
+    }
+
+    [Fact]
     public void An_item_added_to_a_collection_that_was_added_empty_is_disabled_and_removed_through_the_public_calls()
     {
         var ribbon = RenderRibbon();
