@@ -55,6 +55,23 @@ public class SankeyTests : BunitContext
     }
 
     [Fact]
+    public void Repeated_links_are_drawn_as_one_band_and_nodes_in_a_closed_loop_are_placed_at_the_first_level()
+    {
+        var links = Links();
+        links.Add(new SankeyDataLink { SourceId = "Coal", TargetId = "Power", Value = 5 });
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, links));
+
+        chart.WaitForAssertion(() => Assert.Single(chart.FindAll("path[aria-label^='Link: Coal 35 to Power']")));
+
+        var loop = SankeyNodeHelper.CalculateNodeLevels(new SankeyDataModel
+        {
+            Nodes = new() { new SankeyDataNode { Id = "A" }, new SankeyDataNode { Id = "B" } },
+            Links = new() { new SankeyDataLink { SourceId = "A", TargetId = "B", Value = 1 }, new SankeyDataLink { SourceId = "B", TargetId = "A", Value = 1 } },
+        });
+        Assert.Equal(new[] { "A", "B" }, loop[0].Nodes.Select(n => n.Id));
+    }
+
+    [Fact]
     public void The_chart_draws_nodes_and_link_bands_as_thick_as_their_values_and_a_legend_of_the_nodes()
     {
         var chart = Render<SfSankey>(p => p
