@@ -198,6 +198,18 @@ public class Chart3DTests : BunitContext
     }
 
     [Fact]
+    public void A_legend_titled_on_the_left_draws_its_title_and_starts_its_items_after_it()
+    {
+        var chart = RenderChart(Chart3DSeriesType.Column, events: p => p.AddChildContent<Chart3DLegendSettings>(l => l.Add(x => x.Visible, true).Add(x => x.Title, "Monthly sales").Add(x => x.TitlePosition, Chart3DLegendTitlePosition.Left)));
+        chart.WaitForState(() => chart.Markup.Contains("c3d_chart_legend_text_0"), TimeSpan.FromSeconds(5));
+
+        var title = chart.Find("text[id$='legend_title']");
+        Assert.Equal("Monthly sales", title.TextContent.Trim());
+        // The title is about 80 px wide; the first item starts past it.
+        Assert.True(Number(chart.Find("#c3d_chart_legend_text_0").GetAttribute("x")) > Number(title.GetAttribute("x")) + 80);
+    }
+
+    [Fact]
     public void An_item_added_to_an_observable_collection_after_the_first_draw_is_drawn_at_once()
     {
         var data = new ObservableCollection<object>(Sales);
