@@ -210,6 +210,17 @@ public class Chart3DTests : BunitContext
     }
 
     [Fact]
+    public void A_category_axis_that_no_series_uses_takes_the_default_range_and_the_chart_still_draws()
+    {
+        // RenderChart waits until the columns are drawn.
+        var chart = RenderChart(Chart3DSeriesType.Column, events: p => p.AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "Spare").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Category)));
+        Chart3DAxisRenderer spare = chart.Instance.Chart3DAxisRendererContainer.Axes["Spare"].Renderer;
+
+        Assert.Empty(spare.SeriesRenderer);
+        Assert.Equal(5.5, spare.VisibleRange.End);
+    }
+
+    [Fact]
     public void An_item_added_to_an_observable_collection_after_the_first_draw_is_drawn_at_once()
     {
         var data = new ObservableCollection<object>(Sales);
