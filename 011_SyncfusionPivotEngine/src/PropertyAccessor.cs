@@ -32,10 +32,10 @@ internal class PropertyAccessor<TObject, TValue> : IPropertyAccessor, IDisposabl
     {
         this._propertyInfo = propertyInfo;
 
-        this.inti();
+        this.Init();
     }
 
-    private void inti()
+    private void Init()
     {
         if (_propertyInfo == null)
         {
