@@ -338,7 +338,7 @@ namespace Syncfusion.Pivot.Engine
             // aggregate lookup.
             List<AggregatedColumnInfo> aggregateCollection = new List<AggregatedColumnInfo>();
             string fieldType = this.FieldList[this.Fields[memberIndex]].Type;
-            AggregatedColumnInfo garndTotalInfo = null;
+            AggregatedColumnInfo grandTotalInfo = null;
             for (int i = 0; i < rowMembers.Count; i++)
             {
                 AxisSet header = rowMembers[i];
@@ -353,7 +353,7 @@ namespace Syncfusion.Pivot.Engine
                 // afterwards.
                 if (header.Type == "grand sum")
                 {
-                    garndTotalInfo = new AggregatedColumnInfo { Header = header };
+                    grandTotalInfo = new AggregatedColumnInfo { Header = header };
                 }
                 else
                 {
@@ -403,15 +403,15 @@ namespace Syncfusion.Pivot.Engine
                 aggregateCollection.OrderBy(o => (o.Header.Type == "grand sum" || string.IsNullOrEmpty(o.Value.HasValue ? (o.Value.Value.ConvertToString()) : null)))
                 .ThenBy(o => double.TryParse(o.Value.HasValue ? (o.Value.Value.ConvertToString()) : null, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double i) ? i : double.MaxValue).ToList();
             // The grand total goes last when totals sit at the bottom, and first otherwise.
-            if (garndTotalInfo != null)
+            if (grandTotalInfo != null)
             {
                 if (this.DataSourceSettings.GrandTotalsPosition == GrandTotalsPosition.Bottom)
                 {
-                    aggregateCollection.Add(garndTotalInfo);
+                    aggregateCollection.Add(grandTotalInfo);
                 }
                 else
                 {
-                    aggregateCollection.Insert(0, garndTotalInfo);
+                    aggregateCollection.Insert(0, grandTotalInfo);
                 }
             }
 
