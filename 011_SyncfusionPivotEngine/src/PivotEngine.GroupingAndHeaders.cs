@@ -40,7 +40,6 @@ namespace Syncfusion.Pivot.Engine
             axisFields.Add(DataSourceSettings.Columns);        
             axisFields.Add(DataSourceSettings.Values);
             axisFields.Add(DataSourceSettings.Filters);
-            //T921971 - used tolist method to avoid await used function overriding fields value
             List<FieldOptions> allField = new List<FieldOptions>(this.DataSourceSettings.Rows)
                 .Concat(this.DataSourceSettings.Columns)
                 .Concat(this.DataSourceSettings.Values)
@@ -186,7 +185,7 @@ namespace Syncfusion.Pivot.Engine
                             // key equal to the source name is treated as absent and inserted
                             // again.
                             fields.RemoveAt(innerIndex);
-                            //T921971 - used tolist method to avoid await used function overriding fields value
+                            // A copy, so the inserts below leave the list checked here unchanged.
                             List<FieldOptions> availableAxises = new List<FieldOptions>(DataSourceSettings.Rows);
                             availableAxises = availableAxises.Concat(DataSourceSettings.Columns)
                                 .Concat(DataSourceSettings.Values)
@@ -383,7 +382,6 @@ namespace Syncfusion.Pivot.Engine
             }
             else
             {
-                //T897311 - Handled to check the range boundaries
                 string startField = string.IsNullOrEmpty(group.StartingAt) ? null : group.StartingAt;
                 // Number bounds are parsed with the invariant culture and throw if the text is not
                 // an integer.
@@ -391,7 +389,7 @@ namespace Syncfusion.Pivot.Engine
                 return (startField != null && (int?)val < int.Parse(startField, System.Globalization.CultureInfo.InvariantCulture)) || (endField != null && (int?)val > int.Parse(endField, System.Globalization.CultureInfo.InvariantCulture));
             }
         }
-        //T895194 - Implmentation of GetHeaders method to generate headers only for axis fields.
+        // Generates headers only for the row and column axis fields.
         private async Task GenerateHeaders(int[] filterMembers, bool valueFilter)
         {
             // Valid fields are resolved once on this thread, before the two tasks start, so both
