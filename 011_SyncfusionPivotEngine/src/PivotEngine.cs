@@ -710,8 +710,6 @@ namespace Syncfusion.Pivot.Engine
                     PivotValues[index][columnCount].RowSpan = i - index + 1;
                     savedCell.RowSpan = i - index + 1;
                 }
-                var row = i;
-                var col = columnCount;
                 var content = new AxisSet()
                 {
                     Type = (cell.Type == "sum" || cell.Type == "grand sum") ? cell.Type : "sum",
@@ -722,7 +720,7 @@ namespace Syncfusion.Pivot.Engine
                     RowIndex = i,
                     ValueSort = cell.ValueSort
                 };
-                ColumnHeaders[row][col] = content;
+                ColumnHeaders[i][columnCount] = content;
                 PivotValues[i][columnCount] = content;
                 // If the member carries the value-sort header text, the value sort is pointed at
                 // this column.
