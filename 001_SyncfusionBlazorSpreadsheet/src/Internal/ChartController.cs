@@ -58,8 +58,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <param name="range">range.</param>
         /// <param name="chartId">chartId.</param>
         /// <param name="theme">theme.</param>
-        /// <param name="seriesinRoworksheet">seriesinRoworksheet.</param>
-        internal async Task InsertChartAsync(string chartType, string range, string chartId = null, string theme = "Material", bool seriesinRoworksheet = false)
+        /// <param name="isSeriesInRows">isSeriesInRows.</param>
+        internal async Task InsertChartAsync(string chartType, string range, string chartId = null, string theme = "Material", bool isSeriesInRows = false)
         {
             // Charts are always inserted into the active worksheet; the range argument is read
             // against that sheet.
@@ -101,7 +101,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 Width = chartWidth,
                 Height = chartHeight,
                 Theme = theme,
-                IsOrientationSwitched = seriesinRoworksheet,
+                IsOrientationSwitched = isSeriesInRows,
                 Elements = [ChartElement.Legends],
                 PrimaryMajorHorizontalGridlinesVisible = true,
                 PrimaryMajorVerticalGridlinesVisible = false,
