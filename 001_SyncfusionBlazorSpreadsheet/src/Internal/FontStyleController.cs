@@ -940,7 +940,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             for (int i = rangeArray[0]; i <= rangeArray[2]; i++)
             {
                 RowStorage? row = WorksheetHelper.GetOrCreateRow(worksheet! as IInternalWorksheet, i - 1, false);
-                // BUGID - F54317 The IsBadFontHeight value is being stored in history and causing issues when applying the Undo action.
+                // The IsBadFontHeight value is being stored in history and causing issues when applying the Undo action.
                 // To resolve this, set IsBadFontHeight is false So the RowHeight is fitted based on cell.
                 // Since we arrange the rows based on the font height when the row resized, we need to skip highlited rows.
                 if (!currentSheet.ManuallyResizedRows.Contains(i) && row != null)
