@@ -343,8 +343,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 if (hyperlink != null)
                 {
-                    var removableLink = hyperlink;
-                    (activeSheet.HyperLinks as HyperLinksCollection).Remove(removableLink);
+                    (activeSheet.HyperLinks as HyperLinksCollection).Remove(hyperlink);
                 }
             }
         }

@@ -329,8 +329,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 }
                 else
                 {
-                    var filterItems = filterValues;
-                    foreach (var item in filterItems)
+                    foreach (var item in filterValues)
                     {
                         autoFilter.AddTextFilter(item.ToString());
                     }
