@@ -1120,10 +1120,9 @@ public class Calibration : ComponentBase, IDisposable
 
             #region Jitter
             case Shared.Enums.AutoCalibrationStateEnums.FineJitterTest:
-                var value1 = AutoCalibrationState;
                 // Jitter stages run Fine, Medium, Coarse, then hand over to Fine amplitude; all
                 // three keep stage index 1.
-                value1.AutoCalibrationModel = await AutoCalibrationClient.GetFineJitterAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetFineJitterAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1135,8 +1134,7 @@ public class Calibration : ComponentBase, IDisposable
                 break;
 
             case Shared.Enums.AutoCalibrationStateEnums.MediumJitterTest:
-                var value2 = AutoCalibrationState;
-                value2.AutoCalibrationModel = await AutoCalibrationClient.GetMediumJitterAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetMediumJitterAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1148,8 +1146,7 @@ public class Calibration : ComponentBase, IDisposable
                 break;
 
             case Shared.Enums.AutoCalibrationStateEnums.CoarseJitterTest:
-                var value3 = AutoCalibrationState;
-                value3.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseJitterAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseJitterAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1170,8 +1167,7 @@ public class Calibration : ComponentBase, IDisposable
                 srcImage = rotatingImage;
                 StartRotationMonitor();
 
-                var value4 = AutoCalibrationState;
-                value4.AutoCalibrationModel = await AutoCalibrationClient.GetFineAmplitudeCalibrationAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetFineAmplitudeCalibrationAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     // Only this stage's failure passes a recommendation about mechanical
@@ -1185,8 +1181,7 @@ public class Calibration : ComponentBase, IDisposable
                 break;
 
             case Shared.Enums.AutoCalibrationStateEnums.MediumAmplitudeCalibration:
-                var value5 = AutoCalibrationState;
-                value5.AutoCalibrationModel = await AutoCalibrationClient.GetMediumAmplitudeCalibrationAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetMediumAmplitudeCalibrationAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1197,8 +1192,7 @@ public class Calibration : ComponentBase, IDisposable
                 break;
 
             case Shared.Enums.AutoCalibrationStateEnums.CoarseAmplitudeCalibration:
-                var value6 = AutoCalibrationState;
-                value6.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseAmplitudeCalibrationAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseAmplitudeCalibrationAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1214,8 +1208,7 @@ public class Calibration : ComponentBase, IDisposable
             case Shared.Enums.AutoCalibrationStateEnums.FineOffsetsCalibration:
                 currentStageIndex = 3;
 
-                var value7 = AutoCalibrationState;
-                value7.AutoCalibrationModel = await AutoCalibrationClient.GetFineOffsetsAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetFineOffsetsAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1227,8 +1220,7 @@ public class Calibration : ComponentBase, IDisposable
                 break;
 
             case Shared.Enums.AutoCalibrationStateEnums.MediumOffsetsCalibration:
-                var value8 = AutoCalibrationState;
-                value8.AutoCalibrationModel = await AutoCalibrationClient.GetMediumOffsetsAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetMediumOffsetsAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1240,8 +1232,7 @@ public class Calibration : ComponentBase, IDisposable
                 break;
 
             case Shared.Enums.AutoCalibrationStateEnums.CoarseOffsetsCalibration:
-                var value9 = AutoCalibrationState;
-                value9.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseOffsetsAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetCoarseOffsetsAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
@@ -1258,8 +1249,7 @@ public class Calibration : ComponentBase, IDisposable
             case Shared.Enums.AutoCalibrationStateEnums.CaaMaa:
                 currentStageIndex = 4;
 
-                var value10 = AutoCalibrationState;
-                value10.AutoCalibrationModel = await AutoCalibrationClient.GetCaaMaaAsync(ClientID);
+                AutoCalibrationState.AutoCalibrationModel = await AutoCalibrationClient.GetCaaMaaAsync(ClientID);
                 if (AutoCalibrationState.AutoCalibrationModel != null)
                 {
                     if (AutoCalibrationState.AutoCalibrationModel.Result)
