@@ -561,7 +561,7 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
                         // Any reading of 35 or more counts as 35 kHz, and anything lower as 30
                         // kHz. For example, 30 gives false and 40 gives true.
                         uint workingFrequencyHz = await EvaluationOptionsClient.GetWorkingFrequencyAsync(ClientID);
-                        deviceWorkingFrequency35Khz = workingFrequencyHz >= 35;
+                        deviceWorkingFrequency35Khz = workingFrequencyHz >= WorkingFrequency35KhzHz;
                         workingFrequency35Khz = deviceWorkingFrequency35Khz;
                         workingFrequencyReadFailed = false;
                     }
@@ -1058,7 +1058,7 @@ namespace Frontend.Web.Components.Pages.EvaluationOptions
                 try
                 {
                     uint frequencyHz = await EvaluationOptionsClient.GetWorkingFrequencyAsync(ClientID);
-                    deviceWorkingFrequency35Khz = frequencyHz >= 35;
+                    deviceWorkingFrequency35Khz = frequencyHz >= WorkingFrequency35KhzHz;
                     workingFrequency35Khz = deviceWorkingFrequency35Khz;
                     workingFrequencyReadFailed = false;
                 }
