@@ -45,7 +45,7 @@ namespace Frontend.Web.Components.Pages.SignalAnalyzer
         /// Right edge of the live x window; it starts at MaxPoints and follows nextIndex once
         /// samples arrive.
         /// </summary>
-        private double axisMax = 300;
+        private double axisMax = MaxPoints;
         private double yAxisMax = DefaultOuterRadius;
         /// <summary>
         /// Starts at 500 / 6 ≈ 83.3 until UpdateYAxisBounds replaces it with a rounded step.
@@ -59,7 +59,7 @@ namespace Frontend.Web.Components.Pages.SignalAnalyzer
         /// These defaults match the initial live axes, so a chart that starts stopped shows 0..300
         /// widened to -300..600, and 0..500 widened to -500..1000.
         /// </summary>
-        private double frozenXMax = 300;
+        private double frozenXMax = MaxPoints;
         private double frozenYMin;
         private double frozenYMax = DefaultOuterRadius;
 
