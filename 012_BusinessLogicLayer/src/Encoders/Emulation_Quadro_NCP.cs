@@ -21,12 +21,12 @@ public partial class Emulation_Quadro_NCP : INCP
 {    
 
     /// <summary>
-    /// Returns the same literal as kConst, which GetSinCos divides by when scaling the emulated
+    /// Returns kConst, which GetSinCos divides by when scaling the emulated
     /// amplitude.
     /// </summary>
     public double GetK() 
     {
-        return 7.1806618e-005;
+        return kConst;
     }
 
     /// <summary>
