@@ -2580,10 +2580,10 @@ namespace BusinessLogicLayer.Encoders
                 return new Shared.Models.MultiTurnModel
                 {
                     Supported = true,
-                    Exists = (specialFlags0.Value & 0x80) == 0x80,
-                    Bit00 = (specialFlags0.Value & 0x01) != 0,
+                    Exists = (specialFlags0.Value & MultiTurnSoftwareBit) == MultiTurnSoftwareBit,
+                    Bit00 = (specialFlags0.Value & MultiTurnGlobalEnableBit) != 0,
                     Bit01 = (specialFlags0.Value & 0x02) != 0,
-                    Size = (byte)((specialFlags0.Value & 0x7C) >> 2)
+                    Size = (byte)((specialFlags0.Value & MultiTurnSizeMask) >> MultiTurnSizeShift)
                 };
             }
 
