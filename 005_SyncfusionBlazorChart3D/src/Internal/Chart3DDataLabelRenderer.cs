@@ -224,31 +224,30 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                         // The element takes the measured size, the final event text and location,
                         // middle anchoring, the series data label angle, and a tag of text or
                         // template.
-                        var labelElement1 = new Chart3DLabelElement();
+                        var labelElement = new Chart3DLabelElement();
                         {
-                            labelElement1.Width = elementSize.Width;
-                            labelElement1.Height = elementSize.Height;
-                            labelElement1.Element = new Chart3DDataElement { Text = args.Text, Location = new Chart3DInternalLocation { X = args.Location.X, Y = args.Location.Y }, Series = args.Series, PointIndex = point.Index, AlternativeText = args.Text };
-                            labelElement1.TextAnchor = "middle";
-                            labelElement1.Tag = type;
-                            /* Update the Font, Angle of the labelElement1 */
-                            labelElement1.Font = font;
-                            labelElement1.Angle = Series.DataLabel?.DataLabelAngle;
-                            labelElement1.Id = this.Chart3D?.ID + "-svg-series-" + SeriesRenderer?.Index + "-point-" + pointIndex + "-data-label";
-                            labelElement1.Child = this.Chart3D?.Element ?? default!;
+                            labelElement.Width = elementSize.Width;
+                            labelElement.Height = elementSize.Height;
+                            labelElement.Element = new Chart3DDataElement { Text = args.Text, Location = new Chart3DInternalLocation { X = args.Location.X, Y = args.Location.Y }, Series = args.Series, PointIndex = point.Index, AlternativeText = args.Text };
+                            labelElement.TextAnchor = "middle";
+                            labelElement.Tag = type;
+                            /* Update the Font, Angle of the labelElement */
+                            labelElement.Font = font;
+                            labelElement.Angle = Series.DataLabel?.DataLabelAngle;
+                            labelElement.Id = this.Chart3D?.ID + "-svg-series-" + SeriesRenderer?.Index + "-point-" + pointIndex + "-data-label";
+                            labelElement.Child = this.Chart3D?.Element ?? default!;
                         }
                         // Fill precedence: a font colour from the event wins, then fixed colours
                         // for Bootstrap5, Bootstrap5Dark, Fluent and FluentDark; otherwise a
                         // brightness of 128 or more gives black text and less gives white, so the
                         // red example (76) gets white text.
-                        var labelElement = labelElement1;
 
                         /* Update the fill color of the text label */
-                        labelElement1.Fill = !string.IsNullOrEmpty(args.Font.Color) ? args.Font.Color : this.Chart3D?.Theme == Theme.Bootstrap5 ? "#212529" : this.Chart3D?.Theme == Theme.Bootstrap5Dark ? "#DEE2E6" : this.Chart3D?.Theme == Theme.Fluent ? "#111827" : this.Chart3D?.Theme == Theme.FluentDark ? "#FFFFFF" : brightness >= 128 ? "#000000" : "#FFFFFF";
+                        labelElement.Fill = !string.IsNullOrEmpty(args.Font.Color) ? args.Font.Color : this.Chart3D?.Theme == Theme.Bootstrap5 ? "#212529" : this.Chart3D?.Theme == Theme.Bootstrap5Dark ? "#DEE2E6" : this.Chart3D?.Theme == Theme.Fluent ? "#111827" : this.Chart3D?.Theme == Theme.FluentDark ? "#FFFFFF" : brightness >= 128 ? "#000000" : "#FFFFFF";
                         // The final event arguments and the series are kept on the element along
                         // with its text.
-                        labelElement1.ArgsData = args;
-                        labelElement1.Series = Series;
+                        labelElement.ArgsData = args;
+                        labelElement.Series = Series;
 
                         /* Adding the data label to the visuals of the 3D graphics renderer. */
                         if (!args.Cancel)
