@@ -96,11 +96,10 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                 double remainingWidth = System.Math.Max(0, rect.Width);
                 double columnLeft = rect.X;
                 Chart3DColumnRenderer currentRenderer;
-                var rect1 = rect;
                 for (int i = 0, s = Renderers.Count; i < s; i++)
                 {
                     currentRenderer = (Chart3DColumnRenderer)Renderers[i];
-                    currentRenderer.HandleChartSizeChange(rect1, remainingWidth, columnLeft, i != s - 1);
+                    currentRenderer.HandleChartSizeChange(rect, remainingWidth, columnLeft, i != s - 1);
                     // Both running values advance by what the renderer actually claimed, so the
                     // next column starts where this one ends.
                     remainingWidth -= currentRenderer.ComputedWidth;
