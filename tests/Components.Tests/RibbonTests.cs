@@ -155,6 +155,21 @@ public class RibbonTests : BunitContext
         // An unknown collection is ignored.
         ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "lost" }, "nowhere"));
         Assert.Null(ribbonInstance.GetItem("lost"));
+
+        // An item added to a collection that was added empty is disabled and removed the same way.
+        ribbon.InvokeAsync(() => ribbonInstance.AddCollection(new RibbonCollection { ID = "more_col" }, "clipboard"));
+        ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "cut", Type = RibbonItemType.Button, ButtonSettings = new RibbonButtonSettings { Content = "Cut" } }, "more_col"));
+        ribbon.Render();
+        Assert.NotNull(ribbon.Find("#more_col #cut_container"));
+
+        ribbon.InvokeAsync(() => ribbonInstance.DisableItem("cut"));
+        ribbon.Render();
+        Assert.True(ribbon.Find("button#cut").HasAttribute("disabled"));
+
+        ribbon.InvokeAsync(() => ribbonInstance.RemoveItem("cut"));
+        ribbon.Render();
+        Assert.Empty(ribbon.FindAll("#cut_container"));
+        Assert.Null(ribbonInstance.GetItem("cut"));
     }
 
     [Fact]
@@ -178,27 +193,6 @@ public class RibbonTests : BunitContext
         await ribbon.Find(".e-ribbon-menu li > div").ClickAsync(new MouseEventArgs());
 
         Assert.DoesNotContain("Recent", ribbon.Find(".e-ribbon-menu").TextContent);
-    }
-
-    [Fact]
-    public void An_item_added_to_a_collection_that_was_added_empty_is_disabled_and_removed_through_the_public_calls()
-    {
-        var ribbon = RenderRibbon();
-        var ribbonInstance = ribbon.Instance;
-
-        ribbon.InvokeAsync(() => ribbonInstance.AddCollection(new RibbonCollection { ID = "more_col" }, "clipboard"));
-        ribbon.InvokeAsync(() => ribbonInstance.AddItem(new RibbonItem { ID = "cut", Type = RibbonItemType.Button, ButtonSettings = new RibbonButtonSettings { Content = "Cut" } }, "more_col"));
-        ribbon.Render();
-        Assert.NotNull(ribbon.Find("#more_col #cut_container"));
-
-        ribbon.InvokeAsync(() => ribbonInstance.DisableItem("cut"));
-        ribbon.Render();
-        Assert.True(ribbon.Find("button#cut").HasAttribute("disabled"));
-
-        ribbon.InvokeAsync(() => ribbonInstance.RemoveItem("cut"));
-        ribbon.Render();
-        Assert.Empty(ribbon.FindAll("#cut_container"));
-        Assert.Null(ribbonInstance.GetItem("cut"));
     }
 
     [Fact]
