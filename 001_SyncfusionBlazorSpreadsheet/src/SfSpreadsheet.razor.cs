@@ -3558,15 +3558,9 @@ namespace Syncfusion.Blazor.Spreadsheet
             {
                 // A null entry is pushed onto the redo stack before the history manager undoes,
                 // and only when there is something to undo.
-                int undoCount = historyManager.UndoStack.Count;
                 historyManager.RedoStack.Push(null);
 
                 historyManager.Undo();
-                if (historyManager.UndoStack.Count == undoCount)
-                {
-                    // The undo was cancelled, so the marker is withdrawn.
-                    historyManager.RedoStack.Pop();
-                }
 
                 // Enable or Disable based on stack states
                 this.EventAggregator.Notify("ModifyUndoRedoState", null);
@@ -3583,15 +3577,9 @@ namespace Syncfusion.Blazor.Spreadsheet
             {
                 // A null entry is pushed onto the undo stack before the history manager redoes,
                 // and only when the redo stack is not empty.
-                int redoCount = historyManager.RedoStack.Count;
                 historyManager.UndoStack.Push(null);
 
                 historyManager.Redo();
-                if (historyManager.RedoStack.Count == redoCount)
-                {
-                    // The redo was cancelled, so the marker is withdrawn.
-                    historyManager.UndoStack.Pop();
-                }
 
                 // Enable or Disable based on stack states
                 this.EventAggregator.Notify("ModifyUndoRedoState", null);

@@ -759,14 +759,8 @@ namespace Syncfusion.Blazor.Spreadsheet
             // match the new stack sizes.
             if (manager.UndoStack.Count > 0)
             {
-                int undoCount = manager.UndoStack.Count;
                 manager.RedoStack.Push(null); // Adding a dummy command to the redo stack
                 manager.Undo(); // Perform the undo operation
-                if (manager.UndoStack.Count == undoCount)
-                {
-                    // The undo was cancelled, so the marker is withdrawn.
-                    manager.RedoStack.Pop();
-                }
                 UpdateUndoRedoButtonStates(null);
             }
         }
@@ -782,14 +776,8 @@ namespace Syncfusion.Blazor.Spreadsheet
             // buttons.
             if (manager.RedoStack.Count > 0)
             {
-                int redoCount = manager.RedoStack.Count;
                 manager.UndoStack.Push(null); // Adding a dummy command to the undo stack
                 manager.Redo(); // Perform the redo operation
-                if (manager.RedoStack.Count == redoCount)
-                {
-                    // The redo was cancelled, so the marker is withdrawn.
-                    manager.UndoStack.Pop();
-                }
                 UpdateUndoRedoButtonStates(null);
             }
         }

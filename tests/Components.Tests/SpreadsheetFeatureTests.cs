@@ -100,6 +100,25 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
         Assert.Equal((1, 1), (sheet.Range["A3"].ConditionalFormats.Count, sheet.Range["C3"].ConditionalFormats.Count));
     }
 
+    [Fact]
+    public async Task An_undo_or_redo_cancelled_in_ActionBeginning_leaves_both_history_stacks_as_they_were()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var history = s.HistoryManagerModule;
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "10", Range = "A2:A3", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+        foreach (bool undo in new[] { true, false })
+        {
+            var before = (history.UndoStack.Count, history.RedoStack.Count);
+            s.ActionBeginning = args => args.Cancel = true;
+            await spreadsheet.InvokeAsync(() => { if (undo) s.Undo(); else s.Redo(); });
+            Assert.Equal(before, (history.UndoStack.Count, history.RedoStack.Count));
+            // Undone for real, so that the redo has something to cancel.
+            s.ActionBeginning = null;
+            await spreadsheet.InvokeAsync(() => s.Undo());
+        }
+    }
+
     /// <summary>Types <paramref name="text"/> into a cell and ends the edit as Enter does.</summary>
     private static Task Type(IRenderedComponent<SfSpreadsheet> spreadsheet, string address, string text)
     {

@@ -175,7 +175,10 @@ internal class HistoryManager
         if (!this.SfSpreadsheet.TriggerActionBegin("Undo"))
         {
             // A false result from the actionBegin trigger cancels the undo before any command
-            // runs.
+            // runs. Every caller pushes a marker onto the redo stack first; it is withdrawn, and
+            // the spinner hidden as RefreshUI would.
+            this.RedoStack.Pop();
+            this.SfSpreadsheet.SpinnerRef?.HideAsync().GetAwaiter();
             return;
         }
 
@@ -208,6 +211,9 @@ internal class HistoryManager
         // Trigger actionBegin event.
         if (!this.SfSpreadsheet.TriggerActionBegin("Redo"))
         {
+            // As in Undo, the caller's marker on the undo stack is withdrawn.
+            this.UndoStack.Pop();
+            this.SfSpreadsheet.SpinnerRef?.HideAsync().GetAwaiter();
             return;
         }
 
@@ -390,14 +396,7 @@ internal class HistoryManager
                 this.RedoStack.Push(null);
             }
 
-            int undoCount = this.UndoStack.Count;
             this.Undo();
-            if (undoCount > 0 && this.UndoStack.Count == undoCount)
-            {
-                // The undo was cancelled, so the marker and the spinner are withdrawn.
-                this.RedoStack.Pop();
-                this.SfSpreadsheet.SpinnerRef?.HideAsync().GetAwaiter();
-            }
         }
         else if (e.CtrlKey && e.Key == "y")
         {
@@ -410,14 +409,7 @@ internal class HistoryManager
                 this.UndoStack.Push(null);
             }
 
-            int redoCount = this.RedoStack.Count;
             this.Redo();
-            if (redoCount > 0 && this.RedoStack.Count == redoCount)
-            {
-                // The redo was cancelled, so the marker and the spinner are withdrawn.
-                this.UndoStack.Pop();
-                this.SfSpreadsheet.SpinnerRef?.HideAsync().GetAwaiter();
-            }
         }
 
         // This notification is sent for every key that reaches this point, not only Ctrl+Z and
