@@ -24,8 +24,6 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
         private double ResizedColumnWidth { get; set; }
 
-        private double ReplacedColumnWidth { get; set; }
-
         internal ResizeColumnCommand(SfSpreadsheet sfSpreadsheet, string selectedRange, int columnIndex, double resizedColumnWidth, int sheetIndex,
             string activeCell, double scrollTop, double scrollLeft)
         {
@@ -45,7 +43,6 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // The width is read before the new one is set, so the complementary command remembers
             // the width being replaced.
             double columnWidth = SfSpreadsheet.ExcelLibrary.GetActiveWorksheet().GetColumnWidthInPixels(ColumnIndex);
-            ReplacedColumnWidth = columnWidth;
             Stack<HistoryCommandBase> commandStack = mode == CommandMode.Undo ? SfSpreadsheet.HistoryManagerModule.RedoStack : SfSpreadsheet.HistoryManagerModule.UndoStack;
             commandStack.Push(new ResizeColumnCommand(SfSpreadsheet, SelectedRange, ColumnIndex, columnWidth, SheetIndex,
                 SfSpreadsheet.GetActiveSheet().ActiveCell, ScrollTop, ScrollLeft));
@@ -54,12 +51,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             SfSpreadsheet.ExcelLibrary.GetActiveWorksheet().SetColumnWidthInPixels(ColumnIndex, (int)ResizedColumnWidth);
 
             //Restoring or adjusting the column width.
-            UpdateResizedColumnWidth(ColumnIndex, ResizedColumnWidth);
+            UpdateResizedColumnWidth(ColumnIndex, ResizedColumnWidth, columnWidth);
             SfSpreadsheet.ImageController.UpdateImagesAfterRowColumnActions(ColumnIndex).ConfigureAwait(false);
             SfSpreadsheet.HistoryManagerModule.UpdateSheetProperties(ScrollTop, ScrollLeft, SelectedRange, ActiveCell);
         }
 
-        private void UpdateResizedColumnWidth(int columnIndex, double columnWidth)
+        private void UpdateResizedColumnWidth(int columnIndex, double columnWidth, double replacedColumnWidth)
         {
             Dictionary<int, double> resizedColumnWidthDict = SfSpreadsheet.Spreadsheets[SfSpreadsheet.ActiveSheet].ResizedColumnWidths;
             // TryAdd fails when the column already has an entry, and the entry is then
@@ -75,10 +72,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             //Calling the width controller private method to resizing the column width.
             SfSpreadsheet.EventAggregator.Notify("UpdateWidthController", null);
-            // Both sizes drop by the replaced width and grow by the truncated width; with a track width of 1000,
-            // a replaced width of 64 and a column width of 100.6, the new track width is 1036.
-            SfSpreadsheet.VirtualScrollController.VirtualTrackWidth = SfSpreadsheet.VirtualScrollController.VirtualTrackWidth - (int)ReplacedColumnWidth + (int)columnWidth;
-            SfSpreadsheet.VirtualScrollController.ScrollerWidth = SfSpreadsheet.VirtualScrollController.ScrollerWidth - (int)ReplacedColumnWidth + (int)columnWidth;
+            // Both sizes drop by the replaced width and grow by the truncated width; with a track
+            // width of 1000, a replaced width of 64 and a column width of 100.6, the new track
+            // width is 1036.
+            SfSpreadsheet.VirtualScrollController.VirtualTrackWidth = SfSpreadsheet.VirtualScrollController.VirtualTrackWidth - (int)replacedColumnWidth + (int)columnWidth;
+            SfSpreadsheet.VirtualScrollController.ScrollerWidth = SfSpreadsheet.VirtualScrollController.ScrollerWidth - (int)replacedColumnWidth + (int)columnWidth;
         }
     }
 }

@@ -356,8 +356,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             await ExecuteResizeWorkflowAsync(sheet, worksheet, rowIndex, height).ConfigureAwait(false);
 
             // Update spreadsheet state
-            sheet.ManuallyResizedRows.Add(rowIndex);
-            sheet.ResizedRowHeights[rowIndex] = height;
+            await UpdateSpreadsheetRowState(sheet, rowIndex, height).ConfigureAwait(false);
 
             // Refresh UI components
             await RefreshUIAsync().ConfigureAwait(false);
@@ -393,7 +392,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 }
 
                 // Update spreadsheet state
-                await UpdateSpreadsheetRowState(rowIndex, height).ConfigureAwait(false);
+                await UpdateSpreadsheetRowState(activeSheet, rowIndex, height).ConfigureAwait(false);
                 await RefreshUIAsync().ConfigureAwait(false);
 
                 _parent.TriggerActionComplete("RowResize");
@@ -449,11 +448,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <summary>
         /// Updates the spreadsheet row state.
         /// </summary>
+        /// <param name="sheet">The sheet whose row was resized.</param>
         /// <param name="rowIndex">The row index.</param>
         /// <param name="newHeight">The new height.</param>
-        private async Task UpdateSpreadsheetRowState(int rowIndex, double newHeight)
+        private async Task UpdateSpreadsheetRowState(Sheet sheet, int rowIndex, double newHeight)
         {
-            Sheet sheet = _parent.GetActiveSheet();
             Dictionary<int, double> resizedRows = sheet.ResizedRowHeights;
             sheet.ManuallyResizedRows.Add(rowIndex);
             if (!resizedRows.TryAdd(rowIndex, newHeight))
