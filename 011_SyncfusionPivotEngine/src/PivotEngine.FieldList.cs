@@ -332,7 +332,6 @@ namespace Syncfusion.Pivot.Engine
                     // its ordinal. A value missing from them then makes members[memberKey] throw
                     // KeyNotFoundException.
                     bool containsMembers = members.Keys.Count > 0;
-                    isFieldHasExpandAll = field.ExpandAll;
                     var membersCount = 0;
                     // Null values get the GroupOutOfRange text for grouped fields and the Null
                     // text otherwise, falling back to "OutOfRange" or "Null" when the locale has

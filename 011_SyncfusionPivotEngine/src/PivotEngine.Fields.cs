@@ -133,7 +133,6 @@ namespace Syncfusion.Pivot.Engine
         private bool isTabular;
         private bool isEditing;
         private bool isExpandAll;
-        private bool isFieldHasExpandAll;
         private bool isHeadersFramed;
         private bool isLastMemberAdded;
         private bool isValueFilterApplied;

@@ -30,9 +30,6 @@ namespace Syncfusion.Pivot.Engine
             Field field = this.FieldList[fieldName];
             List<Members> arrayMember = field.Members.Values.ToList();
             int totalMemCount = arrayMember.Count;
-            // The field's own ExpandAll is also stored in shared state, but the members below read
-            // it from the field, since the fields are updated in parallel tasks.
-            this.isFieldHasExpandAll = field.ExpandAll;
             if (totalMemCount > 0)
             {
                 for (int i = 0, length = totalMemCount; i < length; i++)
