@@ -592,7 +592,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                         X = Chart3DHelper.GetObjectValue(data.GetProperty(xName!)),
                         Y = data.GetProperty(yName!).ValueKind == JsonValueKind.Null ? double.NaN : Chart3DHelper.GetObjectValue(data.GetProperty(yName!)),
                         Interior = data.TryGetProperty(pointColor ?? string.Empty, out JsonElement interiorColor) ? Convert.ToString(data.GetProperty(pointColor ?? string.Empty).GetString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty,
-                        Text = data.TryGetProperty(GetTextMapping(), out JsonElement textValue) ? Convert.ToString(textValue.ToString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty,
+                        Text = data.TryGetProperty(GetTextMapping(), out JsonElement textValue) ? textValue.ToString() : string.Empty,
                         Tooltip = data.TryGetProperty(tooltipField ?? string.Empty, out JsonElement tooltipValue) ? Convert.ToString(data.GetProperty(tooltipField ?? string.Empty).GetString(), CultureInfo.InvariantCulture) ?? string.Empty : string.Empty
                     };
                     if (point.X is not null)
