@@ -1,12 +1,14 @@
 using Communication;
 using Communication.TELTANOR;
 using CommunicationLayer.DalteTix;
+using DeviceStandIn;
 using Shared.Code;
 
 namespace BackendLibs.Tests;
 
 /// <summary>
-/// 010's frames: NanoMIC command header, TELTANOR packet with CRC, and the device list off Windows.
+/// 010's frames: NanoMIC command header, TELTANOR packet with CRC, the bootloader's erase, and the
+/// device list off Windows.
 /// </summary>
 public class FramingTests
 {
@@ -32,6 +34,28 @@ public class FramingTests
         Assert.Equal(new byte[] { 0xAA, 0xAA, 0x00, 0x05, 0x21, 0x10, 0x20 }, packet[..7]);
         ushort crc = Utilities.CalculateCRC(packet, 7);
         Assert.Equal(new[] { (byte)(crc >> 8), (byte)crc }, packet[7..]);
+    }
+
+    [Fact]
+    public void BootloaderEraseWaitsLongerThanReadTimeoutForItsFinalAck()
+    {
+        // A bootloader on a pseudo-terminal ACKs the erase header at once and the erase itself
+        // only after 600 ms, three times the client's 200 ms read timeout.
+        using var pty = new Pty();
+        var device = Task.Run(() =>
+        {
+            byte[] request = new byte[7];
+            pty.Master.ReadExactly(request, 0, 2);
+            pty.Master.Write(new byte[] { 0x79 });
+            pty.Master.ReadExactly(request, 2, 5);
+            Thread.Sleep(600);
+            pty.Master.Write(new byte[] { 0x79 });
+            return request;
+        });
+        using var boot = new Stm32BootloaderClient(pty.SlavePath, readTimeoutMs: 200);
+
+        Assert.True(boot.SendExtendedErasePages(1), boot.LastError);
+        Assert.Equal(new byte[] { 0x44, 0xBB, 0, 0, 0, 0, 0 }, device.Result);
     }
 
     [Fact]

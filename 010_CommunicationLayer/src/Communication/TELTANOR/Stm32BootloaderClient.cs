@@ -33,6 +33,12 @@ namespace Communication.TELTANOR
         private const byte Ack  = 0x79;
         private const byte Nack = 0x1F;
 
+        /// <summary>
+        /// How much longer than ReadTimeout the final erase ACK is awaited, per page erased: a
+        /// page can take seconds to erase, e.g. the 128 KB pages the firmware upgrader erases.
+        /// </summary>
+        private const int ErasePageTimeoutMs = 5000;
+
         /// <summary>Stores last error message for diagnostics.</summary>
         public string? LastError { get; private set; }
 
@@ -196,13 +202,21 @@ namespace Communication.TELTANOR
                 foreach (var b in body) checksum ^= b;
                 body.Add(checksum);
 
-                // All body bytes go out in one write. The final ACK is read with the same
-                // ReadTimeout as every other byte, so an erase that takes longer than that reports
-                // a timeout.
+                // All body bytes go out in one write. The final ACK is awaited ReadTimeout plus
+                // ErasePageTimeoutMs per page, then ReadTimeout is restored for later commands.
                 WriteBytes(body.ToArray(), "ExtendedErase body");
 
-                // Wait for final ACK after erase completes (can take hundreds of ms)
-                return ExpectAck("ExtendedErase final ACK");
+                // Wait for final ACK after erase completes (can take seconds per page)
+                int readTimeout = serialPort!.ReadTimeout;
+                serialPort.ReadTimeout = readTimeout + numberOfPages * ErasePageTimeoutMs;
+                try
+                {
+                    return ExpectAck("ExtendedErase final ACK");
+                }
+                finally
+                {
+                    serialPort.ReadTimeout = readTimeout;
+                }
             }
             catch (Exception ex)
             {
