@@ -1,7 +1,7 @@
 /*
  * Computes, for every axis of a linear gauge, where its line, major and minor ticks, labels,
  * ranges and pointers sit, then turns those bounds into path and text options ready for drawing.
- * Render runs a fixed sequence: size and margins, border, title, container, then CalculateBound
+ * Render runs a fixed sequence: size, border, title and margins, container, then CalculateBound
  * fills the per-axis bound lists and RenderAxisElements reads them back to build draw options.
  * Every per-axis list is appended in axis order and later read by axis index, so entry i of
  * LineBounds, MajorTickBounds, VisibleRange, LabelBounds and the others belongs to axis i. Label
@@ -364,20 +364,12 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                 Height = this.AvailableSize?.Height ?? 0,
             };
 
-            LinearGaugeMargin? margin = this.parent?.Margin;
-            // Each side adds the gauge border width to its margin; if the gauge, its margin or its
-            // border is missing, the sum is null and the side counts as zero.
-            double topMargin = (margin?.Top + this.parent?.Border?.Width) ?? 0;
-            double leftMargin = (margin?.Left + this.parent?.Border?.Width) ?? 0;
-            double bottomMargin = (margin?.Bottom + this.parent?.Border?.Width) ?? 0;
-            double rightMargin = (margin?.Right + this.parent?.Border?.Width) ?? 0;
-            // Width adds the left side and subtracts the right side, and height does the same with
-            // top and bottom. Example: width 600 with left and right margins of 10 and a border of
-            // 2 gives 600 + 12 - 12 = 600, so equal opposite sides leave the size unchanged.
+            // The available size stays the size passed in, whatever the margins: the border spans
+            // all of it, and RenderTitle insets the plot area by the margins itself.
             this.AvailableSize = new Size()
             {
-                Width = this.InitialAvailableSize.Width + leftMargin - rightMargin,
-                Height = this.InitialAvailableSize.Height + topMargin - bottomMargin,
+                Width = this.InitialAvailableSize.Width,
+                Height = this.InitialAvailableSize.Height,
             };
         }
 

@@ -102,6 +102,27 @@ public class LinearGaugeTests : BunitContext
     }
 
     [Fact]
+    public void UnequalMargins_KeepTheGaugeSize_AndInsetThePlotAreaByEachMargin()
+    {
+        IRenderedComponent<SfLinearGauge> cut = RenderGauge(300, builder =>
+        {
+            builder.OpenComponent<LinearGaugeMargin>(20);
+            builder.AddComponentParameter(21, "Left", 10d);
+            builder.AddComponentParameter(22, "Right", 30d);
+            builder.AddComponentParameter(23, "Top", 5d);
+            builder.AddComponentParameter(24, "Bottom", 25d);
+            builder.CloseComponent();
+        });
+        cut.WaitForAssertion(() => Assert.NotNull(cut.Find("#g_AxisIndex_0_MarkerPointer_0")));
+
+        AxisRenderer axis = cut.Instance.AxisRender;
+        Assert.Equal(200, axis.AvailableSize!.Width);
+        Assert.Equal(400, axis.AvailableSize.Height);
+        Assert.Equal(160, axis.ActualRect.Width);
+        Assert.Equal(370, axis.ActualRect.Height);
+    }
+
+    [Fact]
     public void ValueToCoefficient_FollowsOrientationInversionAndThermometer()
     {
         VisibleRange range = new VisibleRange { Min = 0, Max = 600, Delta = 600, Interval = 100 };
