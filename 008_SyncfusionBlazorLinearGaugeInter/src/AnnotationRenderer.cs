@@ -150,10 +150,9 @@ namespace Syncfusion.Blazor.LinearGauge.Internal
                     if (!evenArgs.Cancel)
                     {
                         // Placement by axis value is used when the annotation has a numeric
-                        // AxisValue and a template, or when the content after the event is
-                        // non-empty. A template with a NaN AxisValue and empty content falls to
-                        // alignment instead.
-                        if ((!double.IsNaN(annotationValue.AxisValue) && annotationValue.ContentTemplate != null) || !string.IsNullOrEmpty(evenArgs.Content))
+                        // AxisValue and either a template or non-empty content after the event.
+                        // With a NaN AxisValue it falls to alignment instead.
+                        if (!double.IsNaN(annotationValue.AxisValue) && (annotationValue.ContentTemplate != null || !string.IsNullOrEmpty(evenArgs.Content)))
                         {
                             // The check above already ensures AxisIndex is at least 0, so this is
                             // always AxisIndex.

@@ -123,6 +123,29 @@ public class LinearGaugeTests : BunitContext
     }
 
     [Fact]
+    public void TextAnnotationWithoutAxisValue_IsPlacedByItsAlignment()
+    {
+        IRenderedComponent<SfLinearGauge> cut = RenderGauge(300, builder =>
+        {
+            builder.OpenComponent<LinearGaugeAnnotations>(20);
+            builder.AddComponentParameter(21, "ChildContent", (RenderFragment)(annotations =>
+            {
+                annotations.OpenComponent<LinearGaugeAnnotation>(0);
+                annotations.AddComponentParameter(1, "Content", "Peak");
+                annotations.AddComponentParameter(2, "AxisValue", double.NaN);
+                annotations.AddComponentParameter(3, "HorizontalAlignment", Placement.Center);
+                annotations.AddComponentParameter(4, "VerticalAlignment", Placement.Far);
+                annotations.CloseComponent();
+            }));
+            builder.CloseComponent();
+        });
+
+        cut.WaitForAssertion(() => Assert.Single(cut.Instance.AxisRender.AnnotationSettings!));
+        Assert.Equal("100px", cut.Instance.AxisRender.AnnotationSettings![0].Left);
+        Assert.Equal("400px", cut.Instance.AxisRender.AnnotationSettings[0].Top);
+    }
+
+    [Fact]
     public void ValueToCoefficient_FollowsOrientationInversionAndThermometer()
     {
         VisibleRange range = new VisibleRange { Min = 0, Max = 600, Delta = 600, Interval = 100 };
