@@ -131,6 +131,26 @@ public class Chart3DTests : BunitContext
     }
 
     [Fact]
+    public void Shifted_edge_labels_of_a_wrapping_axis_stay_inside_its_own_ends()
+    {
+        var chart = Render<SfChart3D>(p =>
+        {
+            p.Add(c => c.ID, "c3d").Add(c => c.Width, "600px").Add(c => c.Height, "400px")
+             .AddChildContent<Chart3DAxis>(a => a.Add(x => x.Name, "PrimaryXAxis").Add(x => x.ValueType, Syncfusion.Blazor.Charts.ValueType.Double)
+                 .Add(x => x.LabelIntersectAction, LabelIntersectAction.Wrap).Add(x => x.EdgeLabelPlacement, Syncfusion.Blazor.Charts.EdgeLabelPlacement.Shift));
+            p.AddChildContent<Chart3DSeriesCollection>(s => s.AddChildContent<Chart3DSeries>(c => c.Add(x => x.DataSource, new List<object> { new { X = 0.0, Y = 10.0 }, new { X = 100.0, Y = 30.0 } })
+                .Add(x => x.XName, "X").Add(x => x.YName, "Y").Add(x => x.Type, Chart3DSeriesType.Column)));
+        });
+        chart.WaitForState(() => chart.Markup.Contains("region-series-0-point-1"), TimeSpan.FromSeconds(5));
+        double X(int label) => double.Parse(chart.Find("#c3d-0-axis-label-" + label).GetAttribute("x")!, CultureInfo.InvariantCulture);
+
+        // The axis runs from -50 to 150: the first label is shifted right and the last one left,
+        // each to its own end, so the last stays after the one before it.
+        Assert.True(X(0) < X(1));
+        Assert.True(X(4) > X(3));
+    }
+
+    [Fact]
     public void The_first_press_on_a_legend_item_hides_its_series()
     {
         var chart = RenderChart(Chart3DSeriesType.Column, twoSeries: true, legend: true);

@@ -926,8 +926,9 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                         {
                             LabelIntersectAction action = axis.LabelIntersectAction;
                             // Only intersect actions whose name contains "wrap" react here. Hide
-                            // drops the label. Shift sets x1 and the stored rectangle to Rect.X
-                            // plus half the label width.
+                            // drops the label. Shift sets x1 and the stored rectangle half the label
+                            // width inside the end it overhangs: Rect.X for the first label, Rect.X
+                            // plus Rect.Width for the last.
                             if (action.ToString().Contains("wrap", StringComparison.OrdinalIgnoreCase))
                             {
                                 if (axis.EdgeLabelPlacement == EdgeLabelPlacement.Hide)
@@ -936,7 +937,7 @@ namespace Syncfusion.Blazor.Chart3D.Internal
                                 }
                                 else if (axis.EdgeLabelPlacement == EdgeLabelPlacement.Shift)
                                 {
-                                    x1 = i == 0 ? (renderer.Rect.X + (rect.Size.Width / 2)) : (i == renderer.VisibleLabels.Count - 1) ? (renderer.Rect.X + (rect.Size.Width / 2)) : x1;
+                                    x1 = i == 0 ? (renderer.Rect.X + (rect.Size.Width / 2)) : (i == renderer.VisibleLabels.Count - 1) ? (renderer.Rect.X + renderer.Rect.Width - (rect.Size.Width / 2)) : x1;
                                     rect.X = x1;
                                 }
                             }
