@@ -2,13 +2,15 @@
  * The signal and calibration screens through bUnit: the signal analyzer's potentiometer and the
  * automatic calibration against the back end hosted in memory on the emulated encoder, and the
  * manual calibration's offsets stage against a handler that answers as a Quadro encoder does
- * (the emulated encoder has no manual calibration). The settings file lives in a temp folder.
+ * (the emulated encoder has no manual calibration), and the signal verification's collection
+ * against a handler whose channel selection can fail. The settings file lives in a temp folder.
  */
 using System.Net;
 using System.Text;
 using Frontend.Web.Clients;
 using Frontend.Web.Components.Pages.Calibration;
 using Frontend.Web.Components.Pages.SignalAnalyzer;
+using Frontend.Web.Components.Pages.SignalVerification;
 using Frontend.Web.Data;
 using Microsoft.Extensions.DependencyInjection;
 using Shared.Enums;
@@ -94,6 +96,39 @@ public class SignalAndCalibrationTests : IClassFixture<TestBackend>, IDisposable
 
         cut.WaitForAssertion(() => Assert.Contains("Start calibration", cut.Markup), TimeSpan.FromSeconds(10));
         Assert.Contains("manualcalibration/offsets/apply/c1", handler.Requests);
+    }
+
+    [Fact]
+    public async Task SignalVerification_AFailedChannelChange_LeavesTheCollectionRunning()
+    {
+        ctx.Services.AddSingleton(new PositionClient(new HttpClient(new SinCosHandler()) { BaseAddress = new Uri("http://127.0.0.1:5100/") }));
+        var cut = ctx.Render<SignalVerification_Lissajous>(p => p.Add(c => c.ClientID, "c1"));
+        int samples = 0;
+        await cut.InvokeAsync(() => cut.Instance.StartSinCosSamplingBatchAsync("c1", count => { samples = count; return Task.CompletedTask; }));
+        cut.WaitForState(() => samples > 0, TimeSpan.FromSeconds(10));
+
+        // The instrument refuses the coarse channel; the switch fails, and collection goes on.
+        await Assert.ThrowsAsync<HttpRequestException>(() => cut.InvokeAsync(() => cut.Instance.ChangeCollectionChannelAsync("Coarse")));
+        samples = 0;
+        cut.WaitForState(() => samples > 0, TimeSpan.FromSeconds(10));
+        cut.Instance.StopSinCosSampling();
+    }
+
+    /// <summary>Answers sin/cos batches of a turning shaft and the amplitude limits; selecting the coarse channel fails with 500.</summary>
+    private class SinCosHandler : HttpMessageHandler
+    {
+        private int reading;
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            string path = request.RequestUri!.AbsolutePath.TrimStart('/');
+            if (path.StartsWith("position/setchannel/") && path.EndsWith("/Coarse"))
+                return Task.FromResult(new HttpResponseMessage(HttpStatusCode.InternalServerError));
+            string json = path.StartsWith("position/positionsincosbatch")
+                ? "[" + string.Join(",", Enumerable.Range(0, 10).Select(_ => $$"""{"sin":{{300 + Interlocked.Increment(ref reading) % 100}},"cos":300}""")) + "]"
+                : path.Contains("limit/") ? "400" : "true";
+            return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") });
+        }
     }
 
     /// <summary>Answers the manual calibration routes as the back end does for a Quadro encoder whose offsets were sampled.</summary>

@@ -1214,27 +1214,33 @@ namespace Frontend.Web.Components.Pages.SignalVerification
             var channelType = GetChannelType(channelKey);
             sinCosChannelType = channelType;
 
-            // Selects the channel through the ClientID parameter, while ticks keep using the
-            // client id given at start.
-            if (!string.IsNullOrEmpty(ClientID))
+            try
             {
-                await PositionClient.SetChannelAsync(ClientID, channelType);
+                // Selects the channel through the ClientID parameter, while ticks keep using the
+                // client id given at start.
+                if (!string.IsNullOrEmpty(ClientID))
+                {
+                    await PositionClient.SetChannelAsync(ClientID, channelType);
+                }
+
+                await UpdateReferenceRadiiAsync(channelType);
+
+                currentSeriesChartColor = channelKey switch
+                {
+                    "Fine" => FineChannelColor,
+                    "Coarse" => CoarseChannelColor,
+                    "Medium" => MediumChannelColor,
+                    _ => FineChannelColor
+                };
             }
-
-            await UpdateReferenceRadiiAsync(channelType);
-
-            currentSeriesChartColor = channelKey switch
+            finally
             {
-                "Fine" => FineChannelColor,
-                "Coarse" => CoarseChannelColor,
-                "Medium" => MediumChannelColor,
-                _ => FineChannelColor
-            };
-
-            // The flags are restored only after the limits and colour are ready. Sampling resumes
-            // only if it was running before; a stopped session stays stopped.
-            _changingChannel = false;
-            sinCosSamplingActive = wasActive;
+                // The flags are restored after the limits and colour are ready, or after a failed
+                // request, so collection does not stop for good. Sampling resumes only if it was
+                // running before; a stopped session stays stopped.
+                _changingChannel = false;
+                sinCosSamplingActive = wasActive;
+            }
             await UpdateShaftRotationWarningAsync(false);
 
             await InvokeAsync(async () =>
