@@ -2,7 +2,8 @@
  * The front end's screens through bUnit: the start page finding the back end (or showing the
  * not-found dialog), the shell's menu and first-run auto-connect, and the problem report. The
  * typed clients talk to the back end hosted in memory on the emulated encoder, or to a handler
- * that fails as an absent back end does. The settings file of each test lives in a temp folder.
+ * that fails as an absent back end does or that lists one port on which no encoder answers. The
+ * settings file of each test lives in a temp folder.
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Components.Pages;
@@ -126,6 +127,23 @@ public class PageTests : IClassFixture<TestBackend>, IDisposable
     }
 
     [Fact]
+    public async Task AutoConnect_ASingleDeviceThatAnswersNeitherType_IsDisconnectedAgain()
+    {
+        var handler = new SilentDeviceHandler();
+        AddServices(() => new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1:5100/") });
+        var config = configService.Load();
+        config.ManualEncoderConnection = 0;
+        await configService.SaveAsync(config);
+        string clientId = Guid.NewGuid().ToString("N");
+
+        bool connected = await ctx.Services.GetRequiredService<ConnectionAutoConnector>().TryAutoConnectSingleEncoderAsync(clientId);
+
+        // The port opens with either type but no encoder answers: neither attempt stays connected.
+        Assert.False(connected);
+        Assert.Equal($"ncp/disconnect/{clientId}", handler.Paths[^1]);
+    }
+
+    [Fact]
     public void ReportAnIssue_WritesTheReportIntoProblemReports()
     {
         AddServices(backend.CreateClient);
@@ -140,6 +158,25 @@ public class PageTests : IClassFixture<TestBackend>, IDisposable
         string report = Directory.GetFiles(Path.Combine(configService.Load().OutputFolder, "Problem_Reports")).Single();
         Assert.Contains("The dial stops after a reconnect.", File.ReadAllText(report));
         Assert.Equal("Tester", configService.Load().ReporterName);
+    }
+
+    /// <summary>One listed device whose port opens with every NCP type, but on which no encoder answers.</summary>
+    private sealed class SilentDeviceHandler : HttpMessageHandler
+    {
+        public List<string> Paths { get; } = new();
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            string path = request.RequestUri!.AbsolutePath.TrimStart('/');
+            lock (Paths) Paths.Add(path);
+            string json = path switch
+            {
+                _ when path.StartsWith("ncp/deviceslist/") => """[{"port":"/dev/ttyUSB0","vid":"0403","pid":"6014"}]""",
+                _ when path.StartsWith("communicationinfo/") => """{"communicationEstablished":false}""",
+                _ => "true",
+            };
+            return Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.OK) { Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json") });
+        }
     }
 
     public void Dispose()

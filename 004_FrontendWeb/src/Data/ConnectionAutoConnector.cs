@@ -115,6 +115,8 @@ internal sealed class ConnectionAutoConnector {
             return true;
         }
 
+        // The failed coordinator attempt is disconnected before returning false.
+        await this.ncpClient.DisconnectAsync(clientId);
         return false;
     }
 
