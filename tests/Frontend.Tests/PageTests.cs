@@ -1,6 +1,7 @@
 /*
  * The front end's screens through bUnit: the start page finding the back end (or showing the
- * not-found dialog), the shell's menu and first-run auto-connect, and the problem report. The
+ * not-found dialog), the shell's menu, settings button and first-run auto-connect, and the
+ * problem report. The
  * typed clients talk to the back end hosted in memory on the emulated encoder, or to a handler
  * that fails as an absent back end does or that lists one port on which no encoder answers. The
  * settings file of each test lives in a temp folder.
@@ -141,6 +142,21 @@ public class PageTests : IClassFixture<TestBackend>, IDisposable
         // The port opens with either type but no encoder answers: neither attempt stays connected.
         Assert.False(connected);
         Assert.Equal($"ncp/disconnect/{clientId}", handler.Paths[^1]);
+    }
+
+    [Fact]
+    public async Task SettingsButton_AsksForTheSettingsOfItsOwnSubPage()
+    {
+        AddServices(backend.CreateClient);
+        var events = ctx.Services.GetRequiredService<EventNotification>();
+        PairRecord<string>? asked = null;
+        events.ShowSettingsDialog += (_, value) => asked = value;
+        var cut = ctx.Render<SettingsButton>(p => p.Add(c => c.ClientID, "tab").Add(c => c.SubPage, "Calibration"));
+
+        await cut.InvokeAsync(() => events.NotifyOn_ShowSettingButton(new PairRecord<string> { Id = "tab", Data = "Calibration" }));
+        cut.Find("button").Click();
+
+        Assert.Equal("Calibration", asked?.Data);
     }
 
     [Fact]

@@ -89,14 +89,14 @@ namespace Frontend.Web.Components.Pages.Contianer
 
         private void OpenSettings()
         {
-            // A blank ClientID sends nothing. The payload always names "Position" as its Data,
-            // whatever page this button sits on.
+            // A blank ClientID sends nothing. The payload names the SubPage this button sits on
+            // as its Data.
             if (string.IsNullOrWhiteSpace(ClientID) == false)
             {
                 EventNotification.NotifyOn_ShowSettingDialog(new PairRecord<string>
                 {
                     Id = ClientID,
-                    Data = "Position"
+                    Data = SubPage
                 });
             }
         }
