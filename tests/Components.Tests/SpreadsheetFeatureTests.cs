@@ -46,6 +46,22 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public void A_link_of_an_opened_workbook_whose_address_runs_script_gets_no_href()
+    {
+        var spreadsheet = Open(Xlsx(book =>
+        {
+            var sheet = book.AddWorksheet("Prices");
+            sheet.Cell("A2").Value = "Run";
+            sheet.Cell("A2").SetHyperlink(new ClosedXML.Excel.XLHyperlink(new Uri("javascript:void(0)")));
+            sheet.Cell("A3").Value = "Site";
+            sheet.Cell("A3").SetHyperlink(new ClosedXML.Excel.XLHyperlink(new Uri("https://www.example.invalid/")));
+        }));
+
+        Assert.Equal("https://www.example.invalid/", spreadsheet.Find("td.e-cell[data-uid='A3'] a").GetAttribute("href"));
+        Assert.Null(spreadsheet.Find("td.e-cell[data-uid='A2'] a").GetAttribute("href"));
+    }
+
+    [Fact]
     public async Task Go_to_with_a_plain_address_selects_that_cell_of_the_active_sheet()
     {
         var spreadsheet = Open();

@@ -470,7 +470,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// Determines whether a URI scheme runs script or embeds content in the browser instead of navigating.
         /// </summary>
         /// <param name="scheme">The URI scheme to check.</param>
-        private static bool IsScriptScheme(string scheme) =>
+        internal static bool IsScriptScheme(string scheme) =>
             scheme.Equals("javascript", StringComparison.OrdinalIgnoreCase)
             || scheme.Equals("vbscript", StringComparison.OrdinalIgnoreCase)
             || scheme.Equals("data", StringComparison.OrdinalIgnoreCase);

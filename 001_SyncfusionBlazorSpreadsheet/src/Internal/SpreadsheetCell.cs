@@ -1244,6 +1244,13 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 return true;
             }
 
+            // An absolute address whose scheme runs script is not valid, as the click handler
+            // refuses to open it too.
+            if (Uri.TryCreate(url, UriKind.Absolute, out Uri? parsedUri) && HyperlinkController.IsScriptScheme(parsedUri.Scheme))
+            {
+                return false;
+            }
+
             // Otherwise the string is valid if either check accepts it as an absolute URI;
             // relative text is not valid.
             return Uri.IsWellFormedUriString(url, UriKind.Absolute) ||
