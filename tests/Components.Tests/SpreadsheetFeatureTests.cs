@@ -62,6 +62,15 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public void A_link_of_an_opened_workbook_on_a_cell_without_a_value_shows_its_address()
+    {
+        var spreadsheet = Open(Xlsx(book => book.AddWorksheet("Prices").Cell("A2").SetHyperlink(new ClosedXML.Excel.XLHyperlink(new Uri("https://www.example.invalid/")))));
+
+        Assert.Equal("https://www.example.invalid/", spreadsheet.Instance.WorkBook.Worksheets[0].Range["A2"].Value2);
+        Assert.Equal("https://www.example.invalid/", spreadsheet.Find("td.e-cell[data-uid='A2'] a").TextContent);
+    }
+
+    [Fact]
     public async Task Go_to_with_a_plain_address_selects_that_cell_of_the_active_sheet()
     {
         var spreadsheet = Open();

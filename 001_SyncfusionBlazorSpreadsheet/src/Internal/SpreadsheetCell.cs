@@ -1115,9 +1115,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 if (cell.Hyperlinks.Count > 0)
                 {
                     string hyperlinkAddress = cell.Hyperlinks[0].Address;
+                    // A link cell without a value takes the address as its value, as a link
+                    // added without display text does.
                     if (cell.Value2 == null)
                     {
-                        cell.Value2 = cell.Hyperlinks;
+                        cell.Value2 = hyperlinkAddress;
                     }
 
                     var isWorkbookLink = (cell.Hyperlinks[0].Type == ExcelHyperLinkType.Workbook);
