@@ -108,6 +108,17 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task A_conditional_format_value_written_with_a_thousands_separator_goes_into_the_formula_as_text()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "1,000", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+
+        Assert.Equal("\"1,000\"", s.WorkBook.Worksheets[0].Range["A3"].ConditionalFormats[0].FirstFormula);
+    }
+
+    [Fact]
     public async Task Clearing_conditional_formats_of_a_selection_of_two_ranges_clears_both_and_undo_brings_both_back()
     {
         var spreadsheet = Open();

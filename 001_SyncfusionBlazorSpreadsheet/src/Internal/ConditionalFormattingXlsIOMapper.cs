@@ -209,9 +209,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             }
 #pragma warning disable SG0006 // Dates, Times, and Numbers in Code
             // The invariant culture makes '.' the decimal point whatever the server culture is.
-            // NumberStyles.Any also allows signs, exponents, thousands separators and a currency
-            // symbol, so 1,000 counts as numeric.
-            return double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out _);
+            // NumberStyles.Float allows signs and exponents, the forms a formula number takes, but
+            // no thousands separator or currency symbol, so 1,000 is quoted as text.
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out _);
 #pragma warning restore SG0006 // Dates, Times, and Numbers in Code
         }
 
