@@ -1,4 +1,5 @@
 using Bunit;
+using ClosedXML.Excel;
 using Syncfusion.Blazor.Spreadsheet;
 using Syncfusion.Blazor.Spreadsheet.Internal;
 using Syncfusion.XlsIO;
@@ -105,6 +106,29 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
         await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync("A2:A4"));
         Assert.Equal(0, sheet.Range["A3"].ConditionalFormats.Count);
         Assert.DoesNotContain("background", StyleOf("A3"));
+    }
+
+    [Fact]
+    public async Task Conditional_formats_of_an_opened_workbook_against_a_text_or_a_cell_keep_their_formulas_when_a_clear_is_undone()
+    {
+        var spreadsheet = Open(Xlsx(book =>
+        {
+            var sheet = book.AddWorksheet("Prices");
+            sheet.Cell("A2").Value = "Pens";
+            sheet.Cell("A3").Value = "Ink";
+            sheet.Range("A2:A3").AddConditionalFormat().WhenEquals("Pens").Fill.SetBackgroundColor(XLColor.FromHtml("#FFC0CB"));
+            sheet.Range("C2:C3").AddConditionalFormat().WhenGreaterThan("=$B$1").Fill.SetBackgroundColor(XLColor.FromHtml("#FFC0CB"));
+        }));
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+        var before = (sheet.Range["A2"].ConditionalFormats[0].FirstFormula, sheet.Range["C2"].ConditionalFormats[0].FirstFormula);
+
+        await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync("A2:A3 C2:C3"));
+        await spreadsheet.InvokeAsync(() => s.Undo());
+
+        Assert.Equal(("\"Pens\"", "$B$1"), before);
+        Assert.Equal(before, (sheet.Range["A2"].ConditionalFormats[0].FirstFormula, sheet.Range["C2"].ConditionalFormats[0].FirstFormula));
+        Assert.Contains("#FFC0CB", spreadsheet.Find("td.e-cell[data-uid='A2']").GetAttribute("style"));
     }
 
     [Fact]

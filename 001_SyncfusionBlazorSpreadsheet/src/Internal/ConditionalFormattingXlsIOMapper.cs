@@ -119,8 +119,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 case ConditionalFormatType.GreaterThan:
                     xlsIORule.Operator = ExcelComparisonOperator.Greater;
-                    // A number goes into the formula as written and anything else becomes a quoted
-                    // string literal. For example, 79 stays 79, while abc becomes "abc".
+                    // A number goes into the formula as written and anything else goes through
+                    // QuoteString. For example, 79 stays 79, abc becomes "abc" and =$B$1 gives $B$1.
                     xlsIORule.FirstFormula = IsNumericString(rule.PrimaryValue)
                         ? rule.PrimaryValue
                         : QuoteString(rule.PrimaryValue);
@@ -135,10 +135,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
                 case ConditionalFormatType.Between:
                     xlsIORule.Operator = ExcelComparisonOperator.Between;
-                    // Both bounds must be numeric to stay unquoted; if either one is not, both are
-                    // quoted, so 5 and x give "5" and "x". An empty SecondaryValue repeats the
-                    // primary: 5 with no second value gives "5" for both bounds, because
-                    // IsNumericString rejects the empty string.
+                    // Both bounds must be numeric to stay unquoted; if either one is not, both go
+                    // through QuoteString, so 5 and x give "5" and "x". An empty SecondaryValue
+                    // repeats the primary: 5 with no second value gives "5" for both bounds,
+                    // because IsNumericString rejects the empty string.
                     if (IsNumericString(rule.PrimaryValue) && IsNumericString(rule.SecondaryValue))
                     {
                         xlsIORule.FirstFormula = rule.PrimaryValue;
@@ -216,10 +216,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         }
 
         /// <summary>
-        /// Wraps a string in double quotes for formula usage, doubling internal quotes.
+        /// Wraps a string in double quotes for formula usage, doubling internal quotes. A value
+        /// that starts with "=" is a formula already and is returned without its "=".
         /// </summary>
         /// <param name="value">The value to quote.</param>
-        /// <returns>The quoted value, or an empty string if the input is null/empty.</returns>
+        /// <returns>The quoted value or the formula, or an empty string if the input is null/empty.</returns>
         internal static string QuoteString(string value)
         {
             // Returns an empty string rather than a pair of quotes, so an empty criterion becomes
@@ -227,6 +228,12 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             if (string.IsNullOrEmpty(value))
             {
                 return string.Empty;
+            }
+            // A cell reference or expression, such as =$B$1 read from a workbook, goes into the
+            // formula as it is.
+            if (value.StartsWith('='))
+            {
+                return value.Substring(1);
             }
             // Escape internal quotes by doubling them
             var escaped = value.Replace("\"", "\"\"", StringComparison.Ordinal);
@@ -820,16 +827,16 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // For cell value rules
             if (xlsIORule.FormatType == ExcelCFType.CellValue)
             {
-                // Formulas are copied unchanged; no unquoting is done here, and an empty formula
-                // leaves the existing value in place.
+                // Formulas are turned back into the values the export writes (see FormulaToValue),
+                // and an empty formula leaves the existing value in place.
                 if (!string.IsNullOrEmpty(xlsIORule.FirstFormula))
                 {
-                    rule.PrimaryValue = xlsIORule.FirstFormula;
+                    rule.PrimaryValue = FormulaToValue(xlsIORule.FirstFormula);
                 }
 
                 if (!string.IsNullOrEmpty(xlsIORule.SecondFormula))
                 {
-                    rule.SecondaryValue = xlsIORule.SecondFormula;
+                    rule.SecondaryValue = FormulaToValue(xlsIORule.SecondFormula);
                 }
 
                 // A non-empty Text takes precedence over FirstFormula for PrimaryValue because it
@@ -839,6 +846,20 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     rule.PrimaryValue = xlsIORule.Text;
                 }
             }
+        }
+
+        /// <summary>
+        /// Turns a cell-value formula into the value that the export writes back as the same
+        /// formula: a quoted text literal loses its quotes ("abc" gives abc), a number stays as
+        /// written, and anything else, such as the cell reference $B$1, gets a leading "=".
+        /// </summary>
+        private static string FormulaToValue(string formula)
+        {
+            if (formula.Length >= 2 && formula.StartsWith('"') && formula.EndsWith('"'))
+            {
+                return formula.Substring(1, formula.Length - 2).Replace("\"\"", "\"", StringComparison.Ordinal);
+            }
+            return IsNumericString(formula) ? formula : "=" + formula;
         }
 
         private static void ExtractFormattingFromXlsIO(IConditionalFormat xlsIORule, ConditionalFormatRule rule)
