@@ -118,4 +118,16 @@ public class SpreadsheetGridTests : SpreadsheetTestContext
         await spreadsheet.InvokeAsync(() => js.KeyActionHandler("z", true));
         Assert.Equal(("Pens", "Books"), (Text(s, "A2"), Text(s, "A3")));
     }
+
+    [Fact]
+    public async Task Disposing_the_context_menu_controller_leaves_its_spreadsheet_in_use()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+
+        s.ContextMenuController.Dispose();
+
+        await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!B2", 7));
+        Assert.Equal("7", Text(s, "B2"));
+    }
 }

@@ -22,10 +22,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
     {
         /// <summary>
         /// The owning spreadsheet component; the active sheet, selection, clipboard state, feature
-        /// flags and workbook are all read through it, and it is disposed together with this
-        /// controller.
+        /// flags and workbook are all read through it. Disposing this controller drops the
+        /// reference; the spreadsheet itself is left to its own disposal.
         /// </summary>
-        private readonly SfSpreadsheet _parent;
+        private SfSpreadsheet _parent;
         /// <summary>
         /// Supplies localized item texts; the hiding and protection rules compare each item's Text
         /// against these, so they only match items whose texts came from the same localizer.
@@ -715,13 +715,14 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         }
 
         /// <summary>
-        /// Disposes the controller and its parent.
+        /// Disposes the controller, releasing its reference to the parent.
         /// </summary>
         public void Dispose()
         {
-            // Ownership runs upward here: disposing this controller disposes the spreadsheet
-            // passed to the constructor.
-            _parent.Dispose();
+            // The spreadsheet owns this controller, not the other way round, so only the
+            // reference is dropped; later calls on this instance would throw
+            // NullReferenceException.
+            _parent = null!;
         }
     }
 }
