@@ -576,6 +576,12 @@ namespace Syncfusion.Blazor.Spreadsheet
 
         internal FindAndReplaceDialog FindAndReplaceDialogReference { get; set; }
 
+        /// <summary>
+        /// The sheet protection dialog of this spreadsheet, whose ranges and settings the static
+        /// getters of SpreadsheetProtectionDialog return.
+        /// </summary>
+        internal SpreadsheetProtectionDialog ProtectionDialogReference { get; set; }
+
         [EditorBrowsable(EditorBrowsableState.Never)]
         internal FindReplaceController FindReplaceControllerInstance { get; set; }
 
@@ -1266,7 +1272,7 @@ namespace Syncfusion.Blazor.Spreadsheet
                 EnableSelectUnlockedCell = !EnableFormatCell && EnableSelectUnprotectedCell;
                 // In unlocked-only mode with no unlocked ranges there is nothing the user could
                 // select, so selection is turned off entirely.
-                if (EnableSelectUnlockedCell && SpreadsheetProtectionDialog.GetUnlockedRanges().Count == 0)
+                if (EnableSelectUnlockedCell && SpreadsheetProtectionDialog.GetUnlockedRanges(this).Count == 0)
                 {
                     EnableSelectionAllowed = false;
                 }
@@ -2643,7 +2649,7 @@ namespace Syncfusion.Blazor.Spreadsheet
 
             // The protection settings and unlocked ranges currently held by the protection dialog
             // are applied with an empty password.
-            await this.ProtectionController.ApplySheetProtection(SpreadsheetProtectionDialog.GetProtectedSettings(), string.Empty, SpreadsheetProtectionDialog.GetUnlockedRanges(), worksheet).ConfigureAwait(false);
+            await this.ProtectionController.ApplySheetProtection(SpreadsheetProtectionDialog.GetProtectedSettings(this), string.Empty, SpreadsheetProtectionDialog.GetUnlockedRanges(this), worksheet).ConfigureAwait(false);
         }
 
         /// <summary>

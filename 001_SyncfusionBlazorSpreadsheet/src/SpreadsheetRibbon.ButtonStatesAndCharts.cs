@@ -118,7 +118,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             // With no unlocked ranges, an allowed setting enables its button everywhere. With some
             // unlocked ranges, the button is enabled only when the selection passes
             // IsOperationAllowedOnProtectedsheet.
-            var unlockedRanges = SpreadsheetProtectionDialog.GetUnlockedRanges();
+            var unlockedRanges = SpreadsheetProtectionDialog.GetUnlockedRanges(_parent);
             // HyperLink
             if (CurrentProtectionSettings.InsertHyperlinks)
             {

@@ -513,7 +513,7 @@ namespace Syncfusion.Blazor.Spreadsheet
             bool isOverlayActive = _parent.ImageController.IsOverlayActive || IsSheetProtected;
             // Protection settings are read only for a protected sheet. With only an overlay active
             // they stay null, the permission checks below fail, and both items are disabled.
-            ProtectionSettings settings = IsSheetProtected ? SpreadsheetProtectionDialog.GetProtectedSettings() : null;
+            ProtectionSettings settings = IsSheetProtected ? SpreadsheetProtectionDialog.GetProtectedSettings(_parent) : null;
 
             foreach (DropDownMenuItem item in args.Items)
             {

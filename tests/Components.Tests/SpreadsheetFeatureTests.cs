@@ -246,6 +246,21 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task The_unlocked_ranges_of_one_spreadsheet_leave_the_locked_cells_of_another_locked()
+    {
+        var first = Open();
+        var second = Open();
+        var (s1, s2) = (first.Instance, second.Instance);
+        await second.InvokeAsync(() => s2.ProtectionController.ApplySheetProtection(new ProtectionSettings(), "secret", new List<UnlockedRange> { new UnlockedRange { Name = "Open", Value = "A2:A4" } }));
+        await second.InvokeAsync(() => s2.EventAggregator.Notify("ShowProtectionDialog", null));
+        await first.InvokeAsync(() => s1.ProtectionController.ApplySheetProtection(new ProtectionSettings(), "secret", new List<UnlockedRange>()));
+
+        await first.InvokeAsync(() => s1.UpdateCellAsync("Prices!A2", 99));
+
+        Assert.Equal("5", s1.WorkBook.Worksheets[0].Range["A2"].DisplayText);
+    }
+
+    [Fact]
     public async Task A_protected_workbook_keeps_its_sheets_until_unprotected_with_its_password()
     {
         var spreadsheet = Open();

@@ -479,7 +479,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <param name="range">The range.</param>
         /// <param name="worksheet">The worksheet.</param>
         /// <returns>True if valid, false otherwise.</returns>
-        private static bool ValidateRule(string range, IWorksheet worksheet)
+        private bool ValidateRule(string range, IWorksheet worksheet)
         {
             // Protection is checked before range syntax, so on a blocked protected sheet a
             // malformed range is never parsed.
@@ -495,11 +495,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// </summary>
         /// <param name="worksheet">The worksheet.</param>
         /// <returns>True if allowed, false otherwise.</returns>
-        private static bool ValidateProtection(IWorksheet worksheet)
+        private bool ValidateProtection(IWorksheet worksheet)
         {
             // A null worksheet passes this check; a password-protected sheet is blocked unless its
             // protection settings allow cell formatting.
-            if (worksheet is not null && worksheet.IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings().FormatCells)
+            if (worksheet is not null && worksheet.IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings(_spreadsheet).FormatCells)
             {
                 return false;
             }

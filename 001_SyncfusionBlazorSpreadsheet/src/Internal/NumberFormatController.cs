@@ -50,7 +50,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             // On a password-protected sheet the format is applied only when the protection
             // settings allow cell formatting.
-            if (workSheet.IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings().FormatCells)
+            if (workSheet.IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings(_parent).FormatCells)
             {
                 return;
             }

@@ -629,7 +629,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             // Ranges held by the protection dialog take priority; when it has none, the sheet is
             // scanned with LoadUnlockedRanges on every call.
-            var unlockedRanges = SpreadsheetProtectionDialog.GetUnlockedRanges();
+            var unlockedRanges = SpreadsheetProtectionDialog.GetUnlockedRanges(_parent);
             var worksheetUnlockedRanges = (unlockedRanges != null && unlockedRanges.Count > 0) ? unlockedRanges : LoadUnlockedRanges(worksheet);
 
             // Check if cell is within any unlocked range

@@ -276,7 +276,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // Nothing changes when the action is blank, when cell formatting is switched off, or
             // when the active sheet is password protected without the FormatCells permission.
             if (string.IsNullOrWhiteSpace(action) || !_parent.AllowCellFormatting ||
-                (_parent.ExcelLibrary.GetActiveWorksheet().IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings().FormatCells))
+                (_parent.ExcelLibrary.GetActiveWorksheet().IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings(_parent).FormatCells))
             {
                 return;
             }
@@ -527,9 +527,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // Protection options are sent again on a protected sheet only when that sheet has
                 // unlocked ranges.
                 if (_parent.ExcelLibrary.GetActiveWorksheet().IsPasswordProtected &&
-                   SpreadsheetProtectionDialog.GetUnlockedRanges().Count > 0)
+                   SpreadsheetProtectionDialog.GetUnlockedRanges(_parent).Count > 0)
                 {
-                    _parent.EventAggregator.Notify("ProtectionOptionsChanged", SpreadsheetProtectionDialog.GetProtectedSettings());
+                    _parent.EventAggregator.Notify("ProtectionOptionsChanged", SpreadsheetProtectionDialog.GetProtectedSettings(_parent));
                 }
 
                 string? invalidFormula = _parent.EditController.TryGetInvalidFormula(
@@ -624,9 +624,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     formulaValue);
 
                 if (_parent.ExcelLibrary.GetActiveWorksheet().IsPasswordProtected &&
-                   SpreadsheetProtectionDialog.GetUnlockedRanges().Count > 0)
+                   SpreadsheetProtectionDialog.GetUnlockedRanges(_parent).Count > 0)
                 {
-                    _parent.EventAggregator.Notify("ProtectionOptionsChanged", SpreadsheetProtectionDialog.GetProtectedSettings());
+                    _parent.EventAggregator.Notify("ProtectionOptionsChanged", SpreadsheetProtectionDialog.GetProtectedSettings(_parent));
                 }
 
                 if (invalidFormula != null)

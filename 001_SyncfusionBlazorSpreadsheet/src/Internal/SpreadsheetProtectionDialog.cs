@@ -4,8 +4,8 @@
  * actions all users may still take. The parent spreadsheet opens it through its event aggregator,
  * and the dialog also refreshes the range field when the selection changes. Opening the dialog
  * loads the sheet's state and the saved ranges through the parent's ProtectionController. Edits
- * stay in fields on this component until OK sends them back through that controller. The latest
- * initialized instance is also kept in a static field, so static getters can read its ranges and
+ * stay in fields on this component until OK sends them back through that controller. Each
+ * spreadsheet also keeps its own dialog, so static getters can read that dialog's ranges and
  * settings.
  */
 using System;
@@ -109,21 +109,15 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         private string ActiveRangeId { get; set; }
 
         /// <summary>
-        /// Last initialized dialog, read by the static GetUnlockedRanges and GetProtectedSettings.
-        /// It is cleared in Dispose only if it still points to the instance being disposed.
-        /// </summary>
-        private static SpreadsheetProtectionDialog Instance { get; set; }
-
-        /// <summary>
         /// Method called when the component is initialized
         /// </summary>
         protected override void OnInitialized()
         {
-            // Instance is set before the null check, so the static getters work even when no
-            // parent cascaded.
-            Instance = this;
             if (Parent != null)
             {
+                // The spreadsheet keeps this dialog, so the static getters read the ranges and
+                // settings of its own dialog and not those of another spreadsheet or session.
+                Parent.ProtectionDialogReference = this;
                 // Subscriptions let the spreadsheet open the dialog, push selection updates, and
                 // reset the settings without holding a reference to this component.
                 Parent.EventAggregator.Add("ShowProtectionDialog", ShowDialog);
@@ -628,29 +622,31 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         }
 
         /// <summary>
-        /// Returns the live working list of the last initialized dialog, not a copy, so callers see
-        /// later edits. It returns a new empty list when no dialog exists.
+        /// Returns the live working list of the spreadsheet's dialog, not a copy, so callers see
+        /// later edits. It returns a new empty list when the spreadsheet has no dialog.
         /// </summary>
-        internal static List<UnlockedRange> GetUnlockedRanges()
+        internal static List<UnlockedRange> GetUnlockedRanges(SfSpreadsheet spreadsheet)
         {
-            if (Instance == null)
+            SpreadsheetProtectionDialog instance = spreadsheet?.ProtectionDialogReference;
+            if (instance == null)
             {
                 return new List<UnlockedRange>();
             }
-            return Instance.UnlockedRanges;
+            return instance.UnlockedRanges;
         }
 
         /// <summary>
-        /// Returns the last initialized dialog's current settings object, or a fresh default
-        /// ProtectionSettings when no dialog exists.
+        /// Returns the current settings object of the spreadsheet's dialog, or a fresh default
+        /// ProtectionSettings when the spreadsheet has no dialog.
         /// </summary>
-        internal static ProtectionSettings GetProtectedSettings()
+        internal static ProtectionSettings GetProtectedSettings(SfSpreadsheet spreadsheet)
         {
-            if (Instance == null)
+            SpreadsheetProtectionDialog instance = spreadsheet?.ProtectionDialogReference;
+            if (instance == null)
             {
                 return new ProtectionSettings();
             }
-            return Instance.ProtectionSettings;
+            return instance.ProtectionSettings;
         }
 
         /// <summary>
@@ -671,8 +667,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         protected virtual void Dispose(bool disposing)
         {
             // Unsubscribes from the aggregator, empties the lists and drops the parent reference.
-            // It then clears the static Instance only if that field still points to this
-            // component, so a newer dialog's registration is kept.
+            // The spreadsheet's reference to the dialog is cleared only if it still points to
+            // this component, so a newer dialog's registration is kept.
             if (disposing)
             {
                 if (Parent != null)
@@ -682,11 +678,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     Parent.EventAggregator.Remove("ResetProtectionSettings", (args) => ResetToDefaults());
                     UnlockedRanges.Clear();
                     SheetOptionItems.Clear();
+                    if (Parent.ProtectionDialogReference == this)
+                    {
+                        Parent.ProtectionDialogReference = null;
+                    }
                     Parent = null;
-                }
-                if (Instance == this)
-                {
-                    Instance = null;
                 }
             }
         }

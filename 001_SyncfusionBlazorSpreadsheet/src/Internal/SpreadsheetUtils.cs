@@ -1391,7 +1391,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         {
             var excelSheet = parent.WorkBook.Worksheets[targetSheetIndex];
 
-            if (requireFormatCells && excelSheet.IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings().FormatCells)
+            if (requireFormatCells && excelSheet.IsPasswordProtected && !SpreadsheetProtectionDialog.GetProtectedSettings(parent).FormatCells)
             {
                 parent.EventAggregator.Notify("ShowValidationDialog", new Tuple<bool, string>(true, "ProtectionError"));
                 return false;
