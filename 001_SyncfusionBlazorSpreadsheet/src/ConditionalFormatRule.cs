@@ -62,5 +62,11 @@ namespace Syncfusion.Blazor.Spreadsheet
         /// Starts null, unlike Format, which gets a default object.
         /// </summary>
         internal List<string>? ColorScaleColors { get; set; }
+
+        /// <summary>
+        /// The XlsIO format this rule was last written as, so that undoing the rule's add removes
+        /// that format and no other. Null until the rule is written.
+        /// </summary>
+        internal Syncfusion.XlsIO.IConditionalFormat? XlsIOFormat { get; set; }
     }
 }

@@ -161,6 +161,25 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Undoing_an_added_rule_removes_that_rule_after_a_clear_and_its_undo_wrote_the_formats_back_in_another_order()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "10", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.LessThan, PrimaryValue = "10", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.YellowFillWithDarkYellowText }));
+        // Clearing the range and undoing, then clearing all and undoing, writes Less before Greater.
+        await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync("A2:A4"));
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        await spreadsheet.InvokeAsync(() => s.ClearConditionalFormatsAsync());
+        await spreadsheet.InvokeAsync(() => s.Undo());
+
+        // Undoes the Less Than rule's add.
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        Assert.Equal(ExcelComparisonOperator.Greater, sheet.Range["A3"].ConditionalFormats.Single().Operator);
+    }
+
+    [Fact]
     public async Task An_undo_or_redo_cancelled_in_ActionBeginning_leaves_both_history_stacks_as_they_were()
     {
         var spreadsheet = Open();

@@ -421,14 +421,18 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             /* Remove from XLSIO */
             var xlsIorange = this.SfSpreadsheet.ExcelLibrary.GetActiveWorksheet().Range[range];
-            var conditionalFormats = xlsIorange.ConditionalFormats;
             if (xlsIorange != null)
             {
-                // The worksheet side is removed by position: the last entry in the range's
-                // conditional format collection is treated as the one this Add appended. With two
-                // formats at the range, index 1 is removed.
-                int condFormatIndex = conditionalFormats.Count - 1;
-                conditionalFormats.RemoveAt(condFormatIndex);
+                // The worksheet side is removed by identity: the condition this Add last wrote,
+                // wherever it now sits in the range's collection, since restores after a clear may
+                // have written the range's formats in another order. When that condition is no
+                // longer there, nothing is removed.
+                var conditionalFormats = xlsIorange.ConditionalFormats;
+                int condFormatIndex = conditionalFormats.ToList().IndexOf(this.AddRule.XlsIOFormat);
+                if (condFormatIndex >= 0)
+                {
+                    conditionalFormats.RemoveAt(condFormatIndex);
+                }
             }
         }
 

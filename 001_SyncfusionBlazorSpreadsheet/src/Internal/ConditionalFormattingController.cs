@@ -634,11 +634,11 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             }
 
             // The rule's Range must already be set, because it decides where the mapper writes the
-            // definition.
+            // definition. The rule keeps the condition written, which undoing its add removes.
             IRange? range = worksheet.Range[rule.Range];
             if (range is not null)
             {
-                ConditionalFormattingXlsIOMapper.MapDefinitionToXlsIO(range, rule);
+                rule.XlsIOFormat = ConditionalFormattingXlsIOMapper.MapDefinitionToXlsIO(range, rule);
             }
         }
 

@@ -30,13 +30,14 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// </summary>
         /// <param name="range">The XlsIO range.</param>
         /// <param name="rule">The Blazor rule to map.</param>
-        internal static void MapDefinitionToXlsIO(IRange range, ConditionalFormatRule rule)
+        /// <returns>The XlsIO condition added, or null when none was added.</returns>
+        internal static IConditionalFormat MapDefinitionToXlsIO(IRange range, ConditionalFormatRule rule)
         {
             // Both inputs are required; a null range or rule adds nothing to the workbook and
             // raises no error.
             if (range == null || rule == null)
             {
-                return;
+                return null;
             }
 
             // Each Map helper calls AddCondition itself, so a type that falls in none of the five
@@ -75,6 +76,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 ApplyFormatting(xlsIORule, rule);
             }
+
+            return xlsIORule;
         }
 
         private static bool IsHighlightCellsRule(ConditionalFormatType formatType)
