@@ -130,4 +130,17 @@ public class SpreadsheetGridTests : SpreadsheetTestContext
         await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!B2", 7));
         Assert.Equal("7", Text(s, "B2"));
     }
+
+    [Fact]
+    public async Task Undoing_a_column_insert_narrows_the_scroller_back_to_its_width_before_the_insert()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var width = s.VirtualScrollController.ScrollerWidth;
+
+        await spreadsheet.InvokeAsync(() => s.InsertColumnAsync(1, 2));
+        await spreadsheet.InvokeAsync(() => s.Undo());
+
+        Assert.Equal(width, s.VirtualScrollController.ScrollerWidth);
+    }
 }

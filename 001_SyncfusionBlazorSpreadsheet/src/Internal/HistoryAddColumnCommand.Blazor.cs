@@ -184,7 +184,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             this.SfSpreadsheet.ImageController.UpdateImagesAfterRowColumnActions(this.InsertingIndex).ConfigureAwait(false);
             SpreadsheetUtils.ConfigureColumnWidth(this.SfSpreadsheet, true, null);
 
-            this.SfSpreadsheet.VirtualScrollController.UpdateVirtualScrollForColumnInsert(this.SfSpreadsheet.GetActiveSheet(), this.InsertingCount);
+            // An undo deletes the columns, so the track and scroller shrink by the negative count.
+            this.SfSpreadsheet.VirtualScrollController.UpdateVirtualScrollForColumnInsert(this.SfSpreadsheet.GetActiveSheet(), mode == CommandMode.Undo ? -this.InsertingCount : this.InsertingCount);
 
             // Reads the width of whichever column now sits at InsertingIndex, which is a new
             // column after an insert and the former right-hand neighbour after an undo.
