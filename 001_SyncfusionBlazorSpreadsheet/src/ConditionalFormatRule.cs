@@ -64,8 +64,9 @@ namespace Syncfusion.Blazor.Spreadsheet
         internal List<string>? ColorScaleColors { get; set; }
 
         /// <summary>
-        /// The XlsIO format this rule was last written as, so that undoing the rule's add removes
-        /// that format and no other. Null until the rule is written.
+        /// The XlsIO format this rule was last written as or read from, so that undoing the rule's
+        /// add, or a history step that replaces a range's rules, removes that format and no other.
+        /// Null until the rule is written or read.
         /// </summary>
         internal Syncfusion.XlsIO.IConditionalFormat? XlsIOFormat { get; set; }
     }

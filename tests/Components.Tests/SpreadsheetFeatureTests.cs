@@ -180,6 +180,22 @@ public class SpreadsheetFeatureTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Undo_redo_and_undo_of_clearing_a_range_with_a_rule_leave_that_rule_once()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var sheet = s.WorkBook.Worksheets[0];
+        await spreadsheet.InvokeAsync(() => s.ConditionalFormatAsync(new ConditionalFormatRule { ConditionalFormatType = ConditionalFormatType.GreaterThan, PrimaryValue = "10", Range = "A2:A4", ConditionalFormatColor = ConditionalFormatColor.RedFillWithDarkRedText }));
+        await spreadsheet.InvokeAsync(() => s.ClearController.ClearSelectedRangeAsync(ClearOperationType.ClearAll, sheet, s.GetActiveSheet(), ["A2:A4"]));
+
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        await spreadsheet.InvokeAsync(() => s.Redo());
+        await spreadsheet.InvokeAsync(() => s.Undo());
+
+        Assert.Equal(("12", 1), (sheet.Range["A3"].DisplayText, sheet.Range["A3"].ConditionalFormats.Count));
+    }
+
+    [Fact]
     public async Task An_undo_or_redo_cancelled_in_ActionBeginning_leaves_both_history_stacks_as_they_were()
     {
         var spreadsheet = Open();

@@ -140,8 +140,20 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 				RestoreMergedRegions(worksheet, MergedRegions);
 			}
 
-			// Capture CF rules in the target range for undo before deleting them
+			// Capture CF rules in the target range for undo before deleting them, from the cache
+			// and as the condition each last wrote, so the range ends with this command's rules
+			// alone and a restore never writes a rule twice.
 			Dictionary<string, ConditionalFormatRule> inverseCFRules = CaptureCFRulesInTargetRange(worksheet);
+			foreach (ConditionalFormatRule rule in inverseCFRules.Values)
+			{
+				SfSpreadsheet.ConditionalFormattingController.RemoveRuleFromCache(rule.RuleId);
+				IConditionalFormats formats = worksheet.Range[rule.Range].ConditionalFormats;
+				int index = formats.ToList().IndexOf(rule.XlsIOFormat);
+				if (index >= 0)
+				{
+					formats.RemoveAt(index);
+				}
+			}
 
 			// Restore CF rules that were cleared during delete
 			if (ClearedCFRules.Count > 0)

@@ -314,6 +314,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     ConditionalFormatRule? rule = ConditionalFormattingXlsIOMapper.ConvertXlsIOToRule(xlsioCF, firstRange, worksheetName);
                     if (rule != null && !string.IsNullOrEmpty(rule.RuleId))
                     {
+                        rule.XlsIOFormat = xlsioCF;
                         _ruleCache[rule.RuleId] = rule;
                     }
                 }

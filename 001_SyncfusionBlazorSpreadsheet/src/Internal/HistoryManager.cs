@@ -98,6 +98,9 @@ internal static class HistoryManagerModuleHelper
         {
             bulkCmd.TargetRange = autofillCmd.TargetRange;
             bulkCmd.MergedRegions = autofillCmd.MergedRegions;
+            // The bulk command replaces the target's conditional-format rules with these on each
+            // run; an autofill changes none, so it keeps the ones already there.
+            bulkCmd.ClearedCFRules = command.SfSpreadsheet.ConditionalFormattingController.CaptureCFRulesForRange(worksheet, autofillCmd.TargetRange);
         }
         // ClearCommand: Capture cleared CF rules for undo/redo restoration
         if (command is ClearCommand clearCmd)
