@@ -92,6 +92,25 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Undoing_the_first_filter_of_a_sheet_shows_every_row_again()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        await FilterOn(spreadsheet);
+        var quantity = SpreadsheetUtils.GetSpreadsheetColumn(1, s.GetActiveSheet());
+        // Quantity greater than 7, as the custom filter dialog records and applies it.
+        await spreadsheet.InvokeAsync(async () =>
+        {
+            await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
+            await s.FilterModule.ApplyFilterAsync(quantity, "Greater", 7.0, null, null);
+        });
+        Assert.Equal("2", HiddenRows(s));
+
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        spreadsheet.WaitForAssertion(() => Assert.Equal((string.Empty, 0), (HiddenRows(s), s.GetActiveSheet().FilteredColumns.Count)));
+    }
+
+    [Fact]
     public async Task The_custom_filter_dialog_closed_by_its_close_icon_stays_closed_and_opens_again_from_the_filter_button()
     {
         var spreadsheet = Open();

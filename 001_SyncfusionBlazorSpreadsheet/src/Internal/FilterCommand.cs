@@ -1,10 +1,11 @@
 /*
- * Records the filter state of the active sheet for undo and redo: whether filters existed, the
+ * Records the filter state of the active sheet for undo and redo: whether the filter was on, the
  * hidden rows, the filtered columns, their text or date values, and the custom conditions read
  * from each column's XlsIO auto filter. Execute first re-shows rows that the stored state marks
  * visible but that have zero height. It then snapshots the live filter state into an inverse
- * command on the opposite stack. After that it reapplies the stored conditions, recomputing hidden
- * rows after each one, and adds back the stored text or date values per column. It finishes by
+ * command on the opposite stack. After that it turns the filter on or off as stored, clears every
+ * current filter, reapplies the stored conditions, recomputing hidden rows after each one, adds
+ * back the stored text or date values per column and reads the hidden rows back. It finishes by
  * refreshing the content and restoring scroll and selection.
  */
 using Syncfusion.Blazor.Inputs;
@@ -27,7 +28,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
     {
         #region Variables
         /// <summary>
-        /// Whether the worksheet had any auto filters when this state was captured.
+        /// Whether the sheet's filter was on when this state was captured.
         /// </summary>
         private readonly bool FilterState;
         private readonly HashSet<int> HiddenRows;
@@ -147,8 +148,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // reapplied.
             await FixZeroHeightRowsInHiddenCollection();
             // The inverse is built from the filter module's live state, not from this command's
-            // fields. Its filter state is whether the worksheet currently has any auto filters,
-            // and its collections are the module's current hidden rows, filter columns and values,
+            // fields. Its filter state is whether the sheet's filter is currently on, and its
+            // collections are the module's current hidden rows, filter columns and values,
             // which the new command copies.
             if (mode == CommandMode.ExecuteUndo)
             {
@@ -156,7 +157,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     new FilterCommand(
                         this.SfSpreadsheet,
                         this.Range,
-                        worksheet.AutoFilters.Count > 0,
+                        sheet.HasFilter,
                         this.SfSpreadsheet.FilterModule.FilteredHiddenRows,
                         this.SfSpreadsheet.FilterModule.HiddenRows,
                          this.SfSpreadsheet.FilterModule.FilterColumns,
@@ -169,7 +170,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                      new FilterCommand(
                         this.SfSpreadsheet,
                         this.Range,
-                        worksheet.AutoFilters.Count > 0,
+                        sheet.HasFilter,
                         this.SfSpreadsheet.FilterModule.FilteredHiddenRows,
                         this.SfSpreadsheet.FilterModule.HiddenRows,
                          this.SfSpreadsheet.FilterModule.FilterColumns,
@@ -179,7 +180,13 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         )
                     );
             }
-           
+
+            // The stored state replaces the live one: the filter goes back on or off as it was,
+            // and every current condition, value and filtered column is cleared before the stored
+            // ones are written.
+            sheet.HasFilter = this.FilterState;
+            this.SfSpreadsheet.FilterModule.ClearAllFilters();
+
             // Restore conditional filter values - apply conditions to overwrite values
             if (this.ConditionalFilters != null && this.ConditionalFilters.Count > 0)
             {
@@ -194,9 +201,13 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // also had a condition.
             foreach (var column in this.FilterColumns)
             {
+                sheet.FilteredColumns[column.Key] = column.Value;
                 RestoreColumnFilter(worksheet, column.Key);
             }
-  
+            // The hidden rows are read back from the worksheet once every stored filter is
+            // written, and sent to the browser.
+            await SfSpreadsheet.FilterModule.FilterCompletionUpdate();
+
             // The refresh comes only after every column is restored, followed by the recorded
             // scroll, selection and active cell.
             this.SfSpreadsheet.EventAggregator.Notify("ContentRefresh");
