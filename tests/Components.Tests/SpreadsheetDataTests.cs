@@ -92,20 +92,25 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
     }
 
     [Fact]
-    public async Task Undoing_the_first_filter_of_a_sheet_shows_every_row_again()
+    public async Task Undoing_a_number_filter_brings_back_the_one_before_and_undoing_the_first_shows_every_row_again()
     {
         var spreadsheet = Open();
         var s = spreadsheet.Instance;
         await FilterOn(spreadsheet);
         var quantity = SpreadsheetUtils.GetSpreadsheetColumn(1, s.GetActiveSheet());
-        // Quantity greater than 7, as the custom filter dialog records and applies it.
-        await spreadsheet.InvokeAsync(async () =>
+        // Quantity greater than 7, then than 10, as the custom filter dialog records and applies them.
+        foreach (double least in new[] { 7.0, 10.0 })
         {
-            await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
-            await s.FilterModule.ApplyFilterAsync(quantity, "Greater", 7.0, null, null);
-        });
-        Assert.Equal("2", HiddenRows(s));
+            await spreadsheet.InvokeAsync(async () =>
+            {
+                await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
+                await s.FilterModule.ApplyFilterAsync(quantity, "Greater", least, null, null);
+            });
+        }
+        Assert.Equal("2,5", HiddenRows(s));
 
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        spreadsheet.WaitForAssertion(() => Assert.Equal("2", HiddenRows(s)));
         await spreadsheet.InvokeAsync(() => s.Undo());
         spreadsheet.WaitForAssertion(() => Assert.Equal((string.Empty, 0), (HiddenRows(s), s.GetActiveSheet().FilteredColumns.Count)));
     }

@@ -290,18 +290,19 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 return;
             }
             
-            // Apply the stored conditions to the auto filter
+            // Apply the stored conditions to the auto filter; their operators are the lowercase
+            // names GetOperatorString wrote, which SetFilterConditions reads.
             if (!string.IsNullOrEmpty(conditionalInfo.Operator1) && conditionalInfo.Value1 != null)
             {
                 // Each condition is written only when both its operator and its value are present.
-                FilterController.SetFilterCondition(autoFilter.FirstCondition, conditionalInfo.Operator1, conditionalInfo.Value1);
+                FilterController.SetFilterConditions(autoFilter.FirstCondition, conditionalInfo.Operator1, conditionalInfo.Value1);
             }
             if(!string.IsNullOrEmpty(conditionalInfo.Operator2) && conditionalInfo.Value2 != null)
             {
                 // The join is set before the second condition is written; any predicate other than
                 // "and" leaves IsAnd false.
                 autoFilter.IsAnd = conditionalInfo.Predicate == "and";
-                FilterController.SetFilterCondition(autoFilter.SecondCondition, conditionalInfo.Operator2, conditionalInfo.Value2);
+                FilterController.SetFilterConditions(autoFilter.SecondCondition, conditionalInfo.Operator2, conditionalInfo.Value2);
             }
             
             // Hidden rows are recomputed right after the conditions are set, once for each column

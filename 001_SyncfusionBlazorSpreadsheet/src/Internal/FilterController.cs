@@ -456,7 +456,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// Reverse of GetOperatorString; unknown names become Equal and the value goes through
         /// SetConditionValue.
         /// </summary>
-        private static void SetFilterConditions(IAutoFilterCondition condition, string operatorString, object value)
+        internal static void SetFilterConditions(IAutoFilterCondition condition, string operatorString, object value)
         {
             ExcelFilterCondition conditionOperator = operatorString switch
             {
