@@ -116,6 +116,33 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task Undoing_a_number_filter_keeps_the_values_filter_of_another_column()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        await FilterOn(spreadsheet);
+        // Items Pens and Folders, then quantity greater than 3, then than 10.
+        var item = SpreadsheetUtils.GetSpreadsheetColumn(0, s.GetActiveSheet());
+        var quantity = SpreadsheetUtils.GetSpreadsheetColumn(1, s.GetActiveSheet());
+        await spreadsheet.InvokeAsync(async () =>
+        {
+            await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
+            await s.FilterModule.ApplyFilterAsync(item, "equal", "Pens", "equal", "Folders");
+        });
+        foreach (double least in new[] { 3.0, 10.0 })
+        {
+            await spreadsheet.InvokeAsync(async () =>
+            {
+                await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
+                await s.FilterModule.ApplyFilterAsync(quantity, "Greater", least, null, null);
+            });
+        }
+        Assert.Equal("2,3,5", HiddenRows(s));
+        await spreadsheet.InvokeAsync(() => s.Undo());
+        spreadsheet.WaitForAssertion(() => Assert.Equal("3,5", HiddenRows(s)));
+    }
+
+    [Fact]
     public async Task The_custom_filter_dialog_closed_by_its_close_icon_stays_closed_and_opens_again_from_the_filter_button()
     {
         var spreadsheet = Open();

@@ -325,9 +325,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             {
                 return;
             }
-            // An empty FilterValues dictionary gives an empty list, so no values are added for the
-            // column.
-            var filterValues = this.FilterValues.Count > 0 ? FilterValues[columnIndex] : new List<string>();
+            // A column without stored values, such as one filtered by a condition, gives an empty
+            // list, so no values are added for the column.
+            var filterValues = this.FilterValues.TryGetValue(columnIndex, out List<string> storedValues) ? storedValues : new List<string>();
             if (filterValues.Count > 0)
             {
                 // The first value decides the kind of filter: a date-time operator sends the
