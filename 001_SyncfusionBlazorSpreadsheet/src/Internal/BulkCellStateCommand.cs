@@ -147,12 +147,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 			foreach (ConditionalFormatRule rule in inverseCFRules.Values)
 			{
 				SfSpreadsheet.ConditionalFormattingController.RemoveRuleFromCache(rule.RuleId);
-				IConditionalFormats formats = worksheet.Range[rule.Range].ConditionalFormats;
-				int index = formats.ToList().IndexOf(rule.XlsIOFormat);
-				if (index >= 0)
-				{
-					formats.RemoveAt(index);
-				}
+				ConditionalFormattingController.RemoveRuleFromXlsIO(worksheet.Range[rule.Range], rule);
 			}
 
 			// Restore CF rules that were cleared during delete

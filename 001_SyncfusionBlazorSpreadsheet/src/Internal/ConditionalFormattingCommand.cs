@@ -427,12 +427,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 // wherever it now sits in the range's collection, since restores after a clear may
                 // have written the range's formats in another order. When that condition is no
                 // longer there, nothing is removed.
-                var conditionalFormats = xlsIorange.ConditionalFormats;
-                int condFormatIndex = conditionalFormats.ToList().IndexOf(this.AddRule.XlsIOFormat);
-                if (condFormatIndex >= 0)
-                {
-                    conditionalFormats.RemoveAt(condFormatIndex);
-                }
+                ConditionalFormattingController.RemoveRuleFromXlsIO(xlsIorange, this.AddRule);
             }
         }
 

@@ -361,6 +361,22 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         }
 
         /// <summary>
+        /// Removes from a range the condition a rule last wrote or was read from, found by identity
+        /// wherever it now sits in the range's collection; nothing when it is no longer there.
+        /// </summary>
+        /// <param name="range">The XlsIO range that holds the rule's condition.</param>
+        /// <param name="rule">The rule whose condition is removed.</param>
+        internal static void RemoveRuleFromXlsIO(IRange range, ConditionalFormatRule rule)
+        {
+            IConditionalFormats formats = range.ConditionalFormats;
+            int index = formats.ToList().IndexOf(rule.XlsIOFormat);
+            if (index >= 0)
+            {
+                formats.RemoveAt(index);
+            }
+        }
+
+        /// <summary>
         /// Applies a rule to XlsIO format (used by re-apply operations).
         /// </summary>
         /// <param name="range">The range to apply the format to.</param>
