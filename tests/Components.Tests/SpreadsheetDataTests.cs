@@ -41,6 +41,14 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
         await spreadsheet.InvokeAsync(() => s.FilterModule.FilterUIHandler(s.Localizer.GetText(SpreadsheetLocaleKeys.Filter)));
     }
 
+    /// <summary>A filter of one column, recorded and applied as the custom filter dialog does.</summary>
+    private static Task ApplyFilter(IRenderedComponent<SfSpreadsheet> spreadsheet, SpreadsheetColumn column, string operator1, object value1, string operator2 = null, object value2 = null) =>
+        spreadsheet.InvokeAsync(async () =>
+        {
+            await spreadsheet.Instance.FilterModule.BeginFilterTransactionAsync("Filter Operation");
+            await spreadsheet.Instance.FilterModule.ApplyFilterAsync(column, operator1, value1, operator2, value2);
+        });
+
     /// <summary>A column's filter button: its popup opens where the script places it.</summary>
     private static async Task OpenFilterPopup(IRenderedComponent<SfSpreadsheet> spreadsheet, SpreadsheetColumn column)
     {
@@ -101,11 +109,7 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
         // Quantity greater than 7, then than 10, as the custom filter dialog records and applies them.
         foreach (double least in new[] { 7.0, 10.0 })
         {
-            await spreadsheet.InvokeAsync(async () =>
-            {
-                await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
-                await s.FilterModule.ApplyFilterAsync(quantity, "Greater", least, null, null);
-            });
+            await ApplyFilter(spreadsheet, quantity, "Greater", least);
         }
         Assert.Equal("2,5", HiddenRows(s));
 
@@ -124,18 +128,10 @@ public class SpreadsheetDataTests : SpreadsheetTestContext
         // Items Pens and Folders, then quantity greater than 3, then than 10.
         var item = SpreadsheetUtils.GetSpreadsheetColumn(0, s.GetActiveSheet());
         var quantity = SpreadsheetUtils.GetSpreadsheetColumn(1, s.GetActiveSheet());
-        await spreadsheet.InvokeAsync(async () =>
-        {
-            await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
-            await s.FilterModule.ApplyFilterAsync(item, "equal", "Pens", "equal", "Folders");
-        });
+        await ApplyFilter(spreadsheet, item, "equal", "Pens", "equal", "Folders");
         foreach (double least in new[] { 3.0, 10.0 })
         {
-            await spreadsheet.InvokeAsync(async () =>
-            {
-                await s.FilterModule.BeginFilterTransactionAsync("Filter Operation");
-                await s.FilterModule.ApplyFilterAsync(quantity, "Greater", least, null, null);
-            });
+            await ApplyFilter(spreadsheet, quantity, "Greater", least);
         }
         Assert.Equal("2,3,5", HiddenRows(s));
         await spreadsheet.InvokeAsync(() => s.Undo());
