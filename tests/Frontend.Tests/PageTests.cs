@@ -1,10 +1,9 @@
 /*
  * The front end's screens through bUnit: the start page finding the back end (or showing the
  * not-found dialog), the shell's menu, settings button and first-run auto-connect, and the
- * problem report. The
- * typed clients talk to the back end hosted in memory on the emulated encoder, or to a handler
- * that fails as an absent back end does or that lists one port on which no encoder answers. The
- * settings file of each test lives in a temp folder.
+ * problem report. The typed clients talk to the back end hosted in memory on the emulated
+ * encoder, or to a handler that fails as an absent back end does or that lists one port on which
+ * no encoder answers. The settings file of each test lives in a temp folder.
  */
 using Frontend.Web.Clients;
 using Frontend.Web.Components.Pages;
