@@ -154,10 +154,11 @@ internal sealed class TooltipRenderer
             this.TooltipSetting.IsPointer = true;
             // Three cases apply to a pointer value of 40. With no Format the text is "40". With
             // Format "N2", which has no placeholder, it is formatted as a .NET numeric format:
-            // "40.00". With Format "{value} km" the placeholder is replaced: "40 km".
+            // "40.00". With Format "{value} km" the placeholder is replaced: "40 km", or, with a
+            // gauge Format "N1", by the value in that format: "40.0 km".
             this.TooltipSetting.PointerValue = string.IsNullOrEmpty(this.parent?.TooltipSettings.Format) ? axis?.Pointers?[index].CurrentValue.ToString(CultureInfo.InvariantCulture) :
                                                 !this.parent.TooltipSettings.Format.Contains("{value}", StringComparison.InvariantCulture) ? this.parent.Axes[axisIndex].Pointers?[index].CurrentValue.ToString(this.parent.TooltipSettings.Format, CultureInfo.InvariantCulture) :
-                                                this.parent.TooltipSettings.Format.Replace("{value}", axis?.Pointers?[index].CurrentValue.ToString(CultureInfo.InvariantCulture), StringComparison.InvariantCulture);
+                                                this.parent.TooltipSettings.Format.Replace("{value}", !string.IsNullOrEmpty(this.parent.Format) ? this.parent.AxisRender?.Helper?.TextFormatter(string.Empty, axis?.Pointers?[index].CurrentValue ?? 0, this.parent.Format) : axis?.Pointers?[index].CurrentValue.ToString(CultureInfo.InvariantCulture), StringComparison.InvariantCulture);
             LinearGaugeTooltipTextStyle? pointerTextSetting = this.parent?.TooltipSettings.TextStyle;
             // The explicit text size wins. Otherwise the theme's tooltip font size is used, and
             // the template branch below reads this value back.
@@ -196,10 +197,11 @@ internal sealed class TooltipRenderer
             // Records whether the host cancelled the pointer tooltip.
             this.TooltipSetting.PointerTooltip = pointerTooltipArgs.Cancel;
             result = pointerTooltipArgs;
-            // When the gauge Format is set, the content, possibly changed by the host, is parsed
-            // back to a double and re-formatted. It must therefore still be numeric text in that
-            // case.
-            this.TooltipSetting.PointerValue = !string.IsNullOrEmpty(this.parent?.Format) ?
+            // When the gauge Format is set and the tooltip Format has no placeholder, the content,
+            // possibly changed by the host, is parsed back to a double and re-formatted. It must
+            // therefore still be numeric text in that case. With a placeholder the gauge Format
+            // has already formatted the value inside the text.
+            this.TooltipSetting.PointerValue = !string.IsNullOrEmpty(this.parent?.Format) && this.parent.TooltipSettings.Format?.Contains("{value}", StringComparison.InvariantCulture) != true ?
             this.parent.AxisRender?.Helper?.TextFormatter(string.Empty, Convert.ToDouble(pointerTooltipArgs.Content, CultureInfo.InvariantCulture), this.parent.Format) :
             pointerTooltipArgs.Content;
             string? pointPosition = this.GetTooltipPosition(axis ?? null);

@@ -77,6 +77,22 @@ public class LinearGaugeTests : BunitContext
     }
 
     [Fact]
+    public void TooltipWithAGaugeFormat_FormatsTheValueInsideTheTooltipFormat()
+    {
+        IRenderedComponent<SfLinearGauge> cut = Render<SfLinearGauge>(parameters => parameters
+            .Add(gauge => gauge.ID, "g")
+            .Add(gauge => gauge.Orientation, Orientation.Vertical)
+            .Add(gauge => gauge.Height, "400")
+            .Add(gauge => gauge.Width, "200")
+            .Add(gauge => gauge.Format, "N1")
+            .AddChildContent(GaugeContent(300)));
+        cut.WaitForAssertion(() => Assert.NotNull(cut.Find("#g_AxisIndex_0_MarkerPointer_0")));
+
+        cut.InvokeAsync(() => cut.Instance.TriggerTooltip("g_AxisIndex_0_MarkerPointer_0", 0, 0, 0, 0, new DomRect(), new DomRect { X = 100, Left = 100, Top = 50, Height = 300 }, new DomRect(), new DomRect { Top = 200, Left = 100, Width = 10, Height = 10 }));
+        cut.WaitForAssertion(() => Assert.Equal("300.0 mV", cut.Find("#g_LinearGaugeTooltip .e-lineargauge-tooltip-text").TextContent));
+    }
+
+    [Fact]
     public void DraggingAPointer_ReportsTheValueBeforeTheDragAsPreviousValue()
     {
         PointerDragEventArgs? dragEnd = null;
