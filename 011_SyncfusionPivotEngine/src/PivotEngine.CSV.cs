@@ -44,12 +44,17 @@ namespace Syncfusion.Pivot.Engine
                     // Fields only when at least one excluded position was collected.
                     tempFields = PivotUtils.CloneList(Fields);
                     // The first CSV row holds the header names, so each excluded name's position
-                    // is looked up in that header row.
+                    // is looked up in that header row; a name the header lacks has no column to
+                    // strip.
                     string[] fields = (Data as IList)[0] as string[];
                     for (int k = 0, n = DataSourceSettings.ExcludeFields.Length; k < n; k++)
                     {
                         var item = DataSourceSettings.ExcludeFields[k];
-                        indexCollection.Add(Array.IndexOf(fields, item));
+                        int position = Array.IndexOf(fields, item);
+                        if (position > -1)
+                        {
+                            indexCollection.Add(position);
+                        }
                         tempFields.Remove(item);
                     }
 

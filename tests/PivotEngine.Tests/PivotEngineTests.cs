@@ -378,6 +378,23 @@ public class PivotEngineTests
     }
 
     [Fact]
+    public async Task DateGrouping_WithAnExcludedFieldTheDataLacks_ExcludesTheOthersAndGroups()
+    {
+        var options = new DataOptions
+        {
+            Rows = { new FieldOptions { Name = "Date" } },
+            Values = { new FieldOptions { Name = "Amount" } },
+            GroupSettings = { new GroupSettings { Name = "Date", Type = GroupType.Date, GroupInterval = new List<DateGroup> { DateGroup.Years } } },
+            ExcludeFields = new[] { "Units", "Region" },
+        };
+
+        var engine = await Render(options, YearSales());
+
+        Assert.Equal(new[] { "2023: 2010", "2024: 2340", "Grand Total: 4350" }, Rows(engine).Skip(1));
+        Assert.DoesNotContain("Units", engine.FieldList.Keys);
+    }
+
+    [Fact]
     public async Task QuarterYearGrouping_NamesEachQuarterWithItsYear()
     {
         var options = new DataOptions
