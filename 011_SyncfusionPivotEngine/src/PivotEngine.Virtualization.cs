@@ -205,8 +205,9 @@ namespace Syncfusion.Pivot.Engine
                 }
 
                 // Passes the header path, the measure's field index and its aggregate type as the
-                // sort key.
-                this.GetSortedMembers(isNullArgument, rowMembers, columnMembers, headerText, indicesIndex, memberType);
+                // sort key. The sort, with any value-cell callback, is waited on, and the sorted
+                // lists come back in rowMembers and columnMembers.
+                this.GetSortedMembers(isNullArgument, ref rowMembers, ref columnMembers, headerText, indicesIndex, memberType);
             }
 
             this.UpdateCalcExpressionInfo(true);
@@ -252,7 +253,7 @@ namespace Syncfusion.Pivot.Engine
         /// <param name="headerText">Given the Header Type</param>
         /// <param name="memberIndex">Given the memberIndex</param>
         /// <param name="memberType">Given the memberType</param>
-        private async void GetSortedMembers(bool isNullArgument, List<AxisSet> rowMembers, List<AxisSet> columnMembers, string headerText, int memberIndex, string memberType)
+        private void GetSortedMembers(bool isNullArgument, ref List<AxisSet> rowMembers, ref List<AxisSet> columnMembers, string headerText, int memberIndex, string memberType)
         {
             AxisSet member;
             // With values on columns, the sort header is looked up among the column headers and
@@ -263,7 +264,7 @@ namespace Syncfusion.Pivot.Engine
                 member = GetMember(columnMembers, headerText);
                 if (member != null)
                 {
-                    rowMembers = await this.SortByRow(rowMembers, member, this.DataSourceSettings.ValueSortSettings.SortOrder, memberIndex, memberType);
+                    rowMembers = this.SortByRow(rowMembers, member, this.DataSourceSettings.ValueSortSettings.SortOrder, memberIndex, memberType).GetAwaiter().GetResult();
                 }
             }
             else
@@ -271,7 +272,7 @@ namespace Syncfusion.Pivot.Engine
                 member = GetMember(rowMembers, headerText);
                 if (member != null)
                 {
-                    columnMembers = await this.SortByRow(columnMembers, member, this.DataSourceSettings.ValueSortSettings.SortOrder, memberIndex, memberType);
+                    columnMembers = this.SortByRow(columnMembers, member, this.DataSourceSettings.ValueSortSettings.SortOrder, memberIndex, memberType).GetAwaiter().GetResult();
                 }
             }
 

@@ -211,6 +211,20 @@ public class PivotEngineTests
     }
 
     [Fact]
+    public async Task ValueSort_WithVirtualization_OrdersTheDrilledChildrenByTheirValue()
+    {
+        var options = Report();
+        options.ValueSortSettings = new ValueSortSettings { HeaderText = "2023", HeaderDelimiter = ".", SortOrder = Sorting.Ascending };
+        var engine = await Render(options, null, new CustomProperties { EnableValueSorting = true, EnableVirtualization = true });
+
+        options.DrilledMembers.Add(new DrillOptions { Name = "Country", Items = new List<string> { "Country.Germany" } });
+        await engine.OnDrill(new DrilledItem { FieldName = "Country", Axis = "row", MemberName = "Germany", Action = "down" }, options, true);
+
+        // Germany's 2023 cars, 20, before its 2023 bikes, 30.
+        Assert.Equal(new[] { "Germany: 50, 5, 55", "Car: 20, 5, 25", "Bike: 30, , 30" }, Rows(engine).Skip(1).Take(3));
+    }
+
+    [Fact]
     public async Task Filter_IncludeKeepsOnlyTheListedMembersInTheTotals()
     {
         var options = Report();
