@@ -642,8 +642,8 @@ namespace Syncfusion.Pivot.Engine
                                             // A non-null Label must appear as text in the row's
                                             // levelName, the cell's row headers, or its column
                                             // headers.
-                                            if (conditionalFormatSettings[n].Measure == null || ((!string.IsNullOrEmpty(conditionalFormatSettings[n].Measure))
-                                                && (conditionalFormatSettings[n].Label == null || (!string.IsNullOrEmpty(conditionalFormatSettings[n].Label) && (((string)PivotValues[i][0].ValueSort["levelName"]).IndexOf(conditionalFormatSettings[n].Label, StringComparison.Ordinal) > -1 || ((string)PivotValues[i][k].RowHeaders).IndexOf(conditionalFormatSettings[n].Label, StringComparison.Ordinal) > -1 || ((string)PivotValues[i][k].ColumnHeaders).IndexOf(conditionalFormatSettings[n].Label, StringComparison.Ordinal) > -1)))))
+                                            if ((conditionalFormatSettings[n].Measure == null || (!string.IsNullOrEmpty(conditionalFormatSettings[n].Measure)))
+                                                && (conditionalFormatSettings[n].Label == null || (!string.IsNullOrEmpty(conditionalFormatSettings[n].Label) && (((string)PivotValues[i][0].ValueSort["levelName"]).IndexOf(conditionalFormatSettings[n].Label, StringComparison.Ordinal) > -1 || ((string)PivotValues[i][k].RowHeaders).IndexOf(conditionalFormatSettings[n].Label, StringComparison.Ordinal) > -1 || ((string)PivotValues[i][k].ColumnHeaders).IndexOf(conditionalFormatSettings[n].Label, StringComparison.Ordinal) > -1))))
                                             {
                                                 if (conditionalFormatSettings[n].Style != null && !string.IsNullOrEmpty(conditionalFormatSettings[n].Style.BackgroundColor))
                                                 {

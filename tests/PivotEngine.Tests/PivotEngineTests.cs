@@ -282,6 +282,19 @@ public class PivotEngineTests
     }
 
     [Fact]
+    public async Task ConditionalFormat_WithALabelAndNoMeasure_StylesOnlyTheLabelledCells()
+    {
+        var options = Report();
+        options.ConditionalFormatSettings.Add(new ConditionalFormatSettings { Label = "Germany", Conditions = Condition.GreaterThan, Value1 = 0, Style = new Style { BackgroundColor = "#ffff00" } });
+        var engine = await Render(options);
+
+        await engine.ApplyFormatting();
+
+        // France's 100 and 50 stay plain; Germany's 50 and 5 take the rule's style.
+        Assert.Equal(new[] { null, null, "format0", "format0" }, new[] { engine.PivotValues[1][1], engine.PivotValues[1][2], engine.PivotValues[2][1], engine.PivotValues[2][2] }.Select(cell => cell.CssClass));
+    }
+
+    [Fact]
     public async Task ExportToExcel_WritesTheMatrixIntoAnXlsxWorkbook()
     {
         var engine = await Render(Report());
