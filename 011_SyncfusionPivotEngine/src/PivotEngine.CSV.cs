@@ -404,10 +404,10 @@ namespace Syncfusion.Pivot.Engine
 
             var dateSplitted = currentSetDate.Split("-", StringSplitOptions.None);
 
-            // For Quarters and Months the day becomes 1, which every month has. For other
-            // intervals, month 2 gets the fixed year 2020 with the day kept, and any other month
-            // is left as is.
-            if ((groupType == DateGroup.Quarters) || (groupType == DateGroup.Months))
+            // For Years, Quarters and Months the day becomes 1, which every month has, so the
+            // year that Years shows is kept. For other intervals, month 2 gets the fixed year 2020
+            // with the day kept, and any other month is left as is.
+            if ((groupType == DateGroup.Years) || (groupType == DateGroup.Quarters) || (groupType == DateGroup.Months))
             {
                 dateSplitted[2] = "1";
             }
