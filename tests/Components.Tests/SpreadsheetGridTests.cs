@@ -120,6 +120,24 @@ public class SpreadsheetGridTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task A_row_inserted_below_a_resized_row_leaves_that_row_its_height_when_its_font_grows()
+    {
+        var spreadsheet = Open();
+        var s = spreadsheet.Instance;
+        var js = s._jsAdaptor;
+        var sheet = s.WorkBook.Worksheets[0];
+        await spreadsheet.InvokeAsync(async () => await js.RowResizeStarted(2));
+        await spreadsheet.InvokeAsync(async () => await js.RowResizeEnded(2, 30));
+        double height = sheet.GetRowHeightInPixels(2);
+
+        await spreadsheet.InvokeAsync(() => s.InsertRowAsync(1, 1, position: RowPosition.Below));
+        await spreadsheet.InvokeAsync(() => s.CellFormatAsync(new CellFormat { FontSize = "16pt" }, "A2"));
+
+        Assert.Equal(("Pens", "", "Books"), (Text(s, "A2"), Text(s, "A3"), Text(s, "A4")));
+        Assert.Equal(height, sheet.GetRowHeightInPixels(2), 0);
+    }
+
+    [Fact]
     public async Task Disposing_the_context_menu_controller_leaves_its_spreadsheet_in_use()
     {
         var spreadsheet = Open();

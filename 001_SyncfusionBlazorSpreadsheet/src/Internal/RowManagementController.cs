@@ -152,9 +152,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <param name="count">The count.</param>
         private static void UpdateManuallyResizedRows(Sheet sheet, int rowIndex, int count)
         {
-            if (sheet.ManuallyResizedRows.Any(x => x >= rowIndex))
+            if (sheet.ManuallyResizedRows.Any(x => x > rowIndex))
             {
-                sheet.ManuallyResizedRows = sheet.ManuallyResizedRows.Select(x => (x >= rowIndex) ? (x + count) : x).ToHashSet();
+                sheet.ManuallyResizedRows = sheet.ManuallyResizedRows.Select(x => (x > rowIndex) ? (x + count) : x).ToHashSet();
             }
         }
 
