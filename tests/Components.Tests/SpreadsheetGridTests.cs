@@ -138,6 +138,24 @@ public class SpreadsheetGridTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task A_merge_scrolled_past_its_top_row_shows_its_content_in_its_first_row_in_view()
+    {
+        var spreadsheet = Open(Xlsx(book =>
+        {
+            var sheet = book.AddWorksheet("Prices");
+            sheet.Cell("A2").Value = "Pens";
+            sheet.Range("A2:B5").Merge();
+        }), 12, 6);
+        var s = spreadsheet.Instance;
+
+        await spreadsheet.InvokeAsync(() => s._jsAdaptor.VirtualRefresh(JsonSerializer.Serialize(new { axis = "Y", virtualStartIndex = 3, virtualEndIndex = 12, translateY = 40 })));
+
+        var cell = spreadsheet.Find("td.e-cell[data-uid='A3']");
+        Assert.Equal(("Pens", "3", "2"), (cell.TextContent.Trim(), cell.GetAttribute("rowspan"), cell.GetAttribute("colspan")));
+        Assert.Equal("Pens", Text(s, "A2"));
+    }
+
+    [Fact]
     public async Task Disposing_the_context_menu_controller_leaves_its_spreadsheet_in_use()
     {
         var spreadsheet = Open();

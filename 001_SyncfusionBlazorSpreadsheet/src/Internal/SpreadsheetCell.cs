@@ -880,8 +880,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                                 // Act as a ghost placeholder for DOM fragments that don't contain origin content
                                 if (firstVisible != mergeTopLeftRow || topLeftCollInView != mergeTopLeftCol)
                                 {
-                                     // Leave the rendering fragment visible - do not hide it
-                                     replacedRenderCell = null;
+                                     // Leave the rendering fragment visible - do not hide it - and show
+                                     // the content of the merge's top-left cell, which is out of view
+                                     replacedRenderCell = renderCell.Worksheet[mergeTopLeftRow, mergeTopLeftCol];
                                      // Set when the drawing cell is not the merge's own top-left
                                      // cell, as with A4 in the example.
                                      mergedAttributes["data-merge-fragment"] = "true";
