@@ -108,6 +108,19 @@ public class SpreadsheetFileTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task A_file_whose_pieces_the_browser_no_longer_holds_fails_its_open_call_and_the_shown_workbook_stays()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        JSInterop.Setup<byte[]>("sfBlazor.Spreadsheet.getBytes", _ => true).SetResult(null!);
+
+        await Assert.ThrowsAnyAsync<Exception>(() => spreadsheet.InvokeAsync(() => s._jsAdaptor.LoadDocumentFromClientSide(new FileSizeInfo { Id = "file1", Size = 10, ChunkSize = 1 }, "book.xlsx")));
+
+        await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!B2", 7));
+        Assert.Equal(("Pens", "14"), (Text(s, "A2"), Text(s, "C2")));
+    }
+
+    [Fact]
     public async Task Saving_as_xlsx_writes_the_conditional_formats_and_data_validations_made_in_the_page()
     {
         var spreadsheet = Open(Workbook());

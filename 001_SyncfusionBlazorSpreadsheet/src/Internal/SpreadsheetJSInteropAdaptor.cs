@@ -139,7 +139,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
         /// <param name="data">The uploaded file info.</param>
         /// <param name="fileName">The uploaded file name.</param>
         [JSInvokable]
-        public async void LoadDocumentFromClientSide(FileSizeInfo data, string fileName)
+        public async Task LoadDocumentFromClientSide(FileSizeInfo data, string fileName)
         {
             // The name is recorded before the bytes are read, so it is already set when the
             // workbook opens. A null name is stored as an empty string.
