@@ -3,7 +3,8 @@
  * automatic calibration against the back end hosted in memory on the emulated encoder, and the
  * manual calibration's offsets stage against a handler that answers as a Quadro encoder does
  * (the emulated encoder has no manual calibration), and the signal verification's collection
- * against a handler whose channel selection can fail. The settings file lives in a temp folder.
+ * against a handler whose channel selection can fail and whose batch answers can be held back.
+ * The settings file lives in a temp folder.
  */
 using System.Net;
 using System.Text;
@@ -114,6 +115,31 @@ public class SignalAndCalibrationTests : IClassFixture<TestBackend>, IDisposable
         cut.Instance.StopSinCosSampling();
     }
 
+    [Fact]
+    public async Task SignalVerification_WhileThePageIsBusy_NoTickEditsThePlottedPoints()
+    {
+        var handler = new GatedSinCosHandler();
+        ctx.Services.AddSingleton(new PositionClient(new HttpClient(handler) { BaseAddress = new Uri("http://127.0.0.1:5100/") }));
+        var cut = ctx.Render<SignalVerification_Lissajous>(p => p.Add(c => c.ClientID, "c1"));
+        int samples = 0;
+        await cut.InvokeAsync(() => cut.Instance.StartSinCosSamplingBatchAsync("c1", count => { samples = count; return Task.CompletedTask; }));
+        cut.WaitForState(() => samples > 0, TimeSpan.FromSeconds(10));
+        handler.Close();
+        Assert.True(handler.Waiting.Wait(TimeSpan.FromSeconds(10)));
+
+        // The next batch is answered while the page's thread is busy, as in a render or a channel
+        // change; the chart's list must stay as it is until the page is free.
+        bool edited = await cut.InvokeAsync(() =>
+        {
+            int count = cut.Instance.ChartPointsCurrentValues.Count;
+            handler.Open();
+            return SpinWait.SpinUntil(() => cut.Instance.ChartPointsCurrentValues.Count != count, TimeSpan.FromSeconds(1));
+        });
+        cut.Instance.StopSinCosSampling();
+
+        Assert.False(edited);
+    }
+
     /// <summary>Answers sin/cos batches of a turning shaft and the amplitude limits; selecting the coarse channel fails with 500.</summary>
     private class SinCosHandler : HttpMessageHandler
     {
@@ -128,6 +154,31 @@ public class SignalAndCalibrationTests : IClassFixture<TestBackend>, IDisposable
                 ? "[" + string.Join(",", Enumerable.Range(0, 10).Select(_ => $$"""{"sin":{{300 + Interlocked.Increment(ref reading) % 100}},"cos":300}""")) + "]"
                 : path.Contains("limit/") ? "400" : "true";
             return Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json, Encoding.UTF8, "application/json") });
+        }
+    }
+
+    /// <summary>A SinCosHandler whose batch answers, after Close, wait until Open.</summary>
+    private class GatedSinCosHandler : SinCosHandler
+    {
+        private TaskCompletionSource gate = new();
+
+        public GatedSinCosHandler() => gate.SetResult();
+
+        public SemaphoreSlim Waiting { get; } = new(0);
+
+        public void Close() => gate = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        public void Open() => gate.SetResult();
+
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            var current = gate;
+            if (!current.Task.IsCompleted && request.RequestUri!.AbsolutePath.Contains("positionsincosbatch"))
+            {
+                Waiting.Release();
+                await current.Task;
+            }
+            return await base.SendAsync(request, cancellationToken);
         }
     }
 

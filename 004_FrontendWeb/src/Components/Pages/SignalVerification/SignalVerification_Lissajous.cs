@@ -917,6 +917,14 @@ namespace Frontend.Web.Components.Pages.SignalVerification
         {
             // Declared async void because it is a timer event handler. Exceptions from the request
             // and the UI update are caught below, so none reach the timer.
+            // Raised on the timer's pool thread; the tick runs on the renderer's thread, where the
+            // chart draws the point list and a channel change clears it.
+            if (SynchronizationContext.Current is null)
+            {
+                await InvokeAsync(() => OnSinCosBatchTimerElapsed(source, e));
+                return;
+            }
+
             if (!sinCosSamplingActive)
             {
                 return;
@@ -999,8 +1007,8 @@ namespace Frontend.Web.Components.Pages.SignalVerification
                     // Only a change of state is published.
                     await UpdateShaftRotationWarningAsync(showWarning);
 
-                    // The callback receives the total point count captured before switching to the
-                    // renderer context.
+                    // The callback receives the total point count captured after the batch was
+                    // added.
                     if (anyAccepted && sinCosSampleReceivedCallback is not null)
                     {
                         await sinCosSampleReceivedCallback(sampleCount);
@@ -1256,7 +1264,13 @@ namespace Frontend.Web.Components.Pages.SignalVerification
         private async void OnSinCosTimerElapsed(object? source, System.Timers.ElapsedEventArgs e)
         {
             // Single-sample tick: one request, then filtering, append and refresh, under the same
-            // active and busy guards as the batch tick.
+            // active and busy guards as the batch tick, and on the renderer's thread as it is.
+            if (SynchronizationContext.Current is null)
+            {
+                await InvokeAsync(() => OnSinCosTimerElapsed(source, e));
+                return;
+            }
+
             if (!sinCosSamplingActive)
                 return;
 
@@ -1299,8 +1313,7 @@ namespace Frontend.Web.Components.Pages.SignalVerification
                     }
 
                     ChartPointsCurrentValues.Add(new XYPoint { X = sample.Cos, Y = sample.Sin });
-                    // The count is captured before switching to the renderer context for the
-                    // callback.
+                    // The count is captured right after the append for the callback.
                     int sampleCount = ChartPointsCurrentValues.Count;
 
                     await InvokeAsync(async () =>
