@@ -1959,7 +1959,7 @@ namespace Syncfusion.Blazor.Sankey
                     await FocusElement(linkElementId, "link").ConfigureAwait(false);
                     break;
                 case "legend":
-                    await FocusElement(ID + "_legenditem_" + 0.ToString(), "legend").ConfigureAwait(false);
+                    await FocusElement(ID + "_legenditem_" + 0.ToString(), "legend").ConfigureAwait(true);
                     HighLightLegendByIndex(0);
                     break;
             }
@@ -2180,7 +2180,7 @@ namespace Syncfusion.Blazor.Sankey
             // Right from item 3 computes 4 and is ignored.
             if (focusLegendIndex >= 0 && focusLegendIndex < LegendRefs.Values.Count)
             {
-                await FocusLegend(legendId).ConfigureAwait(false);
+                await FocusLegend(legendId).ConfigureAwait(true);
                 HighLightLegendByIndex(focusLegendIndex);
             }
         }

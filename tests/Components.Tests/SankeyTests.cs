@@ -173,6 +173,25 @@ public class SankeyTests : BunitContext
         Assert.Equal(1, created);
     }
 
+    [Theory]
+    [InlineData("Tab Tab", "Tab", "0.8 0.2 0.2 0.2")]
+    [InlineData("Tab Tab Tab", "ArrowRight", "0.2 0.8 0.2 0.8")]
+    public void The_legend_item_reached_by_Tab_or_an_arrow_is_highlighted_when_the_browser_answers_the_focus_call_later(string before, string key, string opacities)
+    {
+        var chart = Render<SfSankey>(p => p.Add(s => s.ID, "flow").Add(s => s.Width, "600px").Add(s => s.Height, "400px").Add(s => s.Nodes, Nodes()).Add(s => s.Links, Links()));
+        chart.WaitForAssertion(() => Assert.Equal(4, chart.FindAll("path[id^='legend_shape_']").Count));
+        foreach (var k in before.Split(' '))
+            chart.InvokeAsync(() => chart.Instance.OnChartKeyDown(new SankeyKeyboardEventArgs { Key = k }));
+
+        // On a server the browser's answer comes back in a later dispatcher turn.
+        var focus = JSInterop.SetupVoid("Blazor._internal.domWrapper.focus", _ => true);
+        chart.InvokeAsync(() => chart.Instance.OnChartKeyDown(new SankeyKeyboardEventArgs { Key = key }));
+        chart.InvokeAsync(() => focus.SetVoidResult());
+
+        // Legend item 0 is Coal, item 1 is Gas; their links keep the highlight opacity, the others are dimmed.
+        chart.WaitForAssertion(() => Assert.Equal(opacities.Split(' '), chart.FindAll("path[aria-label^='Link:']").Select(l => l.GetAttribute("opacity"))));
+    }
+
     // Moves the pointer to the middle of an element, as the script reports it: position and the element under the pointer.
     private static void MoveOver(IRenderedComponent<SfSankey> chart, string selector)
     {
