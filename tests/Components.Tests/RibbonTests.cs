@@ -270,6 +270,22 @@ public class RibbonTests : BunitContext
     }
 
     [Fact]
+    public void The_gallery_bar_shows_ItemCount_items_counted_over_its_groups()
+    {
+        var groups = new List<GalleryGroup>
+        {
+            new() { Items = new() { new() { Content = "Normal" }, new() { Content = "Title" } } },
+            new() { Items = new() { new() { Content = "Heading 1" }, new() { Content = "Heading 2" }, new() { Content = "Quote" } } },
+        };
+        var gallery = Node<RibbonItem>(Node<RibbonGallerySettings>(null, ("Groups", groups), ("ItemCount", 3)), ("ID", "gallery"), ("Type", RibbonItemType.Gallery));
+
+        var ribbon = RenderRibbon(tabs: Tab("home", "Home", Group("styles", "Styles", gallery)));
+
+        Assert.Equal(new[] { "Normal", "Title", "Heading 1" },
+            ribbon.FindAll("li.e-ribbon-gallery-item:not([id^='popup_'])").Select(li => li.TextContent.Trim()));
+    }
+
+    [Fact]
     public async Task Hiding_the_selected_contextual_tab_selects_another_tab_and_shows_its_groups()
     {
         RenderFragment Tree(bool formatVisible) => Many(

@@ -5,7 +5,8 @@
  * Enter/Space and mouse-over to GalleryItemClickHandler and HandleItemHover. The selection is
  * stored on the shared RibbonGallerySettings and only changes after the cancellable Selecting
  * event. Outside a popup, rendering stops after ItemCount items unless a fixed item height is set;
- * isItemCountReached carries that stop to the outer loop and is cleared after each render.
+ * isItemCountReached carries that stop to the outer loop and is cleared before each build and
+ * after each render.
  */
 using System;
 using System.Collections.Generic;
@@ -321,6 +322,11 @@ namespace Syncfusion.Blazor.Ribbon.Internal
         /// <inheritdoc/>
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
+            // The count of items that ItemCount limits runs over all groups. A component can build
+            // again before OnAfterRenderAsync runs, so the stop flag of the last build is cleared
+            // here too.
+            int shownItemCount = 0;
+            isItemCountReached = false;
             // A null RibbonItem or Groups makes the lifted comparison false, so no group is
             // rendered.
             for (int groupIndex = 0; groupIndex < this.RibbonItem?.GallerySettings.Groups?.Count; groupIndex++)
@@ -415,10 +421,11 @@ namespace Syncfusion.Blazor.Ribbon.Internal
                     __builder.CloseElement();
 
                     // Outside the popup and without a fixed item height, rendering stops after the
-                    // item whose index reaches ItemCount, and the index restarts in each group.
-                    // Example: with ItemCount 3 the loop stops after item index 2, and the outer
-                    // loop then ends too, so later groups are not rendered.
-                    if (!this.IsPopup && !fixedHeightSet && gallerySettings.ItemCount == itemIndex + 1)
+                    // item that brings the count of such items, over all groups so far, to ItemCount.
+                    // Example: with ItemCount 3 and groups of 2 and 5 items, the loop stops after
+                    // item index 0 of the second group, and the outer loop then ends too, so later
+                    // groups are not rendered.
+                    if (!this.IsPopup && !fixedHeightSet && gallerySettings.ItemCount == ++shownItemCount)
                     {
                         isItemCountReached = true;
                         break;
@@ -434,8 +441,8 @@ namespace Syncfusion.Blazor.Ribbon.Internal
         }
 
         /// <summary>
-        /// Set in BuildRenderTree when the ItemCount limit is reached and cleared again in
-        /// OnAfterRenderAsync.
+        /// Set in BuildRenderTree when the ItemCount limit is reached, and cleared at the start of
+        /// BuildRenderTree and again in OnAfterRenderAsync.
         /// </summary>
         private bool isItemCountReached = false;
 
