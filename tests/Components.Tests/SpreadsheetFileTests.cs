@@ -1,3 +1,5 @@
+using System.IO.Compression;
+using System.Security.Cryptography;
 using Bunit;
 using ClosedXML.Excel;
 using Microsoft.AspNetCore.Components.Web;
@@ -118,6 +120,33 @@ public class SpreadsheetFileTests : SpreadsheetTestContext
 
         await spreadsheet.InvokeAsync(() => s.UpdateCellAsync("Prices!B2", 7));
         Assert.Equal(("Pens", "14"), (Text(s, "A2"), Text(s, "C2")));
+    }
+
+    [Fact]
+    public async Task A_file_over_the_size_limit_leaves_the_open_workbook_when_its_warning_is_cancelled_and_opens_when_it_is_accepted()
+    {
+        // A one-sheet workbook made larger than the 10 MB limit by a stored part of random bytes.
+        var large = new MemoryStream();
+        large.Write(Xlsx(book => book.AddWorksheet("Large").Cell("A1").Value = "Big"));
+        using (var zip = new ZipArchive(large, ZipArchiveMode.Update, true))
+        using (var part = zip.CreateEntry("customXml/padding.bin", CompressionLevel.NoCompression).Open())
+        {
+            part.Write(RandomNumberGenerator.GetBytes(10_000_000));
+        }
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        // OK is the primary button of the warning, and Cancel the button after it.
+        async Task OpenAndAnswer(string button)
+        {
+            await spreadsheet.InvokeAsync(() => s.OpenAsync(new MemoryStream(large.ToArray())));
+            await spreadsheet.InvokeAsync(() => spreadsheet.Find(".e-dlg-modal " + button).ClickAsync(new MouseEventArgs()));
+        }
+
+        await OpenAndAnswer("button.e-primary + button");
+        Assert.Equal(("Prices", "Prices", "Pens"), (s.WorkBook.Worksheets[0].Name, s.GetActiveSheet().Name, Text(s, "A2")));
+
+        await OpenAndAnswer("button.e-primary");
+        Assert.Equal(("Large", "Large", "Big"), (s.WorkBook.Worksheets[0].Name, s.GetActiveSheet().Name, Text(s, "A1")));
     }
 
     [Fact]

@@ -123,7 +123,14 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 _parent.EventAggregator.Notify("WorkbookProtectionChanged", _parent.WorkBook.IsCellProtection);
 
                 // Perform file size and data limit validation before proceeding
-                if (!canContinueOpen && !LimitValidationCheck(memoryStream, password)) return;
+                if (!canContinueOpen && !LimitValidationCheck(memoryStream, password))
+                {
+                    // The rejected file was already opened to be measured, so the workbook that
+                    // the sheet models were built from is put back, with its protection state.
+                    _parent.WorkBook = previousWorkbook;
+                    _parent.EventAggregator.Notify("WorkbookProtectionChanged", previousWorkbook.IsCellProtection);
+                    return;
+                }
 
                 // Release the pending stream once the workbook is opened without a password.
                 if (_parent.PendingOpenStream != null && password == null)
