@@ -29,13 +29,13 @@ namespace Syncfusion.Blazor.Spreadsheet
         /// Gets or sets the font style of the cell.
         /// </summary>
         [JsonPropertyName("fontStyle")]
-        public FontStyle FontStyle { get; set; }
+        public FontStyle? FontStyle { get; set; }
 
         /// <summary>
         /// Gets or sets the font weight of the cell.
         /// </summary>
         [JsonPropertyName("fontWeight")]
-        public FontWeight FontWeight { get; set; }
+        public FontWeight? FontWeight { get; set; }
 
         /// <summary>
         /// Gets or sets the text alignment of the cell.

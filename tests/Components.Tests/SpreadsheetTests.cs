@@ -48,6 +48,21 @@ public class SpreadsheetTests : SpreadsheetTestContext
     }
 
     [Fact]
+    public async Task A_cell_format_keeps_the_bold_and_italic_of_the_cells_unless_it_names_them()
+    {
+        var spreadsheet = Open(Workbook());
+        var s = spreadsheet.Instance;
+        (bool, bool) BoldItalic() => (s.WorkBook.Worksheets[0].Range["A1"].CellStyle.Font.Bold, s.WorkBook.Worksheets[0].Range["A1"].CellStyle.Font.Italic);
+
+        await spreadsheet.InvokeAsync(() => s.CellFormatAsync(new CellFormat { FontStyle = FontStyle.Italic }, "A1"));
+        await spreadsheet.InvokeAsync(() => s.CellFormatAsync(new CellFormat { Color = "#0000FF", TextAlign = TextAlign.Center }, "A1"));
+        Assert.Equal((true, true), BoldItalic());
+
+        await spreadsheet.InvokeAsync(() => s.CellFormatAsync(new CellFormat { FontWeight = FontWeight.Normal }, "A1"));
+        Assert.Equal((false, true), BoldItalic());
+    }
+
+    [Fact]
     public async Task A_formula_that_refers_to_its_own_cell_does_not_break_editing_or_rendering()
     {
         var spreadsheet = Open(Workbook());

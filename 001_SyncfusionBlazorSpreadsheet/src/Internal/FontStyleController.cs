@@ -747,8 +747,8 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
 
             // Apply any style changes
             ApplyColorStyles(cell, style);
-            // ApplyFontStyles always writes bold and italic, so a style that names neither clears
-            // both.
+            // ApplyFontStyles writes bold and italic only when the style names them, so a style
+            // that names neither keeps both.
             ApplyFontStyles(cell, style);
             // Row fitting runs only when the size or the family changed, since only these change
             // text height. Colour and alignment leave row heights as they are.
@@ -818,11 +818,17 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                 range.CellStyle.Font.FontName = style.FontFamily.ToString();
             }
 
-            // Bold is true only for FontWeight.Bold, and italic only for FontStyle.Italic; any
-            // other or missing value sets false.
-            range.CellStyle.Font.Bold = (style.FontWeight == FontWeight.Bold);
+            // Bold is true only for FontWeight.Bold, and italic only for FontStyle.Italic; Normal
+            // sets false, and a missing value keeps the cell's current setting.
+            if (style.FontWeight != null)
+            {
+                range.CellStyle.Font.Bold = (style.FontWeight == FontWeight.Bold);
+            }
 
-            range.CellStyle.Font.Italic = (style.FontStyle == FontStyle.Italic);
+            if (style.FontStyle != null)
+            {
+                range.CellStyle.Font.Italic = (style.FontStyle == FontStyle.Italic);
+            }
         }
 
         /// <summary>
