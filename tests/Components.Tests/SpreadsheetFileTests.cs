@@ -197,4 +197,27 @@ public class SpreadsheetFileTests : SpreadsheetTestContext
         Assert.True(s.EditController.IsInvalidValidationEdit);
         Assert.Equal("2", cell.DisplayText);
     }
+
+    [Fact]
+    public void A_two_colour_scale_of_an_opened_xlsx_whose_ends_are_numbers_or_percentiles_colours_its_lowest_and_highest_cells()
+    {
+        var spreadsheet = Open(Xlsx(book =>
+        {
+            var sheet = book.AddWorksheet("Scores");
+            for (int row = 2; row <= 5; row++)
+            {
+                sheet.Cell(row, 2).Value = row;
+                sheet.Cell(row, 3).Value = row;
+            }
+            sheet.Range("B2:B5").AddConditionalFormat().ColorScale().Minimum(XLCFContentType.Number, 0, XLColor.FromHtml("#FF0000")).Maximum(XLCFContentType.Number, 10, XLColor.FromHtml("#0000FF"));
+            sheet.Range("C2:C5").AddConditionalFormat().ColorScale().Minimum(XLCFContentType.Percentile, 10, XLColor.FromHtml("#FF0000")).Maximum(XLCFContentType.Percentile, 90, XLColor.FromHtml("#0000FF"));
+        }));
+        string StyleOf(string address) => spreadsheet.Find($"td.e-cell[data-uid='{address}']").GetAttribute("style") ?? "";
+
+        foreach (string column in new[] { "B", "C" })
+        {
+            Assert.Contains("#FF0000", StyleOf(column + "2"));
+            Assert.Contains("#0000FF", StyleOf(column + "5"));
+        }
+    }
 }

@@ -100,9 +100,9 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
             // Assign the color criterion using type.
             DocIOColor startColor = DocIOColor.Empty, middleColor = DocIOColor.Empty, endColor = DocIOColor.Empty;
             // Each criterion is first placed by its Type: LowestValue fills startColor, Percentile
-            // fills middleColor and HighestValue fills endColor. A typed criterion whose colour is
-            // empty is skipped outright and is not placed by position. Only criteria of other
-            // types fall through the switch to the positional assignment.
+            // as the middle of three criteria fills middleColor and HighestValue fills endColor.
+            // A typed criterion whose colour is empty is skipped outright and is not placed by
+            // position. Only other criteria fall through the switch to the positional assignment.
             for (int k = 0; k < colorScale.Criteria.Count; k++)
             {
                 if (colorScale.Criteria[k] != null)
@@ -118,7 +118,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                             startColor = colorScale.Criteria[k].FormatColorRGB;
                             continue;
 
-                        case ConditionValueType.Percentile:
+                        case ConditionValueType.Percentile when k == 1 && colorScale.Criteria.Count > 2:
                             if (colorScale.Criteria[k].FormatColorRGB.IsEmpty)
                             {
                                 continue;
@@ -140,9 +140,10 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     // If type isn't set, assign by index
                     if (k == 0)
                     {
-                        // Positional assignment uses criterion 0 as start, 1 as middle and 2 as
-                        // end, each only when its colour is not empty. A later criterion can
-                        // overwrite a colour that an earlier one set by type.
+                        // Positional assignment uses criterion 0 as start, 1 as middle (as end
+                        // when there are only two) and 2 as end, each only when its colour is not
+                        // empty. A later criterion can overwrite a colour that an earlier one set
+                        // by type.
                         if (!colorScale.Criteria[k].FormatColorRGB.IsEmpty)
                         {
                             startColor = colorScale.Criteria[k].FormatColorRGB;
@@ -150,7 +151,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                         }
                     }
 
-                    if (k == 1)
+                    if (k == 1 && colorScale.Criteria.Count > 2)
                     {
                         if (!colorScale.Criteria[k].FormatColorRGB.IsEmpty)
                         {
@@ -160,7 +161,7 @@ namespace Syncfusion.Blazor.Spreadsheet.Internal
                     }
 
                     // Untyped criteria beyond index 2 are ignored.
-                    if (k == 2)
+                    if (k == 2 || (k == 1 && colorScale.Criteria.Count == 2))
                     {
                         if (!colorScale.Criteria[k].FormatColorRGB.IsEmpty)
                         {
